@@ -1,0 +1,19 @@
+using System;
+using System.Collections.Generic;
+using Lantedor.Bralemex.Common.Config;
+using Lantedor.Bralemex.Common.Enumerations;
+
+namespace Lantedor.Platform.Windows.Controls.Filters
+{
+    public abstract class EventFilterConfig
+    {
+        public virtual IList<EntityType> EntityTypes => null;
+
+        public virtual IList<EventTypeData> Exclusions => new List<EventTypeData>()
+        {
+            new EventTypeData(EventType.SystemHealth)
+        };
+
+        public virtual Guid RoleType => Guid.Empty;
+    }
+}

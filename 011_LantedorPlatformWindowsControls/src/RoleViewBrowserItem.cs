@@ -1,0 +1,48 @@
+using Lantedor.Concurrency;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
+using Lantedor.Sentinel.Common.Define;
+using Lantedor.Sentinel.Common.Utils;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using System;
+using System.Collections.Generic;
+
+namespace Lantedor.Platform.Windows.Controls
+{
+	public sealed class RoleViewBrowserItem : RoleBrowserItem
+	{
+		public RoleViewBrowserItem(Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, EntityBrowserPresenter presenter, IBOEntity boEntity) : base(workspace, presenter, boEntity)
+		{
+			if (CanHaveChildren())
+			{
+				Children.Add(Empty);
+			}
+		}
+
+		protected override IEnumerator<IContinuation> InternalExpandAsync()
+		{
+			yield return WorkerThreadContinuation.Switch(ExpandThread);
+			HashSet<Guid> hashSet = new HashSet<Guid>();
+			if (m_boEntity != null)
+			{
+				List<Guid> networkChildren = m_boEntity.NetworkChildren;
+				if (networkChildren != null)
+				{
+					hashSet = new HashSet<Guid>(networkChildren);
+				}
+			}
+			yield return new CallFlowReturn(hashSet);
+			yield break;
+		}
+
+		private bool CanHaveChildren()
+		{
+			IBORole iBORole = m_boEntity as IBORole;
+			if (iBORole != null && ((iBORole.Owners.HasOwnerOfType(ExternalSystemType.Synergis) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateCapture) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.InoperativeRelay) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LPR) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.OperationalView) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.Intellicene) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateRecognition) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LPRDevice)) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.Analytics)))
+			{
+				return true;
+			}
+			return false;
+		}
+	}
+}

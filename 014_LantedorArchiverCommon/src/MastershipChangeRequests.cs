@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+
+namespace Lantedor.Archiver.Common
+{
+    [DataContract]
+    public class MastershipChangeRequests : List<MastershipChangeRequest>
+    {
+        [DataMember]
+        private MastershipChangeRequest[] InnerList
+        {
+            get => ToArray();
+            set => AddRange(value);
+        }
+
+        public MastershipChangeRequests()
+        {
+        }
+
+        public MastershipChangeRequests(IEnumerable<MastershipChangeRequest> requests)
+        {
+            AddRange(requests);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Lantedor.StreamManagement.Playback.Cache
+{
+    /// <summary>
+    /// No members; instances carry only reference identity.
+    /// </summary>
+    internal class SequenceSourceIdentifier
+    {
+    }
+}
