@@ -393,7 +393,7 @@ namespace Lantedor.Media.Video.Decoding
                 }
             }
 
-            return CreateBenchmarkDataPoint(results, "QuickSync", EncodingType.H264, PerformanceInfoKind.Nvidia);
+            return CreateBenchmarkDataPoint(results, "QuickSync", EncodingType.H264, PerformanceInfoKind.Decode);
         }
 
         #endregion Methods

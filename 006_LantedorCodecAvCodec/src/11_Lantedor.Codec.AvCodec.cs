@@ -1,13 +1,14 @@
 /*
  * Wraps native FFmpeg frames, decoders and encoders in disposable .NET objects, and provides a
- * scoped lock over a shared Mutex. AvFrame reads and writes fields of a native AVFrame at fixed
- * byte offsets, and maps pixel formats and colour spaces between FFmpeg enums and the product's
+ * scoped lock over a shared Mutex. AvFrame reads and writes the fields of a native AVFrame, and
+ * maps pixel formats and colour spaces between FFmpeg enums and the product's
  * enums. Every handle class releases its native memory through Cleanup, from both Dispose and the
  * finalizer. The EncodingType stored on a frame changes how Format is written, so it must be set
  * before Format.
  */
 using System;
 using System.Threading;
+using FFmpeg.AutoGen;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 
 namespace Lantedor.Codec.AvCodec
@@ -56,7 +57,7 @@ namespace Lantedor.Codec.AvCodec
 				// Reads the native pixel-format integer and maps it to the managed enum; a native
 				// format outside the mapped set throws InvalidOperationException instead of
 				// returning a value.
-				return ToVideoFrameFormat((AVPixelFormat)(*(int*)((byte*)this.m_frame + 80)));
+				return ToVideoFrameFormat((AVPixelFormat)this.m_frame->format);
 			}
 			// Writes the format as mapped through the current EncodingType, so I420 becomes
 			// YUVJ420P for Mjpeg frames and YUV420P otherwise.
@@ -66,7 +67,7 @@ namespace Lantedor.Codec.AvCodec
 				{
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
-				*(int*)((byte*)this.m_frame + 80) = (int)ToAVPixelFormat(value, this.m_encodingType);
+				this.m_frame->format = (int)ToAVPixelFormat(value, this.m_encodingType);
 			}
 		}
 
@@ -78,11 +79,11 @@ namespace Lantedor.Codec.AvCodec
 				{
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
-				return *(int*)((byte*)this.m_frame + 68);
+				return this.m_frame->width;
 			}
 			set
 			{
-				*(int*)((byte*)this.m_frame + 68) = value;
+				this.m_frame->width = value;
 			}
 		}
 
@@ -94,11 +95,11 @@ namespace Lantedor.Codec.AvCodec
 				{
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
-				return *(int*)((byte*)this.m_frame + 72);
+				return this.m_frame->height;
 			}
 			set
 			{
-				*(int*)((byte*)this.m_frame + 72) = value;
+				this.m_frame->height = value;
 			}
 		}
 
@@ -111,11 +112,11 @@ namespace Lantedor.Codec.AvCodec
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
 				// Treats only the exact value 1 as a key frame.
-				return *(int*)((byte*)this.m_frame + 84) == 1;
+				return this.m_frame->key_frame == 1;
 			}
 			set
 			{
-				*(int*)((byte*)this.m_frame + 84) = value ? 1 : 0;
+				this.m_frame->key_frame = value ? 1 : 0;
 			}
 		}
 
@@ -139,7 +140,7 @@ namespace Lantedor.Codec.AvCodec
 		{
 			get
 			{
-				return *(int*)((byte*)this.m_frame + 296) == 1;
+				return this.m_frame->interlaced_frame == 1;
 			}
 		}
 
@@ -157,7 +158,7 @@ namespace Lantedor.Codec.AvCodec
 			// 3; for example, -1 becomes 4294967295 and is rejected.
 			if ((uint)planeIndex <= 3U)
 			{
-				return *(byte**)((byte*)this.m_frame + planeIndex * 4);
+				return this.m_frame->data[(uint)planeIndex];
 			}
 			throw new IndexOutOfRangeException();
 		}
@@ -170,7 +171,7 @@ namespace Lantedor.Codec.AvCodec
 			}
 			if ((uint)planeIndex <= 3U)
 			{
-				*(byte**)((byte*)this.m_frame + planeIndex * 4) = data;
+				this.m_frame->data[(uint)planeIndex] = data;
 				return;
 			}
 			throw new IndexOutOfRangeException();
@@ -184,9 +185,7 @@ namespace Lantedor.Codec.AvCodec
 			}
 			if ((uint)planeIndex <= 3U)
 			{
-				// Line sizes form a second four-entry table that starts 32 bytes into the frame,
-				// with one int per plane.
-				return *(int*)((byte*)this.m_frame + planeIndex * 4 + 32);
+				return this.m_frame->linesize[(uint)planeIndex];
 			}
 			throw new IndexOutOfRangeException();
 		}
@@ -199,7 +198,7 @@ namespace Lantedor.Codec.AvCodec
 			}
 			if ((uint)planeIndex <= 3U)
 			{
-				*(int*)((byte*)this.m_frame + planeIndex * 4 + 32) = lineSize;
+				this.m_frame->linesize[(uint)planeIndex] = lineSize;
 				return;
 			}
 			throw new IndexOutOfRangeException();
@@ -213,7 +212,7 @@ namespace Lantedor.Codec.AvCodec
 				{
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
-				return *(long*)((byte*)this.m_frame + 144);
+				return this.m_frame->pts;
 			}
 			set
 			{
@@ -221,7 +220,7 @@ namespace Lantedor.Codec.AvCodec
 				{
 					throw new ObjectDisposedException(base.GetType().FullName);
 				}
-				*(long*)((byte*)this.m_frame + 136) = value;
+				this.m_frame->pts = value;
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace Lantedor.DirectX
                 {
                     int sourceStart = offset + sourceRow * sourceStride;
                     int destStart = destinationRow * destinationSurfaceRect.Pitch;
-                    Marshal.Copy(source.InternalData, sourceStart, destinationSurfaceRect.DataPointer + destStart, destWidth);
+                    Marshal.Copy(source.InternalData, sourceStart, destinationSurfaceRect.DataPointer + destStart, destWidth * 2);
                     sourceRow += stepSize;
                 }
             }

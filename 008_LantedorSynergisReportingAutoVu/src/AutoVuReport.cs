@@ -9,7 +9,6 @@ using Lantedor.Platform.Windows.Controls.Filters;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Interfaces.Services;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.BusinessObjects;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.AutoVu;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -18,10 +17,8 @@ using Lantedor.Synergis.Reporting.AutoVu.Dialogs;
 using Lantedor.Synergis.Reporting.Converters;
 using Lantedor.Synergis.Routables.Actions;
 using Lantedor.Windows.Controls;
-using ReportHelper = Lantedor.Synergis.Reporting.AutoVu.AutoVuReportHelper;
 using Field = Lantedor.Synergis.Windows.Data.Fields.Field;
 using FieldConverter = Lantedor.Synergis.Windows.Data.Converters.FieldConverter;
-using Lantedor.LicensePlateManagement.Reporting;
 using LpmEnumerations = Lantedor.LicensePlateManagement.Contracts.Enumerations;
 
 namespace Lantedor.Synergis.Reporting.AutoVu
@@ -82,6 +79,16 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 		#region Members
 		private readonly Dictionary<string, IField> m_metadataFields = new Dictionary<string, IField>();
 		private bool m_needsRefresh;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Registers the merging methods of the AutoVu reports before the first one is used.
+		/// </summary>
+		static AutoVuReport()
+		{
+			ReportInitializer.Load();
+		}
 		#endregion
 
 		#region Properties
@@ -285,7 +292,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 		/// </summary>
 		public override bool RetrieveRequiredReason()
 		{
-			if (ReportHelper.RequireReason(Proxy))
+			if (AutoVuReportHelper.RequireReason(Proxy))
 			{
 				var dlg = new ReportReasonDlg();
 				dlg.Initialize(Workspace);
@@ -376,7 +383,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 		/// </summary>
 		protected void InsertMetadataFields()
 		{
-			IEnumerable<IField> fields = ReportHelper.RetrieveMetadataFields(Workspace, ReportType);
+			IEnumerable<IField> fields = AutoVuReportHelper.RetrieveMetadataFields(Workspace, ReportType);
 			foreach (IField field in fields)
 			{
 				string metadataFieldName = field.Name;

@@ -11,28 +11,21 @@ using System.Threading;
 using System.Xml.Linq;
 using Lantedor.LicensePlateManagement.BusinessObjects;
 using Lantedor.LicensePlateManagement.Common.Enumerations;
-using Lantedor.LicensePlateManagement.Common.Xml;
 using Lantedor.LicensePlateManagement.Contracts.Enumerations;
-using Lantedor.LicensePlateManagement.DataModel.Data;
 using Lantedor.Platform.Common.Core.CustomFields;
-using Lantedor.Platform.Configuration;
 using Lantedor.Platform.Interfaces.LicensePlateManagement;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
-using Lantedor.Sentinel.Reporting.BackgroundTasks;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.AutoVu;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
-using Lantedor.Synergis.Common.Interfaces.Services.AutoVu;
 using Lantedor.Synergis.Common.Interfaces.XmlBusinessObject;
-using Lantedor.Synergis.Contracts.AutoVu;
 using Lantedor.Directory.Proxy.Helpers;
 using Lantedor.Synergis.Reporting.AutoVu.Converters;
 using Lantedor.Synergis.Routables.Events;
-using Lantedor.Synergis.Services.AutoVu;
 using Lantedor.Synergis.Windows.Data.Fields;
 using Microsoft.Reporting.WinForms;
 
@@ -377,7 +370,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                 read.AttributesXml = row.IsRead1AttributesXmlNull() ? null : row.Read1AttributesXml;
                 read.Location = new Location(row.IsRead1XNull() ? 0 : row.Read1X, row.IsRead1YNull() ? 0 : row.Read1Y);
                 read.Location.CivicNumber = row.IsRead1CivicNumberNull() ? 0 : row.Read1CivicNumber;
-                read.Location.StreetName = row.IsRead1StreetNull() ? string.Empty : row.Read1Street;
+                read.Location.StreetName = row.IsRead1StreetNull() ? string.Empty : Location.ExtractAddress(row.Read1Street);
                 byte[] lprThumbnail = row.IsRead1LprThumbnailImageNull() ? null : row.Read1LprThumbnailImage;
                 if (lprThumbnail != null)
                 {

@@ -8,13 +8,9 @@
  * entity and hands the action to the workspace action service.
  */
 using Lantedor.Collections.Generic;
-using Lantedor.LicensePlateManagement.Reporting;
-using Lantedor.Platform.Resources.Provider;
 using Lantedor.Platform.Windows.Controls;
-using Lantedor.Platform.Windows.Controls.CustomTasks;
 using Lantedor.Sentinel.Common.Interfaces.Services;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Common.Entities.BusinessObjects;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -106,6 +102,27 @@ namespace Lantedor.Synergis.Reporting.AutoVu
             }
 
             return TLanguage.GetString(14279);
+        }
+
+        /// <summary>
+        /// Builds an action of type <typeparamref name="T"/> for each session of the dialog, sent to the session's parking
+        /// zone, and launches it.
+        /// </summary>
+        private void SendAction<T>() where T : RoutableAction
+        {
+            foreach (var session in SessionList)
+            {
+                if (ActionBuilder.Build(ActionType) is T action)
+                {
+                    action.Recipient = session.ParkingZoneId;
+                    if (action is EnforceInLotViolationAction violation)
+                    {
+                        violation.SessionId = session.SessionId;
+                        violation.ViolationReason = session.ViolationReason;
+                    }
+                    LaunchAction(action);
+                }
+            }
         }
 
         private void LaunchAction(RoutableAction action)

@@ -32,6 +32,7 @@ using MessageBoxImage=Lantedor.Windows.Controls.EmoMessageBoxImage;
 using MessageBoxInput=Lantedor.Windows.Controls.EmoMessageBoxInput;
 using WorkspaceMessageBox=Lantedor.Platform.Windows.Controls.WorkspaceMessageBox;
 using MessageBoxResult=Lantedor.Windows.Controls.EmoMessageBoxResult;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 #endregion
 
 namespace Lantedor.Synergis.Reporting.AutoVu
@@ -219,7 +220,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                if (boRule != null && boRule.Inventories.TryGetInventory(inventoryId, out compInventory))
                {
                   query.InventoryIndexes.Add(inventoryId);
-                  var startDate = compInventory.StartDate + QueryOffset;
+                  var startDate = compInventory.StartDate - QueryOffset;
                   if (startDate < queryFromTime)
                      queryFromTime = startDate;
 
@@ -418,7 +419,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
          var readId = (Guid)row["LprReadId"];
          var ruleGuid = (Guid)row["LprRuleGuid"];
-         var lotGuid = (Guid)row["LprUnitGuid"];
+         var lotGuid = (Guid)row["LotGuid"];
          var plateNumber = (string)row["LprPlate"];
          var plateState = (string)row["LprPlateState"];
          var timestamp = (DateTime)row["EventTimestamp"];

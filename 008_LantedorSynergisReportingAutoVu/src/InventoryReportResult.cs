@@ -8,7 +8,6 @@ namespace Lantedor.Synergis.Reporting.AutoVu
     using System.Diagnostics;
     using System.Linq;
     using System.Text;
-    using Lantedor.Epsilon.Common.Interfaces.Proxy;
     using Lantedor.Epsilon.Common.Interfaces.Reporting;
     using Lantedor.Sentinel.Common.DataSet;
     using Lantedor.Synergis.Common.Enumerations;
@@ -318,8 +317,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                         {
                             // Same spot even if not same Lane keep authentic moment the spot was filled
                             var elapsedSeconds = (int)currentRead[elapsedTimeCol];
-                            var previousTimestamp = (DateTime)previousRead["Timestamp"];
-                            var timeSinceArrivalSeconds = (int)(((DateTime)currentRead["Timestamp"] - previousTimestamp).TotalSeconds);
+                            var previousTimestamp = (DateTime)previousRead["EventTimestamp"];
+                            var timeSinceArrivalSeconds = (int)(((DateTime)currentRead["EventTimestamp"] - previousTimestamp).TotalSeconds);
 
                             if ((timeSinceArrivalSeconds - elapsedSeconds > 2)) // Potential parking maneuver
                             {

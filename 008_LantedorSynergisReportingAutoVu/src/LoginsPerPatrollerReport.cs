@@ -10,7 +10,6 @@ namespace Lantedor.Synergis.Reporting.AutoVu
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
-    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Interfaces;
     using Lantedor.Synergis.Common.Interfaces.Reporting;
     using Lantedor.Synergis.Reporting.Filters;
     using Lantedor.Synergis.Windows.Data.Converters;
@@ -46,7 +45,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                 case "EventTimestamp":
                 {
                     field = new Field("EventTimestamp", typeof(DateTime), true, 1821);
-                    field.DisplayValueConverter = field.PrintValueConverter = new UtcTimeToStringConverter(workspace, LogoutTime, false);
+                    field.DisplayValueConverter = field.PrintValueConverter = new UtcTimeToStringConverter(workspace, "EventTimestamp", false);
                     break;
                 }
             }

@@ -11,14 +11,12 @@ using Lantedor.LicensePlateManagement.DataSet;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery.Criteria;
 using Lantedor.LicensePlateManagement.Resources.Images;
-using Lantedor.Platform.Reporting.Filters;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Platform.Windows.Controls.Filters;
 using Lantedor.Platform.Interfaces.LicensePlateManagement;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
-using Lantedor.Sentinel.Common.Reporting.LprReads;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;
@@ -28,7 +26,6 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Common.Interfaces.XmlBusinessObject;
-using Lantedor.Synergis.KmlProvider.LicensePlateManagement;
 using Lantedor.Synergis.Reporting.AutoVu.Filters;
 using Lantedor.Synergis.Reporting.AutoVu.LazyImageLoading.Factories;
 using Lantedor.Synergis.Reporting.Filters;
@@ -37,6 +34,7 @@ using Lantedor.Synergis.Windows.Data.Converters;
 using Lantedor.Synergis.Windows.Data.Fields;
 using EntityFilter = Lantedor.Platform.Windows.Controls.Filters.EntityFilter;
 using EntityCriteria = Lantedor.Platform.Windows.Controls.Filters.EntityCriteria;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
 namespace Lantedor.Synergis.Reporting.AutoVu
 {
@@ -334,7 +332,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                 }
                 else if (dataset.Reads != null)
                 {
-                    TotalCount = TotalCount + dataset.Reads.Count;
+                    TotalCount = (TotalCount ?? 0) + dataset.Reads.Count;
                     dataset.Reads.Dispose();
                 }
                 else

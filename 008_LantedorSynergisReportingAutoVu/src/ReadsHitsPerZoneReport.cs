@@ -108,7 +108,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
             if (filter.RejectReason != null && filter.RejectReason.ItemsList.Count > 0)
             {
-                query.RejectReason = filter.RejectReason.ItemsList[0];
+                query.RejectReason = filter.RejectReason.Value[0];
             }
 
             AddEntityToQuery(filter.LprRules, query);

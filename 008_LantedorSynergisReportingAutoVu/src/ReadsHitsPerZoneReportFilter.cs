@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
-using Lantedor.Synergis.Windows.Controls.LpmFilters;
 using Lantedor.Platform.Windows.Controls;
 using System.Linq;
 

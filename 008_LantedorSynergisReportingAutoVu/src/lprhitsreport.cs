@@ -37,6 +37,7 @@ using Lantedor.Synergis.Reporting.Filters;
 using Lantedor.Synergis.Reporting.Templates;
 using Lantedor.Synergis.Windows.Data.Converters;
 using Lantedor.Synergis.Windows.Data.Fields;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
 namespace Lantedor.Synergis.Reporting.AutoVu
 {
@@ -338,7 +339,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
             if (filter.RejectReasons != null)
             {
-                query.RejectReasons = new Collection<string>(filter.RejectReasons.ItemsList);
+                query.RejectReasons = new Collection<string>(filter.RejectReasons.Value);
             }
 
             if (filter.AcceptReasons != null)
@@ -532,7 +533,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                     if (dataSet.Hits != null)
                     {
                         TotalCount = (TotalCount == null) ? 0 : TotalCount;
-                        TotalCount += dataSet.Reads.Count;
+                        TotalCount += dataSet.Hits.Count;
                         dataSet.Hits.Dispose();
                     }
                     else

@@ -8,7 +8,6 @@
  * the same columns.
  */
 using System.Data;
-using Lantedor.LicensePlateManagement.BusinessObjects.Helpers;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Interfaces.AutoVu;
 using Lantedor.Synergis.Common.Interfaces.AutoVu;

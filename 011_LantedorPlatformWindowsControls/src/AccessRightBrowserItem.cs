@@ -248,7 +248,7 @@ namespace Lantedor.Platform.Windows.Controls
             string firstAncestorName = null;
             bool isCheckable = false;
             bool? isPartialChecked = default;
-            BitmapImage firstAncestorImage = null;
+            ImageSource firstAncestorImage = null;
 
             try
             {
@@ -419,7 +419,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// <summary>
         /// Gets the ancestors representation with a string split by ','.
         /// </summary>
-        private string GetAncestorsRepresentation(PartitionAccessInfo partitionAccessInfo, out BitmapImage firstAncestorImage)
+        private string GetAncestorsRepresentation(PartitionAccessInfo partitionAccessInfo, out ImageSource firstAncestorImage)
         {
             firstAncestorImage = null;
 

@@ -3,18 +3,14 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
-using Lantedor.Platform.Windows.Controls.Properties;
-using Lantedor.Epsilon.Common.Interfaces.WorkFlow;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Platform.Configuration.BusinessObjects;
 using Lantedor.Sentinel.Navigation.Actions;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Interfaces.ACS;
 using Lantedor.Synergis.Common.Interfaces.Actions;
 using Lantedor.Synergis.Common.Interfaces.Services ;
 using Lantedor.Synergis.Routables.Actions;
-using Lantedor.Platform.Common.Helpers;
+using Lantedor.Synergis.Windows;
 
 namespace Lantedor.Platform.Windows.Controls
 {

@@ -20,7 +20,6 @@ using Lantedor.Drawing;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Common.Core;
 using Lantedor.Sentinel.Common.Interfaces.DatastoreProxy;
-using Lantedor.Sentinel.Common.Interfaces.Proxy;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;

@@ -62,6 +62,7 @@ using Lantedor.Platform.Windows.Controls.Search;
 using Lantedor.Platform.Windows.Controls.Search.Providers;
 
 using DeviceType = Lantedor.Synergis.Common.Enumerations.DeviceType;
+using Lantedor.Synergis.Common.Interfaces.Tiles;
 
 namespace Lantedor.Platform.Windows.Controls
 {
@@ -344,7 +345,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// Read once when the type is first used, so a later change to the touch setting does not
         /// affect existing or new browsers.
         /// </summary>
-        private static readonly bool s_isTouchEnabled = ((UiApplicationConfigurationBase)ApplicationSettings.SecuritySuite.Settings).Presentation.UseTouchOptimization;
+        private static readonly bool s_isTouchEnabled = ((UiApplicationConfigurationBase)SecuritySuite.Settings).Presentation.UseTouchOptimization;
 
         /// <summary>
         /// Set from isUserAction on every Refresh and reset after any presenter error, so the

@@ -10,6 +10,7 @@ namespace Lantedor.Platform.Windows.Controls
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using System.Collections.Generic;
     using System.Linq;
+    using Define = Lantedor.Sentinel.Common.Config.Define;
 
     /// <summary>
     /// Browses the partition, and the partition children accessible by the current user.

@@ -9,6 +9,7 @@ namespace Lantedor.Platform.Windows.Controls
 	using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 	using System;
 	using System.Collections.Generic;
+	using Lantedor.Synergis.Common.Interfaces;
 
 	/// <summary>
 	/// This is a special view used in Synergis to keep the behaviors tied to that view alone in this assembly.

@@ -10,6 +10,7 @@ namespace Lantedor.Platform.Windows.Controls
     using System;
     using System.Collections.Generic;
     using System.Windows.Input;
+    using Lantedor.Synergis.Common.Interfaces;
 
     /// <summary>
     /// Tree  Browser to display cradholders in a cardholder/credential/acessgrouprelation.

@@ -249,7 +249,7 @@ namespace Lantedor.Platform.Windows.Controls
                     result.Complete();
                 };
 
-                Presenter.Refresh(false, refreshCallback);
+                Presenter.Refresh(false, refreshCallback, null);
             }
             return result;
         }

@@ -19,6 +19,7 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
+using Define = Lantedor.Sentinel.Common.Config.Define;
 
 namespace Lantedor.Platform.Windows.Controls
 {

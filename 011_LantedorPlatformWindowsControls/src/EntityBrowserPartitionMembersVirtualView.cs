@@ -61,7 +61,7 @@ namespace Lantedor.Platform.Windows.Controls
             List<Guid> dummyList = new List<Guid>();
             SystemError dummyError = null;
             int totalCount = 0;
-            Proxy.EntityManager.EntityQuery(query, ref dummyList, ref dummyError, ref totalCount);
+            Proxy.EntityManager.EntityQuery(query, out dummyList, out dummyError, out totalCount);
 
             if (Filter != null && !string.IsNullOrEmpty(Filter.TextFilter))
             {

@@ -19,7 +19,7 @@ namespace Lantedor.Platform.Windows.Controls
         {
             Guard.NotNull(Proxy, "Proxy");
 
-            if (privilege != Guid.Empty)
+            if (privilege != Privilege.None)
             {
                 m_privilege = privilege;
             }

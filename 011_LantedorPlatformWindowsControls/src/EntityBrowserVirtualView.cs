@@ -23,6 +23,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Data;
+using Define = Lantedor.Sentinel.Common.Config.Define;
+using Lantedor.Synergis.Common.Interfaces;
 
 namespace Lantedor.Platform.Windows.Controls
 {

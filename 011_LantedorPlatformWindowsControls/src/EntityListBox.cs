@@ -16,13 +16,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using Lantedor.Synergis.Common.Enumerations.IconFilter;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Platform.Common.Core;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
-using Lantedor.Windows.Controls.Behaviors;
 using System.Windows.Markup;
 
 namespace Lantedor.Platform.Windows.Controls

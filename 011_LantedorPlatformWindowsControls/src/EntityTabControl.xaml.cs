@@ -1,6 +1,4 @@
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Common.Utilities.Extensions;
-using Lantedor.Platform.Common.Extensions;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using System;

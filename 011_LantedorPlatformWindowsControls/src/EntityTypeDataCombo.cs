@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Synergis.Common.Commands;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Windows.Data.Comparers;
 

@@ -257,7 +257,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// Forwards item text conversion to whatever converter EnumComboBox assigns, so one XAML
     /// resource follows the control's EnumerationConverter.
     /// </summary>
-    [ValueConversion(typeof(object), typeof(object), ConverterParameter = "")]
+    [ValueConversion(typeof(object), typeof(object))]
     internal sealed class CustomConverterToText : OneWayValueConverter
     {
         #region Properties

@@ -43,7 +43,7 @@ namespace Lantedor.Platform.Windows.Controls
                 var boInterfaceModule = m_boEntity as IBOInterfaceModule;
                 if (boInterfaceModule != null)
                 {
-                    childGuids = boInterfaceModule.Devices;
+                    childGuids = new List<Guid>(boInterfaceModule.Devices);
                     childGuids.AddRange(boInterfaceModule.ChildInterfaceModules);
                 }
 

@@ -6,6 +6,8 @@ using System.Globalization;
 
 namespace Lantedor.Platform.Windows.Controls
 {
+    using SmallImage = Lantedor.Sentinel.Common.Enumerations.Images.SmallImage;
+
     internal sealed class IsPinnedToIconConverter : OneWayValueConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -14,10 +16,10 @@ namespace Lantedor.Platform.Windows.Controls
             // to the paused icon.
             if(value is bool && ((bool)value))
             {
-                return ImageProvider.GetImageSource(Images.SmallImage.Online);
+                return ImageProvider.GetImageSource(SmallImage.Online);
             }
 
-            return ImageProvider.GetImageSource(Images.SmallImage.Paused);
+            return ImageProvider.GetImageSource(SmallImage.Paused);
         }
     }
 }

@@ -8,28 +8,19 @@
  * handlers that update a capped event log, the queue progress bar, the CanCancel flag and saved
  * preferences. Dispose unhooks every subscription.
  */
-using Lantedor.ConfigurationModel;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Net.Security;
 using Lantedor.Network;
 using Lantedor.Platform.Common.Core;
-using Lantedor.Platform.Controls;
-using Lantedor.Platform.DataModel.Configuration;
-using Lantedor.Platform.DataModel.ValueObjects;
 using Lantedor.Platform.Interfaces.DatastoreProxy;
 using Lantedor.Platform.Interfaces.DatastoreProxy.Entities;
-using Lantedor.Platform.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Platform.Interfaces.DatastoreProxy.Workflows;
-using Lantedor.Platform.Interfaces.DirectoryProxy;
-using Lantedor.Platform.Interfaces.ModuleProxy;
 using Lantedor.Platform.Interfaces.Security;
 using Lantedor.Platform.Interfaces.Services;
 using Lantedor.Platform.Security;
 using Lantedor.Platform.Security.Credentials;
 using Lantedor.Platform.Windows.Controls.Dialogs;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Azimuth.BusinessObjects;
-using Lantedor.Synergis.BusinessObjects;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
@@ -38,20 +29,12 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Common.Interfaces.Services;
-using Lantedor.Synergis.Common.Security;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
-using Lantedor.Synergis.ErrorHandling;
-using Lantedor.Synergis.LogonLogoff.Common;
-using Lantedor.Synergis.Security;
 using Lantedor.Synergis.Windows.Controls;
-using Lantedor.Synergis.Windows.Controls.Dialogs;
-using Lantedor.Synergis.Windows.Controls.Logon;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
-using Lantedor.Synergis.Windows.DataModel;
 using Lantedor.Threading.Tasks;
 using Lantedor.Windows.Controls;
 using Lantedor.Workspace;
-using Lantedor.Workspace.Common.Options;
 using Lantedor.Workspace.Interfaces;
 using Lantedor.Workspace.Options;
 using System;
@@ -67,6 +50,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+using Converters = Lantedor.Common.Controls.Converters;
 
 namespace Lantedor.Platform.Windows.Controls
 {
@@ -1333,7 +1317,7 @@ namespace Lantedor.Platform.Windows.Controls
             {
                 Action warnLicense = new Action(() =>
                 {
-                    string message = Converters.EnumToTextConverter.ConvertEnumToText(e.LicenseValidationResult, isDescription: false);
+                    string message = Converters.EnumToTextConverter.ConvertEnumToText(e.LicenseValidationResult);
                     WorkspaceMessageBox.Show(message, string.Empty, TLanguage.Ok, EmoMessageBoxImage.Information);
                 });
 

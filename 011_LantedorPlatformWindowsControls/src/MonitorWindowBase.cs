@@ -1,25 +1,12 @@
-using Lantedor.DependencyProperty;
 using Lantedor.Drawing;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
 using Lantedor.Interop.PInvoke;
-using Lantedor.Linq;
 using Lantedor.Platform.Common;
-using Lantedor.Platform.Common.Core.Logs;
-using Lantedor.Platform.Common.SessionDebugging;
-using Lantedor.Platform.Interfaces.Sdk.Maintenance.Supervision;
-using Lantedor.Platform.Resources.Repository;
-using Lantedor.Platform.ApplicationComponents;
-using Lantedor.Platform.Windows.Controls.HomePage.Resources;
 using Lantedor.Platform.Windows.Controls.Taskbar;
-using Lantedor.Sdk.Maintenance.Supervision;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Common.Interfaces.Client;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
-using Lantedor.Synergis.Common.Interfaces.Maintenance.Supervision;
 using Lantedor.Synergis.Common.Interfaces.Pages;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
-using Lantedor.Synergis.Maintenance.Supervision;
-using Lantedor.Synergis.Windows.Common.Data;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Windows.Controls;
 using Lantedor.Windows.Data.Diagnostics;
@@ -49,10 +36,7 @@ using System.Windows.Shell;
 using Window = System.Windows.Window;
 using Screen = System.Windows.Forms.Screen;
 using IMonitor = Lantedor.Epsilon.Common.Interfaces.Monitors.IMonitor;
-using Lantedor.Platform.Resources.Provider;
 using Lantedor.Platform.Windows.Data.Notifications;
-using Lantedor.Platform.Windows.Controls.Taskbar.Models;
-using Lantedor.Platform.Interfaces.DataModel.BusinessIntelligence;
 using Application = System.Windows.Application;
 
 namespace Lantedor.Platform.Windows.Controls
@@ -768,7 +752,7 @@ namespace Lantedor.Platform.Windows.Controls
                 RECT area = new RECT(workingArea.Left, workingArea.Top, workingArea.Right, workingArea.Bottom);
                 currentPlacement.rcNormalPosition = area;
                 currentPlacement.ptMaxPosition = new POINT(area.left, area.top);
-                currentPlacement.showCmd = ShowWindowStyle.SW_SHOWNA;
+                currentPlacement.showCmd = (uint)ShowWindowStyle.SW_SHOWNA;
                 WindowsAPI.SetWindowPlacement(m_hwnd, ref currentPlacement);
 
                 Action localAction = delegate

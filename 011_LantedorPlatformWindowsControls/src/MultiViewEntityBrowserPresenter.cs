@@ -22,6 +22,8 @@ namespace Lantedor.Platform.Windows.Controls
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Windows;
+    using Define = Lantedor.Sentinel.Common.Config.Define;
+    using SmallImage = Lantedor.Sentinel.Common.Enumerations.Images.SmallImage;
 
     /// <summary>
     /// Entity browser presenter that handles displaying multiple entity types in a single entity browser.
@@ -692,7 +694,7 @@ namespace Lantedor.Platform.Windows.Controls
             // With one item or none, a catch-all choice would add nothing, so none is created.
             if (typeItems.Count > 1)
             {
-                m_allItem = new EntityTypeItem(EntityType.Unknown, TLanguage.GetString(11849), ImageProvider.GetImageSource(Images.SmallImage.AllEntities));
+                m_allItem = new EntityTypeItem(EntityType.Unknown, TLanguage.GetString(11849), ImageProvider.GetImageSource(SmallImage.AllEntities));
                 typeItems.Insert(0, m_allItem);
             }
         }
@@ -721,7 +723,7 @@ namespace Lantedor.Platform.Windows.Controls
                 string name = CardholdersEntityTypes.Contains(EntityType.CardholderGroup) ? TLanguage.GetString(10175) : TLanguage.GetString(146);
                 // The group item uses the Cardholder type, so GetBrowserEntityTypes tells it apart
                 // from a plain Cardholder item only by comparison with this field.
-                m_cardholdersItem = new EntityTypeItem(EntityType.Cardholder, name, ImageProvider.GetImageSource(Images.SmallImage.Cardholders));
+                m_cardholdersItem = new EntityTypeItem(EntityType.Cardholder, name, ImageProvider.GetImageSource(SmallImage.Cardholders));
                 typeItems.Insert(0, m_cardholdersItem);
             }
         }
@@ -737,7 +739,7 @@ namespace Lantedor.Platform.Windows.Controls
                 // The logical view item uses the System type. SetBrowserViewType maps that type to
                 // the logical view provider, and OverrideProvider uses it as the key for all
                 // hierarchical types.
-                m_logicalViewItem = new EntityTypeItem(EntityType.System, TLanguage.GetString(3483), ImageProvider.GetImageSource(Images.SmallImage.LogicalView));
+                m_logicalViewItem = new EntityTypeItem(EntityType.System, TLanguage.GetString(3483), ImageProvider.GetImageSource(SmallImage.LogicalView));
                 typeItems.Insert(0, m_logicalViewItem);
             }
         }
@@ -760,7 +762,7 @@ namespace Lantedor.Platform.Windows.Controls
             }
             else if (UsersEntityTypes.Count > 1)
             {
-                m_usersItem = new EntityTypeItem(EntityType.User, TLanguage.GetString(89), ImageProvider.GetImageSource(Images.SmallImage.Users));
+                m_usersItem = new EntityTypeItem(EntityType.User, TLanguage.GetString(89), ImageProvider.GetImageSource(SmallImage.Users));
                 typeItems.Insert(0, m_usersItem);
             }
         }

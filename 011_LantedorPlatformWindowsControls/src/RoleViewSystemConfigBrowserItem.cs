@@ -8,6 +8,7 @@ using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using System;
 using System.Collections.Generic;
+using Lantedor.Sentinel.Common.Interfaces;
 
 namespace Lantedor.Platform.Windows.Controls
 {

@@ -7,9 +7,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Lantedor.Platform.Common.Core.Xml;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Common.DataModel.Configuration;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

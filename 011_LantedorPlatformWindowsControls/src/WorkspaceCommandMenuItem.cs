@@ -14,6 +14,7 @@ using Lantedor.Workspace;
 using Lantedor.Workspace.Commands;
 using Lantedor.Workspace.Monitors;
 using Lantedor.Platform.Resources;
+using FeatureManager = Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Platform.Windows.Controls
 {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Security;
 using System.Security.Permissions;
-using Lantedor.Platform.Controls;
 using Lantedor.Workspace.Commands;
 using System.Windows.Data;
 using Lantedor.Workspace.Monitors;

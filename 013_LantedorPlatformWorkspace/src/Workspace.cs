@@ -60,7 +60,6 @@ using Guids = Lantedor.Synergis.Common.Guids;
 
 using OptionsDlg = Lantedor.Windows.Controls.Options.OptionsDlg;
 using RestartableApplication = Lantedor.Workspace.Workspace;
-using WorkspaceImage = Lantedor.Sentinel.Resources.Image;
 
 #endregion
 
@@ -446,7 +445,7 @@ namespace Lantedor.Platform.Workspace
             }
         }
 
-        void OnLicenseAcquired(Sentinel.Common.Interfaces.License.TLicenseInfo license)
+        void OnLicenseAcquired(Sentinel.Common.Interfaces.License.ITLicenseInfo license)
         {
             if (license != null)
             {
@@ -996,10 +995,7 @@ namespace Lantedor.Platform.Workspace
                     }
                 }
 
-                if (m_adapter != null && !SafeMode)
-                {
-                    m_adapter.LoadCustomModules();
-                }
+                InitializeCustomModules();
             }
             catch (Exception e)
             {

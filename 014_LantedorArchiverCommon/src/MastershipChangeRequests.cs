@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace Lantedor.Archiver.Common
 {
-    [DataContract]
+    [CollectionDataContract]
     public class MastershipChangeRequests : List<MastershipChangeRequest>
     {
         [DataMember]

@@ -82,7 +82,7 @@ namespace Lantedor.Archiver.Common
         // Methods
         public void AddValue(string name, string value, int type)
         {
-            m_Builder.AppendFormat("{2}<{0} ElementType=\"1\" ValueType=\"0\">{1}</{0}>\r\n", name, value, m_Indent);
+            m_Builder.AppendFormat("{2}<{0} ElementType=\"1\" ValueType=\"{3}\">{1}</{0}>\r\n", name, value, m_Indent, type);
         }
 
         public void AddValue(string name, int value)

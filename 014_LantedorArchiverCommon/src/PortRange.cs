@@ -30,9 +30,9 @@ namespace Lantedor.Archiver.Common
         /// <exception cref="System.ArgumentException">size</exception>
         public static PortRange? FindFirstAvailablePortRange(IEnumerable<int> usedPorts, int size, int min = 0, int max = 65535)
         {
-            // Size must be positive and no larger than max minus min; otherwise ArgumentException
-            // is thrown before any searching starts.
-            if (size <= 0 || size > (max - min))
+            // Size must be positive and no larger than the number of ports from min to max;
+            // otherwise ArgumentException is thrown before any searching starts.
+            if (size <= 0 || size > (max - min + 1))
             {
                 throw new ArgumentException("size");
             }

@@ -1,7 +1,7 @@
 /*
  * Carries the file number, path and source number of a closed recording file. XmlSerializer maps
  * these to the attributes F, P and S and keeps unknown child elements in Compatibility.
- * Deserialize instead reads F, S and P as child elements of the parsed root.
+ * Deserialize reads the same attributes back.
  */
 using System.Xml;
 using System.Xml.Linq;
@@ -34,9 +34,9 @@ namespace Lantedor.Archiver.Common
         {
             XElement xmlVideoChannelConfiguration = XElement.Parse(xml);
             // int.Parse throws when F or S is not an integer.
-            int nr = int.Parse(xmlVideoChannelConfiguration.Element("F").Value);
-            int sourceNo = int.Parse(xmlVideoChannelConfiguration.Element("S").Value);
-            string path = xmlVideoChannelConfiguration.Element("P").Value;
+            int nr = int.Parse(xmlVideoChannelConfiguration.Attribute("F").Value);
+            int sourceNo = int.Parse(xmlVideoChannelConfiguration.Attribute("S").Value);
+            string path = xmlVideoChannelConfiguration.Attribute("P").Value;
             return new XmlFileClosedEvent { FileNo = nr, SourceNo = sourceNo, Path = path };
         }
     }

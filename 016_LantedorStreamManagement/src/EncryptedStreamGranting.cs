@@ -76,7 +76,8 @@ namespace Lantedor.StreamManagement
 
 			bool equal = other.UniqueSource.Equals(UniqueSource)
 						 && other.TimeZoneIndex.Equals(TimeZoneIndex)
-						 && SerializationVersion == other.SerializationVersion;
+						 && SerializationVersion == other.SerializationVersion
+						 && EncryptionKeySequences.Count == other.EncryptionKeySequences.Count;
 
 			if (equal)
 				for (int i = 0; i < EncryptionKeySequences.Count; i++)
@@ -103,7 +104,7 @@ namespace Lantedor.StreamManagement
 		public override int GetHashCode()
 		{
 			return UniqueSource.GetHashCode() ^ TimeZoneIndex.GetHashCode() ^ SerializationVersion.GetHashCode() ^
-			             EncryptionKeySequences.GetHashCode();
+			             EncryptionKeySequences.Count.GetHashCode();
 		}
 	}
 
@@ -175,7 +176,8 @@ namespace Lantedor.StreamManagement
 		{
 			if (other == null)
 				return false;
-			bool equal = StartTimeString == other.StartTimeString && EndTimeString == other.EndTimeString;
+			bool equal = StartTimeString == other.StartTimeString && EndTimeString == other.EndTimeString
+						 && SerializableEncryptionKeyFrames.Count == other.SerializableEncryptionKeyFrames.Count;
 			if (equal)
 				for (int i = 0; i < SerializableEncryptionKeyFrames.Count; i++)
 					if (!SerializableEncryptionKeyFrames[i].Equals(other.SerializableEncryptionKeyFrames[i]))
@@ -197,7 +199,7 @@ namespace Lantedor.StreamManagement
 
 		public override int GetHashCode()
 		{
-			return StartTime.GetHashCode() ^ EndTime.GetHashCode() ^ SerializableEncryptionKeyFrames.GetHashCode();
+			return StartTime.GetHashCode() ^ EndTime.GetHashCode() ^ SerializableEncryptionKeyFrames.Count.GetHashCode();
 		}
 	}
 }

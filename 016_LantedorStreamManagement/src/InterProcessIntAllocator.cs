@@ -27,6 +27,8 @@ namespace Lantedor.StreamManagement
         /// </summary>
         private const string MapName = "com.lantedor.geckos.test_allocator";
 
+        private static readonly ILogger s_logger = GlobalLogManager.GetClassLogger(typeof(InterProcessIntAllocator));
+
         /// <summary>
         /// Singleton for the Misc use and for the tests.
         /// </summary>
@@ -38,7 +40,6 @@ namespace Lantedor.StreamManagement
         private readonly string m_mapName;
         private ushort m_minPort;
         private ushort m_maxPort;
-        private static readonly ILogger s_logger = GlobalLogManager.GetClassLogger(typeof(InterProcessIntAllocator));
 
         /// <summary>
         /// Ctor for InterProcessIntAllocator

@@ -97,6 +97,11 @@ namespace Lantedor.StreamManagement
 						}
 					}, resultContext);
 				}
+
+				if (m_connections.Count == 0)
+				{
+					result.Complete(null);
+				}
 			}
 			return result;
 		}

@@ -122,7 +122,13 @@ namespace Lantedor.StreamManagement
 	[DataContract]
 	public class ImmutablePrecisionDateTimeRange : IPrecisionDateTimeRange
 	{
-		private readonly IPrecisionDateTimeRange m_precisionDateTimeRange;
+		private IPrecisionDateTimeRange m_precisionDateTimeRange;
+
+		[OnDeserializing]
+		private void OnDeserializing(StreamingContext context)
+		{
+			m_precisionDateTimeRange = new PrecisionDateTimeRange();
+		}
 
 		[DataMember]
 		private uint? SerializedStartRtpTimestamp

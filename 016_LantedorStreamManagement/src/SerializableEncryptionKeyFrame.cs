@@ -75,13 +75,19 @@ namespace Lantedor.StreamManagement
                 var timeStampString = reader.GetAttribute("FrameTimeStamp");
                 EncryptionKeyFrame.Timestamp = DateTime.Parse(timeStampString);
 
-                while (reader.ReadToFollowing("Base64StringKeyData"))
+                using (XmlReader frameReader = reader.ReadSubtree())
                 {
-                    reader.Read();
-                    var encryptionKeyData = EncryptionKeyData.Read(Convert.FromBase64String(reader.ReadString()));
-                    EncryptionKeyFrame.AddKey(encryptionKeyData);
-                }                
+                    while (frameReader.ReadToFollowing("Base64StringKeyData"))
+                    {
+                        frameReader.Read();
+                        var encryptionKeyData = EncryptionKeyData.Read(Convert.FromBase64String(frameReader.ReadString()));
+                        EncryptionKeyFrame.AddKey(encryptionKeyData);
+                    }
+                }
             }
+
+            reader.Read();
+            reader.ReadEndElement();
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using Lantedor.Media.Core;
 using Lantedor.Net;
 using Lantedor.Net.Streaming.Rtsp;
 using Lantedor.Utils;

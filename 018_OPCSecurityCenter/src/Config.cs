@@ -17,7 +17,7 @@ namespace OPC_SecurityCenter
         /// <summary>
         /// Variable that manage the level of detail of the log.
         /// </summary>
-        public const Utility.enumLOGdetail _IS_LOG_VERBOSE = Utility.enumLOGdetail.Medium;//Log detail level
+        public const enumLOGdetail _IS_LOG_VERBOSE = enumLOGdetail.Medium;//Log detail level
         /// <summary>
         /// _MAX_BYTE_LOG_FILE =  (1024 * 1024 * 19.53)  = 20480000    //  19.53 MB
         /// </summary>

@@ -10,9 +10,6 @@
  */
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
-using Lantedor.Sdk.Enums;
-using Lantedor.Sdk.Events;
-using Lantedor.Sdk.Exceptions;
 using Lantedor.Sdk.Queries;
 using Object_ListView;
 using System;
@@ -653,12 +650,15 @@ namespace OPC_SecurityCenter
                         {
                             is_listSUBSYSTEM_isConfigured = SUBSYSTEMConfigured.Configured;
                         }
-                        // The configured state, description, tag name and default value are
-                        // rewritten, while entities, GUID map and connection state are kept as
-                        // they were.
+                        // The configured state, description, tag name, connection parameters and
+                        // default value are rewritten, while entities, GUID map and connection state
+                        // are kept as they were; new connection parameters apply at the next logon.
                         OPCInterface.listSUBSYSTEM[indexSubsystem].ConfiguredFromXML = is_listSUBSYSTEM_isConfigured;
                         OPCInterface.listSUBSYSTEM[indexSubsystem].strDescription = XMLInterface.listSUBSYSTEM[indexSubsystem].strDescription;
                         OPCInterface.listSUBSYSTEM[indexSubsystem].strTAG_Name = XMLInterface.listSUBSYSTEM[indexSubsystem].strTAG_Name;
+                        OPCInterface.listSUBSYSTEM[indexSubsystem].strTCP_IP = XMLInterface.listSUBSYSTEM[indexSubsystem].strTCP_IP;
+                        OPCInterface.listSUBSYSTEM[indexSubsystem].strTCP_UserName = XMLInterface.listSUBSYSTEM[indexSubsystem].strTCP_UserName;
+                        OPCInterface.listSUBSYSTEM[indexSubsystem].strTCP_Password = XMLInterface.listSUBSYSTEM[indexSubsystem].strTCP_Password;
                         OPCInterface.listSUBSYSTEM[indexSubsystem].intDefault_Value_TAG = OPCInterface.objSettings.intDefault_Value_TAG;
                         OPCInterface.listSUBSYSTEM[indexSubsystem].dateLastUpdate = DateTime.Now;
                        
@@ -930,7 +930,7 @@ namespace OPC_SecurityCenter
                 {
                     _QUALITY = WtOPCsvr_DLL.OPC_QUALITY_GOOD;
                 }
-                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != Connection.Connected ||
+                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != SUBSYSTEMConnectionState.Connected ||
                     property.isConfigured == enumTypeTAGstate_Configured.NoConfigured ||
                     property.isLicensed == enumTypeTAGstate_License.Unlicensed)
                 {
@@ -965,7 +965,7 @@ namespace OPC_SecurityCenter
                 {
                     _QUALITY = WtOPCsvr_DLL.OPC_QUALITY_GOOD;
                 }
-                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != Connection.Connected ||                    
+                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != SUBSYSTEMConnectionState.Connected ||                    
                     property.isConfigured == enumTypeTAGstate_Configured.NoConfigured ||
                     property.isLicensed == enumTypeTAGstate_License.Unlicensed)
                 {
@@ -998,7 +998,7 @@ namespace OPC_SecurityCenter
                 {
                     _QUALITY = WtOPCsvr_DLL.OPC_QUALITY_GOOD;
                 }
-                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != Connection.Connected ||                    
+                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != SUBSYSTEMConnectionState.Connected ||                    
                     property.isConfigured == enumTypeTAGstate_Configured.NoConfigured ||
                     property.isLicensed == enumTypeTAGstate_License.Unlicensed)
                 {
@@ -1031,7 +1031,7 @@ namespace OPC_SecurityCenter
                 {
                     _QUALITY = WtOPCsvr_DLL.OPC_QUALITY_GOOD;
                 }
-                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != Connection.Connected ||                    
+                else if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != SUBSYSTEMConnectionState.Connected ||                    
                     property.isConfigured == enumTypeTAGstate_Configured.NoConfigured ||
                     property.isLicensed == enumTypeTAGstate_License.Unlicensed)
                 {

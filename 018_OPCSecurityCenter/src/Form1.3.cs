@@ -18,9 +18,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using WtOPCsvr_Library;
-using FSI_Verify_KC3;
 
-using BrightIdeasSoftware;
 
 using Lantedor.Sdk;
 
@@ -72,7 +70,7 @@ namespace OPC_SecurityCenter
                         // When the license is expired or missing, nothing is built or refreshed.
                         // On creation, listTags and TagHandle then keep whatever they held before
                         // the call.
-                        if (OPC_LicenseState == LicenseState.DEMOversionExpired || OPC_LicenseState == LicenseState.NoLicensed)
+                        if (OPC_LicenseState == LicenseState.DEMOversionExpired || OPC_LicenseState == LicenseState.None)
                         {
                             lock_TAG_MakerUpdate = false;
                             return;

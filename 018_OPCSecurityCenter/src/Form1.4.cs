@@ -19,7 +19,6 @@ using System.Runtime.InteropServices;
 //User libraries
 using WtOPCsvr_Library;
 using Object_ListView;
-using Alarm_Library;
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
 
@@ -64,15 +63,21 @@ namespace OPC_SecurityCenter
                     return;
                 }
 
+                // A state (a boxed enum, as the event handlers and command methods pass it) is
+                // published as its Int16 number through the subsystem's licence and default-value
+                // mapping, like the values of the tag maker, so it gets the same quality check.
+                if (value is Enum && indexSubsystem >= 0)
+                {
+                    value = OPCInterface.listSUBSYSTEM[indexSubsystem].get_Int16_Value(propertyTAG, Convert.ToInt16(value));
+                }
+
                 // Lock_TAG_OPC serializes the quality computation and the UpdateTag call across
                 // every caller, so two updates never run UpdateTag at the same time.
                 lock (Lock_TAG_OPC)
                 {
                     // Quality starts as OPC_QUALITY_GOOD, and only the four exact runtime types
-                    // below get a per-value check. GetType matches exactly, so a boxed enum such
-                    // as motionState or macroState from the command methods, or any other type,
-                    // keeps GOOD. A null value throws here and ends in the catch, so nothing is
-                    // written.
+                    // below get a per-value check; any other type keeps GOOD. A null value throws
+                    // here and ends in the catch, so nothing is written.
                     ushort quality = WtOPCsvr_DLL.OPC_QUALITY_GOOD;
                     if (value.GetType() == typeof(string))
                     {

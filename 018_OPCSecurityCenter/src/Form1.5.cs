@@ -5,7 +5,6 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Utilization;
 
 
 namespace OPC_SecurityCenter
@@ -336,14 +335,14 @@ namespace OPC_SecurityCenter
                                     // trovo il rispettivo con lo stesso logicalId
                                     if (OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity[n].logicalId == newMacro.LogicalId && OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity[n].entityType == newMacro.EntityType)
                                     {
-                                        OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity[n] = new OPC_Entity(this, OPCInterface.listSUBSYSTEM[indexSubSystem].intDefault_Value_TAG, newMacro);  // <<-- Alarm = null!
+                                        OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity[n] = new OPC_Entity(this, OPCInterface.listSUBSYSTEM[indexSubSystem].intDefault_Value_TAG, newMacro, null);  // <<-- Alarm = null!
                                         is_Add_XMLEntity = true;
                                         break;
                                     }
                                 }
                                 if (is_Add_XMLEntity == false)
                                 {
-                                    OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity.Add(new OPC_Entity(this, OPCInterface.listSUBSYSTEM[indexSubSystem].intDefault_Value_TAG, newMacro));  // <<-- Alarm = null!
+                                    OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity.Add(new OPC_Entity(this, OPCInterface.listSUBSYSTEM[indexSubSystem].intDefault_Value_TAG, newMacro, null));  // <<-- Alarm = null!
                                     int indexlistOPCEntity = OPCInterface.listSUBSYSTEM[indexSubSystem].listOPC_Entity.Count - 1;
 
                                     #region Create HashMap<String, Integer>(): dynamic key=GUID

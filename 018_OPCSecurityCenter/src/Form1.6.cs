@@ -1,20 +1,6 @@
-using GenCode128;
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
-using Lantedor.Sdk.Entities.Cameras;
-using Lantedor.Sdk.Entities.Doors;
-using Lantedor.Sdk.Entities.DVRs;
-using Lantedor.Sdk.Entities.IOModules;
-using Lantedor.Sdk.Entities.Repeaters;
-using Lantedor.Sdk.Entities.Siren;
-using Lantedor.Sdk.Entities.VideoUnits;
-using Lantedor.Sdk.Enums;
-using Lantedor.Sdk.Media;
-using Lantedor.Sdk.Monitors;
-using Lantedor.Sdk.Policies;
 using Lantedor.Sdk.Queries;
-using Lantedor.Sdk.Workspace;
-using Lantedor.Sdk.Workspace.Services;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -92,7 +78,7 @@ namespace OPC_SecurityCenter
                 // Check device is connected.
                 try
                 {
-                    if (OPCInterface.listSUBSYSTEM[i].ConfiguredFromXML == enumGatewayConfiguratedFromXML_File.Configurated && _sdk.IsConnected == false)
+                    if (OPCInterface.listSUBSYSTEM[i].ConfiguredFromXML == SUBSYSTEMConfigured.Configured && _sdk.IsConnected == false)
                     {
                         if (OPCInterface.listSUBSYSTEM[i].ConnectionState != SUBSYSTEMConnectionState.Disconnected)
                         {
@@ -209,6 +195,7 @@ namespace OPC_SecurityCenter
                     XMLInterface.objOPC_Property.strOPC_quality = m_FormConnectionParameters.comboBox_OPC_Quaity.SelectedIndex.ToString();
 
                     XMLInterface.objSettings.strReconnectionFrequency = m_FormConnectionParameters.numericUpDownReconnectionFrequency.Value.ToString();
+                    XMLInterface.objSettings.strStatusUpdate_ms = m_FormConnectionParameters.numericUpDownSystemUpdate.Value.ToString();
 
                     XMLInterface.objSettings.enumLoGDetail = (enumLOGdetail)(m_FormConnectionParameters.comboBox_DetaliLOG.SelectedIndex + 1);
                     XMLInterface.objSettings.strDefault_Value_TAG = m_FormConnectionParameters.numericUpDown_DefaulValueTag.Value.ToString();

@@ -250,7 +250,7 @@ namespace OPC_SecurityCenter
         {
             // With no licence or an expired demo, every tick returns here, and this handler leaves
             // queued commands untouched.
-            if(OPC_LicenseState == LicenseState.DEMOversionExpired || OPC_LicenseState == LicenseState.NoLicense)
+            if(OPC_LicenseState == LicenseState.DEMOversionExpired || OPC_LicenseState == LicenseState.None)
             {
                 return;
             }

@@ -40,7 +40,6 @@ namespace OPC_SecurityCenter
         /// </summary>
         private delegate void DelegateOPC_TreeViewMaker();
 
-        private delegate void DelegateOPC_TreeViewUpdate(int IDRoot, int indexChildren1, int indexChildren2, int indexChildren3, int indexChildren4, string value, string description, int IconName);
         #endregion DelegateTreeView
     }
 
@@ -311,7 +310,7 @@ namespace OPC_SecurityCenter
             intReconnectionFrequency = Convert.ToInt32("2");
             intStatusUpdate_ms = Convert.ToInt32("-1");
             intDefault_Value_TAG = Convert.ToInt32("-1");
-            enumLicenseState = LicenseState.none;
+            enumLicenseState = LicenseState.None;
             intReconnectionFrequencyProperty = new PropertyTAG();
             intStatusUpdate_msProperty = new PropertyTAG();
             intLicenseStateProperty = new PropertyTAG();

@@ -24,12 +24,8 @@ using System.Net.Security;
 
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
-using Lantedor.Sdk.Events;
 using Lantedor.Sdk.Queries;
-using Lantedor.Sdk.Workspace;
 
-using WTOPCsvrServer_Utilities;
-using WtOPCsvrServer_Data;
 using WtOPCsvr_Library;
 
 using Object_ListView;
@@ -797,7 +793,7 @@ namespace OPC_SecurityCenter
                         if (list_TAG_Update_Tree.Count > 0)
                         {
                             //ciclo while, lock list                        
-                            for (int k = 0; k < list_TAG_Update_Tree.Count; k++)
+                            while (list_TAG_Update_Tree.Count > 0)
                             {
                                 //Get data
                                 PropertyTAG propertyTAG = list_TAG_Update_Tree[0].propertyTAG;

@@ -7,15 +7,9 @@ namespace OPC_SecurityCenter
     using System.Windows.Forms;
 
     using Lantedor.Sdk;
-    using Lantedor.Sdk.Credentials;
     using Lantedor.Sdk.Entities;
-    using Lantedor.Sdk.Enums;
-    using Lantedor.Sdk.Pictures;
     using Lantedor.Sdk.Queries;
-    using Lantedor.Sdk.ContentProviders;
-    using CameraMotion = Lantedor.Sdk.ContentProviders.CameraMotion;
 
-    using BRADATO_OPC_Objects;
 
     using Microsoft.Win32;
 
@@ -498,7 +492,7 @@ public partial class Form1 : Form
                 case EntityType.Camera:
                     str_addView = SecurityCenter_getXMLcontens_CAMERA(indexSUBSYSTEM, entity_Index);
                     break;
-                case EntityType.Sequence:
+                case EntityType.CameraSequence:
                     str_addView = SecurityCenter_getXMLcontens_SEQUENCE(indexSUBSYSTEM, entity_Index);
                     break;
                 case EntityType.Zone:

@@ -6,7 +6,6 @@
  * the same order. The export reads only listCSV_Entity, so the file holds exactly what the last
  * rebuild showed. The constructor must run before Load, because Load triggers the first rebuild.
  */
-using S4S_OPC_Library;
 
 using System;
 using System.Collections.Generic;

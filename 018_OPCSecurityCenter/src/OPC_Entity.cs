@@ -330,7 +330,7 @@ namespace OPC_SecurityCenter
         public SUBSYSTEMonitorAlarmedTile getState(int tileID)
         {
             SUBSYSTEMonitorAlarmedTile toReturn = SUBSYSTEMonitorAlarmedTile.Unknown;
-            if (listLogicalIdCamerasAlarmed[tileID].Count>1)
+            if (listLogicalIdCamerasAlarmed[tileID].Count>0)
                 toReturn = SUBSYSTEMonitorAlarmedTile.CameraAlarmed;
             else
                 toReturn = SUBSYSTEMonitorAlarmedTile.NoCameraAlarmed;

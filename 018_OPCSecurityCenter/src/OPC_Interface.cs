@@ -3,17 +3,9 @@ using Lantedor.Sdk;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Lantedor.Sdk.Entities;
-using Lantedor.Sdk.Private;
-using Lantedor.Sdk.Private.Modules;
 using Lantedor.Sdk.Queries;
-using BookmarkDetails = Lantedor.Sdk.Entities.BookmarkDetails;
-using Lantedor.Sdk.Private.Entities;
-using Lantedor.Sdk.Credentials;
-using Lantedor.Sdk.Logon;
 using System.Deployment;
-using LicenceManager;
 using System.Net;
-using Lantedor.Sdk.Entities.ItemPropertyWrappers;
 
 namespace OPC_SecurityCenter
 {

@@ -1,25 +1,10 @@
 using System;
 using Lantedor.Sdk.Entities;
 using Lantedor.Sdk;
-using Lantedor.Sdk.Pluggable;
-using Lantedor.Sdk.Pluggable.Controls;
-using Lantedor.Sdk.Pluggable.Threading;
-using Lantedor.Sdk.Diagnostics;
 using Lantedor.Sdk.Queries;
-using Lantedor.Sdk.Threading.Dispatching;
-using Lantedor.Sdk.Credentials;
 using System.Windows.Forms;
-using Lantedor.Sdk.Enums;
-using Lantedor.Sdk.SimpleEvents;
-using Lantedor.Sdk.Entities.DynamicEntities;
-using Lantedor.Sdk.Entities.ItemPropertyWrappers;
-using Lantedor.Sdk.Events;
-using Lantedor.Sdk.Reporting;
-using Lantedor.Sdk.Queries.Dynamics;
-using Lantedor.Sdk.Entities.RuleActions;
 using System.Deployment;
 using System.Linq.Expressions;
-using LicenceManager;
 
 namespace OPC_SecurityCenter
 {

@@ -51,8 +51,8 @@ internal unsafe class NativePointer : IDisposable
         {
             // The parser handle is destroyed before its memory is freed, because the free must
             // come last.
-            NativeMethods.DestroyParserHandle(current);
-            NativeMethods.delete(current, 8ul);
+            Module1.FreeParserHandle(current);
+            Module1.delete(current, 8ul);
         }
         m_native_ptr = ptr;
     }
@@ -362,7 +362,7 @@ namespace Lantedor.Nvidia
     /// Wraps a native CUVID video parser. It must be disposed explicitly, because finalization only
     /// logs a leak warning.
     /// </summary>
-    internal class CuvidParser : IDisposable
+    internal partial class CuvidParser : IDisposable
     {
         /// <summary>Delegate handler.</summary>
         public readonly SequenceCallbackHandler __sequenceCallbackHandler;
@@ -408,7 +408,7 @@ namespace Lantedor.Nvidia
             {
                 throw new ObjectDisposedException(GetType().Name);
             }
-            NativeMethods.CheckCudaError(NativeMethods.cuvidParseVideoData(m_cuVideoParser, dataPacket));
+            Module1.ThrowOnCudaError(Module1.cuvidParseVideoData(m_cuVideoParser, dataPacket));
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace Lantedor.Nvidia
                 // Marked disposed before the native destroy call, so a failing destroy still
                 // leaves the instance unusable.
                 m_isDisposed = true;
-                NativeMethods.CheckCudaError(NativeMethods.cuvidDestroyVideoParser(m_cuVideoParser));
+                Module1.ThrowOnCudaError(Module1.cuvidDestroyVideoParser(m_cuVideoParser));
             }
             else
             {
@@ -528,7 +528,7 @@ namespace Lantedor.Nvidia
     /// Runs the parser and decoder for one stream, and collects decoded frames into
     /// m_decodedFrames.
     /// </summary>
-    internal class VideoParser : IDisposable
+    internal partial class VideoParser : IDisposable
     {
         private readonly ICudaContext m_cudaContext;
         private CancellationToken m_cancellationToken;
@@ -719,16 +719,16 @@ namespace Lantedor.Nvidia
         }
     }
 
-    public class NativeNvidiaDecoder : INativeNvidiaDecoder
+    public partial class NativeNvidiaDecoder : INativeNvidiaDecoder
     {
         /// <summary>CUDA context.</summary>
-        private readonly ICudaContext m_cudaContext;
+        private ICudaContext m_cudaContext;
 
         /// <summary>Contains the actual decoder functions.</summary>
-        private readonly VideoParser m_videoParser;
+        private VideoParser m_videoParser;
 
         /// <summary>Logger.</summary>
-        private readonly ILogger m_logger;
+        private ILogger m_logger;
 
         /// <summary>
         /// Static, so a value set on any instance applies to every decoder in the process.
@@ -742,7 +742,7 @@ namespace Lantedor.Nvidia
             
             m_logger = GlobalLogManager.CreateInstanceLogger(this, friendlyName);
             m_cudaContext = cudaContext;
-            m_videoParser = new VideoParser(friendlyName, NativeMethods.ToCudaVideoCodec(codec), numRefFrames, cudaContext, nativeCudaFramePool);
+            m_videoParser = new VideoParser(friendlyName, Module1.ToCudaCodec(codec), numRefFrames, cudaContext, nativeCudaFramePool);
         }
 
         ~NativeNvidiaDecoder()
@@ -799,7 +799,7 @@ namespace Lantedor.Nvidia
         {
             // Finalization without disposal asserts, unless the runtime is shutting down, where
             // finalizers run for live objects anyway.
-            NativeMethods.Assert(disposing || Environment.HasShutdownStarted, "NativeNvidiaDecoder not disposed");
+            Module1.Assert(disposing || Environment.HasShutdownStarted, "NativeNvidiaDecoder not disposed");
             if (disposing)
             {
                 if (m_videoParser != null)

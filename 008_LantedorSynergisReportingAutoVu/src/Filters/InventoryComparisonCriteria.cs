@@ -35,6 +35,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         ///  Constructor.
         /// </summary>
         public InventoryComparisonCriteria(short inventory)
+            : this()
         {
             Inventory = inventory;
         }

@@ -602,6 +602,24 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         }
 
         /// <summary>
+        /// Shows the regions of the criteria in the list and in the mapping engine.
+        /// </summary>
+        private void InternalInitialize()
+        {
+            m_isInitializing = true;
+
+            Regions.Clear();
+            foreach (IPolygon region in m_criteria.Regions)
+            {
+                var item = new RegionItem(region.UniqueId, region);
+                Regions.Add(item);
+                m_mapEngine?.AddRegion(item.ID, item.Region);
+            }
+
+            m_isInitializing = false;
+        }
+
+        /// <summary>
         /// Clear all regions in the mapping engine.
         /// </summary>
         private void InternalClearRegions()

@@ -359,8 +359,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
               m_picker.TimeTo,
               m_picker.IsFrom,
               m_picker.IsTo,
-              IsFromTimeSet,
-              IsToTimeSet);
+              m_picker.IsFromTimeSet,
+              m_picker.IsToTimeSet);
 
           break;
 
@@ -490,7 +490,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         return;
       }
 
-      Platform.Windows.Controls.Filters.DateTimeCriteria crit = Value as Platform.Windows.Controls.Filters.DateTimeCriteria;
+      Platform.Windows.Controls.Filters.DateTimeCriteria crit = (Value as SpecificOrRangeTimeCriteria)?.TimeRange;
       if (crit == null)
       {
         Summary = null;

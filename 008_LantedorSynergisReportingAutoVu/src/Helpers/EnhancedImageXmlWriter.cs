@@ -363,6 +363,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             if (availableHeight - headerHeightInInch <= 0)
             {
                 headerHeightInInch = availableHeight * .05;
+                heightAfterHeaderInch = availableHeight - headerHeightInInch;
             }
 
             double imageActualHeightInInch = heightAfterHeaderInch * .95;

@@ -6,47 +6,33 @@ using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.LicensePlateManagement.BusinessObjects.Views;
 using Lantedor.LicensePlateManagement.Common;
 using Lantedor.LicensePlateManagement.Common.Collections;
 using Lantedor.LicensePlateManagement.Common.Enumerations;
-using Lantedor.LicensePlateManagement.DataModel.Entities;
 using Lantedor.LicensePlateManagement.DataSet;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery.Criteria;
-using Lantedor.LicensePlateManagement.DataSet.ReportQuery.Extensions;
 using Lantedor.LicensePlateManagement.Resources.Images;
-using Lantedor.LicensePlateManagement.Routables.Resources;
-using Lantedor.Platform.Common.Utils;
 using Lantedor.Platform.Interfaces.LicensePlateManagement;
 using Lantedor.Platform.Windows.Controls;
-using Lantedor.Platform.Windows.Controls.Columns;
 using Lantedor.Platform.Windows.Controls.Filters;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
-using Lantedor.Sentinel.Common.Permission;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Common.CustomFields.Enums;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Requests;
 using Lantedor.Synergis.Common.Interfaces.Entities;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Common.Interfaces.XmlBusinessObject;
-using Lantedor.Synergis.Common.Server.XmlBusinessObject;
-using Lantedor.Synergis.Common.SetVariablesFromConfigFile;
 using Lantedor.Synergis.Reporting.AutoVu.Filters;
 using Lantedor.Synergis.Reporting.Filters;
-using Lantedor.Synergis.Reporting.Icons;
 using Lantedor.Synergis.Reporting.Templates;
 using Lantedor.Synergis.Windows.Data.Converters;
 using Lantedor.Synergis.Windows.Data.Fields;
-using Lantedor.Synergis.Windows.Data.Lookups;
-using FeatureAvailabilityAttribute = Lantedor.Synergis.Common.Config.Enumerations.FeatureAvailabilityAttribute;
-using PermissionGroup = Lantedor.Synergis.Common.Enumerations.PermissionGroup;
+using FeatureAvailabilityAttribute = Lantedor.Synergis.Common.Enumerations.FeatureAvailabilityAttribute;
 using SmallImage = Lantedor.Sentinel.Common.Enumerations.Images.SmallImage;
 
 namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
@@ -55,9 +41,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
     /// Multi region report implementation. This report allows to return results by region.
     /// </summary>
     [PrivilegeSecurity("{569744F6-2197-41C6-A051-E847BA3E34FB}")]
-    [Report("{5B60869B-0125-4911-9760-DE387647B712}", 10571, "{789E8929-5211-47bc-B834-2F27513D332C}", (SmallImage)431,
-        (LargeImage)16, 3689, 10572, (TechnologyType)3)]
-    [ReportPageLayout((PageLayout)19)]
+    [Report("{5B60869B-0125-4911-9760-DE387647B712}", 10571, "{789E8929-5211-47bc-B834-2F27513D332C}", SmallImage.ic_lpr_reads_16x16,
+        LargeImage.ic_lpr_reads_32x32, 3689, 10572, TechnologyType.AutoVu)]
+    [ReportPageLayout(PageLayout.LandscapeLetter)]
     [FeatureAvailability("64436af5-fefd-42f4-a618-9d6c8c564d99")]
     public sealed class MultiRegionReadReport : AutoVuReport
     {
@@ -226,7 +212,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
         {
             switch (fieldName)
             {
-                case nameof(LprTimestampUtcImported):
+                case "LprTimestampUtcImported":
                     var datatemplateTo = new GenericReportingDataTemplate<DateTimeTemplateCtl>(workspace, fieldName);
                     return new Field(fieldName, typeof(DateTime), true, 7639,
                                      datatemplateTo)
@@ -285,7 +271,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
 
             // Protect Command
 
-            var protectCommand = new ReportCommand(this, ImageProvider.GetImageSource((SmallImage)281), TLanguage.GetString(4591));
+            var protectCommand = new ReportCommand(this, ImageProvider.GetImageSource(SmallImage.ic_protect_16x16), TLanguage.GetString(4591));
 
             protectCommand.EvaluateCanExecute += OnCommandProtectCanExecute;
             protectCommand.Executed += OnCommandProtectExecuted;
@@ -294,7 +280,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
 
             // Unprotect Command
 
-            var unprotectCommand = new ReportCommand(this, ImageProvider.GetImageSource((SmallImage)564), TLanguage.GetString(4592));
+            var unprotectCommand = new ReportCommand(this, ImageProvider.GetImageSource(SmallImage.ic_unprotect_16x16), TLanguage.GetString(4592));
 
             unprotectCommand.EvaluateCanExecute += OnCommandUnprotectCanExecute;
             unprotectCommand.Executed += OnCommandUnprotectExecuted;
@@ -310,34 +296,34 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
             ReportType = MetadataType.License;
             InsertField("LprPlate", true);
             InsertField("LprPlateState", false);
-            InsertField(nameof(Address), true);
-            InsertField(nameof(Latitude), false);
-            InsertField(nameof(Longitude), false);
-            InsertField(nameof(PatrollerName), true);
-            InsertField(nameof(LprUnitName), true);
-            InsertField(nameof(LprCameraDeviceName), false);
-            InsertField(nameof(UserName), true);
-            InsertField(nameof(EventTimestamp), true);
+            InsertField("Address", true);
+            InsertField("Latitude", false);
+            InsertField("Longitude", false);
+            InsertField("PatrollerName", true);
+            InsertField("LprUnitName", true);
+            InsertField("LprCameraDeviceName", false);
+            InsertField("UserName", true);
+            InsertField("EventTimestamp", true);
             InsertField(IsProtected, false);
-            InsertField(nameof(ProtectionExpiration), false);
+            InsertField("ProtectionExpiration", false);
 
             InsertMetadataFields();
 
             // Hidden columns
-            InsertField(nameof(PatrollerGuid));
-            InsertField(nameof(LprUnitGuid));
+            InsertField("PatrollerGuid");
+            InsertField("LprUnitGuid");
             AddCorrespondingCustomFields(EntityType.LPRPatroller);
             AddCorrespondingCustomFields(EntityType.LPRVehicle);
             AddCorrespondingCustomFields(EntityType.LPRUnit);
             InsertField(LotName, false);
             InsertField(InventoryLocation, false);
 
-            InsertField(nameof(RuleName), true);
-            InsertField(nameof(IsManualEntry), true);
+            InsertField("LprRuleName", true);
+            InsertField("IsManualEntry", true);
             InsertField(PermitCategoryName, false);
-            InsertField(nameof(LprTimestampUtcImported), false);
-            InsertField(nameof(IsEditedRead), false);
-            InsertField(nameof(IsHit), false);
+            InsertField("LprTimestampUtcImported", false);
+            InsertField("IsEditedRead", false);
+            InsertField("IsHit", false);
 
             Result.SortDescriptions.Add(new SortDescription("LprPlate", ListSortDirection.Ascending));
         }

@@ -7,7 +7,7 @@
  * tokens.
  */
 using Lantedor.Platform.Audit;
-using Lantedor.Platform.Windows.Data.Audit.Formatter;
+using Lantedor.Platform.Windows.Data.Audit;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.XmlBusinessObjects.Map;
 using System.Collections;

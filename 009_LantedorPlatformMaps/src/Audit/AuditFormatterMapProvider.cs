@@ -5,7 +5,7 @@
  * uses the stored names directly, without any lookup.
  */
 using Lantedor.Platform.Audit;
-using Lantedor.Platform.Windows.Data.Audit.Formatter;
+using Lantedor.Platform.Windows.Data.Audit;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

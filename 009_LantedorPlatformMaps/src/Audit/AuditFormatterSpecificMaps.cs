@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Lantedor.Platform.Windows.Data.Audit.Formatter;
+using Lantedor.Platform.Windows.Data.Audit;
 using Lantedor.Platform.Audit;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.XmlBusinessObjects.Map;

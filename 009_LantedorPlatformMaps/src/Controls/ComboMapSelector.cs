@@ -3,10 +3,10 @@
  * localized empty-selection message set at construction.
  */
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Platform.Maps.EntityBrowser;
 using Lantedor.Platform.Windows.Controls;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Platform.Maps.EntityBrowser;
 
 namespace Lantedor.Platform.Maps.Controls
 {

@@ -41,6 +41,8 @@ namespace Lantedor.Platform.Maps.Controls
     using System.Windows.Media;
     using System.Windows.Shapes;
     using System.Windows.Threading;
+    using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
+    using FeatureManager = Lantedor.Synergis.Windows.Data.FeatureManager;
 
     /// <summary>
     /// FieldOfViewAdorner

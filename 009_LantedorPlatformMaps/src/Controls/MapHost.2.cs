@@ -8,10 +8,8 @@
  * its own.
  */
 using Lantedor.Geometry;
-using Lantedor.Mapping.Controls;
 using Lantedor.Mapping.Interface;
 using Lantedor.Mapping.Interface.Layers;
-using Lantedor.Mapping.Layers;
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.Layers.Visual;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -29,6 +27,7 @@ using System.Windows.Media;
 using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 using Point = System.Windows.Point;
+using Lantedor.Mapping.Layers;
 
 namespace Lantedor.Platform.Maps.Controls
 {

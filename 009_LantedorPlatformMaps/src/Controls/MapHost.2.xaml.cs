@@ -31,14 +31,9 @@ using Lantedor.Mapping.Interface.Layers;
 using Lantedor.Net;
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.Items;
-using Lantedor.Platform.Maps.Layers.DynamicTile;
-using Lantedor.Platform.Maps.Layers.Builder;
 using Lantedor.Platform.Maps.Layers.Visual;
 using Lantedor.Platform.Maps.Layers.Visuals;
 using Lantedor.Platform.Maps.Monitoring;
-using Lantedor.Platform.Maps.Providers;
-using Lantedor.Platform.Maps.Tools;
-using Lantedor.Platform.Maps.WpfWrappers;
 using Lantedor.Platform.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
@@ -48,18 +43,14 @@ using Lantedor.Synergis.Common.Interfaces.Tiles;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Microsoft.Win32;
 using Point = System.Windows.Point;
-using Lantedor.Platform.Maps.Layers.Visuals.Routes;
-using Lantedor.Platform.Maps.Locations;
 using Key = System.Windows.Input.Key;
 using Size = System.Windows.Size;
 using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 using Lantedor.Platform.Maps.Layers;
-using Lantedor.Platform.Common.Extensions;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Directory.Proxy.Helpers;
-using Lantedor.Platform.Maps.Helpers.Tiles;
-using Lantedor.Platform.Maps.Serializer;
 using Lantedor.Platform.Maps.Logic.SmartClick;
+using Lantedor.Platform.Common.Extensions;
 
 namespace Lantedor.Platform.Maps.Controls
 {
@@ -71,11 +62,11 @@ namespace Lantedor.Platform.Maps.Controls
         #region Event Handlers inside Constructor
 
         /// <summary>
-        /// Subscribed in Initialize only when the builder service exists. Because the handler is
-        /// async void, an exception from RefreshMap surfaces on the dispatcher rather than back at
-        /// the service that raised the event.
+        /// Subscribed in Initialize only when the builder service exists. Because
+        /// UpdateInvalidationAsync is async void, an exception from it surfaces on the dispatcher
+        /// rather than back at the service that raised the event.
         /// </summary>
-        private async void OnMapObjectBuilderServiceInvalidated(object sender, InvalidatedEventArgs e) => await RefreshMap();
+        private void OnMapObjectBuilderServiceInvalidated(object sender, InvalidatedEventArgs e) => UpdateInvalidationAsync(e);
 
         private void OnMapEngineLoaded(object sender, EventArgs e)
         {

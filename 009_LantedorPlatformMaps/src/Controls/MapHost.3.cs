@@ -25,6 +25,8 @@ using Lantedor.Platform.Windows.Controls.Maps;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Platform.Monitoring;
+using IMapLayer = Lantedor.Mapping.Interface.Layers.IMapLayer;
 
 namespace Lantedor.Platform.Maps.Controls
 {
@@ -124,7 +126,7 @@ namespace Lantedor.Platform.Maps.Controls
                         // a span of 2, so west becomes 9.5 and east 12.5. A single-point box has a
                         // zero span and gets no margin.
                         double longitudeSpan = east - west;
-                        double latitudeSpan = south - north;
+                        double latitudeSpan = north - south;
                         west -= longitudeSpan * m_viewAreaZoomRatio;
                         east += longitudeSpan * m_viewAreaZoomRatio;
                         north += latitudeSpan * m_viewAreaZoomRatio;

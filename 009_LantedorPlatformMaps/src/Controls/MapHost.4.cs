@@ -12,7 +12,6 @@ namespace Lantedor.Platform.Maps.Controls
 {
     using Lantedor.Geometry;
     using Lantedor.Mapping.Interface;
-    using Lantedor.Mapping.Layers;
     using Lantedor.Platform.Interfaces.Maps;
     using Lantedor.Platform.Maps.Common;
     using Lantedor.Platform.Maps.Helpers;
@@ -33,6 +32,7 @@ namespace Lantedor.Platform.Maps.Controls
     using System.Windows.Media;
     using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
     using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
+    using Lantedor.Mapping.Layers;
 
     /// <summary>
     /// Interaction logic for MapHost.xaml
@@ -481,7 +481,7 @@ namespace Lantedor.Platform.Maps.Controls
 
         /// <summary>
         /// Does nothing unless the workspace offers a map object builder service and the canvas has
-        /// an engine. The query result is delivered to OnQueryCompleted with m_mapId as its state.
+        /// an engine. The query result is delivered to LoadMapObjects with m_mapId as its state.
         /// </summary>
         private void Query()
         {
@@ -519,7 +519,7 @@ namespace Lantedor.Platform.Maps.Controls
 
                     var context = new MapObjectBuilderContext( key, ViewArea, MapControlContext?.Page, MapControlContext?.TileState, SpecificProviders, false );
                     // don't use the cache since entities may have changed their view area since last query
-                    service.BeginQuery( context, OnQueryCompleted, m_mapId );
+                    service.BeginQuery( context, LoadMapObjects, m_mapId );
                 }
             }
         }

@@ -19,7 +19,6 @@ using Lantedor.Platform.Maps.Interfaces;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Platform.Maps.MapObjects;
 using Lantedor.Windows.Controls;
-using Lantedor.Windows.Data.VisualTree;
 using System.Windows.Input;
 using Lantedor.Mapping.Interface;
 using System.Windows.Media.Animation;
@@ -39,6 +38,8 @@ using Lantedor.Platform.Common;
 using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 using IMapLayer = Lantedor.Mapping.Interface.Layers.IMapLayer;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Windows.Data.VisualTree;
 
 namespace Lantedor.Platform.Maps.Controls
 {

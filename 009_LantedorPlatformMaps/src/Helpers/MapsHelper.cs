@@ -38,7 +38,7 @@ using Lantedor.Platform.Maps.Layers;
 using Lantedor.Platform.Maps.Tiles;
 using Lantedor.Platform.Windows.Controls.Maps;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
-using Lantedor.Sentinel.Common.Interfaces.DatastoreProxy;
+using Lantedor.Platform.Maps.Editor;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config.Define;
@@ -49,6 +49,8 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem;
 using Lantedor.Synergis.Configuration.ApplicationSettings;
 using Lantedor.Windows.Controls;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
+using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 
 namespace Lantedor.Platform.Maps.Helpers
 {

@@ -24,12 +24,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Lantedor.Platform.Configuration.Core;
-using Lantedor.Platform.Maps.Configuration.MapCustomField;
-using Expand = Lantedor.Synergis.Common.Config.Enumerations.Expand;
-using TileData = Lantedor.Platform.Monitoring.TileData;
 using Lantedor.Platform.Common.Core;
-using Lantedor.Platform.DataModel.Core;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {

@@ -26,12 +26,13 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {
     [MapLayerAttribute(ClusterLayerId, 12330, 100000, IsAlwaysDisplayed = true)]
     [FeatureAvailability(new string[] { "{93F01C68-E7A1-4D46-A945-501A00F764C2}" })]
-    public class Cluster : MapItem, IAlarmSupport
+    public partial class Cluster : MapItem, IAlarmSupport
     {
         #region Dependency properties
 

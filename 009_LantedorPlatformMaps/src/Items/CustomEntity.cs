@@ -13,6 +13,7 @@ using Lantedor.Platform.Maps.Common;
 using Lantedor.Platform.Maps.MapObjects;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {

@@ -33,6 +33,7 @@ namespace Lantedor.Platform.Maps.Items
     using Lantedor.Synergis.Common.Objects;
     using Lantedor.Synergis.Routables.Events;
     using Sentinel = Lantedor.Synergis.Common.Enumerations;
+    using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
     /// <summary>
     /// An entity map item representing a device.

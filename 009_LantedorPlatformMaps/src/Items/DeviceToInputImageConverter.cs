@@ -10,6 +10,7 @@ namespace Lantedor.Platform.Maps.Items
     using System.Windows.Media.Imaging;
     using Lantedor.Sentinel.Common.Enumerations;
     using Lantedor.Sentinel.Resources;
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
     internal sealed class DeviceToInputImageConverter : IMultiValueConverter
     {

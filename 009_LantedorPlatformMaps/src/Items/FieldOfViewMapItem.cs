@@ -19,7 +19,6 @@ namespace Lantedor.Platform.Maps.Items
 
     using Lantedor.Epsilon.Common.Interfaces.Pages;
     using Lantedor.Mapping.Interface;
-    using Lantedor.Mapping.Layers;
     using Lantedor.Net;
     using Lantedor.Platform.Interfaces.Maps;
     using Lantedor.Platform.Maps.Controls;
@@ -27,6 +26,9 @@ namespace Lantedor.Platform.Maps.Items
     using Lantedor.Platform.Maps.MapObjects;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+    using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
+    using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+    using Lantedor.Mapping.Layers;
 
     /// <summary>
     /// Base for map items whose viewing area is drawn. Subclasses must supply IsFixed and a real

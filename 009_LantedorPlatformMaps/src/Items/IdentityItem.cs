@@ -18,7 +18,6 @@ namespace Lantedor.Platform.Maps.Items
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using Lantedor.Synergis.Routables.Events;
-    using Lantedor.Synergis.Tiles.Contents;
     using Lantedor.Threading.Tasks;
     using System;
     using System.Collections.Generic;
@@ -421,6 +420,7 @@ namespace Lantedor.Platform.Maps.Items
 
             IsInMaintenance = maintenance;
             EntityName = name;
+            UpdateIsOnline();
         }
 
         /// <summary>

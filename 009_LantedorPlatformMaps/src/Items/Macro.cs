@@ -30,6 +30,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Button = System.Windows.Controls.Button;
 using MacroExecutionContext = Lantedor.Sentinel.Common.XmlBusinessObjects.Macro.ExecutionContext;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {

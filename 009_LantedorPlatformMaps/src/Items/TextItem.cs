@@ -18,26 +18,19 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Lantedor.Epsilon.Common.Interfaces;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Platform.Interfaces.AccessControl;
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.Controls;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Platform.Maps.MapObjects;
-using Lantedor.Platform.Maps.MapStabilization;
-using Lantedor.Platform.Maps.MapStabilization.Actions;
-using Lantedor.Platform.Maps.ViewModels;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Events;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.Fields;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Utils;
-using Lantedor.Utils.Diagnostics;
 using Lantedor.Windows.Controls;
-using Lantedor.Epsilon.UI.Commands;
 
 namespace Lantedor.Platform.Maps.Items
 {

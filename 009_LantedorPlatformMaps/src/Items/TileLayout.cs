@@ -21,6 +21,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {

@@ -18,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 
 namespace Lantedor.Platform.Maps.Items
 {

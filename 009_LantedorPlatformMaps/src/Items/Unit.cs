@@ -76,7 +76,7 @@ namespace Lantedor.Platform.Maps.Items
         /// </summary>
         /// <param name="workspace">The workspace.</param>
         /// <param name="mapInstance"> The map Host</param>
-        public override void Initialize(Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, Interfaces.Maps.IMapInstance mapInstance)
+        public override void Initialize(Epsilon.Common.Interfaces.Workspace.IWorkspace workspace, Lantedor.Platform.Interfaces.Maps.IMapInstance mapInstance)
         {
             base.Initialize(workspace, mapInstance);
             // Runs after the base initialization.
@@ -87,7 +87,7 @@ namespace Lantedor.Platform.Maps.Items
         /// Fills the map object with the properties of this entity
         /// </summary>
         /// <param name="obj">The obj.</param>
-        protected override void FillMapObject(Interfaces.Maps.IMapObject obj)
+        protected override void FillMapObject(Lantedor.Platform.Interfaces.Maps.IMapObject obj)
         {
             base.FillMapObject(obj);
         }

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows;
 using Lantedor.Platform.Maps.Layers;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.XmlBusinessObjects.ExternalSystem;
@@ -188,7 +187,7 @@ namespace Lantedor.Platform.Maps.Kml
                     File = ParseForLegacyFile(stream);
                     if (File != null)
                     {
-                        var kml = File.Root as Kml;
+                        var kml = File.Root as SharpKml.Dom.Kml;
                         if (kml == null)
                         {                            
                             EmoMessageBox.Show(string.Format(TLanguage.GetString(ResId.InvalidFileFormat), filename), TLanguage.GetString(ResId.InvalidOrCorruptedFile), TLanguage.GetString(ResId.ErrorCaption), EmoMessageBoxImage.Error);
@@ -224,7 +223,7 @@ namespace Lantedor.Platform.Maps.Kml
         /// Document, so the root-level layer carries the last Document name. Any exception stops
         /// layer creation and shows one error box.
         /// </summary>
-        private void ParseLayers(Kml kml)
+        private void ParseLayers(SharpKml.Dom.Kml kml)
         {
             var layerName = Path.GetFileNameWithoutExtension(Filename);
             try
@@ -423,7 +422,7 @@ namespace Lantedor.Platform.Maps.Kml
         /// child becomes a separate object with the same placemark name and description. A null
         /// geometry produces nothing.
         /// </summary>
-        private void CreatePlacemark(MapLayer mapLayer, Placemark place, Geometry geometry)
+        private void CreatePlacemark(MapLayer mapLayer, Placemark place, SharpKml.Dom.Geometry geometry)
         {
 
             var point = geometry as Point;

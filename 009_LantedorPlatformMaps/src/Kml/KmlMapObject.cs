@@ -21,6 +21,7 @@ using Lantedor.Synergis.Common.Interfaces.Fields;
 using Lantedor.Platform.Maps.Layers;
 using Lantedor.Platform.Maps.Layers.Visual;
 using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
+using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 
 namespace Lantedor.Platform.Maps.Kml
 {

@@ -5,7 +5,6 @@
  */
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.Common;
-using Lantedor.Platform.Maps.Items.Renderers;
 using Lantedor.Synergis.Common.Enumerations;
 using System;
 using System.Xml.Serialization;

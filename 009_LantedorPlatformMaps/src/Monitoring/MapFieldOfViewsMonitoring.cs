@@ -8,24 +8,22 @@
  * adorners of the matching camera, while adorner edits flow back as absolute commands; ClearItems
  * and Dispose undo subscriptions and registrations.
  */
-using Lantedor.Dsl;
 using Lantedor.Media;
-using Lantedor.Media.Events;
-using Lantedor.Media.Ptz;
-using Lantedor.Platform.Interfaces.Options;
 using Lantedor.Platform.Maps.Controls;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.StreamManagement;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
-using Lantedor.VideoSurveillance.StreamManagement;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Workspace;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Lantedor.Media.Events;
+using Lantedor.Media.Ptz;
+using Lantedor.Platform.Interfaces.Options;
 
 namespace Lantedor.Platform.Maps.Monitoring
 {

@@ -15,12 +15,9 @@ namespace Lantedor.Platform.Maps.Monitoring
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
-    using Lantedor.Epsilon.Common.Interfaces.Alarms;
-    using Lantedor.Platform.Directory.Proxy.Helpers.PrefetchMethods;
     using Lantedor.Platform.Interfaces.Maps;
     using Lantedor.Platform.Maps.Controls;
     using Lantedor.Platform.Maps.Items;
-    using Lantedor.Platform.Monitoring.Filter;
     using Lantedor.Sentinel.Common.Interfaces.Services;
     using Lantedor.Synergis.Common.Config;
     using Lantedor.Synergis.Common.Config.Enumerations;
@@ -33,6 +30,9 @@ namespace Lantedor.Platform.Maps.Monitoring
     using Lantedor.Workspace.Monitors;
     using Lantedor.Workspace.Options;
     using Lantedor.Workspace.Pages;
+    using Lantedor.Epsilon.Common.Interfaces.Alarms;
+    using Lantedor.Platform.Directory.Proxy.Helpers.PrefetchMethods;
+    using Lantedor.Platform.Monitoring.Filter;
 
     public class MapMonitoring : DependencyObject, IMapMonitoring, IWorkspaceExtension
     {
@@ -120,6 +120,11 @@ namespace Lantedor.Platform.Maps.Monitoring
         /// Gets a value indicating whether display of alarms and events should be disabled or not.
         /// </summary>
         public static bool EnableMonitoring { get; }
+
+        /// <summary>
+        /// True while the monitoring shows alarms and events on a host.
+        /// </summary>
+        public bool IsEnabled => Host != null && EnableMonitoring;
 
         public bool MonitorClusteredEntities { get; set; }
 

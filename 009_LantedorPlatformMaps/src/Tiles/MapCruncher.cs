@@ -656,9 +656,9 @@ namespace Lantedor.Platform.Maps.Tiles
 
 		private long GetAvailableMemory()
 		{
-			// Reports the process's private memory size in bytes, which CanRenderLevel compares
+			// Reports the physical memory still available in bytes, which CanRenderLevel compares
 			// with its estimate.
-			return Process.GetCurrentProcess().PrivateMemorySize64;
+			return (long)new Microsoft.VisualBasic.Devices.ComputerInfo().AvailablePhysicalMemory;
 		}
 
 		private static string GetTileName(int tileX, int tileY, int level)

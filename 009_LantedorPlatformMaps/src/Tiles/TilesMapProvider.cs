@@ -283,6 +283,10 @@ namespace Lantedor.Platform.Maps.Tiles
                                 m_cachedBaseUri = null;					
                                 throw new Exception(TLanguage.GetString(12467));
                             }
+
+                            // Any other web failure forgets the server too, so the search below
+                            // runs instead of retrying the same server.
+                            m_cachedBaseUri = null;
                         }
                         catch (Exception e) // tile not found on the known tile server
                         {

@@ -14,6 +14,7 @@ using GMap.NET.WindowsPresentation;
 using Lantedor.Mapping.Interface;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Synergis.Common.Config.Define;
+using Define = Lantedor.Synergis.Common.Config.Define;
 
 namespace Lantedor.Platform.Maps.Tiles
 {

@@ -12,8 +12,6 @@ namespace Lantedor.Synergis.Tiles.Helpers
     using Lantedor.Sentinel.Common.Enumerations.Images;
     using Lantedor.Sentinel.Resources;
     using System.Windows;
-    using TislCommon;
-    using TislVideo;
 
     /// <summary>
     /// A state with no Setup writes keeps whatever a new ControlStates holds. The per-state methods

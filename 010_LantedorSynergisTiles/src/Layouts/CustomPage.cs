@@ -22,6 +22,7 @@ using Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Pages;
+using Lantedor.Synergis.Common.Interfaces.Tasks;
 using Lantedor.Synergis.Windows.Data.Layouts;
 using Lantedor.Workspace.Monitors;
 using Lantedor.Synergis.Windows.Data.Tasks;
@@ -118,7 +119,7 @@ namespace Lantedor.Synergis.Tiles.Layouts
                     return m_instance.Instance;
                 }
 
-                return false;
+                return null;
             }
         }
 

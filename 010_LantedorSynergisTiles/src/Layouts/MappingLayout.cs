@@ -16,6 +16,7 @@ using Lantedor.Epsilon.Common.Interfaces.Serialization;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Geometry;
 using Lantedor.Mapping.Interface;
+using Lantedor.Sentinel.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Windows.Data.Layouts;
 

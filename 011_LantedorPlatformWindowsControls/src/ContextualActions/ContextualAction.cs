@@ -23,6 +23,7 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
     using Lantedor.Workspace;
     using Lantedor.Workspace.Commands;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
     /// <summary>
     /// Represents the base class for all contextual actions.

@@ -7,13 +7,15 @@ using System.Windows.Forms;
 using System.Globalization;
 
 using Lantedor.Outsourcing.UI.PaboLibrary.DateTimeControls;
+using MonthCalendar = Lantedor.Outsourcing.UI.PaboLibrary.DateTimeControls.MonthCalendar;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Windows.Forms;
 using Lantedor.Windows.Forms.Controls;
-using Lantedor.Sentinel.Common.Enumerations;
 
 namespace Lantedor.Platform.Windows.Controls.Coverage
 {
+	using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
 	public class YearlyCalendar : StormUserControl
 	{
 		#region Members

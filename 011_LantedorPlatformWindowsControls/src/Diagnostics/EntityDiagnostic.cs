@@ -9,13 +9,11 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
-using Lantedor.Synergis.Common.Interfaces.ContinuationTypes;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Synergis.Routables.Actions.Diagnostic;
 using Lantedor.Synergis.Routables.Events;
-using Lantedor.Synergis.Tiles.Contents;
 using Lantedor.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -29,6 +27,8 @@ using System.Windows.Threading;
 
 namespace Lantedor.Platform.Windows.Controls.Diagnostics
 {
+    using Common = Lantedor.Synergis.Common;
+
     public class EntityDiagnostic : DependencyObject
     {
         private readonly Dictionary<EntityType, List<Guid>> m_entityDiagnosticProviders = new Dictionary<EntityType, List<Guid>>

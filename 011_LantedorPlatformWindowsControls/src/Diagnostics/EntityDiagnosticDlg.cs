@@ -6,13 +6,11 @@
  */
 using System;
 using System.Windows;
-using Lantedor.Epsilon.Common.Interfaces.Security;
 using Lantedor.Platform.Common.Core;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Routables.Actions.Diagnostic;
 using Lantedor.Windows.Controls;
-using Lantedor.Windows.Controls.Converters;
 
 namespace Lantedor.Platform.Windows.Controls.Diagnostics
 {

@@ -7,10 +7,8 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Documents;
-using Lantedor.Client.LicenseFeatures;
 using Lantedor.Epsilon.Common.Interfaces;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Windows.Controls.FlowControls;
 
 namespace Lantedor.Platform.Windows.Controls.Diagnostics
 {

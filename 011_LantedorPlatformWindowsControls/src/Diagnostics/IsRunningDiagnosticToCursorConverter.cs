@@ -5,7 +5,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Data;
-using Lantedor.Windows.Converters;
 
 namespace Lantedor.Platform.Windows.Controls.Diagnostics
 {

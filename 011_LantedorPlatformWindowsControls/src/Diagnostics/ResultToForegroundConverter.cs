@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Data;
 using System.Windows.Media;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Windows.Converters;
 
 namespace Lantedor.Platform.Windows.Controls.Diagnostics
 {

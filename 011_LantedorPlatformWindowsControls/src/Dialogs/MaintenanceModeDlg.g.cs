@@ -21,7 +21,7 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs {
     /// <summary>
     /// MaintenanceModeDlg
     /// </summary>
-    public class MaintenanceModeDlg : Lantedor.Platform.Windows.Controls.WorkspaceWindow, System.Windows.Markup.IComponentConnector {
+    public partial class MaintenanceModeDlg : Lantedor.Platform.Windows.Controls.WorkspaceWindow {
         
         public static readonly DependencyProperty IsInMaintenanceModeProperty = DependencyProperty.Register("IsInMaintenanceMode", typeof(bool), typeof(MaintenanceModeDlg), new PropertyMetadata(false, OnPropertyIsIsInMaintenanceModeChanged));
         public static readonly DependencyProperty IsValidProperty = DependencyProperty.Register("IsValid", typeof(bool), typeof(MaintenanceModeDlg), new PropertyMetadata(false));
@@ -565,127 +565,6 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs {
                 }
             }
             return guid;
-        }
-        
-        
-        #line 15 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal Lantedor.Platform.Windows.Controls.Dialogs.MaintenanceModeDlg ctl;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 112 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal System.Windows.Controls.Label m_infiniteLabel;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 123 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal System.Windows.Controls.StackPanel m_stackPanelBody;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 145 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal System.Windows.Controls.RadioButton m_infiniteRadioButton;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 150 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal System.Windows.Controls.RadioButton m_specificTimeRadioButton;
-        
-        #line default
-        #line hidden
-        
-        
-        #line 157 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-        internal System.Windows.Controls.TextBox m_tbMessage;
-        
-        #line default
-        #line hidden
-        
-        private bool _contentLoaded;
-        
-        /// <summary>
-        /// InitializeComponent
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/Lantedor.Platform.Windows.Controls;component/dialogs/maintenancemodedlg.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        internal System.Delegate _CreateDelegate(System.Type delegateType, string handler) {
-            return System.Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-        [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.ctl = ((Lantedor.Platform.Windows.Controls.Dialogs.MaintenanceModeDlg)(target));
-            return;
-            case 2:
-            this.m_infiniteLabel = ((System.Windows.Controls.Label)(target));
-            return;
-            case 3:
-            this.m_stackPanelBody = ((System.Windows.Controls.StackPanel)(target));
-            return;
-            case 4:
-            this.m_infiniteRadioButton = ((System.Windows.Controls.RadioButton)(target));
-            return;
-            case 5:
-            this.m_specificTimeRadioButton = ((System.Windows.Controls.RadioButton)(target));
-            return;
-            case 6:
-            this.m_tbMessage = ((System.Windows.Controls.TextBox)(target));
-            return;
-            case 7:
-            
-            #line 347 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-            ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnButtonSaveClick);
-            
-            #line default
-            #line hidden
-            return;
-            case 8:
-            
-            #line 359 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-            ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnButtonModifyClicked);
-            
-            #line default
-            #line hidden
-            return;
-            case 9:
-            
-            #line 368 "..\..\..\..\..\..\Src\P2CD~1.CPP\PLATFO~1.0\WINDOW~1.CON\Dialogs\MaintenanceModeDlg.xaml"
-            ((System.Windows.Controls.Button)(target)).Click += new System.Windows.RoutedEventHandler(this.OnButtonSaveClick);
-            
-            #line default
-            #line hidden
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

@@ -9,6 +9,8 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Platform.Windows.Controls.DrillDown
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Represents the node that shows the administator message instructing the user to upgrade/downgrade.
     /// </summary>

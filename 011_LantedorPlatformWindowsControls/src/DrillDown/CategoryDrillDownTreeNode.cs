@@ -1,11 +1,9 @@
 using Lantedor.Platform.Interfaces.DrillDown;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.Resources;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Enumerations;
 using System;
 using System.Threading;
 using System.Windows;
@@ -14,6 +12,8 @@ using System.Windows.Media;
 
 namespace Lantedor.Platform.Windows.Controls.DrillDown
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Represents the node that shows the top level node in the logical tree.
     /// </summary>

@@ -2423,9 +2423,9 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
         {
             IList<Guid> arrPartitions = new List<Guid>();
 
-            // When requiredPrivilege compares equal to Guid.Empty, no lookup is made and the list
-            // stays empty. A null result from the privilege lookup is treated the same way.
-            if (requiredPrivilege != Guid.Empty)
+            // Without a required privilege no lookup is made and the list stays empty. A null result
+            // from the privilege lookup is treated the same way.
+            if (requiredPrivilege != Privilege.None)
             {
                 ICollection<Guid> allowedPartitions;
                 this.Workspace.Privileges.GetPartitionsWithPrivilege(requiredPrivilege, out allowedPartitions);

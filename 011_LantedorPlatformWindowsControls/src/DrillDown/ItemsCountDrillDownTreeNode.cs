@@ -8,6 +8,8 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Platform.Windows.Controls.DrillDown
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Represents the node that shows the number of items that matched the filter.
     /// </summary>

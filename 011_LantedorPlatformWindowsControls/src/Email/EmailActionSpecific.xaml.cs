@@ -1,8 +1,6 @@
 using Lantedor.Platform.Common.Core.Email;
 using Lantedor.Platform.Windows.Controls.EmailNotification;
 using Lantedor.Synergis.Common.Config;
-using Lantedor.Synergis.Common.Config.Events;
-using Lantedor.Synergis.Common.Config.Events.NotificationEvents;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Actions;
 using Lantedor.Synergis.Resources;

@@ -8,10 +8,11 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config.Privileges;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Windows.Controls;
-using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
 namespace Lantedor.Platform.Windows.Controls.FeatureAvailability
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// A presenter for the Feature Management functionality
     /// </summary>

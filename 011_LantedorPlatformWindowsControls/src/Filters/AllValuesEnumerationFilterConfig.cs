@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Lantedor.Bralemex.Common.Enumerations;
-using Lantedor.Bralemex.Windows.Data.FeatureManager;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

@@ -1,7 +1,7 @@
-using Lantedor.Platform.DataModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {
@@ -53,15 +53,13 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                 stream.Write((byte)CURRENT_VERSION);
 
                 // A null list is written as a count of zero, so it reads back as an empty list,
-                // not null.
-                int criteriaCount = (criteria == null) ? 0 : criteria.Count;
+                // not null; null entries are written as nothing and not counted.
+                int criteriaCount = (criteria == null) ? 0 : criteria.Count(criterion => criterion != null);
                 stream.Write(criteriaCount);
                 if (criteriaCount > 0)
                 {
                     foreach (ICustomFieldCriterion criterion in criteria)
                     {
-                        // Null entries are written as nothing, yet still counted, so the reader
-                        // consumes the record that follows in their place.
                         CustomFieldCriteraSerialization.SerializeCriterion(stream, criterion);
                     }
                 }

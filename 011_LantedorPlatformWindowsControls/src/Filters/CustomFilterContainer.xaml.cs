@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Windows;
 using Lantedor.Synergis.Common.Interfaces.Pages;
-using Lantedor.Windows.Forms.UserInterface.Utils;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

@@ -8,8 +8,6 @@ using System.Text;
 using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.Fields;
-using Lantedor.Synergis.Common.Queries;
-using Lantedor.Synergis.Common.Common;
 using Lantedor.Synergis.Windows.Data.Converters;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Sentinel.Resources;

@@ -5,6 +5,7 @@ using Lantedor.Workspace;
 using System.Windows;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
+using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.Filters

@@ -12,7 +12,6 @@ using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Interfaces.Criterias;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
@@ -20,7 +19,6 @@ using Lantedor.Synergis.Configuration;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Windows.Controls.Filters;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {
@@ -114,6 +112,9 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             this.InitializeComponent();
             m_entityBrowser.Browser.IsCheckable = true;
             m_entityBrowser.Browser.IsDragAllowed = true;
+            m_entityBrowser.SelectionChanged += OnEntityBrowserSelectionChanged;
+            m_entityBrowser.CheckedItemsChanged += OnEntityBrowserCheckedItemsChanged;
+            m_entityBrowser.Refreshed += OnEntityBrowserRefreshed;
         }
 
         #endregion Public Constructors

@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using Lantedor.Bralemex.Windows.Data.Criterias;
+using Lantedor.Synergis.Windows.Data.Criterias;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

@@ -1,9 +1,8 @@
 using System.Windows;
-using Lantedor.Bralemex.Windows.Data.Criterias;
-using Lantedor.Platform.Windows.Data.Controls;
+using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Sentinel.Common.Config.Define;
-using Lantedor.Bralemex.Common.Enumerations;
-using Lantedor.Bralemex.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

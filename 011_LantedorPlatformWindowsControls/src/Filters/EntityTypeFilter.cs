@@ -7,14 +7,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Lantedor.Bralemex.Windows.Data.Criterias;
-using Lantedor.Platform.Windows.Data.Controls;
+using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Bralemex.Common;
-using Lantedor.Bralemex.Common.Config;
-using Lantedor.Bralemex.Common.Enumerations;
-using Lantedor.Bralemex.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {
@@ -231,7 +230,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         /// <param name="itm">The description of the item.</param>
         private EntityTypeDataFilterItem TryBuildItem(EntityTypeDataFilter itm)
         {
-            if (!Bralemex.Windows.Data.FeatureManager.FeatureAvailabilityManager.Instance.IsAvailable(itm.Type))
+            if (!Synergis.Windows.Data.FeatureManager.FeatureAvailabilityManager.Instance.IsAvailable(itm.Type))
             {
                 return null;
             }
@@ -276,10 +275,10 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             Warnings.Clear();
 
-            var items = Value as IList;
-            if (IsApplied && items?.Count == 0)
+            var items = Value as EntityTypeDataFilterSet;
+            if (IsApplied && items != null && items.IsEmpty)
             {
-                Warnings.Add(new Bralemex.Common.Interfaces.Reporting.Warning(Title, TLanguage.GetString(4221)));
+                Warnings.Add(new Synergis.Common.Interfaces.Reporting.Warning(Title, TLanguage.GetString(4221)));
             }
         }
 

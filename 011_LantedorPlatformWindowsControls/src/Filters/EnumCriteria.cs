@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
-using Lantedor.Bralemex.Common.Config;
-using Lantedor.Bralemex.Common.Enumerations;
-using Lantedor.Bralemex.Common.Interfaces.DatastoreProxy;
-using Lantedor.Bralemex.Windows.Data.Criterias;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.Filters

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Lantedor.Bralemex.Common.Config;
-using Lantedor.Bralemex.Common.Enumerations;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

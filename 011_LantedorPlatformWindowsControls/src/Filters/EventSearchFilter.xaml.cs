@@ -1,5 +1,4 @@
 using Lantedor.Sentinel.Common.Config.Define;
-using Lantedor.Sentinel.EventViewer.Config.Define;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
@@ -275,7 +274,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                 }
 
                 ItemTreeNode treeViewItem;
-                if (searchItem.EventTypeData.Type == EventType.Invalid)
+                if ((EventType)searchItem.EventTypeData.Type == EventType.Invalid)
                 {
                     treeViewItem = new ItemTreeNode();
                     treeViewItem.Text = searchItem.ItemName;

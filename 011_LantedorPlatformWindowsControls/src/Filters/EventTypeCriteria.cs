@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
-using Lantedor.Bralemex.Common.Config;
-using Lantedor.Bralemex.Common.Interfaces.DatastoreProxy;
-using Lantedor.Bralemex.Routables.Events;
-using Lantedor.Bralemex.Windows.Data.Criterias;
+using Lantedor.Synergis.Common.Config;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Routables.Events;
+using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Utils;
 using System.Text;

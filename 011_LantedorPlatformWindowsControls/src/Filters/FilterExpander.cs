@@ -83,7 +83,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             try
             {
-                s_resources = Application.LoadComponent(new System.Uri(@"Lantedor.Platform.Windows.Controls;;;Component\Filters\FilterExpander.generic.xaml", System.UriKind.Relative)) as ResourceDictionary;
+                s_resources = Application.LoadComponent(new System.Uri("/Lantedor.Platform.Windows.Controls;component/Filters/FilterExpander.generic.xaml", System.UriKind.Relative)) as ResourceDictionary;
             }
             catch
             {

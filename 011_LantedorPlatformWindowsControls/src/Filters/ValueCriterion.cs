@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml.Serialization;
 using Lantedor.Platform.Common.Core.CustomFields;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
@@ -136,6 +137,51 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             }
 
             return this;
+        }
+
+        /// <summary>
+        /// Writes a value criterion: the custom field, its type, then the value held in the member of that type.
+        /// </summary>
+        /// <param name="stream">The stream to write to.</param>
+        /// <param name="criterion">The criterion to write.</param>
+        public static void Serialize(BinaryWriter stream, ValueCriterion criterion)
+        {
+            XmlCustomField.ColumnKeyPair pair = criterion.Value ?? new XmlCustomField.ColumnKeyPair();
+            stream.Write(pair.CustomFieldGuid.ToByteArray());
+            stream.Write((UInt16)pair.CustomFieldType);
+            switch (pair.CustomFieldType)
+            {
+                case CustomFieldType.Int32: stream.Write(pair.Int32Value); break;
+                case CustomFieldType.Decimal: stream.Write(pair.DoubleValue); break;
+                case CustomFieldType.DateTime:
+                case CustomFieldType.Time: stream.Write(pair.DateTimeValue.ToBinary()); break;
+                case CustomFieldType.Bool: stream.Write(pair.BoolValue); break;
+                case CustomFieldType.Entity: stream.Write(pair.GuidValue.ToByteArray()); break;
+                case CustomFieldType.Image: stream.Write(pair.ImageValue.ToByteArray()); break;
+                default: stream.Write(pair.StringValue ?? string.Empty); break;
+            }
+        }
+
+        /// <summary>
+        /// Reads a value criterion written by <see cref="Serialize"/>.
+        /// </summary>
+        /// <param name="stream">The stream to read from.</param>
+        public static ValueCriterion Deserialize(BinaryReader stream)
+        {
+            var pair = new XmlCustomField.ColumnKeyPair(new Guid(stream.ReadBytes(16)), (CustomFieldType)stream.ReadUInt16());
+            switch (pair.CustomFieldType)
+            {
+                case CustomFieldType.Int32: pair.Int32Value = stream.ReadInt32(); break;
+                case CustomFieldType.Decimal: pair.DoubleValue = stream.ReadDouble(); break;
+                case CustomFieldType.DateTime:
+                case CustomFieldType.Time: pair.DateTimeValue = DateTime.FromBinary(stream.ReadInt64()); break;
+                case CustomFieldType.Bool: pair.BoolValue = stream.ReadBoolean(); break;
+                case CustomFieldType.Entity: pair.GuidValue = new Guid(stream.ReadBytes(16)); break;
+                case CustomFieldType.Image: pair.ImageValue = new Guid(stream.ReadBytes(16)); break;
+                default: pair.StringValue = stream.ReadString(); break;
+            }
+
+            return new ValueCriterion(pair);
         }
 
         #endregion Methods

@@ -5,8 +5,6 @@ using System.Windows.Markup;
 using Lantedor.Workspace;
 using System.Windows.Controls.Primitives;
 using Lantedor.Synergis.Windows.Controls;
-using Lantedor.Synergis.Interop.Extensions;
-using Lantedor.Platform.Windows.Extensions;
 using Lantedor.Platform.Interfaces.Home;
 using Lantedor.Platform.Interfaces;
 using Lantedor.Workspace.Tasks;

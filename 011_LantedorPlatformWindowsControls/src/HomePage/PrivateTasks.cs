@@ -7,10 +7,8 @@ using System.Windows;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage
 {
-    public class PrivateTasks : ExistingTask, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector
+    public partial class PrivateTasks : ExistingTask
     {
-        internal PrivateTasks ctl;
-        private bool _contentLoaded;
         List<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask> m_existingTasks = new List<Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask>();
         List<Guid> m_ignoredTasks = new List<Guid>();
         private readonly List<Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask> m_privateTasks = new List<Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask>();
@@ -362,49 +360,6 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 }
             }
             return globalGoupsTmp;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocater = new Uri("/Lantedor.Platform.Windows.Controls;component/homepage/sections/savedtasks/privatetasks.xaml", UriKind.Relative);
-            System.Windows.Application.LoadComponent((object)this, resourceLocater);
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        internal Delegate _CreateDelegate(Type delegateType, string handler)
-        {
-            return Delegate.CreateDelegate(delegateType, this, handler);
-        }
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.ctl = (HomePage.PrivateTasks)target;
-                    return;
-                case 3:
-                    ((System.Windows.Controls.ItemsControl)target).PreviewMouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(this.OnTasksPreviewMouseLeftButtonDown);
-                    ((System.Windows.Controls.ItemsControl)target).PreviewMouseMove += new System.Windows.Input.MouseEventHandler(this.OnTasksPreviewMouseMove);
-                    return;
-                default:
-                    this._contentLoaded = true;
-                    return;
-            }
-        }
-        [System.Diagnostics.DebuggerNonUserCode, System.CodeDom.Compiler.GeneratedCode("PresentationBuildTasks", "4.0.0.0"), System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IStyleConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 2)
-            {
-                ((System.Windows.Controls.Button)target).Click += new RoutedEventHandler(this.OnFolderBreadcrumbItemClicked);
-            }
         }
     }
 }

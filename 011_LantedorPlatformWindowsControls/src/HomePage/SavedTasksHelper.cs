@@ -5,7 +5,6 @@ using Lantedor.Sentinel.Common;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.Tasks;
-using Lantedor.Sentinel.Common.ReportModels;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.User;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;

@@ -1,4 +1,5 @@
 using Lantedor.Platform.Interfaces.Home;
+using Lantedor.Synergis.Common.Enumerations;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,5 @@
 using Lantedor.Platform.Interfaces.Home;
+using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Platform.Windows.Controls.HomePage.Sections.SavedTasks;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
@@ -139,7 +140,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
         private string LogicalId;
 
-        public UserTaskItem(IWorkspace workspace, IPageService pageService, IUserTask task, ImageSource thumbnail, int? logicalId)
+        public UserTaskItem(IWorkspace workspace, IPageService pageService, IUserTask task, ImageSource thumbnail, int? logicalId = null)
         {
             Workspace = workspace;
             // Get pageService

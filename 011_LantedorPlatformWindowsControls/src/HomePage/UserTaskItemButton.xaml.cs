@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using Lantedor.Workspace;
 using Lantedor.Platform.Windows.Controls.HomePage.Resources;
+using UserHomeItem = Lantedor.Platform.Windows.Controls.HomePage.Sections.SavedTasks.UserHomeItem;
 using Lantedor.Platform.Interfaces.Home;
 using Lantedor.Synergis.Windows.Data.Tasks;
 using Lantedor.Synergis.Common.Enumerations;

@@ -5,7 +5,6 @@ using System.Linq;
 using Lantedor.Collections.Generic;
 using Lantedor.Sentinel.Common.Interfaces.License;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Sentinel.Resources.Converters;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.SDKCertificate;
 using System.Windows;

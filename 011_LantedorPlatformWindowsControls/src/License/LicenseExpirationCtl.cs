@@ -376,7 +376,7 @@ namespace Lantedor.Platform.Windows.Controls.License
             {
                 expired = true;
             }
-            else if (timeBeforeAutoUpdate < TimeSpan.FromDays(14))
+            else if (timeBeforeAutoUpdate < TimeSpan.FromDays(LicenseExpirationThreshold))
             {
                 aboutToExpire = true;
                 daysBeforeExpiration = (int)timeBeforeAutoUpdate.TotalDays;

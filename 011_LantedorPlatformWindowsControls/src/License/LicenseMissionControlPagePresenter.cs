@@ -5,6 +5,8 @@ using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.License
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public class LicenseMissionControlPagePresenter : OptionsLicensePagePresenter
     {

@@ -7,6 +7,8 @@ using System.Reflection;
 
 namespace Lantedor.Platform.Windows.Controls.License
 {
+	using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	public class LicenseMobilePresenter : OptionsLicensePagePresenter
 	{

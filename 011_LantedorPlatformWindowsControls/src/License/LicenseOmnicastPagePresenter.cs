@@ -7,6 +7,8 @@ using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.License
 {
+	using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
 	[Obfuscation(Exclude = true, ApplyToMembers = true)]
 	public class LicenseOmnicastPagePresenter : OptionsLicensePagePresenter
 	{

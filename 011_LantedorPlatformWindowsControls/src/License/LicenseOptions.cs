@@ -283,7 +283,7 @@ namespace Lantedor.Platform.Windows.Controls.License
 	}
 	public abstract class OptionsLicensePagePresenter : LicensePagePresenter
 	{
-		public static readonly DependencyProperty IsLicenseLimitBustedProperty = DependencyProperty.Register("IsLicenseLimitReached", typeof(bool), typeof(OptionsLicensePagePresenter), new UIPropertyMetadata(false, OnIsLicenseLimitBustedPropertyChanged));
+		public static readonly DependencyProperty IsLicenseLimitBustedProperty = DependencyProperty.Register("IsLicenseLimitBusted", typeof(bool), typeof(OptionsLicensePagePresenter), new UIPropertyMetadata(false, OnIsLicenseLimitBustedPropertyChanged));
 
 		public bool IsLicenseLimitBusted
 		{

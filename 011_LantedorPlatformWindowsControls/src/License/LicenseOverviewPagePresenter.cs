@@ -6,7 +6,6 @@ namespace Lantedor.Platform.Windows.Controls.License
 
     using Lantedor.Epsilon.Common.Interfaces.Workspace;
     using Lantedor.Platform.Interfaces.License;
-    using Lantedor.Platform.Security.Interfaces;
     using Lantedor.Sentinel.Common.Enumerations;
     using Lantedor.Sentinel.Common.Interfaces.License;
     using Lantedor.Sentinel.Resources;
@@ -14,6 +13,7 @@ namespace Lantedor.Platform.Windows.Controls.License
     using Lantedor.Workspace;
 
     using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
+    using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 	using ExpirationStatus = Lantedor.Synergis.Common.Enumerations.ExpirationStatus;
 	using LicensePlan = Lantedor.Synergis.Common.Enumerations.LicensePlan;
 

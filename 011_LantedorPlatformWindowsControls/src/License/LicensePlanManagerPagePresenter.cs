@@ -7,6 +7,8 @@ using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.License
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Presenter for the plan manager license options
     /// </summary>

@@ -1,5 +1,7 @@
 namespace Lantedor.Platform.Windows.Controls.License
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     using System.Linq;
     using System.Reflection;
     using Lantedor.Platform.Interfaces.License;

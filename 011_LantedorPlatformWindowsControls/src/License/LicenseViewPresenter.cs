@@ -203,6 +203,7 @@ namespace Lantedor.Platform.Windows.Controls.License
         /// <param name="validationKey">If the validation key is missing or wrong, a new <see cref="Challenge"/> is generate.</param>
         public void Initialize(string license, string validationKey)
         {
+            m_isValidationRequired = true;
             ManipulationControlsVisibility = Visibility.Visible;
             LoadLicense(license, validationKey);
         }

@@ -16,7 +16,8 @@ using Lantedor.Workspace;
 using Lantedor.Workspace.Commands;
 
 using Lantedor.Synergis.Configuration.Sections;
-using Lantedor.Workspace.Extensions;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+using ApplicationSettings = Lantedor.Synergis.Configuration.ApplicationSettings;
 
 namespace Lantedor.Platform.Windows.Controls.License
 {
@@ -319,6 +320,10 @@ namespace Lantedor.Platform.Windows.Controls.License
                     if (deltaInDay <= 0 && expirationDate < utcNow)
                     {
                         isSubscriptionExpired = true;
+                    }
+                    else if (deltaInDay < SubscriptionExpirationThreshold)
+                    {
+                        isSubscriptionAboutToExpire = true;
                     }
                 }
             }

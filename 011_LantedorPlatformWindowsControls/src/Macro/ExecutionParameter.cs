@@ -13,7 +13,6 @@ using System.Windows;
 
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.Macro.ExecutionContext;
 
 // ReSharper disable once CheckNamespace
 namespace Lantedor.Platform.Windows.Controls.Macro

@@ -3,7 +3,6 @@
  * fixed types: int, bool, double, DateTime and Guid. Any other type falls back to the string
  * template.
  */
-using Lantedor.Epsilon.Controls.DependencyProperty;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -9,11 +9,6 @@
  * Modified.
  */
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Controls.Localization;
-using Lantedor.Epsilon.Resources;
-using Lantedor.Sentinel.Common.BusinessObjects.Macro;
-using Lantedor.Sentinel.Common.LocalStore;
-using Lantedor.Sentinel.Common.Properties;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.Macro;
 using System;
 using System.Collections.Generic;

@@ -26,6 +26,7 @@ using Lantedor.Windows.Data.Diagnostics;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Options;
 using Guids = Lantedor.Synergis.Common.Guids;
+using Define = Lantedor.Synergis.Common.Config.Define;
 using EpsilonWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
 namespace Lantedor.Platform.Windows.Controls.Maps

@@ -295,6 +295,24 @@ namespace Lantedor.Platform.Windows.Controls.Model
         }
 
         /// <summary>
+        /// Gets whether the entity's Active Directory synchronization is overriden
+        /// </summary>
+        public bool ActiveDirectoryOverride
+        {
+            get => (bool)GetValue(ActiveDirectoryOverrideProperty.DependencyProperty);
+            private set => SetValue(ActiveDirectoryOverrideProperty, value);
+        }
+
+        /// <summary>
+        /// Gets whether the entity is synchronized from an Active Directory
+        /// </summary>
+        public bool IsActiveDirectory
+        {
+            get => (bool)GetValue(IsActiveDirectoryProperty.DependencyProperty);
+            private set => SetValue(IsActiveDirectoryProperty, value);
+        }
+
+        /// <summary>
         /// Gets the proxy used to communicate with the server
         /// </summary>
         protected Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy Proxy { get; private set; }

@@ -22,6 +22,8 @@ using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 {
+	using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
 	/// <summary>
 	/// A folder item, which may contain other folders or files.
 	/// </summary>

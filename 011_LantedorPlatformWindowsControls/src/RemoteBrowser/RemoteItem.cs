@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using Lantedor.Concurrency;
-using Lantedor.Sentinel.Common.Interfaces.Logic;
 using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.Platform.Windows.Controls.RemoteBrowser

@@ -17,6 +17,8 @@ using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// A remote server instance item. Will identify drive.
     /// </summary>

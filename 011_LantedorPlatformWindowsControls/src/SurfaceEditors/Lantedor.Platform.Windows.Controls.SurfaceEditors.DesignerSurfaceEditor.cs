@@ -8,6 +8,7 @@ namespace Lantedor.Platform.Windows.Controls.SurfaceEditors
         static DesignerSurfaceEditor()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(DesignerSurfaceEditor), new FrameworkPropertyMetadata(typeof(DesignerSurfaceEditor)));
+            GenericThemeDictionary.EnsureMerged();
         }
     }
 }

@@ -11,10 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using Lantedor.Diagnostics;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
-using Lantedor.Platform.DataModel.Monitoring;
-using Lantedor.Platform.Windows.Helpers;
 using Lantedor.Synergis.Common.Interfaces;
-using Lantedor.Synergis.Common.Interfaces.Persistable;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
 using Lantedor.Synergis.Common.Interfaces.Services;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Lantedor.Platform.Windows.Controls.Wizards.ControlsExtensions;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.Wizards

@@ -1,5 +1,4 @@
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Common.Security;
 using Lantedor.Platform.Windows.Controls.Wizards.Pages;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.DSProxy;

@@ -29,6 +29,7 @@ using Lantedor.Workspace.Monitors;
 using Lantedor.Workspace.Monitors.Notifications;
 using Lantedor.Workspace.Options;
 using Lantedor.Workspace.Pages;
+using IPage = Lantedor.Workspace.Pages.IPage;
 
 #endregion
 

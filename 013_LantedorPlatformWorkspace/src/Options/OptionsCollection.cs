@@ -251,7 +251,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         reader.ReadAttributeValue();
                                         text = reader.Value;
                                     }
-                                    Extensions.AppendLine(stringBuilder, "Reading extension {0} ({1})", new object[]
+                                    StringBuilderExtensions.AppendLine(stringBuilder, "Reading extension {0} ({1})", new object[]
                                     {
                                         name,
                                         text
@@ -282,7 +282,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         }
                                         catch (System.Exception ex)
                                         {
-                                            Extensions.AppendLine(stringBuilder, "ERROR: Unable to generate XmlSerializer for type {0}", new object[]
+                                            StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: Unable to generate XmlSerializer for type {0}", new object[]
                                             {
                                                 type.FullName
                                             });
@@ -305,7 +305,7 @@ namespace Lantedor.Platform.Workspace.Options
                                                 }
                                                 catch (System.Exception ex2)
                                                 {
-                                                    Extensions.AppendLine(stringBuilder, "ERROR: Exception occured while deserializing type {0}", new object[]
+                                                    StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: Exception occured while deserializing type {0}", new object[]
                                                     {
                                                         type.FullName
                                                     });
@@ -363,7 +363,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         }
                                         else
                                         {
-                                            Extensions.AppendLine(stringBuilder, "ERROR: The xml is empty for extension named {0}.", new object[]
+                                            StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: The xml is empty for extension named {0}.", new object[]
                                             {
                                                 name
                                             });
@@ -381,7 +381,7 @@ namespace Lantedor.Platform.Workspace.Options
                                     {
                                         if (!m_ignoreWarningsDuringImportation)
                                         {
-                                            Extensions.AppendLine(stringBuilder, "WARNING: The extension named {0} cannot be found in the workspace.", new object[]
+                                            StringBuilderExtensions.AppendLine(stringBuilder, "WARNING: The extension named {0} cannot be found in the workspace.", new object[]
                                             {
                                                 name
                                             });

@@ -248,7 +248,7 @@ namespace Lantedor.Platform.Workspace.Privileges
                 // allows partition administrators supplies PartitionAdministrator.
                 if (attribute.AccessAllowedToPartitionAdmin)
                 {
-                    requiredPrivilege = Privilege.PartitionAdministrator;
+                    requiredPrivilege = Privilege.PartitionAdministrator.Id;
                     return true;
                 }
             }

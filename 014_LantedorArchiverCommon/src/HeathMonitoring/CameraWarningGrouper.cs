@@ -118,7 +118,7 @@ namespace Lantedor.Archiver.Common.HeathMonitoring
         /// Deleted cameras have all their entries dropped for every event type; each affected type
         /// is then refreshed, so its camera list no longer includes them.
         /// </summary>
-        private void OnEntitiesRemoved(object sender, EventArgs<IEnumerable<Guid>> e)
+        private void OnEntitiesRemoved(object sender, Lantedor.EventArgs<IEnumerable<Guid>> e)
         {
             m_workerThread.Push(() =>
             {
@@ -209,6 +209,12 @@ namespace Lantedor.Archiver.Common.HeathMonitoring
                             sourceToWarning.Remove(sourceId);
                             impacted = true;
                         }
+                    }
+
+                    // A camera that no agent reports any more leaves the warning, as it does on expiry.
+                    foreach (Guid cameraId in warningState.Warnings.Where(pair => pair.Value.Count == 0).Select(pair => pair.Key).ToList())
+                    {
+                        warningState.Warnings.Remove(cameraId);
                     }
 
                     if (impacted)

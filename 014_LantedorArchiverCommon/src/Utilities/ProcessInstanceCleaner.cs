@@ -90,7 +90,7 @@ namespace Lantedor.Archiver.Common.Utilities
                         // Example: substring "-role a", another copy whose command line ends in
                         // "-ROLE A" matches because the comparison ignores case; with a null or
                         // empty substring every other same-named process matches.
-                        if (string.IsNullOrEmpty(processArgumentsSubstring) || (args != null && args.Contains(processArgumentsSubstring, StringComparison.InvariantCultureIgnoreCase)))
+                        if (string.IsNullOrEmpty(processArgumentsSubstring) || (args != null && args.IndexOf(processArgumentsSubstring, StringComparison.InvariantCultureIgnoreCase) >= 0))
                         {
                             Logger.Warning?.Trace($"Another identical instance of {processName} appears to be running. Taking actions: {actions} on PID {process.Id}");
 
@@ -150,7 +150,7 @@ namespace Lantedor.Archiver.Common.Utilities
         [DebugMethod]
         void ProcessCleaner_ManualCheck(string target, string arguments)
         {
-            if (Process.GetCurrentProcess().ProcessName.Contains(target, StringComparison.InvariantCultureIgnoreCase))
+            if (Process.GetCurrentProcess().ProcessName.IndexOf(target, StringComparison.InvariantCultureIgnoreCase) >= 0)
             {
                 DelayedCheckForDuplicate(Process.GetCurrentProcess().ProcessName, arguments, Process.GetCurrentProcess().Id, ProcessCleanerActions.Dump | ProcessCleanerActions.Kill, TimeSpan.Zero);
             }

@@ -199,7 +199,7 @@ namespace Lantedor.StreamManagement.Admittance
                         if (ActOnBandwidthControlStrategy)
                         {
                             m_logger.TraceInformation($"Session {session.Id} is replacing session {sessionToReplace.Id} because of bandwidth control");
-                            sessionToReplace.RtspServerSession.DropConnection(session.Args, EndOfParticipationReasonToLeave.ZoneManagerConnectionReset);
+                            sessionToReplace.RtspServerSession.DropConnection(sessionToReplace.Args, EndOfParticipationReasonToLeave.ZoneManagerConnectionReset);
                         }
                         else
                         {

@@ -1,5 +1,4 @@
 using System;
-using Lantedor.Imaging;
 
 namespace Lantedor.StreamManagement.Common
 {

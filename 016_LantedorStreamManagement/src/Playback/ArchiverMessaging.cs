@@ -8,7 +8,6 @@ using System.Text;
 using System.Xml.Serialization;
 using Lantedor.StreamManagement.Playback.Data;
 using Lantedor.VideoSurveillance.Common.Enumerations;
-using Lantedor.VideoSurveillance.Common.Media;
 
 namespace Lantedor.StreamManagement.Playback
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
 
 namespace Lantedor.StreamManagement.Security
 {

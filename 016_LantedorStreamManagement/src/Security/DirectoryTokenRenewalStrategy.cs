@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Lantedor.Platform.Interfaces.DatastoreProxy.Workflows.Claims;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
+using Lantedor.VideoSurveillance.DataModel.Claims;
 
 namespace Lantedor.StreamManagement.Security
 {

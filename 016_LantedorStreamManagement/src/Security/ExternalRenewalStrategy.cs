@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Lantedor.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
 
 namespace Lantedor.StreamManagement.Security
 {
@@ -18,12 +17,12 @@ namespace Lantedor.StreamManagement.Security
         }
 
         /// <summary>
-        /// Creates a new instance of the <see cref="ITokenRenewalStrategy"/>.
+        /// Gives the <see cref="ITokenRenewalStrategy"/> that holds the imported token: this one.
         /// </summary>
         /// <returns></returns>
         public ITokenRenewalStrategy Create()
         {
-            return new ExternalRenewalStrategy();
+            return this;
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 namespace Lantedor.StreamManagement.Security
 {
-    using Lantedor.VideoSurveillance.Common.Security;
 
     using System;
     using System.Threading.Tasks;

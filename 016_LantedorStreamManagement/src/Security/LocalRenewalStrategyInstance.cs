@@ -3,7 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
 using Lantedor.VideoSurveillance.DataModel;
 using Lantedor.VideoSurveillance.DataModel.Claims;
 

@@ -4,8 +4,6 @@
  */
 namespace Lantedor.StreamManagement.Security
 {
-    using Lantedor.Platform.Plugins;
-    using Lantedor.Platform.Security.Trust.Renewal;
     using Lantedor.VideoSurveillance.DataModel.Claims;
     using System;
 

@@ -1,4 +1,3 @@
-using Lantedor.VideoSurveillance.Common.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +6,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Net.Streaming.Rtsp;
 using Lantedor.Net.Streaming.Rtsp.Client;
 using Lantedor.Net.Streaming.Rtsp.Header;
-using Lantedor.Net.Streaming.Sdp;
 using Lantedor.Threading.Tasks;
 
 namespace Lantedor.StreamManagement.Security

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Lantedor.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
 
 namespace Lantedor.StreamManagement.Security
 {

@@ -1,5 +1,4 @@
 using System;
-using Lantedor.VideoSurveillance.Common.Security;
 
 namespace Lantedor.StreamManagement.Security
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Lantedor.VideoSurveillance.Common.Security;
 using Lantedor.Threading.Tasks;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Utils;

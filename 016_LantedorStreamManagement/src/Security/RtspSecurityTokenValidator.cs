@@ -21,7 +21,6 @@ namespace Lantedor.StreamManagement.Security
     using Lantedor.Platform.Security.Claims;
     using Lantedor.Platform.Security.Trust;
     using Lantedor.Platform.Security.Utilities;
-    using Lantedor.ServiceModel.ServiceInterfaces;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Threading.Tasks;
     using Lantedor.VideoSurveillance.Common;
@@ -546,7 +545,6 @@ namespace Lantedor.StreamManagement.Security
         /// </summary>
         public bool UpdateSessionFromSecurityToken(Admittance.Session session)
         {
-            var isWatcher = false;
             var header = session.Args.Message.Header.GetHeaderField("X-SecurityToken") as RtspHeaderSecurityToken;
             var securityToken = header?.ValueDecoded;
             if (string.IsNullOrEmpty(securityToken))
@@ -583,7 +581,7 @@ namespace Lantedor.StreamManagement.Security
                 return false;
             }
 
-            return isWatcher;
+            return true;
         }
     }
 }

@@ -2,7 +2,6 @@ using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics;
 using Lantedor.Net.Streaming.Rtsp.Header;
 using Lantedor.Platform.Security.Utilities;
-using Lantedor.VideoSurveillance.Common.Security;
 using Lantedor.Utils;
 using System;
 using System.Collections.Generic;

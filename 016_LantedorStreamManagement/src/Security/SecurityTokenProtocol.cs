@@ -16,18 +16,21 @@ namespace Lantedor.StreamManagement.Security
             // The token constructor leaves ErrorDescription null, and the error constructor leaves
             // TokenString null and ValidUntil at its default.
             get;
+            private set;
         }
 
         [DataMember]
         public DateTime ValidUntil
         {
             get;
+            private set;
         }
 
         [DataMember]
         public string ErrorDescription
         {
             get;
+            private set;
         }
 
         /// <summary>

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Streaming.Session;
 using Lantedor.Utils;
 
 namespace Lantedor.StreamManagement.Security

@@ -17,7 +17,7 @@ namespace Lantedor.Configuration
         {
             var section = new T();
             XElement element = FindElement(sectionName, typeof(T).GetCustomAttribute<ConfigurationClassAttribute>()?.DefaultName ?? typeof(T).Name);
-            foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            foreach (PropertyInfo property in typeof(T).GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
             {
                 var attribute = property.GetCustomAttribute<ConfigurationPropertyAttribute>();
                 if (attribute == null || !property.CanWrite)

@@ -62,7 +62,7 @@ namespace Lantedor.DirectoryServer
 
         public string User { get; }
 
-        public string Password { get; }
+        public string Password { get; private set; }
 
         public IEnumerable<DirectoryEntity> Entities => m_entities.Values;
 
@@ -74,6 +74,20 @@ namespace Lantedor.DirectoryServer
         public bool IsValidLogon(string user, string password)
         {
             return User != null && string.Equals(User, user, StringComparison.OrdinalIgnoreCase) && Password == (password ?? string.Empty);
+        }
+
+        /// <summary>
+        /// Changes the password of the directory's user; false (and no change) unless the old password is the user's.
+        /// </summary>
+        public bool ChangePassword(string user, string oldPassword, string newPassword)
+        {
+            if (!IsValidLogon(user, oldPassword))
+            {
+                return false;
+            }
+            Password = newPassword ?? string.Empty;
+            Document.Root.SetAttributeValue("password", Password);
+            return true;
         }
 
         public DirectoryEntity Find(Guid guid)

@@ -12,8 +12,8 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
 using Lantedor.Media.Common;
-using Lantedor.VideoSurveillance.Common.Environment;
 using Lantedor.Diagnostics.Logging;
+using msclr;
 
 namespace Lantedor.QuickSync
 {

@@ -34,8 +34,38 @@ namespace Lantedor.QuickSync
                     {
                         m_currentSession.Release();
                         m_currentSession = null;
+                        m_lastCrash = DateTime.UtcNow;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// The shared session, opened on the hardware when there is none; the caller owns one reference. Within the
+        /// recovery delay after a failure no new session is opened.
+        /// </summary>
+        public static unsafe MfxSessionHolder AcquireSession()
+        {
+            lock (m_lock)
+            {
+                if (m_currentSession == null)
+                {
+                    if (DateTime.UtcNow - m_lastCrash < MinimalCrashRecoveryDelay())
+                    {
+                        throw new IntelMediaSdkException("The QuickSync encoder is recovering from a failure", IntelMediaSdkException.IntelMediaSdkStatusCode.MFX_ERR_DEVICE_FAILED);
+                    }
+                    var session = (_mfxSession**)Module1.@new((ulong)sizeof(_mfxSession*));
+                    var version = new mfxVersion { Major = 1, Minor = 0 };
+                    mfxStatus status = Module1.MFXInit(Module1.MFX_IMPL_HARDWARE_ANY, &version, session);
+                    if (status < 0)
+                    {
+                        Module1.delete(session, (ulong)sizeof(_mfxSession*));
+                        throw new IntelMediaSdkException(Module1.GetErrorString(status), (IntelMediaSdkException.IntelMediaSdkStatusCode)status);
+                    }
+                    m_currentSession = new MfxSessionHolder(session);
+                }
+                m_currentSession.AddRef();
+                return m_currentSession;
             }
         }
 

@@ -31,6 +31,19 @@ namespace Lantedor.QuickSync
         {
             IntelMediaSdkEncoderSessionProvider.NotifyEncoderFailure(this, errorCode);
         }
+
+        /// <summary>
+        /// The last reference closes the session and frees the pointer that holds it.
+        /// </summary>
+        protected override unsafe void Cleanup(bool disposing)
+        {
+            if (m_session != null)
+            {
+                Module1.MFXClose(*m_session);
+                Module1.delete(m_session, (ulong)sizeof(_mfxSession*));
+                m_session = null;
+            }
+        }
         #endregion Public Methods
 
         #region Private Fields

@@ -14,7 +14,6 @@ using System.Threading;
 
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Media.Common;
-using Lantedor.VideoSurveillance.Common.Environment;
 using Lantedor.Memory;
 
 namespace Lantedor.QuickSync
@@ -41,7 +40,7 @@ namespace Lantedor.QuickSync
         {
             // If the assertion doesn't halt, an empty handle gives null and the next line throws
             // NullReferenceException.
-            NativeMethods.Assert(m_decodeSession.get() != null, "Recycled called, but the decoder is not initialized");
+            Module1.Assert(m_decodeSession.get() != null, "Recycled called, but the decoder is not initialized");
             m_decodeSession.op_MemberSelection().Recycle(frame);
         }
 

@@ -13,7 +13,7 @@ namespace Lantedor.QuickSync
 {
 	class TraceStopWatch: IDisposable
 	{
-		private readonly AutoDisposeHandle m_trace;
+		private readonly AutoDisposeHandle m_trace = new AutoDisposeHandle();
 
 		public void Stop()
 		{

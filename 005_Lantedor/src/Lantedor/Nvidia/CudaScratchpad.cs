@@ -3,7 +3,7 @@ using Lantedor.Media.Common;
 using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using static NativeMethods;
+using static Module1;
 
 namespace Lantedor.Nvidia
 {
@@ -22,6 +22,26 @@ namespace Lantedor.Nvidia
         readonly int m_bytesPerPixel;
         private readonly UInt64 m_pDevicePtr;
         private bool m_disposed;
+
+        /// <summary>
+        /// Allocates width x height pixels of bytesPerPixel in the context's memory; the scratchpad holds a reference
+        /// on the context until it is disposed.
+        /// </summary>
+        public unsafe CudaScratchpad(ICudaContext cudaContext, int width, int height, int bytesPerPixel)
+        {
+            Guard.ArgumentNotNull(cudaContext, "cudaContext");
+            m_width = width;
+            m_height = height;
+            m_bytesPerPixel = bytesPerPixel;
+            using (var context = new CudaContextSelect(cudaContext.GetContextNative()))
+            {
+                UInt64 devicePtr;
+                ThrowOnFailure(cuMemAlloc_v2(&devicePtr, (UInt64)(width * height * bytesPerPixel)), "CudaScratchpad cuMemAlloc failed");
+                m_pDevicePtr = devicePtr;
+            }
+            cudaContext.AddRef();
+            m_cuContext = cudaContext;
+        }
 
         /// <summary>
         /// Finalizer path: an undisposed scratchpad is expected only during process shutdown, so

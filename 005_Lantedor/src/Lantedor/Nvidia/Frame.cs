@@ -1,7 +1,7 @@
 namespace Lantedor.Nvidia
 {
     using System;
-    using Lantedor.VideoSurveillance.Common.Definitions;
+    using Lantedor.Media.Common;
 
     /// <summary>
     /// Immutable description of one decoded frame; all fields are set once in the constructor.

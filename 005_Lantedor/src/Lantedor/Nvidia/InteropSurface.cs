@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using Lantedor.DirectX;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Media.Common;
-using static NativeMethods;
+using static Module1;
 
 namespace Lantedor.Nvidia
 {
@@ -85,7 +85,7 @@ namespace Lantedor.Nvidia
                     {
                         try
                         {
-                            Cuda.Free(m_linearMemory);
+                            Cuda.Free((void*)m_linearMemory);
                         }
                         catch (Exception ex)
                         {
@@ -154,7 +154,7 @@ namespace Lantedor.Nvidia
     /// Wraps a hardware video decoder handle; the handle is destroyed through the owning CUDA
     /// context.
     /// </summary>
-    internal sealed class VideoDecoder : IVideoDecoder, IDisposable
+    internal sealed partial class VideoDecoder : IVideoDecoder, IDisposable
     {
         readonly ICudaContext m_cudaContext;
         ILogger m_logger;
@@ -173,12 +173,12 @@ namespace Lantedor.Nvidia
 
         public unsafe void UnmapFrame(UInt64 framePointer)
         {
-            ThrowOnFailure(cuvidUnmapVideoFrame64(m_cuVideoDecoder, framePointer));
+            ThrowOnCudaError(cuvidUnmapVideoFrame64(m_cuVideoDecoder, framePointer));
         }
 
         private unsafe void DestroyDecoder()
         {
-            ThrowOnFailure(cuvidDestroyDecoder(m_cuVideoDecoder));
+            ThrowOnCudaError(cuvidDestroyDecoder(m_cuVideoDecoder));
         }
         private unsafe void Cleanup([MarshalAs(UnmanagedType.U1)] bool disposing)
         {

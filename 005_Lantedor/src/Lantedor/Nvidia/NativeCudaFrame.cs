@@ -4,7 +4,7 @@ using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using DWORD = System.UInt32;
-using static NativeMethods;
+using static Module1;
 
 namespace Lantedor.Nvidia
 {

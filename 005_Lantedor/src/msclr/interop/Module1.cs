@@ -1,7 +1,7 @@
 /*
  * Bridges managed code to the native NVIDIA driver, CUDA and NVAPI calls that Module1 exposes.
  * NvApi and Cuda are thin static pass-throughs. NvApi returns NVAPI status codes unchanged. Most
- * Cuda wrappers hand each result code to Module1.alx for driver calls or Module1.ama for runtime
+ * Cuda wrappers hand each result code to Module1.ThrowOnCudaError, the driver or the runtime
  * calls. CudaContext owns a native context, its CudaModule and a lazily built NV12-to-ARGB kernel,
  * and releases them under one lock that it shares with SafeExecute and SetContext.
  * LantedorNvidiaCudaContextReference holds an optional reference count on an ICudaContext and
@@ -18,7 +18,6 @@ using System.Threading;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.ManagedCuda;
 using Lantedor.Media.Common;
-using Lantedor.Media.Common.Hardware;
 using Lantedor.Memory;
 
 namespace msclr.interop
@@ -33,7 +32,7 @@ namespace msclr.interop
     }
 
     /// <summary>
-    /// Owns the native memory at _ptr and releases it through Module1.aov whether it is disposed or
+    /// Owns the native memory at _ptr and releases it through Module1.DeleteArray whether it is disposed or
     /// finalized; Dispose() suppresses finalization afterwards, so the explicit path is the one
     /// that releases it.
     /// </summary>
@@ -43,12 +42,12 @@ namespace msclr.interop
 
         private unsafe void FreeOnDispose()
         {
-            Module1.aov(_ptr);
+            Module1.DeleteArray(_ptr);
         }
 
         private unsafe void FreeOnFinalize()
         {
-            Module1.aov(_ptr);
+            Module1.DeleteArray(_ptr);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -163,12 +162,12 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// Delegates to Module1.amf; the result is a managed string, so nothing is added to the
+        /// Delegates to Module1.CToDotNetString; the result is a managed string, so nothing is added to the
         /// clean-up list.
         /// </summary>
         public unsafe string ConvertToString(sbyte** _from)
         {
-            string result = Module1.amf(_from);
+            string result = Module1.CToDotNetString(*_from);
             return result;
         }
 
@@ -180,7 +179,7 @@ namespace msclr.interop
         {
             public static unsafe string marshal_as(sbyte** _from, LinkedList<object> _clean_up_list)
             {
-                string result = Module1.amf(_from);
+                string result = Module1.CToDotNetString(*_from);
                 return result;
             }
         }
@@ -388,7 +387,7 @@ namespace Lantedor.Nvidia
 
         /// <summary>
         /// name must be a null-terminated ASCII string; the result code goes back to the caller
-        /// unchecked, unlike Cuda.ModuleGetFunction, which passes it to Module1.alx.
+        /// unchecked, unlike Cuda.ModuleGetFunction, which passes it to Module1.ThrowOnCudaError.
         /// </summary>
         internal unsafe cudaError_enum GetFunction(CUfunc_st** cudaFunction, sbyte* name)
         {
@@ -450,6 +449,27 @@ namespace Lantedor.Nvidia
         private readonly CudaDevice m_cudaDevice;
 
         /// <summary>
+        /// Creates a context on the device, with the lock that its video decoders share; the calling thread is left
+        /// with the context it had.
+        /// </summary>
+        /// <param name="cudaDevice">The CUDA device.</param>
+        public unsafe CudaContext(CudaDevice cudaDevice)
+        {
+            Guard.ArgumentNotNull(cudaDevice, "cudaDevice");
+            NvidiaDriver.Load();
+            m_disposeLock = new object();
+            m_cudaDevice = cudaDevice;
+            CUctx_st* context;
+            Cuda.CtxCreate(&context, 0, cudaDevice.GetIdentifier());
+            m_cuContext = context;
+            CUctx_st* current;
+            Module1.ThrowOnCudaError(Module1.cuCtxPopCurrent_v2(&current));
+            _CUcontextlock_st* contextLock;
+            Module1.ThrowOnCudaError(Module1.cuvidCtxLockCreate(&contextLock, context));
+            m_contextLock = contextLock;
+        }
+
+        /// <summary>
         /// Takes action on this context.
         /// </summary>
         /// <param name="action">The action.</param>
@@ -484,8 +504,8 @@ namespace Lantedor.Nvidia
                     return;
                 }
                 // cuCtxSetCurrent replaces whatever context was current on the calling thread, and
-                // its result goes to Module1.alx.
-                Module1.alx(Module1.cuCtxSetCurrent(m_cuContext));
+                // its result goes to Module1.ThrowOnCudaError.
+                Module1.ThrowOnCudaError(Module1.cuCtxSetCurrent(m_cuContext));
             }
         }
 
@@ -603,7 +623,7 @@ namespace Lantedor.Nvidia
                     // Runs on both paths, so a finalized CudaContext still destroys its native
                     // context; clearing m_cuContext right after makes GetContextNative and
                     // GetOpaqueContext report null.
-                    Module1.alx(Module1.cuCtxDestroy_v2(m_cuContext));
+                    Module1.ThrowOnCudaError(Module1.cuCtxDestroy_v2(m_cuContext));
                     m_cuContext = null;
                     if (disposing)
                     {
@@ -777,16 +797,32 @@ namespace Lantedor.Nvidia
             SyncRoot = new object();
         }
 
+        /// <summary>
+        /// Initializes NVAPI and the CUDA driver once for the process.
+        /// </summary>
+        public static void Load()
+        {
+            lock (SyncRoot)
+            {
+                if (!IsLoaded)
+                {
+                    InitializeNvidiaApi();
+                    InitCuda();
+                    IsLoaded = true;
+                }
+            }
+        }
+
         private static void InitializeNvidiaApi()
         {
             _NvAPI_Status result = Module1.NvAPI_Initialize();
             // A missing NVAPI library gets its own message; any other status, success included,
-            // goes to Module1.amb.
+            // goes to Module1.ThrowOnNvApiFailure.
             if (result == _NvAPI_Status.NVAPI_LIBRARY_NOT_FOUND)
             {
                 throw new InvalidOperationException("Could not find NvApi library");
             }
-            Module1.amb(result);
+            Module1.ThrowOnNvApiFailure(result);
         }
 
         private static void InitCuda()
@@ -826,65 +862,65 @@ namespace Lantedor.Nvidia
     }
 
     /// <summary>
-    /// Thin static wrappers over CUDA. Driver API calls (cu...) pass their result to Module1.alx
-    /// and runtime API calls (cuda...) pass it to Module1.ama, so D3D9GetDeviceNoExceptions is the
+    /// Thin static wrappers over CUDA. Driver API calls (cu...) and runtime API calls (cuda...) pass their result
+    /// to the matching Module1.ThrowOnCudaError, so D3D9GetDeviceNoExceptions is the
     /// only one that returns a status.
     /// </summary>
     internal class Cuda
     {
         public static unsafe void CtxDestroy(CUctx_st* ctx)
         {
-            Module1.alx(Module1.cuCtxDestroy_v2(ctx));
+            Module1.ThrowOnCudaError(Module1.cuCtxDestroy_v2(ctx));
         }
 
         public static void Init()
         {
-            Module1.alx(Module1.cuInit(0));
+            Module1.ThrowOnCudaError(Module1.cuInit(0));
         }
 
         public static unsafe cudaError D3D9GetDeviceNoExceptions(int* device, sbyte* pszAdapterName)
         {
-            // Returns the raw runtime result instead of passing it to Module1.ama, so the caller
+            // Returns the raw runtime result instead of passing it to Module1.ThrowOnCudaError, so the caller
             // decides what a failure means.
             return Module1.cudaD3D9GetDevice(device, pszAdapterName);
         }
 
         public static unsafe void D3D9GetDevice(int* device, sbyte* pszAdapterName)
         {
-            Module1.ama(Module1.cudaD3D9GetDevice(device, pszAdapterName));
+            Module1.ThrowOnCudaError(Module1.cudaD3D9GetDevice(device, pszAdapterName));
         }
 
         public static unsafe void DeviceComputeCapability(int* major, int* minor, int dev)
         {
             // Makes two attribute queries; a compute capability 7.5 device yields major 7 and
             // minor 5.
-            Module1.alx(Module1.cuDeviceGetAttribute(major, CUdevice_attribute_enum.CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MAJOR, dev));
-            Module1.alx(Module1.cuDeviceGetAttribute(minor, CUdevice_attribute_enum.CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MINOR, dev));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGetAttribute(major, CUdevice_attribute_enum.CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MAJOR, dev));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGetAttribute(minor, CUdevice_attribute_enum.CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MINOR, dev));
         }
 
         public static unsafe void CtxCreate(CUctx_st** pctx, uint flags, int dev)
         {
-            Module1.alx(Module1.cuCtxCreate_v2(pctx, flags, dev));
+            Module1.ThrowOnCudaError(Module1.cuCtxCreate_v2(pctx, flags, dev));
         }
 
         public static unsafe void D3D9SetDirect3DDevice(IDirect3DDevice9* pD3D9Device, int device)
         {
-            Module1.ama(Module1.cudaD3D9SetDirect3DDevice(pD3D9Device, device));
+            Module1.ThrowOnCudaError(Module1.cudaD3D9SetDirect3DDevice(pD3D9Device, device));
         }
 
         public static unsafe void CtxSetCurrent(CUctx_st* ctx)
         {
-            Module1.alx(Module1.cuCtxSetCurrent(ctx));
+            Module1.ThrowOnCudaError(Module1.cuCtxSetCurrent(ctx));
         }
 
         public static unsafe void ModuleGetGlobal(ulong* dptr, ulong* bytes, CUmod_st* hmod, sbyte* name)
         {
-            Module1.alx(Module1.cuModuleGetGlobal_v2(dptr, bytes, hmod, name));
+            Module1.ThrowOnCudaError(Module1.cuModuleGetGlobal_v2(dptr, bytes, hmod, name));
         }
 
         public static unsafe void MemcpyHtoD(ulong dstDevice, void* srcHost, ulong ByteCount)
         {
-            Module1.alx(Module1.cuMemcpyHtoD_v2(dstDevice, srcHost, ByteCount));
+            Module1.ThrowOnCudaError(Module1.cuMemcpyHtoD_v2(dstDevice, srcHost, ByteCount));
         }
 
         public static unsafe void LaunchKernel(CUfunc_st* f, uint gridDimX, uint gridDimY, uint gridDimZ, uint blockDimX, uint blockDimY, uint blockDimZ, uint sharedMemBytes, CUstream_st* hStream, void** kernelParams, void** extra)
@@ -892,117 +928,117 @@ namespace Lantedor.Nvidia
             // kernelParams points to an array of pointers, one per kernel argument. The launch is
             // asynchronous on hStream, so errors from the kernel itself may only surface at a
             // later synchronizing call.
-            Module1.alx(Module1.cuLaunchKernel(f, gridDimX, gridDimY, gridDimZ, blockDimX, blockDimY, blockDimZ, sharedMemBytes, hStream, kernelParams, extra));
+            Module1.ThrowOnCudaError(Module1.cuLaunchKernel(f, gridDimX, gridDimY, gridDimZ, blockDimX, blockDimY, blockDimZ, sharedMemBytes, hStream, kernelParams, extra));
         }
 
         public static unsafe void ModuleLoadDataEx(CUmod_st** module, void* image, uint numOptions, CUjit_option_enum* options, void** optionValues)
         {
-            Module1.alx(Module1.cuModuleLoadDataEx(module, image, numOptions, options, optionValues));
+            Module1.ThrowOnCudaError(Module1.cuModuleLoadDataEx(module, image, numOptions, options, optionValues));
         }
 
         public static unsafe void ModuleLoad(CUmod_st** module, sbyte* fname)
         {
-            Module1.alx(Module1.cuModuleLoad(module, fname));
+            Module1.ThrowOnCudaError(Module1.cuModuleLoad(module, fname));
         }
 
         public static unsafe void ModuleUnload(CUmod_st* hmod)
         {
-            Module1.alx(Module1.cuModuleUnload(hmod));
+            Module1.ThrowOnCudaError(Module1.cuModuleUnload(hmod));
         }
 
         public static unsafe void ModuleGetFunction(CUfunc_st** hfunc, CUmod_st* hmod, sbyte* name)
         {
-            Module1.alx(Module1.cuModuleGetFunction(hfunc, hmod, name));
+            Module1.ThrowOnCudaError(Module1.cuModuleGetFunction(hfunc, hmod, name));
         }
 
         public static unsafe void ModuleGetTexRef(CUtexref_st** pTexRef, CUmod_st* hmod, sbyte* name)
         {
-            Module1.alx(Module1.cuModuleGetTexRef(pTexRef, hmod, name));
+            Module1.ThrowOnCudaError(Module1.cuModuleGetTexRef(pTexRef, hmod, name));
         }
 
         public static unsafe void GraphicsD3D9RegisterResource(cudaGraphicsResource** resource, IDirect3DResource9* pD3DResource, uint flags)
         {
-            Module1.ama(Module1.cudaGraphicsD3D9RegisterResource(resource, pD3DResource, flags));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsD3D9RegisterResource(resource, pD3DResource, flags));
         }
 
         public static unsafe void GraphicsResourceSetMapFlags(cudaGraphicsResource* resource, uint flags)
         {
-            Module1.ama(Module1.cudaGraphicsResourceSetMapFlags(resource, flags));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsResourceSetMapFlags(resource, flags));
         }
 
         public static unsafe void MallocPitch(void** devPtr, ulong* pitch, ulong width, ulong height)
         {
             // pitch receives the row stride chosen by the runtime, which is at least width bytes
             // and may be rounded up; row r starts at devPtr + r * pitch.
-            Module1.ama(Module1.cudaMallocPitch(devPtr, pitch, width, height));
+            Module1.ThrowOnCudaError(Module1.cudaMallocPitch(devPtr, pitch, width, height));
         }
 
         public static unsafe void Free(void* devPtr)
         {
-            Module1.ama(Module1.cudaFree(devPtr));
+            Module1.ThrowOnCudaError(Module1.cudaFree(devPtr));
         }
 
         public static unsafe void GraphicsUnregisterResource(cudaGraphicsResource* resource)
         {
-            Module1.ama(Module1.cudaGraphicsUnregisterResource(resource));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsUnregisterResource(resource));
         }
 
         public static unsafe void GraphicsMapResources(int count, cudaGraphicsResource** resources, CUstream_st* stream)
         {
             // GraphicsSubResourceGetMappedArray is valid only between GraphicsMapResources and
             // GraphicsUnmapResources on the same registered resources.
-            Module1.ama(Module1.cudaGraphicsMapResources(count, resources, stream));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsMapResources(count, resources, stream));
         }
 
         public static unsafe void GraphicsSubResourceGetMappedArray(cudaArray** array, cudaGraphicsResource* resource, uint arrayIndex, uint mipLevel)
         {
-            Module1.ama(Module1.cudaGraphicsSubResourceGetMappedArray(array, resource, arrayIndex, mipLevel));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsSubResourceGetMappedArray(array, resource, arrayIndex, mipLevel));
         }
 
         public static unsafe void GraphicsUnmapResources(int count, cudaGraphicsResource** resources, CUstream_st* stream)
         {
-            Module1.ama(Module1.cudaGraphicsUnmapResources(count, resources, stream));
+            Module1.ThrowOnCudaError(Module1.cudaGraphicsUnmapResources(count, resources, stream));
         }
 
         public static unsafe void Memcpy2DToArray(cudaArray* dst, ulong wOffset, ulong hOffset, void* src, ulong spitch, ulong width, ulong height, cudaMemcpyKind kind)
         {
             // width is in bytes, not elements, and must not exceed spitch.
-            Module1.ama(Module1.cudaMemcpy2DToArray(dst, wOffset, hOffset, src, spitch, width, height, kind));
+            Module1.ThrowOnCudaError(Module1.cudaMemcpy2DToArray(dst, wOffset, hOffset, src, spitch, width, height, kind));
         }
 
         public static unsafe void MemcpyDtoH(void* dstHost, ulong srcDevice, ulong ByteCount)
         {
-            Module1.alx(Module1.cuMemcpyDtoH_v2(dstHost, srcDevice, ByteCount));
+            Module1.ThrowOnCudaError(Module1.cuMemcpyDtoH_v2(dstHost, srcDevice, ByteCount));
         }
 
         public static unsafe void DeviceGetName(sbyte* name, int len, int dev)
         {
-            Module1.alx(Module1.cuDeviceGetName(name, len, dev));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGetName(name, len, dev));
         }
 
         public static unsafe void DeviceTotalMem(ulong* bytes, int dev)
         {
-            Module1.alx(Module1.cuDeviceTotalMem_v2(bytes, dev));
+            Module1.ThrowOnCudaError(Module1.cuDeviceTotalMem_v2(bytes, dev));
         }
 
         public static unsafe void DeviceGetAttribute(int* pi, CUdevice_attribute_enum attrib, int dev)
         {
-            Module1.alx(Module1.cuDeviceGetAttribute(pi, attrib, dev));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGetAttribute(pi, attrib, dev));
         }
 
         public static unsafe void DeviceGetCount(int* count)
         {
-            Module1.alx(Module1.cuDeviceGetCount(count));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGetCount(count));
         }
 
         public static unsafe void DeviceGet(int* device, int ordinal)
         {
-            Module1.alx(Module1.cuDeviceGet(device, ordinal));
+            Module1.ThrowOnCudaError(Module1.cuDeviceGet(device, ordinal));
         }
 
         public static unsafe void GetDeviceProperties(cudaDeviceProp* prop, int device)
         {
-            Module1.ama(Module1.cudaGetDeviceProperties(prop, device));
+            Module1.ThrowOnCudaError(Module1.cudaGetDeviceProperties(prop, device));
         }
 
         /// <summary>
@@ -1010,7 +1046,7 @@ namespace Lantedor.Nvidia
         /// </summary>
         public static void CtxSynchronize()
         {
-            Module1.alx(Module1.cuCtxSynchronize());
+            Module1.ThrowOnCudaError(Module1.cuCtxSynchronize());
         }
     }
 }

@@ -6,6 +6,7 @@ using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Interfaces.AutoVu;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Define = Lantedor.Synergis.Common.Config.Define;
 
 namespace Lantedor.Synergis.Reporting.AutoVu.LazyImageLoading.ImageGroups
 {

@@ -9,14 +9,13 @@ using System.Windows.Controls;
 
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.ContextualActions;
-using Lantedor.Platform.Maps.Logic.Menu;
 using Lantedor.Platform.Maps.Logic.SmartClick;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Logic.Basic;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 
 namespace Lantedor.Platform.Maps.Controls.Menu
 {

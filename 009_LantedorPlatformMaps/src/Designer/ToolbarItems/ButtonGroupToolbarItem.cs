@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Lantedor.Platform.Maps.Designer.Adorners;
 
 namespace Lantedor.Platform.Maps.Designer.ToolbarItems
 {

@@ -7,7 +7,6 @@
  * view, optionally limited to a list of shapes.
  */
 using Lantedor.Mapping;
-using Lantedor.Mapping.Controls;
 using Lantedor.Mapping.Interface;
 using Lantedor.Platform.Maps.Controls;
 using Lantedor.Platform.Maps.Items;
@@ -17,6 +16,7 @@ using Lantedor.Workspace;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Lantedor.Mapping.Layers;
 
 namespace Lantedor.Platform.Maps.Layers.Visuals
 {
@@ -63,7 +63,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
         }
 
         /// <inheritdoc />
-        public override void AddVisual(Visual visual)
+        public override void AddVisual(System.Windows.Media.Visual visual)
         {
             base.AddVisual(visual);
 
@@ -120,7 +120,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
         }
 
         /// <inheritdoc />
-        public override void RemoveVisual(Visual item)
+        public override void RemoveVisual(System.Windows.Media.Visual item)
         {
             // The Contains check must run before base.RemoveVisual, because afterwards the item is
             // no longer a child and would stay registered.

@@ -13,12 +13,9 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Pages;
-using Lantedor.Epsilon.Common.Interfaces.Requests;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Geometry;
 using Lantedor.Mapping.Interface;
-using Lantedor.Mapping.Interface.Utils;
-using Lantedor.Platform.DataContracts.Fields;
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Maps.Common;
 using Lantedor.Platform.Maps.Items;
@@ -31,6 +28,8 @@ using Lantedor.Workspace;
 using Lantedor.Workspace.Monitors;
 using Synergis_Workspace = Lantedor.Workspace;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
+using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
+using Lantedor.Mapping.Interface.Utils;
 
 namespace Lantedor.Platform.Maps.Logic.SmartClick
 {

@@ -12,6 +12,8 @@ using System.Windows.Media;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage.Resources
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Class use to encapsulate the folder created by the Task Editor, to be displayed in the HomeAgent.
     /// </summary>
@@ -39,7 +41,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage.Resources
         /// <summary>
         /// Dependency property used to set the Icon for the treeview
         /// </summary>
-        public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(ImageSource), typeof(MoveWindow));
+        public static readonly DependencyProperty IconProperty = DependencyProperty.Register("Icon", typeof(ImageSource), typeof(UserHomeItem));
 
         /// <summary>
         /// Gets or sets the Icon of the item in the tree view
@@ -67,7 +69,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage.Resources
         /// <summary>
         /// Dependency property used to set the Name.
         /// </summary>
-        public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(MoveWindow), new PropertyMetadata(string.Empty));
+        public static readonly DependencyProperty NameProperty = DependencyProperty.Register("Name", typeof(string), typeof(UserHomeItem), new PropertyMetadata(string.Empty));
 
         /// <summary>
         /// Gets the name of the item.

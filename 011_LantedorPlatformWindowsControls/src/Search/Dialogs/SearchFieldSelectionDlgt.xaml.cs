@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Platform.Windows.Controls.Properties;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.Fields;
@@ -44,9 +43,9 @@ namespace Lantedor.Platform.Windows.Controls.Search.Dialogs
                 m_colFields.Clear();
                 if (value != null)
                 {
-                    foreach (Field field in value)
+                    foreach (Field @field in value)
                     {
-                        m_colFields.Add((Field)field.Clone());
+                        m_colFields.Add((Field)@field.Clone());
                     }
                 }
             }

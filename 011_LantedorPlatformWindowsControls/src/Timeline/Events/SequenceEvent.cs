@@ -14,10 +14,7 @@ using System.Windows.Media;
 
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
-using Lantedor.Synergis.Common.Interfaces.WebService;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Platform.Windows.Controls.Timeline.UI;
-using Lantedor.Synergis.Common.Interfaces.Meta;
 using Lantedor.Windows.Controls;
 
 

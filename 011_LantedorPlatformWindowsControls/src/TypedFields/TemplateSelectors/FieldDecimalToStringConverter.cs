@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.PtzPrivate;
 
 namespace Lantedor.Platform.Windows.Controls.TypedFields.TemplateSelectors
 {

@@ -4,9 +4,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
-using Lantedor.Sentinel.Common.ServiceContracts;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.LprVideoProcessUnit.Input.ReportInputConstraint;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems

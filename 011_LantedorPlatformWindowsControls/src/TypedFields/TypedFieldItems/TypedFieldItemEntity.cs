@@ -3,7 +3,6 @@ using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.LprVideoProcessUnit.Input.ReportInputConstraint;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 

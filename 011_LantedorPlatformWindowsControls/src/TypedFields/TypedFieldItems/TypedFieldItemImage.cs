@@ -7,7 +7,6 @@ using Lantedor.Drawing;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.LprVideoProcessUnit.Input.ReportInputConstraint;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Utils;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.LprVideoProcessUnit.Input.ReportInputConstraint;
-using Lantedor.VideoSurveillance.Interfaces.Logs;
 
 namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 
-using Lantedor.Platform.Windows.Controls.Wizards.StateMachines;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;

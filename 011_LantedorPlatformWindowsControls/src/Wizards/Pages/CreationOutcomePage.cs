@@ -43,7 +43,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         {
             Outcomes = new ReadOnlyObservableCollection<AddEntityOutcome.AtomicOutcome>(m_outcomes);
 
-            var rd = Application.LoadComponent(new Uri("Lantedor.Platform.Windows.Controls;;;Component\\Wizards\\Pages\\CreationOutcomePage.style.xaml", UriKind.Relative)) as ResourceDictionary;
+            var rd = Application.LoadComponent(new Uri("/Lantedor.Platform.Windows.Controls;component/Wizards/Pages/CreationOutcomePage.style.xaml", UriKind.Relative)) as ResourceDictionary;
             if (rd != null)
             {
                 Style = rd["CreationOutcomePageStyle"] as Style;

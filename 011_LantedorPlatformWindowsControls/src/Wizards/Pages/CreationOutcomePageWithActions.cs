@@ -30,7 +30,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
         {
             Actions = new ObservableCollection<AddEntityNextAction>();
 
-            var rd = Application.LoadComponent(new Uri("Lantedor.Platform.Windows.Controls;;;Component\\Wizards\\Pages\\CreationOutcomePageWithActions.style.xaml", UriKind.Relative)) as ResourceDictionary;
+            var rd = Application.LoadComponent(new Uri("/Lantedor.Platform.Windows.Controls;component/Wizards/Pages/CreationOutcomePageWithActions.style.xaml", UriKind.Relative)) as ResourceDictionary;
             if (rd != null)
             {
                 Style = rd["CreationOutcomePageStyleWithActions"] as Style;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Lantedor.Platform.Windows.Controls.Controls;
-using Lantedor.Platform.Windows.Controls.Wizards.ControlsExtensions;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

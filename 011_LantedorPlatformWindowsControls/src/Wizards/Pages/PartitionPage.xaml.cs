@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-using Lantedor.Platform.Windows.Controls.Wizards.StateMachines;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;

@@ -1,6 +1,5 @@
 using System;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Extensions;
 using Lantedor.Utils;
 using Lantedor.VideoSurveillance.Common;
 using System.Diagnostics;

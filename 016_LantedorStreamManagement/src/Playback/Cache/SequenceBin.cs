@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Lantedor.Diagnostics.Logging;
-using Lantedor.Diagnostics.Scoping;
 using Lantedor.Net.Streaming;
 using Lantedor.Utils;
 using Lantedor.Diagnostics;

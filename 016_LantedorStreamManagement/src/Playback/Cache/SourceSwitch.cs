@@ -6,7 +6,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
     /// <summary>
     /// Object holding information and sorting rules between two sources.
     /// </summary>
-    internal sealed class SourceSwitch
+    internal sealed class SourceSwitch : IComparable<SourceSwitch>
     {
         static readonly TimeSpan s_nearLiveTolerance = TimeSpan.FromSeconds(2);
 

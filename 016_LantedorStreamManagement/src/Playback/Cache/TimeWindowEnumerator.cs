@@ -35,7 +35,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
             {
                 // Loop while sequences don't contain the updaterange
                 m_sortedSequencesBySource[playbackSource] =
-                    m_sortedSequencesBySource[playbackSource].List.Nodes()
+                    m_sortedSequencesBySource[playbackSource]?.List.Nodes()
                         .SkipWhile(sequence => sequence.Value.Range.EndTime <= m_rangeToUpdate.StartTime)
                         .FirstOrDefault();
                 

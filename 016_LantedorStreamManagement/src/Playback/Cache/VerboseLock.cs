@@ -114,7 +114,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
         /// <summary>
         /// isWriteLock only selects the label in the trace output.
         /// </summary>
-        public VerboseCallflowLockSession(CallflowLockSession lockSession, ILogger logger, string usage, bool isWriteLock)
+        public VerboseCallflowLockSession(CallflowLockSession lockSession, ILogger logger, string usage, bool isWriteLock = false)
             : base(logger, usage, isWriteLock ? "write" : "read")
         {
             m_lockSession = lockSession;

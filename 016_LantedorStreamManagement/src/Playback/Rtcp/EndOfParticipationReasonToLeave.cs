@@ -34,5 +34,10 @@ namespace Lantedor.StreamManagement.Playback.Rtcp
         /// The source was deleted.
         /// </summary>
         SourceDeleted = 5,
+
+        /// <summary>
+        /// The connection was reset to make room for other sessions (bandwidth or session limits).
+        /// </summary>
+        ZoneManagerConnectionReset = 6,
     }
 }

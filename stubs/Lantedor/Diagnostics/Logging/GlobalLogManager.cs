@@ -10,5 +10,14 @@ namespace Lantedor.Diagnostics.Logging
         {
             return new Logger(type.FullName);
         }
+
+        /// <summary>
+        /// A logger for one object: its lines carry the class name and the given name of the instance.
+        /// </summary>
+        public static IInstanceLogger CreateInstanceLogger(object instance, string friendlyName = null)
+        {
+            string name = instance.GetType().FullName;
+            return new Logger(string.IsNullOrEmpty(friendlyName) ? name : name + "[" + friendlyName + "]");
+        }
     }
 }

@@ -1,5 +1,6 @@
 using Lantedor.Sentinel.Common.Interfaces.Tasks;
 using Lantedor.Platform.Interfaces.Home;
+using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Workspace;
 using System;
 using System.Collections.Generic;

@@ -245,13 +245,13 @@ namespace Lantedor.Platform.Windows.Controls.Images.Editor.Tools
 			float d = (1f - c) / 2f;
 			float o = b + d;
 
-			var cmxPic = new ColorMatrix(new[]
+			var cmxPic = new ColorMatrix(new float[][]
 			{
-				new[] { c, 0,  0,  0, 0 },
-				new[] { 0, c,  0,  0, 0 },
-				new[] { 0, 0,  c,  0, 0 },
-				new[] { 0, 0,  0,  1, 0 },
-				new[] {o, o, o, 0, 1}
+				new float[] { c, 0,  0,  0, 0 },
+				new float[] { 0, c,  0,  0, 0 },
+				new float[] { 0, 0,  c,  0, 0 },
+				new float[] { 0, 0,  0,  1, 0 },
+				new float[] {o, o, o, 0, 1}
 			});
 
 			using (var attributes = new ImageAttributes())

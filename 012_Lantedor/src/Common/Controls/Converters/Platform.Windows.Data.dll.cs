@@ -86,6 +86,7 @@ namespace Lantedor.Common.Controls.Converters
 
 namespace Lantedor.Platform.Windows.Data
 {
+    using Lantedor.Diagnostics.Logging;
     using Lantedor.Epsilon.Common.Interfaces.Workspace;
     using Lantedor.HealthMonitoring;
     using Lantedor.HealthMonitoring.Providers;
@@ -894,7 +895,7 @@ namespace Lantedor.Platform.Windows.Data
     using System.Linq;
     using System.Text;
     using Synergis = Lantedor.Synergis.Common.Enumerations;
-    using Lantedor.Platform.Common.Core.Converters;
+    using Lantedor.Common.Controls.Converters;
     using System.Windows.Data;
     
     /// <summary>
@@ -1243,7 +1244,7 @@ namespace Lantedor.Platform.Windows.Data.Templates
         {
             // The dictionary is loaded once in the static constructor; a failure there surfaces as
             // a TypeInitializationException on the first use of the class.
-            s_templates = new Uri("Lantedor.Platform.Windows.Controls;;;Component\\Templates\\Templates.xaml", UriKind.Relative);
+            s_templates = new Uri("/Lantedor.Platform.Windows.Controls;component/Templates/Templates.xaml", UriKind.Relative);
             s_resourceDictionary = (ResourceDictionary)Application.LoadComponent(s_templates);
         }
 

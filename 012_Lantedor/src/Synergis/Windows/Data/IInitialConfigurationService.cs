@@ -1,9 +1,7 @@
 using Lantedor.Synergis.Common.Config.Enumerations;
-using Lantedor.Synergis.Common.Enumerations.Images;
 using Lantedor.Windows.Controls.Wizards;
 
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Resources;
 using Lantedor.Workspace.Services;
 
 namespace Lantedor.Synergis.Windows.Data

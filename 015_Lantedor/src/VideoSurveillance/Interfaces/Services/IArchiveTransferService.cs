@@ -112,7 +112,7 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
         /// </summary>
         /// <param name="transferGroupId">Transfer group to start manually. If is equal to <see cref="Guid.Empty"/> the custom transfer group will be used (allowing to manual transfer).</param>
         /// <param name="action">Action to initiate the transfer. Must be a <see cref="StartCameraTransfer"/> or <see cref="StartMultipleCamerasTransfer"/>.</param>
-        void StartManualTransfer(Guid transferGroupId, Synergis.Routables.Actions.Action action);
+        void StartManualTransfer(Guid transferGroupId, Synergis.Routables.Actions.RoutableAction action);
 
         /// <summary>
         /// Starts a transfer group.

@@ -60,7 +60,7 @@ namespace Lantedor.VideoSurveillance.Interfaces.Services
       /// </summary>
       /// <param name="args">Instance to copy.</param>
       public VideoExportCompletedEventArgs(VideoExportCompletedEventArgs args)
-         : this(args.ExportIndex, args.ExportDuration, args.FilePath, args.State, args.ErrorDescription)
+         : this(args.ExportIndex, args.ExportDuration, args.FilePath, args.State, args.ErrorDescription, args.SequenceContext)
       {
       }
       /// <summary>

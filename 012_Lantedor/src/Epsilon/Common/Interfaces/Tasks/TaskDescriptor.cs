@@ -10,7 +10,6 @@ using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Pages;
 using Lantedor.Synergis.Common.Interfaces.Tasks;
-using Lantedor.Synergis.Common.Interfaces.Utils;
 using Lantedor.Synergis.Windows.Data.Tasks;
 using Lantedor.Utils;
 

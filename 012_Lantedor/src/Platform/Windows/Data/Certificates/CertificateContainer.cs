@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Windows;
-using Lantedor.Security.Cryptography;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Windows.Controls;
 

@@ -1,5 +1,6 @@
 using System.Security.Cryptography.X509Certificates;
 using System.Windows;
+using Lantedor.Windows.Controls;
 
 namespace Lantedor.Platform.Windows.Data.Certificates
 	{

@@ -46,6 +46,7 @@ namespace Lantedor.Platform.Windows.Data.IncidentPlugins
 		/// Initializes a new instance of the CustomIncidentFilterSerializer class from a string.
 		/// </summary>
 		public CustomIncidentFilterSerializer(string data)
+			: this()
 			{
 			try
 				{

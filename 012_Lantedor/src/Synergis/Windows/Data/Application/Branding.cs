@@ -204,7 +204,7 @@ namespace Lantedor.Synergis.Windows.Data.Application
                 if (application != null)
                 {
                     var applicationMode = application.Mode;
-                    applicationMode.UseBranding = false;
+                    applicationMode.UseBranding = !value;
                     application.SetApplicationMode(applicationMode);
                 }
             }

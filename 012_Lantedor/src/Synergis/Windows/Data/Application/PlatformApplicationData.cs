@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Config.Configurations;
+using Define = Lantedor.Synergis.Common.Config.Define;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Windows.Data.Application;
 using ProductUpdate = Lantedor.Windows.Data.Application.ProductUpdate;

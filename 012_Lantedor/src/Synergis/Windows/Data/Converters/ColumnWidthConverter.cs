@@ -44,7 +44,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
                 string parameterString = parameter.ToString();
                 Double pw = double.Parse(parameterString.Substring(0, parameterString.Length - 1), CultureInfo.InvariantCulture);
 
-                return lv.ActualWidth * pw;
+                return lv.ActualWidth * pw / 100;
             }
             else
             {
@@ -95,7 +95,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
                 string parameterString = parameter.ToString();
                 Double pw = double.Parse(parameterString.Substring(0, parameterString.Length - 1), CultureInfo.InvariantCulture);
 
-                return lv.ActualWidth * pw;
+                return lv.ActualWidth * pw / 100;
             }
             else
             {

@@ -5,6 +5,7 @@ using System.Windows.Data;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Common.Core;
 using Lantedor.Sentinel.Common.Enumerations;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

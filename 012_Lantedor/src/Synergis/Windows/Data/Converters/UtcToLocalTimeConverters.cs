@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using Lantedor.Utilities;
 using Lantedor.Windows.Data.Converters;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Interfaces.Services;

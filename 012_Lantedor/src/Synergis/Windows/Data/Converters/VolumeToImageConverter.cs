@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using Lantedor.Sentinel.Common.Enumerations;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Synergis.Windows.Data.Converters

@@ -3,7 +3,6 @@ using System.Linq;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-using Lantedor.Synergis.Common.XmlBusinessObjects.VideoSurveillance;
 
 namespace Lantedor.Synergis.Windows.Data.EntityRelations
 {

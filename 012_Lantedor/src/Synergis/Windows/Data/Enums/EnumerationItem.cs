@@ -7,6 +7,7 @@ namespace Lantedor.Synergis.Windows.Data.Enums
     using System.Windows.Data;
 
     using Lantedor.Sentinel.Common.Enumerations;
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Sentinel.Resources;
 

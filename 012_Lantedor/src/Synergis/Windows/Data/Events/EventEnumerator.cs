@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Data;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.Common.Enumerations;
+using Images = Lantedor.Sentinel.Common.Enumerations.Images;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;

@@ -397,9 +397,9 @@ namespace Lantedor.Synergis.Windows.Data.Events
             {
                 var systemConfigDataList = Proxy.EntityManager.SystemConfiguration.GetSystemConfigElements(SystemConfigurationType.EventTypes);
                 Reset();
+                UpdateCustomEvents();
                 if (systemConfigDataList.Count > 0)
                 {
-                    Reset();
                     // Only the first stored element is read.
                     var xmlEvents = XmlEvents.Deserialize(systemConfigDataList[0].Data);
                     if (xmlEvents != null)

@@ -72,7 +72,7 @@ namespace Lantedor.Synergis.Windows.Data.Fields
                         
                         // A component that is not a ResourceDictionary casts to null and is
                         // skipped.
-                        var res = Application.LoadComponent(uri) as ResourceDictionary;
+                        var res = System.Windows.Application.LoadComponent(uri) as ResourceDictionary;
                         if (res != null)
                             s_resources.MergedDictionaries.Add(res);
                     }

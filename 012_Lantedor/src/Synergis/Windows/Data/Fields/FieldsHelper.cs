@@ -6,7 +6,6 @@ namespace Lantedor.Synergis.Windows.Data.Fields
   using System;
   using Lantedor.Windows.Controls;
   using Lantedor.Sentinel.Resources;
-  using Lantedor.Synergis.Common.Enumerations.Images;
 
 
   #endregion

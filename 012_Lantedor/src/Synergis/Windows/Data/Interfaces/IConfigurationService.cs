@@ -6,25 +6,20 @@ using System.Collections.Generic;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 
 using Lantedor.Platform.Interfaces.DrillDown;
-using Platform.Interfaces.UI.Pages;
 
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config.Define;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Enumerations.Images;
 using Lantedor.Synergis.Common.Interfaces.CopyConfig;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Pages;
-using Lantedor.Synergis.Resources;
 using Lantedor.Synergis.Routables.Actions;
 using Lantedor.Windows.Controls.CustomWindow;
 using Lantedor.Windows.Controls.Wizards;
 using Lantedor.Windows.Forms;
 using Lantedor.Workspace.Services;
-using BOPrivilegeItem = Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.BOPrivilegeItem;
-using PrivilegeHelper = Lantedor.Synergis.Windows.Data.Remoting.PrivilegeHelper;
 
 #endregion
 

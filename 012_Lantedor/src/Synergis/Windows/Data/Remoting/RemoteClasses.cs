@@ -1,6 +1,4 @@
 using System;
-using Lantedor.Synergis.Common.Interfaces.Remoting;
-using Lantedor.Workspace.Interfaces.Dependency;
 
 namespace Lantedor.Synergis.Windows.Data.Remoting
 {

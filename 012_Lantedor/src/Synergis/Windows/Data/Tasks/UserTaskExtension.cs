@@ -9,7 +9,6 @@ using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.Services;
 using Lantedor.Synergis.Common.Interfaces.Tasks;
-using Lantedor.Synergis.Windows.Data.Pages;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Interfaces.Pages;
 using Lantedor.Synergis.Windows.Data.FeatureManager;

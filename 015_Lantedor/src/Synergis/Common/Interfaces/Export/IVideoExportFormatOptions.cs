@@ -1,7 +1,5 @@
 using System;
-using Lantedor.Diagnostics.Logger;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Platform.Interfaces.Video.ExportProcess;
 
 
 namespace Lantedor.Synergis.Common.Interfaces.Export

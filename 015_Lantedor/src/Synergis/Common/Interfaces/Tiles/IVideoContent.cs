@@ -6,13 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Lantedor;
-using Lantedor.IO.Structures;
-using Lantedor.Platform.Common.Interfaces.EntityNotification;
 using Lantedor.Sentinel.Common.Config.Enumerations;
 using Lantedor.Sentinel.Common.Interfaces.Video;
 using Lantedor.Synergis.Common.Config.Enumerations;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Utilities.MVVM;
 using Lantedor.VideoSurveillance.Interfaces.Ptz;
 using Lantedor.VideoSurveillance.Interfaces.Services;
 using Lantedor.Synergis.Common.Interfaces.Export;
@@ -20,7 +17,6 @@ using Lantedor.Synergis.Common.Interfaces.Incident;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.VideoSurveillance.Common.Enumerations;
 using Lantedor.VideoSurveillance.Common;
-using VideoLogic.Store;
 
 namespace Lantedor.Synergis.Common.Interfaces.Tiles
 {

@@ -1,0 +1,8 @@
+// Stand-in for the CUDA driver API (no GPU or NVIDIA driver here): device attributes.
+public enum CUdevice_attribute_enum
+{
+    CU_DEVICE_ATTRIBUTE_MULTIPROCESSOR_COUNT = 16,
+    CU_DEVICE_ATTRIBUTE_PCI_BUS_ID = 33,
+    CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MAJOR = 75,
+    CU_DEVICE_ATTRIBUTE_COMPUTE_CAPABILITY_MINOR = 76,
+}

@@ -1,0 +1,9 @@
+// Stand-in for the NVAPI (no GPU or NVIDIA driver here): a display handle.
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[NativeCppClass]
+[StructLayout(LayoutKind.Sequential, Size = 1)]
+public struct NvDisplayHandle__
+{
+}

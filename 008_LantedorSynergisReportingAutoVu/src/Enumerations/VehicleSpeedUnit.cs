@@ -1,0 +1,12 @@
+namespace Lantedor.Synergis.Reporting.AutoVu.Enumerations
+{
+    /// <summary>
+    /// The unit of a vehicle speed.
+    /// </summary>
+    public enum VehicleSpeedUnit
+    {
+        Unknown,
+        Kmh,
+        Mph
+    }
+}

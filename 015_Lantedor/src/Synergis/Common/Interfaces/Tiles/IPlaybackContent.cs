@@ -1,0 +1,9 @@
+namespace Lantedor.Synergis.Common.Interfaces.Tiles
+{
+    /// <summary>
+    /// A tile content that can be played back.
+    /// </summary>
+    public interface IPlaybackContent : ITileContent
+    {
+    }
+}

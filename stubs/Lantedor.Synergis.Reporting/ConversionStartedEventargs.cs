@@ -1,0 +1,16 @@
+// Stand-in for the reporting framework (the framework assembly is not here): a report result starts converting its rows
+// for printing or export.
+using System;
+
+namespace Lantedor.Synergis.Reporting
+{
+    public class ConversionStartedEventargs : EventArgs
+    {
+        public ConversionStartedEventargs(int totalRows)
+        {
+            TotalRows = totalRows;
+        }
+
+        public int TotalRows { get; }
+    }
+}

@@ -1,0 +1,126 @@
+// Stand-in for the directory client (the directory server is not rebuilt here): the client of the in-process
+// directory. Proxy is the datastore proxy the client code reads entities, logs on and checks privileges through; a
+// log-on is accepted only for the user and password of the directory's data file. Entities are answered by
+// DirectoryEntityTarget as the IBO* interface named after their type (IBOCamera for a Camera...), else as IBOEntity.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+
+namespace Lantedor.DirectoryServer
+{
+    public sealed class DirectoryClient
+    {
+        readonly Dictionary<Guid, object> m_entities = new Dictionary<Guid, object>();
+        readonly DatastoreProxyTarget m_proxyTarget;
+
+        public DirectoryClient(InProcessDirectory directory)
+        {
+            Directory = directory ?? throw new ArgumentNullException(nameof(directory));
+            ApplicationGuid = Guid.NewGuid();
+            m_proxyTarget = new DatastoreProxyTarget(this);
+            Proxy = MemberDispatchProxy.Create<IDatastoreProxy>(m_proxyTarget);
+            directory.EventRaised += (entity, eventType) => OnEntityChanged(entity, ValidFlags.State);
+        }
+
+        public InProcessDirectory Directory { get; }
+
+        /// <summary>
+        /// The datastore proxy of this client.
+        /// </summary>
+        public IDatastoreProxy Proxy { get; }
+
+        public Guid ApplicationGuid { get; set; }
+
+        /// <summary>
+        /// The kind of application the client is.
+        /// </summary>
+        public ApplicationType ApplicationType { get; set; }
+
+        public bool IsLoggedOn { get; private set; }
+
+        /// <summary>
+        /// The user entity of the logged-on user (a User entity of the directory with the user's name), or null.
+        /// </summary>
+        public DirectoryEntity CurrentUser { get; private set; }
+
+        /// <summary>
+        /// Logs on; false (and no log-on) unless the user and password are the directory's.
+        /// </summary>
+        public bool LogOn(string user, string password)
+        {
+            if (IsLoggedOn || !Directory.IsValidLogon(user, password))
+            {
+                return false;
+            }
+            IsLoggedOn = true;
+            CurrentUser = Directory.OfType(EntityType.User.ToString()).FirstOrDefault(e => string.Equals(e.Name, user, StringComparison.OrdinalIgnoreCase));
+            m_proxyTarget.OnLoggedOn(user);
+            return true;
+        }
+
+        public void LogOff()
+        {
+            if (IsLoggedOn)
+            {
+                IsLoggedOn = false;
+                CurrentUser = null;
+                m_proxyTarget.OnLoggedOff();
+            }
+        }
+
+        /// <summary>
+        /// The client object of an entity of the directory (the same object each time), or null for no entity.
+        /// </summary>
+        public object GetEntity(DirectoryEntity entity)
+        {
+            if (entity == null)
+            {
+                return null;
+            }
+            lock (m_entities)
+            {
+                if (!m_entities.TryGetValue(entity.Guid, out object result))
+                {
+                    DirectoryEntityTarget target = string.Equals(entity.Type, EntityType.SystemConfiguration.ToString(), StringComparison.OrdinalIgnoreCase)
+                        ? new SystemConfigurationTarget(this, entity)
+                        : string.Equals(entity.Type, EntityType.Monitor.ToString(), StringComparison.OrdinalIgnoreCase)
+                        ? new MonitorTarget(this, entity)
+                        : string.Equals(entity.Type, EntityType.User.ToString(), StringComparison.OrdinalIgnoreCase)
+                        ? new UserTarget(this, entity)
+                        : string.Equals(entity.Type, EntityType.LprMlpiRule.ToString(), StringComparison.OrdinalIgnoreCase)
+                        ? new LprMlpiRuleTarget(this, entity)
+                        : new DirectoryEntityTarget(this, entity);
+                    result = MemberDispatchProxy.Create(GetEntityInterface(entity.Type), target, null);
+                    m_entities.Add(entity.Guid, result);
+                }
+                return result;
+            }
+        }
+
+        internal void Forget(Guid entity)
+        {
+            lock (m_entities)
+            {
+                m_entities.Remove(entity);
+            }
+        }
+
+        internal void OnEntityChanged(DirectoryEntity entity, ValidFlags flags)
+        {
+            m_proxyTarget.EntityManagerTarget.OnEntityInvalidated(entity, flags);
+        }
+
+        /// <summary>
+        /// The IBO* interface named after an entity type (IBOCamera for Camera), or IBOEntity.
+        /// </summary>
+        static Type GetEntityInterface(string entityType)
+        {
+            Type type = typeof(IBOEntity).Assembly.GetType(typeof(IBOEntity).Namespace + ".IBO" + entityType, false, true);
+            type = type != null && type.IsInterface && typeof(IBOEntity).IsAssignableFrom(type) ? type : null;
+            return type ?? typeof(IBOEntity);
+        }
+    }
+}

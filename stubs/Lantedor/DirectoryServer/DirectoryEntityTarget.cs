@@ -1,0 +1,365 @@
+// Stand-in for the directory server's client entities (the directory server is not rebuilt here): answers the members
+// of an entity interface (IBOEntity and the IBO* interfaces of the entity's type) from an entity of the in-process
+// directory. The entity's members (its <member guid> elements) are its children; the entities that hold it are its
+// parents, the partitions among them its partitions. Add<X>(guid)/Remove<X>(guid) add and remove children; any other
+// property is the entity's attribute of that name (first letter in either case), read and written in the property's
+// type; a property the entity has no attribute for has the type's empty value.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.DirectoryServer
+{
+    public class DirectoryEntityTarget : IDynamicMembers
+    {
+        readonly DirectoryClient m_client;
+
+        public DirectoryEntityTarget(DirectoryClient client, DirectoryEntity entity)
+        {
+            m_client = client;
+            Entity = entity;
+        }
+
+        public DirectoryEntity Entity { get; }
+
+        /// <summary>
+        /// The client of the directory the entity is read from.
+        /// </summary>
+        protected DirectoryClient Client => m_client;
+
+        public Guid EntityGuid => Entity.Guid;
+
+        public EntityType Type => ParseType(Entity.Type);
+
+        public string Name
+        {
+            get { return Entity.Name; }
+            set
+            {
+                Entity.Name = value ?? string.Empty;
+                Entity.Element.SetAttributeValue("name", Entity.Name);
+            }
+        }
+
+        public int LogicalId
+        {
+            get { return Entity.LogicalId ?? 0; }
+            set
+            {
+                Entity.LogicalId = value;
+                Entity.Element.SetAttributeValue("logicalId", value);
+            }
+        }
+
+        public int? LogicalID => Entity.LogicalId;
+
+        public List<Guid> Children => Entity.Members;
+
+        public List<Guid> Members => Entity.Members;
+
+        public List<Guid> HierarchicalChildren => Entity.Members;
+
+        public List<Guid> Parents => m_client.Directory.Entities.Where(e => e.Members.Contains(Entity.Guid)).Select(e => e.Guid).ToList();
+
+        public List<Guid> HierarchicalParents => Parents;
+
+        public List<Guid> Partitions => m_client.Directory.Entities.Where(e => ParseType(e.Type) == EntityType.Partition && e.Members.Contains(Entity.Guid)).Select(e => e.Guid).ToList();
+
+        public bool AddChild(Guid child)
+        {
+            if (Entity.Members.Contains(child))
+            {
+                return false;
+            }
+            Entity.Members.Add(child);
+            Entity.Element.Add(new XElement("member", new XAttribute("guid", child)));
+            m_client.OnEntityChanged(Entity, ValidFlags.Children);
+            return true;
+        }
+
+        public bool RemoveChild(Guid child)
+        {
+            if (!Entity.Members.Remove(child))
+            {
+                return false;
+            }
+            Entity.Element.Elements("member").Where(m => (Guid)m.Attribute("guid") == child).Remove();
+            m_client.OnEntityChanged(Entity, ValidFlags.Children);
+            return true;
+        }
+
+        public bool GetAllParents(ref List<Guid> parents, bool recursive)
+        {
+            var found = new List<Guid>();
+            var pending = new Queue<Guid>(new[] { Entity.Guid });
+            while (pending.Count > 0)
+            {
+                Guid current = pending.Dequeue();
+                foreach (DirectoryEntity parent in m_client.Directory.Entities.Where(e => e.Members.Contains(current)))
+                {
+                    if (!found.Contains(parent.Guid))
+                    {
+                        found.Add(parent.Guid);
+                        if (recursive)
+                        {
+                            pending.Enqueue(parent.Guid);
+                        }
+                    }
+                }
+            }
+            List<Guid> result = parents ?? new List<Guid>();
+            result.AddRange(found.Where(g => !result.Contains(g)));
+            parents = result;
+            return found.Count > 0;
+        }
+
+        public void GetAllChildren(ICollection<Guid> children, bool recursive)
+        {
+            var pending = new Queue<DirectoryEntity>(new[] { Entity });
+            while (pending.Count > 0)
+            {
+                foreach (Guid child in pending.Dequeue().Members)
+                {
+                    if (!children.Contains(child))
+                    {
+                        children.Add(child);
+                        DirectoryEntity entity = m_client.Directory.Find(child);
+                        if (recursive && entity != null)
+                        {
+                            pending.Enqueue(entity);
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Carries out an action sent to the entity (see LprActions).
+        /// </summary>
+        public void SendAction(Lantedor.Synergis.Routables.Actions.RoutableAction action)
+        {
+            LprActions.Apply(m_client.Directory, action);
+        }
+
+        /// <summary>
+        /// Tells the client's users that the entity changed.
+        /// </summary>
+        protected void OnChanged(ValidFlags flags)
+        {
+            m_client.OnEntityChanged(Entity, flags);
+        }
+
+        /// <summary>
+        /// The objects placed on a map: its mapObject elements.
+        /// </summary>
+        public List<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IMapObject> MapObjects =>
+            Entity.Element.Elements("mapObject").Select(e => (Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IMapObject)new DirectoryMapObject(Entity.Guid, e)).ToList();
+
+        /// <summary>
+        /// The streams of a camera: its stream elements (type: a StreamingType name or guid, mode and address), the same for
+        /// every network.
+        /// </summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.CameraStreams GetStreams(Guid networkId)
+        {
+            var streams = new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.CameraStreams();
+            foreach (XElement stream in Entity.Element.Elements("stream"))
+            {
+                string type = (string)stream.Attribute("type");
+                Guid typeId;
+                if (!Guid.TryParse(type, out typeId))
+                {
+                    typeId = (Guid)(typeof(Lantedor.Sentinel.Common.Config.Enumerations.StreamingType).GetField(type)?.GetValue(null) ?? Guid.Empty);
+                }
+                streams.Add(typeId,
+                    (StreamingMode)Enum.Parse(typeof(StreamingMode), (string)stream.Attribute("mode"), true),
+                    (string)stream.Attribute("address"));
+            }
+            return streams;
+        }
+
+        public override string ToString()
+        {
+            return Entity.Type + " " + Entity.Name + " (" + Entity.Guid + ")";
+        }
+
+        /// <summary>
+        /// The partitions among the entity's members (a partition's sub-partitions).
+        /// </summary>
+        public List<Guid> ChildPartitions => Entity.Members.Where(member => m_client.Directory.Find(member) is DirectoryEntity child && ParseType(child.Type) == EntityType.Partition).ToList();
+
+        /// <summary>
+        /// Whether a user (or user group) reaches the entity (a partition): it is a member of it, or a member of a user
+        /// group that is.
+        /// </summary>
+        public bool IsAccessibleFrom(Guid privilegedEntity)
+        {
+            return GetAccessGroups(privilegedEntity).Any() || Entity.Members.Contains(privilegedEntity);
+        }
+
+        /// <summary>
+        /// The access a user (or user group) has on the entity (a partition): given directly by membership, else through
+        /// the user groups that hold it and are members of the partition. Only a direct access can be changed here.
+        /// </summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.PartitionAccessInfo GetPartitionInfoForUser(Guid privilegedEntity)
+        {
+            List<Guid> groups = GetAccessGroups(privilegedEntity).ToList();
+            bool direct = Entity.Members.Contains(privilegedEntity);
+            return new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.PartitionAccessInfo(direct || groups.Count > 0, groups.Count == 0, false, groups);
+        }
+
+        /// <summary>
+        /// Gives a user (or user group) access to the entity (a partition) by making it a member.
+        /// </summary>
+        public bool AddUserAccess(Guid privilegedEntity)
+        {
+            return AddChild(privilegedEntity);
+        }
+
+        /// <summary>
+        /// Takes the direct access of a user (or user group) to the entity (a partition).
+        /// </summary>
+        public bool RemoveUserAccess(Guid privilegedEntity)
+        {
+            return RemoveChild(privilegedEntity);
+        }
+
+        /// <summary>
+        /// Overrides (or stops overriding) the shared mode of the entity, kept in its attribute "sharedOverride".
+        /// </summary>
+        public void SetSharedOverrideMode(bool sharedOverride)
+        {
+            Entity.Element.SetAttributeValue("sharedOverride", sharedOverride ? "true" : "false");
+            m_client.OnEntityChanged(Entity, ValidFlags.Properties);
+        }
+
+        /// <summary>
+        /// The in-process directory is the entity's only host: synchronizing reloads nothing but tells the clients that
+        /// the entity's properties are current again.
+        /// </summary>
+        public void SynchronizeFromHost()
+        {
+            m_client.OnEntityChanged(Entity, ValidFlags.Properties);
+        }
+
+        /// <summary>
+        /// The user groups that hold the privileged entity (directly or through other groups) and are members of the entity.
+        /// </summary>
+        private IEnumerable<Guid> GetAccessGroups(Guid privilegedEntity)
+        {
+            var seen = new HashSet<Guid>();
+            var pending = new Queue<Guid>();
+            pending.Enqueue(privilegedEntity);
+            while (pending.Count > 0)
+            {
+                Guid current = pending.Dequeue();
+                foreach (DirectoryEntity group in m_client.Directory.OfType(EntityType.UserGroup.ToString()).Where(g => g.Members.Contains(current)))
+                {
+                    if (seen.Add(group.Guid))
+                    {
+                        if (Entity.Members.Contains(group.Guid))
+                        {
+                            yield return group.Guid;
+                        }
+                        pending.Enqueue(group.Guid);
+                    }
+                }
+            }
+        }
+
+        public bool TryInvoke(MethodInfo method, object[] args, out object result)
+        {
+            string name = method.Name;
+            result = null;
+            if ((name.StartsWith("Add") || name.StartsWith("Remove")) && args.Length == 1 && args[0] is Guid && method.ReturnType == typeof(bool))
+            {
+                result = name.StartsWith("Add") ? AddChild((Guid)args[0]) : RemoveChild((Guid)args[0]);
+                return true;
+            }
+            if (name.StartsWith("get_") && args.Length == 0)
+            {
+                result = ReadAttribute(name.Substring(4), method.ReturnType);
+                return true;
+            }
+            if (name.StartsWith("set_") && args.Length == 1)
+            {
+                WriteAttribute(name.Substring(4), args[0]);
+                return true;
+            }
+            return false;
+        }
+
+        object ReadAttribute(string property, Type type)
+        {
+            XAttribute attribute = FindAttribute(property);
+            Type underlying = Nullable.GetUnderlyingType(type) ?? type;
+            if (attribute != null)
+            {
+                if (underlying == typeof(TimeZoneInfo))
+                {
+                    return TimeZoneInfo.FindSystemTimeZoneById(attribute.Value);
+                }
+                if (underlying.IsEnum)
+                {
+                    return Enum.Parse(underlying, attribute.Value, true);
+                }
+                TypeConverter converter = TypeDescriptor.GetConverter(underlying);
+                if (converter.CanConvertFrom(typeof(string)))
+                {
+                    return converter.ConvertFromString(null, CultureInfo.InvariantCulture, attribute.Value);
+                }
+            }
+            return EmptyValue(type);
+        }
+
+        void WriteAttribute(string property, object value)
+        {
+            XAttribute attribute = FindAttribute(property);
+            string name = attribute != null ? attribute.Name.LocalName : char.ToLowerInvariant(property[0]) + property.Substring(1);
+            string text = value == null ? null : value is TimeZoneInfo ? ((TimeZoneInfo)value).Id : Convert.ToString(value, CultureInfo.InvariantCulture);
+            Entity.Element.SetAttributeValue(name, text);
+            m_client.OnEntityChanged(Entity, ValidFlags.Properties);
+        }
+
+        XAttribute FindAttribute(string property)
+        {
+            return Entity.Element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, property, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The value of a property the entity gives nothing for: an empty list for a list, a new object for a class with
+        /// a parameterless constructor, else the type's default.
+        /// </summary>
+        static object EmptyValue(Type type)
+        {
+            if (type == typeof(string))
+            {
+                return string.Empty;
+            }
+            if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(IList<>) || type.GetGenericTypeDefinition() == typeof(List<>)
+                || type.GetGenericTypeDefinition() == typeof(ICollection<>) || type.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
+            {
+                return Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments()));
+            }
+            if (type.IsValueType)
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (type.IsClass && !type.IsAbstract && type.GetConstructor(System.Type.EmptyTypes) != null && typeof(IEnumerable).IsAssignableFrom(type) == false)
+            {
+                return Activator.CreateInstance(type);
+            }
+            return null;
+        }
+
+        internal static Lantedor.Synergis.Common.Enumerations.EntityType ParseType(string type)
+        {
+            return Enum.TryParse(type, true, out Lantedor.Synergis.Common.Enumerations.EntityType result) ? result : Lantedor.Synergis.Common.Enumerations.EntityType.Unknown;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the client shell's page contract (the host framework is not here): a page that shows a map, in
+// operation or design mode.
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Epsilon.Common.Interfaces.Pages
+{
+    public interface IMappingPage
+    {
+        CanvasMode CanvasMode { get; }
+    }
+}

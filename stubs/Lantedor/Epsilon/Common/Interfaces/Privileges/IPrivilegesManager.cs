@@ -1,0 +1,34 @@
+// Stand-in for the client workspace's contract (the host framework is not here; the workspace implements it): the
+// privileges of the logged-on user.
+using System;
+using Lantedor.Synergis.Common.Enumerations;
+
+namespace Lantedor.Epsilon.Common.Interfaces.Privileges
+{
+    public interface IPrivilegesManager
+    {
+        bool HasPrivilege(Privilege privilege);
+
+        bool HasPrivilege(Guid privilege);
+
+        /// <summary>
+        /// Whether the user may launch or configure actions of the type.
+        /// </summary>
+        bool HasPrivilege(ActionType actionType);
+
+        /// <summary>
+        /// Whether the user has the privilege on the entity (through its partitions).
+        /// </summary>
+        bool HasPrivilege(Guid entity, Privilege privilege);
+
+        /// <summary>
+        /// Whether the user has the access level on the entity.
+        /// </summary>
+        bool HasPrivilege(Guid entity, EntityAccessLevel accessLevel);
+
+        /// <summary>
+        /// Whether the user may create entities of the type.
+        /// </summary>
+        bool IsEntityCreationEnabled(EntityType entityType);
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): VideoMode, members as the code names them.
+
+namespace Lantedor.Sentinel.Common.Config.Enumerations
+{
+    public enum VideoMode
+    {
+        Live
+    }
+}

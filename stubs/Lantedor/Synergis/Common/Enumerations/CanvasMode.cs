@@ -1,0 +1,13 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): CanvasMode, members as the code names them.
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum CanvasMode
+    {
+        None,
+        Edited,
+        Operation,
+        Pin,
+        Regular
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): TechnologyType, members as the code names them.
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum TechnologyType
+    {
+        None,
+        AutoVu,
+        Lpr
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): VideoPTZCommand, members as the code names them.
+
+namespace Lantedor.Synergis.Common.Enumerations
+{
+    public enum VideoPTZCommand
+    {
+    }
+}

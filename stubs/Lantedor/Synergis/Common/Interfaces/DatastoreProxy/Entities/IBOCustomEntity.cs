@@ -1,0 +1,17 @@
+// Stand-in for the directory client's entity contract (the framework assembly is not here): an entity of a type that the
+// system's users defined; its hierarchical children are other entities.
+using System;
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public interface IBOCustomEntity : IBOEntity
+    {
+
+        bool AddHierarchicalChildren(Guid child);
+
+        bool RemoveHierarchicalChildren(Guid child);
+
+        Guid CustomEntityType { get; }
+
+        Lantedor.Synergis.Common.CustomEntityTypeDescriptor TypeDescriptor { get; }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the directory client's entity contract (the framework assembly is not here): a camera sequence.
+namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
+{
+    public interface IBOSequence : IBOEntity
+    {
+    }
+}

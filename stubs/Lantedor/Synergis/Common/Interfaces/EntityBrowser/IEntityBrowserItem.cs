@@ -1,0 +1,7 @@
+// Stand-in for the framework's entity browser contracts (the framework assembly is not here): one item of an entity browser.
+namespace Lantedor.Synergis.Common.Interfaces.EntityBrowser
+{
+    public interface IEntityBrowserItem
+    {
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): RestoreType, members as the code names them.
+
+namespace Lantedor.VideoSurveillance.Common.Enumerations
+{
+    public enum RestoreType
+    {
+        Manual,
+        TransferSpecificArchiver
+    }
+}

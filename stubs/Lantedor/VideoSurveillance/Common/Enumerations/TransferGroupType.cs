@@ -1,0 +1,8 @@
+// Stand-in for the framework's enumeration (the framework assembly is not here): TransferGroupType, members as the code names them.
+
+namespace Lantedor.VideoSurveillance.Common.Enumerations
+{
+    public enum TransferGroupType
+    {
+    }
+}

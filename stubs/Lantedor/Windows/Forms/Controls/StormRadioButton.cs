@@ -1,0 +1,17 @@
+// Stand-in for the UI framework's skinned Windows Forms controls (the framework assembly is not here).
+namespace Lantedor.Windows.Forms.Controls
+{
+    public class StormRadioButton : System.Windows.Forms.RadioButton
+    {
+        /// <summary>
+        /// The skin every control of this kind is painted with.
+        /// </summary>
+        public static SkinManager SkinManager { get; set; }
+
+        protected override void OnCreateControl()
+        {
+            SkinManager?.Apply(this);
+            base.OnCreateControl();
+        }
+    }
+}

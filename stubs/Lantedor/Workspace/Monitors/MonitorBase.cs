@@ -1,0 +1,164 @@
+// Stand-in for the workspace host's monitor base (the host framework is not here; WPF, which does not run under Mono):
+// one screen of the workspace, with its window and its pages. Adding a page asks the workspace first (PageAdding,
+// which may cancel it); removing one tells it (PageRemoved). The active page is the last one added or shown.
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows;
+using Lantedor.Workspace.Commands;
+using Lantedor.Workspace.Interfaces.Monitors.Notifications;
+using Lantedor.Workspace.Monitors.Notifications;
+using Lantedor.Workspace.Pages;
+
+namespace Lantedor.Workspace.Monitors
+{
+    public abstract class MonitorBase : DependencyObject, IMonitor, IDisposable
+    {
+        public static readonly DependencyProperty ActivePageProperty =
+            DependencyProperty.Register("ActivePage", typeof(IPage), typeof(MonitorBase), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsActiveProperty =
+            DependencyProperty.Register("IsActive", typeof(bool), typeof(MonitorBase), new PropertyMetadata(false));
+
+        static int s_nextUniqueId;
+
+        /// <summary>
+        /// Set while all the pages are closed, so that the active page changes are told once, at the end.
+        /// </summary>
+        protected bool m_cleaningPages;
+
+        protected MonitorBase()
+        {
+            UniqueId = ++s_nextUniqueId;
+            Pages = new PageCollection();
+        }
+
+        public event EventHandler<PageAddingEventArgs> PageAdding;
+
+        public event EventHandler<PageRemovedEventArgs> PageRemoved;
+
+        public IWorkspace Workspace { get; private set; }
+
+        public int UniqueId { get; }
+
+        public int LogicalId { get; set; }
+
+        public bool IsDefault => UniqueId == 1;
+
+        public bool IsDirty { get; set; }
+
+        public bool IsLoadingPages { get; protected set; }
+
+        public bool IsActive
+        {
+            get { return (bool)GetValue(IsActiveProperty); }
+            set { SetValue(IsActiveProperty, value); }
+        }
+
+        public Rect Rect => Window == null ? Rect.Empty : new Rect(Window.Left, Window.Top, Window.Width, Window.Height);
+
+        public Window Window { get; protected set; }
+
+        public PageCollection Pages { get; }
+
+        public ObservableCollection<ISlidingNotification> SlidingNotifications { get; } = new ObservableCollection<ISlidingNotification>();
+
+        public INotificationTrayCollection NotificationsTray { get; } = new NotificationTrayCollection();
+
+        public event EventHandler<ActivePageChangedEventArgs> ActivePageChanged;
+
+        public IPage ActivePage
+        {
+            get { return (IPage)GetValue(ActivePageProperty); }
+            set
+            {
+                IPage oldPage = ActivePage;
+                if (oldPage != value)
+                {
+                    SetValue(ActivePageProperty, value);
+                    if (!m_cleaningPages)
+                    {
+                        OnActivePageChanged(oldPage, value);
+                        ActivePageChanged?.Invoke(this, new ActivePageChangedEventArgs(oldPage, value));
+                    }
+                }
+            }
+        }
+
+        object IMonitor.Context => (this as Lantedor.Epsilon.Common.Interfaces.Monitors.IMonitor)?.Context;
+
+        public virtual void Initialize(IWorkspace workspace)
+        {
+            Workspace = workspace;
+        }
+
+        /// <summary>
+        /// Adds a page unless the workspace refuses it; the page becomes the active page.
+        /// </summary>
+        public bool AddPage(IPage page)
+        {
+            var args = new PageAddingEventArgs(this, page);
+            PageAdding?.Invoke(this, args);
+            if (args.Cancel)
+            {
+                return false;
+            }
+            Pages.Add(page);
+            ActivePage = page;
+            return true;
+        }
+
+        public bool RemovePage(IPage page)
+        {
+            if (!Pages.Remove(page))
+            {
+                return false;
+            }
+            if (ActivePage == page)
+            {
+                ActivePage = Pages.Count > 0 ? Pages[Pages.Count - 1] : null;
+            }
+            PageRemoved?.Invoke(this, new PageRemovedEventArgs(new[] { page }));
+            return true;
+        }
+
+        /// <summary>
+        /// Closes all the pages of the monitor.
+        /// </summary>
+        public virtual void CleanupPages()
+        {
+            var pages = new IPage[Pages.Count];
+            Pages.CopyTo(pages, 0);
+            Pages.Clear();
+            ActivePage = null;
+            PageRemoved?.Invoke(this, new PageRemovedEventArgs(pages));
+        }
+
+        public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
+        {
+            command.Evaluate(args);
+        }
+
+        public virtual void ExecuteCommand(IWorkspaceCommand command, ExecuteCommandEventArgs args)
+        {
+            command.Execute(args);
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void OnActivePageChanged(IPage oldPage, IPage newPage)
+        {
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                CleanupPages();
+            }
+        }
+    }
+}

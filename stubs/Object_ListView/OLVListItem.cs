@@ -1,0 +1,15 @@
+// Stand-in for the ObjectListView library (not available here): the list item that shows one row object.
+using System.Windows.Forms;
+
+namespace Object_ListView
+{
+    public class OLVListItem : ListViewItem
+    {
+        public OLVListItem(object rowObject)
+        {
+            RowObject = rowObject;
+        }
+
+        public object RowObject { get; }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using GMap.NET;
+using Lantedor.Platform.Maps.Tiles;
+using Xunit;
+
+namespace Lantedor.Tests.PlatformMaps
+{
+    public class TilesMathTests
+    {
+        [Fact]
+        public void NonRestrictedMercator_ConvertsBothWays()
+        {
+            var projection = NonRestrictedMercatorProjection.Instance;
+
+            GPoint montreal = projection.FromLatLngToPixel(45.5, -73.5, 10);
+            PointLatLng back = projection.FromPixelToLatLng(montreal.X, montreal.Y, 10);
+
+            Assert.Equal(45.5, back.Lat, 2);
+            Assert.Equal(-73.5, back.Lng, 2);
+        }
+
+        [Theory]
+        [InlineData(0, 0, 1, 256, 256)]
+        [InlineData(0, -180, 1, 0, 256)]
+        [InlineData(0, 180, 1, 512, 256)]
+        [InlineData(85.05112878, 0, 0, 128, 0)]
+        [InlineData(-85.05112878, 0, 0, 128, 256)]
+        public void NonRestrictedMercator_MapsTheWorldEdgesToTheMatrixEdges(double lat, double lng, int zoom, long x, long y)
+        {
+            GPoint pixel = NonRestrictedMercatorProjection.Instance.FromLatLngToPixel(lat, lng, zoom);
+
+            Assert.Equal(x, pixel.X);
+            Assert.Equal(y, pixel.Y);
+        }
+
+        [Fact]
+        public void NonRestrictedMercator_DoesNotClipBeyondTheMatrix()
+        {
+            // A second world to the east keeps going instead of stopping at the last pixel.
+            GPoint pixel = NonRestrictedMercatorProjection.Instance.FromLatLngToPixel(0, 540, 0);
+            PointLatLng position = NonRestrictedMercatorProjection.Instance.FromPixelToLatLng(512, 128, 0);
+
+            Assert.Equal(512, pixel.X);
+            Assert.Equal(540, position.Lng, 6);
+        }
+
+        [Fact]
+        public void PriorityQueue_HandsOutExpediteThenStandardThenLow_FirstInFirstOut()
+        {
+            var queue = new PriorityQueue<string>();
+            queue.Enqueue(QueuePriorities.Low, "low");
+            queue.Enqueue(QueuePriorities.Standard, "standard 1");
+            queue.Enqueue(QueuePriorities.Expedite, "expedite");
+            queue.Enqueue(QueuePriorities.Standard, "standard 2");
+
+            Assert.Equal(4, queue.Count);
+            Assert.Equal("expedite", queue.Dequeue());
+            Assert.Equal("standard 1", queue.Dequeue());
+            Assert.Equal("standard 2", queue.Dequeue());
+            Assert.Equal("low", queue.Dequeue());
+            Assert.True(queue.IsEmpty());
+        }
+
+        [Fact]
+        public void PriorityQueue_DequeueOnEmpty_ThrowsAndKeepsTheCountAtZero()
+        {
+            var queue = new PriorityQueue<int>();
+
+            Assert.Throws<InvalidOperationException>(() => queue.Dequeue());
+            Assert.Equal(0, queue.Count);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Windows.Data.EntityRelations;
+using Xunit;
+
+namespace Lantedor.Tests.PlatformWindowsData
+{
+    public class EntityRelationTests
+    {
+        [Fact]
+        public void AreaTakesAndReleasesACamera()
+        {
+            var directory = new TestDirectory().LogOn();
+            var entities = directory.Client.Proxy.EntityManager;
+            var lobby = entities.GetEntity<IBOArea>(TestDirectory.Lobby);
+            var camera = entities.GetEntity<IBOEntity>(TestDirectory.Camera);
+
+            EntityRelation relation = EntityRelation.GetManager(EntityType.Area, directory.Workspace);
+
+            Assert.IsType<AreaHierarchicalRelation>(relation);
+            Assert.True(relation.SupportsAdd(lobby, camera));
+            Assert.True(AreaHierarchicalRelation.AddChild(lobby, camera));
+            Assert.Contains(TestDirectory.Camera, directory.Directory.Find(TestDirectory.Lobby).Members);
+            Assert.True(AreaHierarchicalRelation.RemoveChild(lobby, camera));
+            Assert.DoesNotContain(TestDirectory.Camera, directory.Directory.Find(TestDirectory.Lobby).Members);
+        }
+
+        [Fact]
+        public void AddingNeedsASupportedChildAndAccessToBoth()
+        {
+            var directory = new TestDirectory(administrator: false).LogOn();
+            var entities = directory.Client.Proxy.EntityManager;
+            EntityRelation relation = EntityRelation.GetManager(EntityType.Area, directory.Workspace);
+
+            Assert.False(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
+            Assert.False(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Guards)));
+
+            directory.Directory.Find(TestDirectory.Partition).Members.Add(TestDirectory.Admin);
+            Assert.True(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
+            Assert.Null(EntityRelation.GetManager(EntityType.Camera, directory.Workspace));
+        }
+
+        [Fact]
+        public void SystemConfigurationHoldsItsChildrenThroughTheRootPartition()
+        {
+            var directory = new TestDirectory().LogOn();
+            var entities = directory.Client.Proxy.EntityManager;
+
+            EntityRelation relation = EntityRelation.GetManager(EntityType.SystemConfiguration, directory.Workspace);
+
+            Assert.IsType<SystemConfigurationHierarchicalRelation>(relation);
+            Assert.False(relation.AddChild(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
+        }
+
+        [Fact]
+        public void InheritedPartitionsAreThoseOfTheParents()
+        {
+            var directory = new TestDirectory().LogOn();
+            var lobby = directory.Client.Proxy.EntityManager.GetEntity<IBOEntity>(TestDirectory.Lobby);
+
+            Assert.Equal(new[] { TestDirectory.Partition }, EntityRelation.GetInheritedPartitionMembership(directory.Client.Proxy, lobby));
+        }
+    }
+}
