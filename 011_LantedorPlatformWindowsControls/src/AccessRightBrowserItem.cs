@@ -1,7 +1,6 @@
 namespace Lantedor.Platform.Windows.Controls
 {
     using Lantedor.Concurrency;
-    using Lantedor.Platform.ApplicationFramework.CentralServicesProxy;
     using Lantedor.Sentinel.DSProxy.Helpers;
     using Lantedor.Sentinel.Resources;
     using Lantedor.Synergis.Common;

@@ -28,13 +28,11 @@ using Lantedor.Concurrency;
 using Lantedor.Directory.Proxy.Helpers;
 using Lantedor.Sentinel.Common.Config.Define;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
-using Lantedor.Sentinel.Common.Interfaces.Services.Persistences;
 using Lantedor.Sentinel.DSProxy;
 using Lantedor.Sentinel.DSProxy.Helpers;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;
-using Lantedor.Synergis.Common.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Contents;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
@@ -55,7 +53,6 @@ using Lantedor.Workspace.Options;
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Common.Core;
-using Lantedor.Platform.Common.Events;
 using Lantedor.Platform.Interfaces.Maps;
 using Lantedor.Platform.Windows.Controls.Configurations;
 using Lantedor.Platform.Windows.Controls.Search;
@@ -1805,6 +1802,21 @@ namespace Lantedor.Platform.Windows.Controls
             }
 
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// The check box of a selected row checks or unchecks every selected row with it, as Space does.
+        /// </summary>
+        private void OnCheckboxClicked(object sender, RoutedEventArgs e)
+        {
+            var clickedItem = ((FrameworkElement)sender).DataContext as BrowserItem;
+            if (IsCheckable && clickedItem != null && m_lvItems.SelectedItems.Contains(clickedItem))
+            {
+                foreach (BrowserItem item in SelectedEntityItems)
+                {
+                    item.IsChecked = clickedItem.IsChecked;
+                }
+            }
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Lantedor.Concurrency;
-using Lantedor.ExceptionManagement;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;

@@ -10,10 +10,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Threading;
 using Lantedor.Concurrency;
-using Lantedor.ServiceModel.EventLauncher;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Interfaces.ReportQuery;
-using Lantedor.Sentinel.Common.Querying;
 using Lantedor.Platform.Windows.Data;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;
@@ -25,7 +23,6 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Interfaces.EntityBrowser;
 using Lantedor.Synergis.Windows.Data;
-using Lantedor.Platform.Resources.Provider;
 using DispatcherContinuation = Lantedor.Concurrency.DispatcherContinuation;
 
 namespace Lantedor.Platform.Windows.Controls

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;
-using Lantedor.Synergis.Common.Dependencies;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
-using Lantedor.Synergis.Windows.DataModel.EntityBrowser;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Configuration.ApplicationSettings.Presentation;
 

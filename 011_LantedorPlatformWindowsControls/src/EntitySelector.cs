@@ -7,7 +7,6 @@ namespace Lantedor.Platform.Windows.Controls
     using Lantedor.Synergis.Common.Enumerations;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
     using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
-    using Lantedor.Synergis.Windows.Collections;
     using Lantedor.Synergis.Windows.Data;
     using System;
     using System.Collections.Generic;

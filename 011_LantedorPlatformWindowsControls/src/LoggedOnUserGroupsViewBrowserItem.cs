@@ -3,7 +3,6 @@ using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Common;
 using Lantedor.Platform.Interfaces;
 using Lantedor.Platform.Windows.Data;
-using Lantedor.Windows.Controls.Abstractions;
 using Lantedor.Directory.Proxy.Helpers;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Config;

@@ -5,19 +5,14 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using Lantedor.Platform.Common;
-using Lantedor.Platform.Configuration;
-using Lantedor.Platform.Routables;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
-using Lantedor.Synergis.Common.DataModel;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
-using Lantedor.Synergis.Windows.Controls.Data;
 using Lantedor.Synergis.Windows.Data;
 using EventArgs = System.EventArgs;
 using System.Linq;
-using Lantedor.Epsilon.Common.Interfaces.Proxy;
 using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
 
 namespace Lantedor.Platform.Windows.Controls

@@ -1,20 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Lantedor.Platform.Configuration;
-using Lantedor.Platform.Routables;
-using Lantedor.Synergis.Common.Core.Text;
-using Lantedor.Synergis.Common.DataModel;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EntityOperators;
-using Lantedor.Sentinel.Common.Events;
-using Lantedor.Sentinel.Windows.Controls;
 using Lantedor.Windows.Controls;
-using Lantedor.Windows.Providers;
 using Lantedor.Workspace.Interfaces;
 using System.Windows.Input;
 using ApplicationType = Lantedor.Synergis.Common.Enumerations.ApplicationType;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EntityOperators.MetadataOperators;
 using System.Windows.Controls;
 
 namespace Lantedor.Platform.Windows.Controls

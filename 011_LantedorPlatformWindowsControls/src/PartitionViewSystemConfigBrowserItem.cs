@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Lantedor.Concurrency;
-using Lantedor.Sentinel.Common.Administration.EntityBrowser;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;

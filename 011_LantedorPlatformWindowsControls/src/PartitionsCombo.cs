@@ -7,7 +7,6 @@
  */
 using System;
 using System.Windows;
-using Lantedor.Platform.Windows.Controls.Providers;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Routables.Events;

@@ -1,7 +1,5 @@
 using Lantedor.Concurrency;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
-using Lantedor.Sentinel.Common.Define;
-using Lantedor.Sentinel.Common.Utils;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;

@@ -1,4 +1,3 @@
-using Lantedor.Sentinel.Common.Define;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;

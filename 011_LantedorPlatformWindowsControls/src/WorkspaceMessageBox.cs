@@ -32,7 +32,15 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public static EmoMessageBoxResult Show(string message, string details, string button1, string button2, string button3, EmoMessageBoxImage image, EmoMessageBoxInput input)
         {
-            return EmoMessageBox.Show(message, details, button1, button2, button3, null, image, input, ActiveWindow);
+            EmoMessageBoxResult result = EmoMessageBox.Show(message, details, button1, button2, button3, null, image, input, ActiveWindow);
+
+            // Asked for an answer such as Ok or Yes, the first button gives it.
+            bool isAnswer = input != EmoMessageBoxInput.None && input != EmoMessageBoxInput.Button1 && input != EmoMessageBoxInput.Button2 && input != EmoMessageBoxInput.Button3;
+            if (isAnswer && result.Input == EmoMessageBoxInput.Button1)
+            {
+                result.Input = input;
+            }
+            return result;
         }
 
         /// <summary>
@@ -45,11 +53,12 @@ namespace Lantedor.Platform.Windows.Controls
         }
 
         /// <summary>
-        /// Asks the user a question over the active window of the workspace, with two buttons.
+        /// Asks the user a question over the active window of the workspace, with two buttons: the second one (the way
+        /// out) answers EmoMessageBoxInput.FirstButton, the first one EmoMessageBoxInput.SecondButton.
         /// </summary>
         public static EmoMessageBoxResult Show(string message, string details, string button1, string button2, EmoMessageBoxImage image)
         {
-            return Show(message, details, button1, button2, null, image, EmoMessageBoxInput.None);
+            return EmoMessageBox.Show(message, details, button1, button2, image);
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
+using Lantedor.DirectoryServer;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Reporting;
 
 namespace Lantedor.Platform.Workspace.Client
 {
@@ -16,5 +18,16 @@ namespace Lantedor.Platform.Workspace.Client
         /// Gets the name under which the application connects to the directory.
         /// </summary>
         public override string ApplicationName => "Security Desk";
+
+        /// <summary>
+        /// Offers the host's services that the modules call: the report service (which opens the reports of the report
+        /// tasks) and the action service (which sends the actions of the report commands to the directory).
+        /// </summary>
+        protected override void InitializeProxyWorkspaceDependencies()
+        {
+            base.InitializeProxyWorkspaceDependencies();
+            Services.Add(new ReportService(this));
+            Services.Add(new DirectoryActionService(InProcessDirectory.Default));
+        }
     }
 }

@@ -39,6 +39,15 @@ namespace Lantedor.Windows.Controls
             set { SetValue(ValueProperty, value); }
         }
 
+        /// <summary>
+        /// Gets or sets the latest date the user may pick.
+        /// </summary>
+        public DateTime MaxDate
+        {
+            get { return m_date.DisplayDateEnd ?? DateTime.MaxValue; }
+            set { m_date.DisplayDateEnd = value; }
+        }
+
         public void Dispose()
         {
             m_date.SelectedDateChanged -= OnPartChanged;

@@ -12,5 +12,13 @@ namespace Lantedor.Windows.Controls
         {
             return DependencyObjectHelper.FindAncestor<T>(element);
         }
+
+        /// <summary>
+        /// The first visual descendant of the given type, or null.
+        /// </summary>
+        public static T FindFirstVisualChildOfType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return DependencyObjectHelper.FindFirstVisualChildOfType<T>(element);
+        }
     }
 }

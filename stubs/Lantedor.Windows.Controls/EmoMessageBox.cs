@@ -61,11 +61,11 @@ namespace Lantedor.Windows.Controls
         }
 
         /// <summary>
-        /// Shows a message with a footer and the input the user may give (none here: the message is acknowledged).
+        /// Asks with up to two buttons (an empty text is left out) over an owner window; the answer is the button pressed.
         /// </summary>
-        public static void Show(string message, string details, string caption, string footer, EmoMessageBoxImage image, EmoMessageBoxInput input, Window owner)
+        public static EmoMessageBoxResult Show(string message, string details, string button1, string button2, EmoMessageBoxImage image, EmoMessageBoxInput input, Window owner)
         {
-            Show(string.IsNullOrEmpty(footer) ? message : message + Environment.NewLine + footer, details, caption, image);
+            return Show(message, details, button1, button2, null, null, image, input);
         }
 
         /// <summary>
@@ -111,6 +111,22 @@ namespace Lantedor.Windows.Controls
         }
 
         /// <summary>
+        /// Shows a message with its details and a footer (more details) over an owner window.
+        /// </summary>
+        public static void Show(string message, string details, string footer, string caption, EmoMessageBoxImage image, Window owner)
+        {
+            Show(message, string.IsNullOrEmpty(footer) ? details : details + Environment.NewLine + footer, caption, image);
+        }
+
+        /// <summary>
+        /// Shows a message with its details given as a document (shown as its text).
+        /// </summary>
+        public static void Show(string message, System.Windows.Documents.FlowDocument details, string caption, EmoMessageBoxImage image)
+        {
+            Show(message, details == null ? string.Empty : new System.Windows.Documents.TextRange(details.ContentStart, details.ContentEnd).Text, caption, image);
+        }
+
+        /// <summary>
         /// Shows a message that closes by itself after the timeout (here: acknowledged by the user, as the plain box
         /// cannot close itself).
         /// </summary>
@@ -125,7 +141,44 @@ namespace Lantedor.Windows.Controls
         public static EmoMessageBoxResult Show(string message, string details, string primary, string secondary, EmoMessageBoxImage image, EmoMessageBoxInput input)
         {
             EmoMessageBoxResult result = Show(message, details, primary, secondary, null, null, image, input);
+            if (input == EmoMessageBoxInput.Yes)
+            {
+                // A yes/no question: the first button answers Yes, the second No.
+                return new EmoMessageBoxResult(result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.Yes : EmoMessageBoxInput.No, result.IsOptionalChecked);
+            }
             return result.Input == EmoMessageBoxInput.Button1 ? new EmoMessageBoxResult(EmoMessageBoxInput.Primary, result.IsOptionalChecked) : result;
+        }
+
+        /// <summary>
+        /// Asks a yes/no/cancel question: the three buttons answer EmoMessageBoxInput.Yes, No and Cancel.
+        /// </summary>
+        public static EmoMessageBoxResult Show(string message, string details, string yes, string no, string cancel, EmoMessageBoxImage image, EmoMessageBoxInput input)
+        {
+            EmoMessageBoxResult result = Show(message, details, yes, no, cancel, null, image, input);
+            EmoMessageBoxInput answer = result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.Yes
+                : result.Input == EmoMessageBoxInput.Button2 ? EmoMessageBoxInput.No : EmoMessageBoxInput.Cancel;
+            return new EmoMessageBoxResult(answer, result.IsOptionalChecked);
+        }
+
+        /// <summary>
+        /// Asks with two buttons, the second one (the way out, such as Cancel) answering EmoMessageBoxInput.FirstButton
+        /// and the first one EmoMessageBoxInput.SecondButton.
+        /// </summary>
+        public static EmoMessageBoxResult Show(string message, string details, string button1, string button2, EmoMessageBoxImage image)
+        {
+            return Show(message, details, button1, button2, null, image);
+        }
+
+        /// <summary>
+        /// Asks with three buttons: the second one (the way out) answers EmoMessageBoxInput.FirstButton, the first one
+        /// EmoMessageBoxInput.SecondButton and the third one EmoMessageBoxInput.Button3.
+        /// </summary>
+        public static EmoMessageBoxResult Show(string message, string details, string button1, string button2, string button3, EmoMessageBoxImage image)
+        {
+            EmoMessageBoxResult result = Show(message, details, button1, button2, button3, null, image, EmoMessageBoxInput.None);
+            EmoMessageBoxInput input = result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.SecondButton
+                : result.Input == EmoMessageBoxInput.Button2 ? EmoMessageBoxInput.FirstButton : result.Input;
+            return new EmoMessageBoxResult(input, result.IsOptionalChecked);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

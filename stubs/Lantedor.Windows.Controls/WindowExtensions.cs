@@ -14,5 +14,18 @@ namespace Lantedor.Windows.Controls
         {
             return new WindowInteropHelper(window).EnsureHandle();
         }
+
+        /// <summary>
+        /// Centers the window on its owner (on the primary screen's work area without owner), as the toolkit's
+        /// CustomWindow does for its own windows.
+        /// </summary>
+        public static void CenterInOwnerScreen(this Window window)
+        {
+            Rect area = window.Owner == null
+                ? SystemParameters.WorkArea
+                : new Rect(window.Owner.Left, window.Owner.Top, window.Owner.ActualWidth, window.Owner.ActualHeight);
+            window.Left = area.Left + (area.Width - window.Width) / 2;
+            window.Top = area.Top + (area.Height - window.Height) / 2;
+        }
     }
 }

@@ -20,6 +20,8 @@ using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Workspace.Monitors;
 using Lantedor.Workspace.Pages;
 using Lantedor.Workspace.SharedComponents;
+using IMonitor = Lantedor.Workspace.Monitors.IMonitor;
+using IPage = Lantedor.Workspace.Pages.IPage;
 
 namespace Lantedor.Synergis.Reporting.AutoVu.Filters
 {

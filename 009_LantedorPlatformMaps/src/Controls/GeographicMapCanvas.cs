@@ -143,8 +143,9 @@ namespace Lantedor.Platform.Maps.Controls
             MapsHelper.ConfigureMapEngine(m_workspace, engine);
             if (map.ProviderId == Guid.Empty)
             {
-                // A map made from an image (or the tiles of a map server) is shown from its tiles.
-                m_tilesProvider = new TilesMapProvider(map.EntityGuid.ToString("N"), m_workspace.Proxy, map, map.GeoLocalized, map.ScaleFactor, map.MaxZoom);
+                // A map made from an image is shown from its tiles, which the tile servers keep under
+                // <map id>/<quadkey>.png as the cruncher writes them.
+                m_tilesProvider = new TilesMapProvider(string.Empty, m_workspace.Proxy, map, map.GeoLocalized, map.ScaleFactor, map.MaxZoom);
                 engine.Provider = m_tilesProvider;
             }
             CurrentMap = map;

@@ -55,9 +55,9 @@ namespace Lantedor.Platform.Maps.Controls
         /// </returns>
         public override object GetPattern(PatternInterface patternInterface)
         {
-            // Value and Grid requests are answered by this peer itself, and every other pattern
-            // falls back to the base class.
-            if (patternInterface.Equals(PatternInterface.Value) || patternInterface.Equals(PatternInterface.Grid))
+            // Value requests are answered by this peer itself, and every other pattern falls back
+            // to the base class.
+            if (patternInterface.Equals(PatternInterface.Value))
             {
                 return this;
             }
@@ -125,7 +125,7 @@ namespace Lantedor.Platform.Maps.Controls
                 string[] strDeltaPanArray = value.Split(':')[1].Split(',');
                 int deltaX = int.Parse(strDeltaPanArray[0]);
                 int deltaY = int.Parse(strDeltaPanArray[1]);
-                MyOwner.MapEngine.Pan(deltaY, deltaX);
+                MyOwner.MapEngine.Pan(deltaX, deltaY);
             }
             else if (value.Equals("ZoomIn", StringComparison.InvariantCultureIgnoreCase))
             {

@@ -27,7 +27,12 @@ namespace Lantedor.Platform.Maps.Logic
         public void Initialize(IWorkspace workspace)
         {
             m_workspace = workspace;
+            IsInUseChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        public bool IsInUse => m_workspace != null;
+
+        public event EventHandler IsInUseChanged;
 
         public IAsyncResult BeginQuery(MapObjectBuilderContext context, AsyncCallback callback, object state)
         {

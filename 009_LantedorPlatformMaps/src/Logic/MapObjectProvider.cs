@@ -31,6 +31,15 @@ namespace Lantedor.Platform.Maps.Logic
 
         public override Guid UniqueId => ProviderId;
 
+        public bool IsInUse => Workspace != null;
+
+        public event EventHandler IsInUseChanged;
+
+        protected override void Initialize()
+        {
+            IsInUseChanged?.Invoke(this, EventArgs.Empty);
+        }
+
         public override IList<IMapObject> Query(MapObjectBuilderContext context)
         {
             IBOMap map = Proxy?.EntityManager.GetEntity<IBOMap>(context.MapId);

@@ -37,7 +37,12 @@ namespace Lantedor.Platform.Maps.Logic
         public void Initialize(IWorkspace workspace)
         {
             m_workspace = (Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace)workspace;
+            IsInUseChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        public bool IsInUse => m_workspace != null;
+
+        public event EventHandler IsInUseChanged;
 
         public IEnumerable<ILayerDescriptor> GetLayers()
         {

@@ -45,7 +45,14 @@ namespace Lantedor.Synergis.Tiles.Contents
         public void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             m_workspace = (IWorkspace)workspace;
+            IsInUseChanged?.Invoke(this, EventArgs.Empty);
         }
+
+        /// <inheritdoc />
+        public bool IsInUse => m_workspace != null;
+
+        /// <inheritdoc />
+        public event EventHandler IsInUseChanged;
 
         #endregion
 

@@ -1,16 +1,9 @@
 using Lantedor.Sentinel.Resources;
-using Lantedor.Synergis.Common.Client;
 using Lantedor.Synergis.Common.Config;
-using Lantedor.Synergis.Common.Controls.ViewBase;
 using Lantedor.Synergis.Common.Enumerations;
-using Lantedor.Synergis.Common.Extension;
 using Lantedor.Synergis.Common.Interfaces.Actions;
-using Lantedor.Synergis.Common.Resources;
-using Lantedor.Synergis.Common.Views.Door;
-using Lantedor.Synergis.Common.Visuals.ViewBase.Settings;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Routables.Actions;
-using Lantedor.Windows.Controls.Commands;
 using System;
 using System.Windows;
 

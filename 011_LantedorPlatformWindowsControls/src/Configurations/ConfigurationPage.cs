@@ -19,8 +19,8 @@ using Lantedor.Sentinel.DSProxy;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Config.Enumerations;
-using Lantedor.Synergis.Common.DatastoreProxy.EventArgs;
-using Lantedor.Synergis.Common.DSProxy;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -38,11 +38,13 @@ using Lantedor.Windows.Controls;
 using Lantedor.Windows.Forms;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Commands;
-using Common = Lantedor.Sentinel.Resources.TLanguage;
-using Priviledge = Lantedor.Synergis.Common.Enumerations.Privilege;
 
 namespace Lantedor.Platform.Windows.Controls.Configurations
 {
+    using Common = Lantedor.Sentinel.Resources.TLanguage;
+    using Define = Lantedor.Sentinel.Common.Config.Define;
+    using Priviledge = Lantedor.Synergis.Common.Enumerations.Privilege;
+
     /// <summary>
     /// Base class for presenting entities of a specific type
     /// </summary>
@@ -1309,7 +1311,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             EnumerationAttribute attr = type.GetEnumerationAttribute();
             if (attr == null) return null;
 
-            return ImageProvider.GetImageSource(attr.LargeImage);
+            return ImageProvider.GetImageSource(attr.LargeImage) as BitmapImage;
         }
 
         protected string GetEntityTypeText(EntityType type)

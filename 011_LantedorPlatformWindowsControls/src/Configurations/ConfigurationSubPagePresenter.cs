@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Lantedor.Sentinel.Abstraction.Configurations;
 using Lantedor.Sentinel.Common;
 using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.Common.Interfaces;

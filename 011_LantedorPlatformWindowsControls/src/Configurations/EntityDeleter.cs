@@ -9,6 +9,7 @@ using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Sentinel.DSProxy.BO;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Synergis.Common;
+using Lantedor.Synergis.Common.Config;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;

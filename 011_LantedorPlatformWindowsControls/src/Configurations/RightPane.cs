@@ -10,7 +10,6 @@ using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Lantedor.Synergis.Windows.Data.Interfaces;
 using Lantedor.Windows.Controls;
 using Lantedor.Windows.Data.Diagnostics;
-using Platform.Interfaces.UI.Pages;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

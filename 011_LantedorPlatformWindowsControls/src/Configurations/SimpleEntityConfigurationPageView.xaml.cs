@@ -796,11 +796,11 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
             if (pCS != null)
             {
-                IList<global::Platform.Interfaces.UI.Pages.IEntityConfigurationPage> pagesPlugins = pCS.AddAdditionnalConfigurationPages(boEntity, Workspace);
+                IList<IEntityConfigurationPage> pagesPlugins = pCS.AddAdditionnalConfigurationPages(boEntity, Workspace);
 
                 if (pagesPlugins != null && pagesPlugins.Count > 0)
                 {
-                    foreach (global::Platform.Interfaces.UI.Pages.IEntityConfigurationPage page in pagesPlugins)
+                    foreach (IEntityConfigurationPage page in pagesPlugins)
                     {
                         PluginContainerPagePresenter cCP = new PluginContainerPagePresenter();
                         cCP.Initialize(Workspace);

@@ -2404,7 +2404,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                 {
                     if (attribute.AccessLevel == EntityAccessLevel.Create)
                     {
-                        eRequiredPrivilege = attribute.RequiredPrivilege;
+                        eRequiredPrivilege = PrivilegeExtensions.FromId(attribute.RequiredPrivilege);
                         break;
                     }
                 }

@@ -19,6 +19,8 @@ using Lantedor.Synergis.Configuration;
 using Lantedor.Synergis.Windows.Data;
 using Lantedor.Synergis.Windows.Data.Criterias;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using ApplicationSettings = Lantedor.Synergis.Configuration.ApplicationSettings;
+using FeatureManager = Lantedor.Synergis.Windows.Data.FeatureManager;
 
 namespace Lantedor.Platform.Windows.Controls.Filters
 {

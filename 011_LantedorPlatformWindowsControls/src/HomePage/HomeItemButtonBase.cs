@@ -1,13 +1,14 @@
 using System.Windows;
 using System.Windows.Controls;
+using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Platform.Interfaces.Home;
-using Lantedor.Workspace;
+using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage
 {
     /// <summary>
     /// Base of the home page's item buttons: a button that shows one home item (its DataContext) and runs it when
-    /// clicked. It takes the workspace of the task section that holds it when it is loaded.
+    /// clicked. It takes the workspace of the task section or home page that holds it when it is loaded.
     /// </summary>
     public class HomeItemButtonBase : Button
     {
@@ -35,10 +36,22 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
         /// <summary>
         /// Initializes the button with its workspace.
         /// </summary>
-        public virtual void Initialize(IWorkspace workspace)
+        public virtual void Initialize(Lantedor.Workspace.IWorkspace workspace)
         {
             Guard.ArgumentNotNull(workspace, "workspace");
-            Workspace = workspace;
+            Workspace = (IWorkspace)workspace;
+        }
+
+        /// <summary>
+        /// Brings the favorites commands of the context menu up to date before it shows.
+        /// </summary>
+        protected void OnContextMenuOpened(object sender, RoutedEventArgs e)
+        {
+            if (Workspace != null && Workspace.CommandManager != null)
+            {
+                Workspace.CommandManager.InvalidateCommand(WorkspaceCommands.AddTaskToFavorites, null);
+                Workspace.CommandManager.InvalidateCommand(WorkspaceCommands.RemoveTaskFromFavorites, null);
+            }
         }
 
         protected override void OnClick()
@@ -63,6 +76,12 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 if (section != null && section.Workspace != null)
                 {
                     Initialize(section.Workspace);
+                    return;
+                }
+                var homePage = parent as HomePage;
+                if (homePage != null && homePage.Workspace != null)
+                {
+                    Initialize(homePage.Workspace);
                     return;
                 }
             }

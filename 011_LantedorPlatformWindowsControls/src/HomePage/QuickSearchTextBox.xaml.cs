@@ -7,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Lantedor.Platform.Interfaces.LantedorApp;
 using Lantedor.Sentinel.Resources;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage

@@ -11,11 +11,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
+using Lantedor.Collections.Generic;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Interfaces.License;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Sentinel.Common.XmlBusinessObjects.ExternalSystem.Simulation.LantedorProtocol;
 using Lantedor.Sentinel.Resources;
 using Lantedor.Serialization;
 using Lantedor.Synergis.Common.Enumerations;
@@ -32,6 +32,8 @@ using Microsoft.Win32;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Interaction logic for SendFeedbackDlg.xaml
     /// </summary>
@@ -145,12 +147,12 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             {
                 var sihFolderPath = Path.Combine(FeedbackSessionFolder, "SIH");
 
-                if(!Directory.Exists(FeedbackSessionFolder))
+                if(!System.IO.Directory.Exists(FeedbackSessionFolder))
                 {
-                    Directory.CreateDirectory(FeedbackSessionFolder);
+                    System.IO.Directory.CreateDirectory(FeedbackSessionFolder);
                 }
-                Directory.Move(Path.Combine(sihFolderPath, "sih.zip"), Path.Combine(FeedbackSessionFolder, "sih.zip"));
-                Directory.Delete(sihFolderPath, true);
+                System.IO.Directory.Move(Path.Combine(sihFolderPath, "sih.zip"), Path.Combine(FeedbackSessionFolder, "sih.zip"));
+                System.IO.Directory.Delete(sihFolderPath, true);
             }
             catch { }
         
@@ -211,9 +213,9 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                             encoder.Frames.Add(newFrame);
 
                             var filePath = Path.Combine(FeedbackSessionFolder, $"Monitor {monitor.LogicalId} screenshot - {$"{DateTime.Now:yyyy-MM-dd_hh-mm-ss}"}.jpg");
-                            if (!Directory.Exists(FeedbackSessionFolder))
+                            if (!System.IO.Directory.Exists(FeedbackSessionFolder))
                             {
-                                Directory.CreateDirectory(FeedbackSessionFolder);
+                                System.IO.Directory.CreateDirectory(FeedbackSessionFolder);
                             }
 
                             using (var stream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
@@ -310,9 +312,9 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 SaveOptionsToFile();
             }
 
-            if (!Directory.Exists(FeedbackFolder))
+            if (!System.IO.Directory.Exists(FeedbackFolder))
             {
-                Directory.CreateDirectory(FeedbackFolder);
+                System.IO.Directory.CreateDirectory(FeedbackFolder);
             }
 
             //Create feedback .zip
@@ -400,14 +402,14 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
         private void CompressFolder(string path, ZipOutputStream zipStream, int folderOffset)
         {
-            string[] files = Directory.GetFiles(path);
+            string[] files = System.IO.Directory.GetFiles(path);
 
             foreach (string filename in files)
             {
                 CompressFile(zipStream, folderOffset, filename);
             }
 
-            string[] folders = Directory.GetDirectories(path);
+            string[] folders = System.IO.Directory.GetDirectories(path);
 
             foreach (string folder in folders)
             {

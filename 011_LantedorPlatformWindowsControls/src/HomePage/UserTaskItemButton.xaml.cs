@@ -16,6 +16,8 @@ using Lantedor.Synergis.Common.Interfaces.Services;
 
 namespace Lantedor.Platform.Windows.Controls.HomePage
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     #region User Task Item Button
 
     /// <summary>

@@ -1,9 +1,6 @@
-using Lantedor.Platform.Windows.Controls.Misc;
 using Lantedor.Platform.Windows.Data;
 using Lantedor.Sentinel.Common.Config.Define;
-using Lantedor.Sentinel.Controls;
 using Lantedor.Sentinel.Resources;
-using Lantedor.Sentinel.Routables.Events;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.Incident;
@@ -34,7 +31,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Xml;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Synergis.Windows.Interfaces;
 using Lantedor.Workspace.Interfaces;
 using Lantedor.Geometry;
 using Lantedor.Epsilon.Common.Interfaces.Alarms;
@@ -42,8 +38,6 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
 using Lantedor.Synergis.Common.Interfaces.Components;
 using Lantedor.Themes;
-using Lantedor.Windows.Interfaces;
-using GMap.NET;
 using IWorkspace = Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace;
 
 namespace Lantedor.Platform.Windows.Controls.Incidents {
@@ -342,7 +336,7 @@ namespace Lantedor.Platform.Windows.Controls.Incidents {
 
 		private void OnButtonMoreClick(object sender, RoutedEventArgs e) {
 			ShowIncidentPlugins();
-			CenterInOwnerScreen();
+			this.CenterInOwnerScreen();
 		}
 
 		private void OnManageCategoriesItemClicked(object sender, MouseButtonEventArgs e) {

@@ -1,5 +1,5 @@
 /*
- * Wraps an AdvancedEntitySelector and refills the entity types it offers each time the Workspace
+ * Wraps an EntitySelector and refills the entity types it offers each time the Workspace
  * property changes. A static change callback forwards to the instance method. That method
  * initializes the selector with the workspace, clears its types, adds the types EntityQueryHelper
  * reports as visible for the proxy's administrator flag and security manager, and then appends
@@ -7,8 +7,6 @@
  * class's code never reads or writes it.
  */
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Controls.Localization;
-using Lantedor.Epsilon.Resources;
 using Lantedor.Sentinel.Common.DataSet.Helper;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;

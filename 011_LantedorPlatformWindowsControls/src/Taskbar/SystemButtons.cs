@@ -1,4 +1,3 @@
-using Lantedor.Directory.Common.Data;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Platform.Interfaces.License;
@@ -26,6 +25,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace Lantedor.Platform.Windows.Controls.Taskbar;
+
+using Geometry = System.Windows.Media.Geometry;
 
 
 /// <summary>

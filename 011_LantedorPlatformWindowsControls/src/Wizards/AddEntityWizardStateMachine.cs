@@ -471,7 +471,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards
                     ICustomFieldCachedData customFieldCachedData = typedItem as ICustomFieldCachedData;
                     if (customFieldCachedData != null)
                     {
-                        customFieldCachedData.UpdateExtraData(entity);
+                        customFieldCachedData.UpdateExtraData((ICustomFieldEntity)entity);
                     }
 
                     Lantedor.Sentinel.Common.XmlBusinessObjects.CustomField.XmlCustomField.ColumnKeyPair pair = typedItem.ToColumnKeyPair();

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Sentinel.Common.DataSet.EntityQuery;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 
 namespace Lantedor.Directory.Proxy.Helpers
@@ -22,6 +23,44 @@ namespace Lantedor.Directory.Proxy.Helpers
             foreach (Guid entity in entities)
             {
                 proxy.EntityManager.EntityExist(entity, true);
+            }
+        }
+
+        /// <summary>
+        /// Loads the entities, all of one type, with the given parts.
+        /// </summary>
+        public static void PrefetchEntitiesStandard(IDatastoreProxy proxy, IEnumerable<Guid> entities, EntityType type, ValidFlags flags)
+        {
+            var query = new EntityGuidQuery();
+            foreach (Guid entity in entities)
+            {
+                query.AddQuery(entity, type, flags);
+            }
+            if (query.QueryData.Count > 0)
+            {
+                proxy.EntityManager.EntityQuery(query);
+            }
+        }
+
+        /// <summary>
+        /// Loads the entities, all of one type, with the given parts, then the related entities that each of the fillers
+        /// adds to a second query for each entity.
+        /// </summary>
+        public static void PrefetchEntitiesWithRelation(IDatastoreProxy proxy, IEnumerable<Guid> entities, ValidFlags flags, EntityType type, IList<Action<Guid, EntityGuidQuery>> relationFillers)
+        {
+            List<Guid> guids = new List<Guid>(entities);
+            PrefetchEntitiesStandard(proxy, guids, type, flags);
+            var related = new EntityGuidQuery();
+            foreach (Guid entity in guids)
+            {
+                foreach (Action<Guid, EntityGuidQuery> filler in relationFillers)
+                {
+                    filler(entity, related);
+                }
+            }
+            if (related.QueryData.Count > 0)
+            {
+                proxy.EntityManager.EntityQuery(related);
             }
         }
 

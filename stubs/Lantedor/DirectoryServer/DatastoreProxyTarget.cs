@@ -33,6 +33,9 @@ namespace Lantedor.DirectoryServer
             SdkCertificateManager = MemberDispatchProxy.Create<ISdkCertificateManager>(new SdkCertificateManagerTarget(client));
             FileCacheManager = MemberDispatchProxy.Create<IFileCacheManager>(new FileCacheManagerTarget());
             AuditTrailsManager = new AuditTrailsManager(client);
+            EventManager = MemberDispatchProxy.Create<IEventManager>(new EventManagerTarget(client));
+            IncidentManager = MemberDispatchProxy.Create<Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager>(new IncidentManagerTarget(client));
+            MacroManager = MemberDispatchProxy.Create<IMacroManager>(new MacroManagerTarget(client));
         }
 
         /// <summary>
@@ -87,6 +90,14 @@ namespace Lantedor.DirectoryServer
         public DirectoryClient Client => m_client;
 
         public IEntityManager EntityManager { get; }
+
+        public IEventManager EventManager { get; }
+
+        public Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager IncidentManager { get; }
+
+        public string ApplicationName => m_client.ApplicationName;
+
+        public IMacroManager MacroManager { get; }
 
         public ISecurityManager SecurityManager { get; }
 

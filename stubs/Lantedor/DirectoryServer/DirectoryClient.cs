@@ -14,6 +14,7 @@ namespace Lantedor.DirectoryServer
     public sealed class DirectoryClient
     {
         readonly Dictionary<Guid, object> m_entities = new Dictionary<Guid, object>();
+        readonly Dictionary<Guid, System.Xml.Linq.XElement> m_editedEntities = new Dictionary<Guid, System.Xml.Linq.XElement>();
         readonly DatastoreProxyTarget m_proxyTarget;
 
         public DirectoryClient(InProcessDirectory directory)
@@ -33,6 +34,11 @@ namespace Lantedor.DirectoryServer
         public IDatastoreProxy Proxy { get; }
 
         public Guid ApplicationGuid { get; set; }
+
+        /// <summary>
+        /// The name of the application the client is (the program's name unless set).
+        /// </summary>
+        public string ApplicationName { get; set; } = AppDomain.CurrentDomain.FriendlyName;
 
         /// <summary>
         /// The kind of application the client is.
@@ -93,10 +99,83 @@ namespace Lantedor.DirectoryServer
                         : string.Equals(entity.Type, EntityType.LprMlpiRule.ToString(), StringComparison.OrdinalIgnoreCase)
                         ? new LprMlpiRuleTarget(this, entity)
                         : new DirectoryEntityTarget(this, entity);
-                    result = MemberDispatchProxy.Create(GetEntityInterface(entity.Type), target, null);
+                    result = MemberDispatchProxy.Create(GetEntityInterface(entity.Type), target, type => type == typeof(Lantedor.Sentinel.DSProxy.BO.TBOEntity));
                     m_entities.Add(entity.Guid, result);
                 }
                 return result;
+            }
+        }
+
+        /// <summary>
+        /// Starts the edit of an entity: what it holds now is what a rollback puts back. False when it is already edited.
+        /// </summary>
+        internal bool BeginEdit(DirectoryEntity entity)
+        {
+            lock (m_editedEntities)
+            {
+                if (m_editedEntities.ContainsKey(entity.Guid))
+                {
+                    return false;
+                }
+                m_editedEntities.Add(entity.Guid, new System.Xml.Linq.XElement(entity.Element));
+                return true;
+            }
+        }
+
+        internal void EndEdit(DirectoryEntity entity)
+        {
+            lock (m_editedEntities)
+            {
+                m_editedEntities.Remove(entity.Guid);
+            }
+        }
+
+        internal bool IsBeingEdited(DirectoryEntity entity)
+        {
+            lock (m_editedEntities)
+            {
+                return m_editedEntities.ContainsKey(entity.Guid);
+            }
+        }
+
+        /// <summary>
+        /// Puts the entities being edited back as they were when their edit began or was last saved; false when no
+        /// entity is being edited.
+        /// </summary>
+        internal bool RollbackEdits()
+        {
+            List<KeyValuePair<Guid, System.Xml.Linq.XElement>> edits;
+            lock (m_editedEntities)
+            {
+                edits = m_editedEntities.ToList();
+            }
+            foreach (KeyValuePair<Guid, System.Xml.Linq.XElement> edit in edits)
+            {
+                DirectoryEntity entity = Directory.Find(edit.Key);
+                if (entity != null)
+                {
+                    entity.Restore(edit.Value);
+                    OnEntityChanged(entity, ValidFlags.Properties);
+                }
+            }
+            return edits.Count > 0;
+        }
+
+        /// <summary>
+        /// The entities being edited were saved: what they hold now is what a rollback puts back.
+        /// </summary>
+        internal void SaveEdits()
+        {
+            lock (m_editedEntities)
+            {
+                foreach (Guid guid in m_editedEntities.Keys.ToList())
+                {
+                    DirectoryEntity entity = Directory.Find(guid);
+                    if (entity != null)
+                    {
+                        m_editedEntities[guid] = new System.Xml.Linq.XElement(entity.Element);
+                    }
+                }
             }
         }
 

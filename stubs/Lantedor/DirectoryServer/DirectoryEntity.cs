@@ -42,5 +42,18 @@ namespace Lantedor.DirectoryServer
         public List<Guid> Members { get; }
 
         public string this[string attribute] => (string)Element.Attribute(attribute);
+
+        /// <summary>
+        /// Puts back the attributes and content the entity had when the copy of its element was taken.
+        /// </summary>
+        public void Restore(XElement copy)
+        {
+            Element.ReplaceAll(copy.Attributes().ToArray(), copy.Nodes().ToArray());
+            Name = (string)Element.Attribute("name") ?? string.Empty;
+            LogicalId = (int?)Element.Attribute("logicalId");
+            State = (string)Element.Attribute("state");
+            Members.Clear();
+            Members.AddRange(Element.Elements("member").Select(m => (Guid)m.Attribute("guid")));
+        }
     }
 }

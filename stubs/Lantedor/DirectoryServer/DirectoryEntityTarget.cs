@@ -59,6 +59,127 @@ namespace Lantedor.DirectoryServer
 
         public int? LogicalID => Entity.LogicalId;
 
+        /// <summary>
+        /// The roles that own the entity: the role its masterRole attribute names, of the external system type of that
+        /// role's type (roleType attribute).
+        /// </summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.EntityOwners Owners
+        {
+            get
+            {
+                Guid.TryParse(Entity["masterRole"], out Guid masterRole);
+                var owners = new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.EntityOwners { MasterRole = masterRole };
+                DirectoryEntity role = m_client.Directory.Find(masterRole);
+                if (role != null)
+                {
+                    Guid.TryParse(role["roleType"], out Guid roleType);
+                    owners.MasterRoleType = Lantedor.Sentinel.Common.Config.Define.RoleGuids.GetExternalSystemType(roleType);
+                    owners.Add(masterRole, owners.MasterRoleType);
+                }
+                return owners;
+            }
+        }
+
+        public bool IsBeingEdited => m_client.IsBeingEdited(Entity);
+
+        /// <summary>
+        /// Starts the edit of the entity: a rollback puts it back as it is now. False when it is already edited.
+        /// </summary>
+        public bool BeginEdit()
+        {
+            return m_client.BeginEdit(Entity);
+        }
+
+        public void EndEdit()
+        {
+            m_client.EndEdit(Entity);
+        }
+
+        public string DebugDisplay => string.Format(CultureInfo.InvariantCulture, "{0} ({1} {2})", Entity.Name, Entity.Type, Entity.Guid);
+
+        /// <summary>
+        /// Whether the logged-on user holds the privilege in this partition: it is granted to the user, or the partition
+        /// grants it to the users among its members.
+        /// </summary>
+        public bool LoggedOnUserHasPrivilege(Privilege privilege)
+        {
+            var security = new SecurityManagerTarget(m_client);
+            return security.GetPrivilegeInfo(privilege.Id).IsGranted || security.GetAllPartitions(privilege.Id).Contains(Entity.Guid);
+        }
+
+        /// <summary>
+        /// What the rights of a user say of the privilege in this partition.
+        /// </summary>
+        public Lantedor.Synergis.Common.Interfaces.DatastoreProxy.PrivilegeInfo UserHasEntityPrivilege(Guid user, Guid privilege)
+        {
+            var security = new SecurityManagerTarget(m_client);
+            bool granted = security.IsPrivilegeGranted(privilege, user, Entity.Guid)
+                || (user == m_client.Proxy.CurrentUserGuid && security.GetAllPartitions(privilege).Contains(Entity.Guid));
+            return new Lantedor.Synergis.Common.Interfaces.DatastoreProxy.PrivilegeInfo(granted, !granted);
+        }
+
+        /// <summary>
+        /// The entity's custom field values are kept under its own guid.
+        /// </summary>
+        public Guid CustomFieldProviderGuid => Entity.Guid;
+
+        /// <summary>
+        /// The value of a custom field of the entity (its &lt;customFieldValue guid type&gt; element), or null when it has none.
+        /// </summary>
+        public object GetCustomFieldValue(Guid customFieldGuid)
+        {
+            XElement element = FindCustomFieldValue(customFieldGuid);
+            if (element == null)
+            {
+                return null;
+            }
+            Type type = System.Type.GetType((string)element.Attribute("type"), false) ?? typeof(string);
+            return TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.InvariantCulture, element.Value);
+        }
+
+        public void SetCustomFieldValue(Guid customFieldGuid, object value)
+        {
+            FindCustomFieldValue(customFieldGuid)?.Remove();
+            if (value != null)
+            {
+                Entity.Element.Add(new XElement("customFieldValue", new XAttribute("guid", customFieldGuid), new XAttribute("type", value.GetType().FullName),
+                    TypeDescriptor.GetConverter(value.GetType()).ConvertToString(null, CultureInfo.InvariantCulture, value)));
+            }
+            m_client.OnEntityChanged(Entity, ValidFlags.Customs);
+        }
+
+        public void SetCustomFieldImageValue(Guid customFieldGuid, Guid imageGuid)
+        {
+            SetCustomFieldValue(customFieldGuid, imageGuid);
+        }
+
+        /// <summary>
+        /// The actions configured on the entity's events (its &lt;eventToAction&gt; elements); false when it has none.
+        /// </summary>
+        public bool GetEvent2Action(out System.Collections.ObjectModel.Collection<Lantedor.Sentinel.Common.Interfaces.IActionEventInfo> actions)
+        {
+            actions = new System.Collections.ObjectModel.Collection<Lantedor.Sentinel.Common.Interfaces.IActionEventInfo>(
+                Entity.Element.Elements("eventToAction").Select(e => (Lantedor.Sentinel.Common.Interfaces.IActionEventInfo)new ActionEventInfo(e)).ToList());
+            return actions.Count > 0;
+        }
+
+        public bool RemoveEvent2Action(int id)
+        {
+            XElement element = Entity.Element.Elements("eventToAction").FirstOrDefault(e => (int)e.Attribute("id") == id);
+            if (element == null)
+            {
+                return false;
+            }
+            element.Remove();
+            m_client.OnEntityChanged(Entity, ValidFlags.Event2Actions);
+            return true;
+        }
+
+        XElement FindCustomFieldValue(Guid customFieldGuid)
+        {
+            return Entity.Element.Elements("customFieldValue").FirstOrDefault(e => (Guid)e.Attribute("guid") == customFieldGuid);
+        }
+
         public List<Guid> Children => Entity.Members;
 
         public List<Guid> Members => Entity.Members;
@@ -181,6 +302,35 @@ namespace Lantedor.DirectoryServer
                     (string)stream.Attribute("address"));
             }
             return streams;
+        }
+
+        /// <summary>
+        /// Whether the entity may be deleted: unless its attribute "deletable" is false.
+        /// </summary>
+        public bool IsDeletable => !string.Equals(Entity["deletable"], "false", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The name a deletion shows: the entity's name.
+        /// </summary>
+        public string DeleteDisplayName => Entity.Name;
+
+        /// <summary>
+        /// Whether the entity (a custom entity) has the capabilities its attribute "capabilities" names.
+        /// </summary>
+        public bool HasCapabilities(Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities capabilities)
+        {
+            string names = Entity["capabilities"];
+            var own = string.IsNullOrEmpty(names) ? Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities.None
+                : (Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities)Enum.Parse(typeof(Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities), names, true);
+            return (own & capabilities) == capabilities;
+        }
+
+        /// <summary>
+        /// The entities (a server's roles) whose attribute "currentServer" names this entity.
+        /// </summary>
+        public List<Guid> GetServerReferences()
+        {
+            return m_client.Directory.Entities.Where(e => (Guid?)e.Element.Attribute("currentServer") == Entity.Guid).Select(e => e.Guid).ToList();
         }
 
         public override string ToString()

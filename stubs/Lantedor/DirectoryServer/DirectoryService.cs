@@ -1,12 +1,14 @@
 // Stand-in for the client application's directory service (the host program is not here; the directory server is not
 // rebuilt): logs the workspace's proxy on to the in-process directory (see DirectoryClient) and reports each log-on
 // through the events the log-on panel listens to. Besides the user and password, the data file may ask for more:
-//   <directory user="admin" password="..." supervisor="boss" supervisorPassword="..." windowsUser="DOMAIN\name">
+//   <directory user="admin" password="..." supervisor="boss" supervisorPassword="..." windowsUser="DOMAIN\name"
+//              token="...">
 //     <certificate untrustedRoot="true" expired="false" revoked="false" dnsMismatch="false"/>
 //     <multiFactor text="Enter the code" pattern="^\d{6}$" maxLength="6" response="123456"/>
 //   </directory>
 // supervisor: each log-on must name that supervisor and give the password; windowsUser: the Windows account that may
-// log on with its Windows credentials; certificate: the server's certificate fails validation, so the user is asked
+// log on with its Windows credentials; token: the token of a passive sign-in (LogOnAsync) that logs its user on;
+// certificate: the server's certificate fails validation, so the user is asked
 // (UntrustedCertificateValidationCallback of the proxy's login) whether to go on; multiFactor: the user must give the
 // response (MultiFactorChallengeHandler). A user whose password expired (UserTarget) is asked for a new one
 // (RequestUserChangePasswordCallback) before the log-on. The directory has no licence: its log-ons report the licence
@@ -123,6 +125,24 @@ namespace Lantedor.DirectoryServer
             IsConnecting = true;
             Task logOn = LogOnAsync(username, password, directory, useWindowsCredential, supervisorName, supervisorPassword, m_logOn.Token);
             return true;
+        }
+
+        /// <summary>
+        /// A token log-on: the data file names the token it accepts (&lt;directory token="..."&gt;), for its user.
+        /// </summary>
+        public Task<LogonResult> LogOnAsync(string directoryEndpoint, ILoginCredential credentials, CancellationToken cancellationToken = default(CancellationToken))
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            InProcessDirectory data = m_client.Directory;
+            string accepted = (string)data.Document.Root.Attribute("token");
+            var token = credentials as TokenCredentials;
+            if (token == null || string.IsNullOrEmpty(accepted) || token.SerializedToken != accepted)
+            {
+                return Task.FromResult(LogonResult.InvalidCredentials);
+            }
+            m_server = (directoryEndpoint ?? "localhost").Split(':')[0];
+            m_client.Proxy.Login.UserCredentials = credentials;
+            return Task.FromResult(m_client.IsLoggedOn || m_client.LogOn(data.User, data.Password) ? LogonResult.Success : LogonResult.InvalidCredentials);
         }
 
         public void CancelLogOn()

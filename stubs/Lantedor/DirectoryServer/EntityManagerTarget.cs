@@ -1,6 +1,7 @@
 // Stand-in for the directory client (the directory server is not rebuilt here): answers the entity manager's members
 // from the in-process directory. Changes are made in the directory at once, so saving them (UpdateDS) has nothing
-// left to send; it fails only when logged off.
+// left to send; it fails only when logged off. A rollback puts the entities being edited (BeginEdit) back as they
+// were when their edit began or was last saved.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -148,6 +149,7 @@ namespace Lantedor.DirectoryServer
                 return false;
             }
             HasChanges = false;
+            m_client.SaveEdits();
             return true;
         }
 
@@ -164,14 +166,16 @@ namespace Lantedor.DirectoryServer
 
         public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state)
         {
-            var result = new AsyncResult<bool>(callback, state);
-            result.Complete(SafeUpdateDS(), true);
+            var result = new AsyncResult<UpdateDSResult>(callback, state);
+            SystemError error;
+            bool success = SafeUpdateDS(out error);
+            result.Complete(new UpdateDSResult(success, error), true);
             return result;
         }
 
-        public bool EndUpdateDS(IAsyncResult asyncResult)
+        public UpdateDSResult EndUpdateDS(IAsyncResult asyncResult)
         {
-            return (bool)((AsyncResult)asyncResult).EndInvoke();
+            return (UpdateDSResult)((AsyncResult)asyncResult).EndInvoke();
         }
 
         int m_lastQueryId;
@@ -285,7 +289,8 @@ namespace Lantedor.DirectoryServer
         {
             bool nothingToDrop = !HasChanges;
             HasChanges = false;
-            return nothingToDrop;
+            // The entities being edited (BeginEdit) are put back as they were when their edit began or was last saved.
+            return m_client.RollbackEdits() || nothingToDrop;
         }
 
         /// <summary>

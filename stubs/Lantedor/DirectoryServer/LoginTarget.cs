@@ -17,6 +17,8 @@ namespace Lantedor.DirectoryServer
         /// </summary>
         public bool IsService => false;
 
+        public Lantedor.Diagnostics.Logging.ILogger Logger { get; } = Lantedor.Diagnostics.Logging.GlobalLogManager.GetClassLogger(typeof(LoginTarget));
+
         public System.TimeSpan LogonTimeout { get; set; } = System.TimeSpan.FromMinutes(1);
 
         public Lantedor.Platform.Security.Credentials.ILoginCredential UserCredentials { get; set; }

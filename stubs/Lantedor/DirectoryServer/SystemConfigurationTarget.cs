@@ -5,6 +5,7 @@
 //     <customEvent eventID="-1" eventName="..." supportedEntityType="Door"/>
 //     <customField guid="..." fieldName="..." valueType="Int32" entityType="Camera"/>  (see CustomFieldTarget)
 //     <configElement type="EventTypes" owner="guid" id="guid">text</configElement>
+//     <updaterService lastConnectionTime="2024-01-01T00:00:00Z" connectionError="..."/>
 //   </entity>
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,30 @@ namespace Lantedor.DirectoryServer
                 XElement license = Entity.Element.Element("license");
                 return license == null ? null : MemberDispatchProxy.Create<ITLicenseInfo>(new ElementTarget(license));
             }
+        }
+
+        /// <summary>
+        /// From the element &lt;updaterService lastConnectionTime="(UTC)" connectionError="..."/&gt;; never connected without it.
+        /// </summary>
+        public UpdaterServiceData UpdaterServiceData
+        {
+            get
+            {
+                XElement updater = Entity.Element.Element("updaterService");
+                DateTime lastConnectionTime = updater == null || updater.Attribute("lastConnectionTime") == null
+                    ? DateTime.MinValue
+                    : DateTime.SpecifyKind((DateTime)updater.Attribute("lastConnectionTime"), DateTimeKind.Utc);
+                return new UpdaterServiceData(lastConnectionTime, updater == null ? string.Empty : (string)updater.Attribute("connectionError") ?? string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// The lines of the element &lt;configElement type="IncidentCategories"&gt; (one category a line).
+        /// </summary>
+        public List<string> GetIncidentCategories()
+        {
+            string categories = GetSystemConfigElement(SystemConfigurationType.IncidentCategories, Lantedor.Synergis.Common.Guids.SystemConfiguration);
+            return (categories ?? string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(c => c.Trim()).Where(c => c.Length > 0).ToList();
         }
 
         public IList<ICustomEvent> CustomEvents => Entity.Element.Elements("customEvent").Select(e => MemberDispatchProxy.Create<ICustomEvent>(new ElementTarget(e))).ToList();

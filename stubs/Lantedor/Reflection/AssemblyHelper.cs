@@ -12,7 +12,7 @@ namespace Lantedor.Reflection
         /// <summary>
         /// The concrete classes assignable to <paramref name="baseType"/> in the assemblies of the program's folder whose
         /// file name matches <paramref name="searchPattern"/> (such as Lantedor.Mapping.Engine.*.dll). An assembly
-        /// that cannot be loaded is skipped.
+        /// or a type that cannot be loaded is skipped.
         /// </summary>
         public static IEnumerable<Type> GetTypes(string searchPattern, Type baseType)
         {
@@ -39,9 +39,16 @@ namespace Lantedor.Reflection
                 }
                 foreach (Type type in assemblyTypes)
                 {
-                    if (type != null && type.IsClass && !type.IsAbstract && baseType.IsAssignableFrom(type))
+                    try
                     {
-                        types.Add(type);
+                        if (type != null && type.IsClass && !type.IsAbstract && baseType.IsAssignableFrom(type))
+                        {
+                            types.Add(type);
+                        }
+                    }
+                    catch (TypeLoadException)
+                    {
+                        // A type whose base or fields cannot be loaded here (WPF under Mono) is skipped like its assembly.
                     }
                 }
             }

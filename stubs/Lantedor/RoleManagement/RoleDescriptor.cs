@@ -23,5 +23,10 @@ namespace Lantedor.RoleManagement
         /// The oldest server version that runs roles of the type; null for any.
         /// </summary>
         public Version MinimumServerVersion { get; set; }
+
+        /// <summary>
+        /// The task categories whose configuration tasks show roles of the type.
+        /// </summary>
+        public System.Collections.Generic.IList<string> TaskCategories { get; } = new System.Collections.Generic.List<string>();
     }
 }

@@ -18,6 +18,22 @@ namespace Lantedor.RoleManagement
             .ToDictionary(g => g, g => new RoleDescriptor(g, true));
 
         /// <summary>
+        /// The types of roles the client knows.
+        /// </summary>
+        public static IList<Guid> Roles
+        {
+            get { return s_descriptors.Keys.ToList(); }
+        }
+
+        /// <summary>
+        /// The types of roles whose tasks belong to the task category.
+        /// </summary>
+        public static IEnumerable<Guid> GetRolesForTaskCategory(string category)
+        {
+            return s_descriptors.Values.Where(d => d.TaskCategories.Contains(category)).Select(d => d.RoleType);
+        }
+
+        /// <summary>
         /// Whether the client knows the type of role.
         /// </summary>
         public static bool Contains(Guid roleType)

@@ -19,6 +19,11 @@ namespace Lantedor.Themes
         /// </summary>
         public static event EventHandler ConditionsChanged;
 
+        /// <summary>
+        /// What ends the label of a command that asks for more before it runs ("Create and notify...").
+        /// </summary>
+        public static string LabelEllipsisDelimiter => "...";
+
         public static void InitializeLabels(params string[] labels)
         {
             s_labels.Clear();

@@ -20,6 +20,12 @@ namespace Lantedor.Workspace
 
         bool IsMultipleMonitor { get; set; }
 
+        /// <summary>Raised when <see cref="IsMultipleMonitor"/> changes.</summary>
+        event EventHandler IsMultipleMonitorPropertyChanged;
+
+        /// <summary>The monitor of the main screen (the first one added when none is the default).</summary>
+        Monitors.IMonitor DefaultMonitor { get; }
+
         Services.ServiceCollection Services { get; }
 
         Tasks.ITaskExtension TaskExtensions { get; }

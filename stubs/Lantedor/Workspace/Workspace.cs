@@ -30,7 +30,7 @@ namespace Lantedor.Workspace
             DependencyProperty.Register("IsConnected", typeof(bool), typeof(Workspace), new PropertyMetadata(false));
 
         public static readonly DependencyProperty IsMultipleMonitorProperty =
-            DependencyProperty.Register("IsMultipleMonitor", typeof(bool), typeof(Workspace), new PropertyMetadata(false));
+            DependencyProperty.Register("IsMultipleMonitor", typeof(bool), typeof(Workspace), new PropertyMetadata(false, (d, e) => ((Workspace)d).IsMultipleMonitorPropertyChanged?.Invoke(d, EventArgs.Empty)));
 
         static readonly ILogger s_logger = GlobalLogManager.GetClassLogger(typeof(Workspace));
 
@@ -120,6 +120,10 @@ namespace Lantedor.Workspace
         }
 
         public IEnumerable<IMonitor> Monitors => m_monitors;
+
+        public event EventHandler IsMultipleMonitorPropertyChanged;
+
+        public IMonitor DefaultMonitor => m_monitors.FirstOrDefault(monitor => monitor.IsDefault) ?? m_monitors.FirstOrDefault();
 
         /// <summary>
         /// Adds a monitor (a screen window) to the workspace; the first one becomes the active monitor.
@@ -228,6 +232,10 @@ namespace Lantedor.Workspace
                 commandManager.Initialize();
                 commandManager.RegisterCommand(new StandardCommand(this, Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommands.DisplayOptions, "Options", CommandScope.Workspace));
                 commandManager.RegisterCommand(new StandardCommand(this, Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommands.SortPages, "Sort pages", CommandScope.Monitor));
+                // Carried out by the active page (a configuration page saves or drops the changes of its entity, shows its camera).
+                commandManager.RegisterCommand(new StandardCommand(this, Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommands.Commit, "Apply", CommandScope.Monitor));
+                commandManager.RegisterCommand(new StandardCommand(this, Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommands.Rollback, "Cancel", CommandScope.Monitor));
+                commandManager.RegisterCommand(new StandardCommand(this, Lantedor.Epsilon.Common.Interfaces.Commands.WorkspaceCommands.ShowVideoPreview, "Video preview", CommandScope.Monitor));
             }
         }
 

@@ -7,8 +7,6 @@
  */
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
-using Lantedor.Synergis.Security.Resources.Translations;
-using Lantedor.Synergis.Windows.Controls.Dialogs;
 using System;
 using System.Windows;
 using System.Windows.Controls;

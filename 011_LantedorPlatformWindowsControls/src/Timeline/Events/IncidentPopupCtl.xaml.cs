@@ -6,21 +6,14 @@
  * shows the dialog modally. It then pushes the result back into the event and calls Update again,
  * so the popup reflects the edit without being rebuilt.
  */
-using Lantedor.Epsilon.Common.Interfaces.PageControls;
-using Lantedor.Epsilon.Common.Interfaces.VideoSurveillance;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
-using Lantedor.Epsilon.Utils.SFGP;
 using Lantedor.Platform.Windows.Controls.Incidents;
 using Lantedor.Sentinel.Common.Enumerations;
-using Lantedor.Synergis.Common.Datatypes;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entity;
-using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.System;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Workflows;
 using Lantedor.Synergis.Common.Interfaces.PlaybackTimeline;
 using Lantedor.Synergis.Common.Interfaces.Services;
-using Lantedor.Synergis.Security.Proxy;
-using Lantedor.Synergis.Windows.Controls.Dialogs;
+using Lantedor.Sentinel.Resources;
 using System;
 using System.Globalization;
 using System.Windows;
@@ -29,6 +22,8 @@ using Lantedor.Utils;
 
 namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 {
+    using Images = Lantedor.Sentinel.Common.Enumerations.Images;
+
     /// <summary>
     /// Interaction logic for IncidentPopupCtl.xaml
     /// </summary>
@@ -117,7 +112,7 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 
             // Only the icon depends on the privilege: Edit with it, Info without. The click
             // handler opens the dialog in both cases.
-            m_buttonEdit.Icon = workspace.Privileges.HasPrivilege(Synergis.Common.Enumerations.Privilege.ModifyIncidents) ? Images.LargeImage.Edit : Images.LargeImage.Info;
+            m_buttonEdit.IconSource = ImageProvider.GetImageSource(workspace.Privileges.HasPrivilege(Synergis.Common.Enumerations.Privilege.ModifyIncidents) ? Images.LargeImage.Edit : Images.LargeImage.Info);
 
             Update();
         }

@@ -22,6 +22,7 @@ namespace Lantedor.Sentinel.DSProxy
         {
             Client = new DirectoryClient(InProcessDirectory.Default) { ApplicationGuid = applicationGuid, ApplicationType = applicationType };
             ApplicationName = applicationName;
+            Client.ApplicationName = applicationName;
             m_proxy = Client.Proxy;
         }
 
@@ -48,6 +49,8 @@ namespace Lantedor.Sentinel.DSProxy
         }
 
         public IEntityManager EntityManager => m_proxy.EntityManager;
+
+        public IEventManager EventManager => m_proxy.EventManager;
 
         public Guid CurrentUserGuid => m_proxy.CurrentUserGuid;
 
@@ -114,6 +117,8 @@ namespace Lantedor.Sentinel.DSProxy
         public IWFCertificate WFCertificate => m_proxy.WFCertificate;
 
         public IMacroManager MacroManager => m_proxy.MacroManager;
+
+        public Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager IncidentManager => m_proxy.IncidentManager;
 
         public IReportManager ReportManager => m_proxy.ReportManager;
 

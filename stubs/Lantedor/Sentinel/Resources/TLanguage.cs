@@ -56,6 +56,20 @@ namespace Lantedor.Sentinel.Resources
 
         public static string Yes => "[Yes]";
 
+        public static string Cancel => "[Cancel]";
+
+        public static string Reason_ => "[Reason_]";
+
+        public static string SecAuth_CONNECT_ => "[SecAuth_CONNECT_]";
+
+        public static string SecAuth_NOCOMMUNICATION_SAC_ => "[SecAuth_NOCOMMUNICATION_SAC_]";
+
+        public static string Sec_BACK_SAC_ => "[Sec_BACK_SAC_]";
+
+        public static string Sec_RETRYSIGNIN_SAC_ => "[Sec_RETRYSIGNIN_SAC_]";
+
+        public static string Target_ => "[Target_]";
+
         public static string GetString(System.Enum key)
         {
             return "[" + key + "]";

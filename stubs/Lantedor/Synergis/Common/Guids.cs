@@ -58,5 +58,24 @@ namespace Lantedor.Synergis.Common
         {
             return GuidExtensions.IsDefaultSystemGuid(guid);
         }
+
+        /// <summary>
+        /// The guids of the entities the system makes itself (IsDefaultSystemGuid), among those named here.
+        /// </summary>
+        public static System.Collections.Generic.IList<Guid> DefaultSystemGuids
+        {
+            get
+            {
+                var guids = new System.Collections.Generic.List<Guid>();
+                foreach (System.Reflection.FieldInfo member in typeof(Guids).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+                {
+                    if (member.FieldType == typeof(Guid) && GuidExtensions.IsDefaultSystemGuid((Guid)member.GetValue(null)) && !guids.Contains((Guid)member.GetValue(null)))
+                    {
+                        guids.Add((Guid)member.GetValue(null));
+                    }
+                }
+                return guids;
+            }
+        }
     }
 }

@@ -37,5 +37,10 @@ namespace Lantedor.Workspace.Monitors
         Notifications.INotificationTrayCollection NotificationsTray { get; }
 
         object Context { get; }
+
+        /// <summary>
+        /// The components that the pages of the monitor share (its map engines, ...).
+        /// </summary>
+        Lantedor.Workspace.SharedComponents.SharedComponentCollection SharedComponents { get; }
     }
 }

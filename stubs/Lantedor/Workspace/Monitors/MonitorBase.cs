@@ -65,6 +65,8 @@ namespace Lantedor.Workspace.Monitors
 
         public INotificationTrayCollection NotificationsTray { get; } = new NotificationTrayCollection();
 
+        public Lantedor.Workspace.SharedComponents.SharedComponentCollection SharedComponents { get; } = new Lantedor.Workspace.SharedComponents.SharedComponentCollection();
+
         public event EventHandler<ActivePageChangedEventArgs> ActivePageChanged;
 
         public IPage ActivePage
@@ -149,8 +151,13 @@ namespace Lantedor.Workspace.Monitors
             Dispose(true);
         }
 
+        /// <summary>
+        /// Tells the pages that they stopped and started being the active page of the monitor.
+        /// </summary>
         protected virtual void OnActivePageChanged(IPage oldPage, IPage newPage)
         {
+            (oldPage as Lantedor.Sentinel.Common.Interfaces.Pages.PageLayoutBase)?.OnDeactivated(this);
+            (newPage as Lantedor.Sentinel.Common.Interfaces.Pages.PageLayoutBase)?.OnActivated(this);
         }
 
         protected virtual void Dispose(bool disposing)

@@ -68,6 +68,14 @@ namespace Lantedor.Workspace.Options
 
         public abstract string Export(IEnumerable<Type> persistenceAttributes, IEnumerable<IOptionsExtension> extensions);
 
+        /// <summary>
+        /// Exports the options of every extension, of every persistence (local, machine and user).
+        /// </summary>
+        public string Export()
+        {
+            return Export(new[] { typeof(Lantedor.Windows.Data.Options.LocalPersistenceAttribute), typeof(Lantedor.Windows.Data.Options.MachinePersistenceAttribute), typeof(Lantedor.Windows.Data.Options.UserPersistenceAttribute) }, Extensions.ToList());
+        }
+
         public abstract bool Import(string xml, IEnumerable<Type> persistenceAttributes, IEnumerable<IOptionsExtension> extensions, out string log);
 
         /// <summary>

@@ -11,6 +11,11 @@ namespace Lantedor.Workspace.Pages
 
         bool ShowTilesOnly { get; }
 
-        bool IsFullscreenVideo { get; }
+        bool IsFullscreenVideo { get; set; }
+
+        /// <summary>
+        /// True while the page is the one its monitor shows.
+        /// </summary>
+        bool IsActive { get; }
     }
 }

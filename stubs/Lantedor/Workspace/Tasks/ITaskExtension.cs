@@ -29,5 +29,14 @@ namespace Lantedor.Workspace.Tasks
         /// Whether the task can be shown (its module is loaded and the user may use it).
         /// </summary>
         bool IsValid { get; }
+
+        /// <summary>Whether task extensions are filed below this one.</summary>
+        bool HasChildren { get; }
+
+        /// <summary>Whether this one is a category: it only groups the task extensions filed below it.</summary>
+        bool IsCategory { get; }
+
+        /// <summary>Whether this one only separates two groups of task extensions in a list.</summary>
+        bool IsSeparator { get; }
     }
 }

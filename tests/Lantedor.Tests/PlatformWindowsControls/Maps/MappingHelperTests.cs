@@ -4,10 +4,13 @@ using System.IO;
 using System.Xml.Serialization;
 using Lantedor.Mapping.Interface;
 using Lantedor.Platform.Windows.Controls.Maps;
+using Lantedor.Sentinel.Common.Interfaces.License;
+using Lantedor.Synergis.Windows.Data.FeatureManager;
 using Xunit;
 
 namespace Lantedor.Tests.PlatformWindowsControls.Maps
 {
+    [Collection("FeatureAvailabilityManager")]
     public class MappingHelperTests
     {
         const string EsriEngineId = "2F3A8F7A-51F4-4558-970F-0521687B661E";
@@ -22,6 +25,7 @@ namespace Lantedor.Tests.PlatformWindowsControls.Maps
         public void TheEsriEngine_NeedsItsLicence_OtherEnginesDoNot()
         {
             // No licence is loaded here, so the licence features of the ArcGIS engine are not available.
+            FeatureAvailabilityManager.Instance.Initialize((ITLicenseInfo)null);
             Assert.False(MappingHelper.Instance.IsLicenseAvailable(MappingType.Esri));
             Assert.False(MappingHelper.Instance.IsLicenseAvailable(MappingHelper.EsriProviderId));
             Assert.True(MappingHelper.Instance.IsLicenseAvailable(MappingType.Unknown));

@@ -11,6 +11,11 @@ namespace Lantedor.Platform.Interfaces.Home
     {
         string Name { get; }
 
+        /// <summary>
+        /// The texts the home page shows and searches for the item, its name first.
+        /// </summary>
+        List<string> Fields { get; }
+
         Guid HomeId { get; }
 
         HomeItemType HomeItemType { get; set; }

@@ -8,6 +8,8 @@ namespace Lantedor.Sentinel.Resources.Synergis
         Visitor,
         CardReader,
         Input,
-        Output
+        Output,
+        Assigned,
+        Unassigned
     }
 }

@@ -7,6 +7,7 @@ namespace Lantedor.Synergis.Common.Config
     public enum CustomEntityTypeCapabilities
     {
         None = 0,
-        Trigger = 1
+        Trigger = 1,
+        UserCreatedAtProvisioning = 2
     }
 }

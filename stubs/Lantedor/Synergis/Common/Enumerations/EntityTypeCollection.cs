@@ -114,6 +114,14 @@ namespace Lantedor.Synergis.Common.Enumerations
             }
         }
 
+        public void RemoveRange(IEnumerable<EntityType> types)
+        {
+            foreach (EntityType type in types.ToList())
+            {
+                Remove(type);
+            }
+        }
+
         public object Clone()
         {
             return new EntityTypeCollection(this);

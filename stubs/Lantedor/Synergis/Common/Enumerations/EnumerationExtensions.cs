@@ -77,5 +77,40 @@ namespace Lantedor.Synergis.Common.Enumerations
             System.Reflection.FieldInfo field = value.GetType().GetField(value.ToString());
             return field == null ? null : (T)System.Attribute.GetCustomAttribute(field, typeof(T));
         }
+
+        /// <summary>
+        /// Whether the logged-on user of the proxy holds the privileges the value's field requires: all those of its
+        /// PrivilegeSecurity attributes and one of each AnyRequiredPrivileges attribute.
+        /// </summary>
+        public static bool CheckEnumFieldPrivilege(this Enum value, Lantedor.Synergis.Common.Interfaces.DatastoreProxy.IDatastoreProxy proxy)
+        {
+            if (proxy.IsAdministrator)
+            {
+                return true;
+            }
+            foreach (PrivilegeSecurityAttribute attribute in value.GetFieldAttributes<PrivilegeSecurityAttribute>())
+            {
+                foreach (Guid privilege in attribute.RequiredPrivileges)
+                {
+                    if (!proxy.SecurityManager.GetPrivilegeInfo(privilege).IsGranted)
+                    {
+                        return false;
+                    }
+                }
+            }
+            foreach (AnyRequiredPrivilegesAttribute attribute in value.GetFieldAttributes<AnyRequiredPrivilegesAttribute>())
+            {
+                bool granted = false;
+                foreach (Guid privilege in attribute.Privileges)
+                {
+                    granted |= proxy.SecurityManager.GetPrivilegeInfo(privilege).IsGranted;
+                }
+                if (!granted)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
     }
 }

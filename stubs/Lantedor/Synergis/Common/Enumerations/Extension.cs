@@ -10,5 +10,13 @@ namespace Lantedor.Synergis.Common.Enumerations
         {
             return EntityTypeImageExtensions.GetSmallImage(type);
         }
+
+        /// <summary>
+        /// The attributes of type <typeparamref name="T"/> on the value's field (see EnumerationExtensions).
+        /// </summary>
+        public static T[] GetFieldAttributes<T>(System.Enum value) where T : System.Attribute
+        {
+            return EnumerationExtensions.GetFieldAttributes<T>(value);
+        }
     }
 }

@@ -18,6 +18,11 @@ namespace Lantedor.Synergis.Common.Enumerations
 
         void AddRange(IEnumerable<EntityType> types);
 
+        /// <summary>
+        /// Removes the types (with their sub-types).
+        /// </summary>
+        void RemoveRange(IEnumerable<EntityType> types);
+
         void ClearSubtypes(EntityType type);
 
         /// <summary>

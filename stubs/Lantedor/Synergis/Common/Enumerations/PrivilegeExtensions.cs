@@ -31,5 +31,20 @@ namespace Lantedor.Synergis.Common.Enumerations
                 }
             }
         }
+
+        /// <summary>
+        /// The privilege of an id, or Privilege.None when no privilege has it.
+        /// </summary>
+        public static Privilege FromId(System.Guid id)
+        {
+            foreach (Privilege privilege in System.Enum.GetValues(typeof(Privilege)))
+            {
+                if (privilege.Id == id)
+                {
+                    return privilege;
+                }
+            }
+            return Privilege.None;
+        }
     }
 }

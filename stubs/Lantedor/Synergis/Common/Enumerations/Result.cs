@@ -10,5 +10,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         Ok = Success,
         Error = Failure,
         KO = Failure,
+        SUCCESS = Success,
+        FAILED = Failure,
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace Lantedor.Synergis.Common.Enumerations
 {
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
-    public sealed class SubTaskEntitiesAttribute : Attribute
+    public class SubTaskEntitiesAttribute : Attribute
     {
         public SubTaskEntitiesAttribute(params EntityType[] entityTypes)
         {

@@ -8,6 +8,7 @@ namespace Lantedor.Synergis.Common.Enumerations
         EventTypes,
         MapManagement,
         MapManagementEsri,
-        LicensePlateManagement
+        LicensePlateManagement,
+        IncidentCategories
     }
 }

@@ -39,6 +39,8 @@ namespace Lantedor.Synergis.Routables.Actions
                     return new ModifyMlpiReadAction();
                 case ActionType.AddViolation:
                     return new EnforceInLotViolationAction();
+                case ActionType.DeleteEntities:
+                    return new DeleteEntitiesAction();
                 default:
                     return new RoutableAction(actionType);
             }

@@ -10,7 +10,23 @@ namespace Lantedor.Synergis.Routables.Actions
         {
             ActionType = actionType;
             RecipientEntityTypes = new EntityTypeCollection();
+            DestinationApplications = new List<Guid>();
         }
+
+        /// <summary>
+        /// The applications (roles' servers) the action is routed to.
+        /// </summary>
+        public List<Guid> DestinationApplications { get; }
+
+        /// <summary>
+        /// Whether the directory itself carries the action out.
+        /// </summary>
+        public virtual bool HandleByServer => false;
+
+        /// <summary>
+        /// Whether the client that sends the action carries it out.
+        /// </summary>
+        public bool HandledByClient { get; set; }
 
         public ActionType ActionType { get; }
 

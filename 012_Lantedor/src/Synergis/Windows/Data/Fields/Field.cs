@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Data;
 using Lantedor.Sentinel.Resources;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.Reporting;
 
 namespace Lantedor.Synergis.Windows.Data.Fields
@@ -142,6 +143,23 @@ namespace Lantedor.Synergis.Windows.Data.Fields
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Returns whether the user logged on through the proxy may see the field: any field without security, a
+        /// private one once logged on, one of report management security as an administrator.
+        /// </summary>
+        public bool VerifyPrivileges(IDatastoreProxy proxy)
+        {
+            switch (Security)
+            {
+                case FieldSecurity.None:
+                    return true;
+                case FieldSecurity.Private:
+                    return proxy != null && proxy.IsLoggedOn;
+                default:
+                    return proxy != null && proxy.IsLoggedOn && proxy.IsAdministrator;
+            }
+        }
 
         /// <summary>
         /// Returns a copy of the field.

@@ -96,6 +96,26 @@ namespace Lantedor.Synergis.Windows.Data.Tasks
         public virtual bool IsValid => CanExecute;
 
         /// <summary>
+        /// Gets whether task extensions are filed below this one.
+        /// </summary>
+        public bool HasChildren => m_children.Count > 0;
+
+        /// <summary>
+        /// Gets whether this one is a category, which only groups the task extensions filed below it.
+        /// </summary>
+        public virtual bool IsCategory => false;
+
+        /// <summary>
+        /// Gets whether this one only separates two groups of task extensions in a list.
+        /// </summary>
+        public virtual bool IsSeparator => false;
+
+        /// <summary>
+        /// Gets the task extensions filed below this one.
+        /// </summary>
+        public IList<ITaskExtension> Children => m_children;
+
+        /// <summary>
         /// Gets the name a new task gets, or null for the task type's own name.
         /// </summary>
         public virtual string DefaultTaskName => null;

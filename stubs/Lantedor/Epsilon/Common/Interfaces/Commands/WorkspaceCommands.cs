@@ -58,6 +58,9 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
 
         public static readonly Guid DisplayContent = new Guid("0c9b5a47-3e12-4f6d-8b2a-6d4e1f7a9c21");
 
+        /// <summary>Shows the video of the camera a configuration page displays.</summary>
+        public static readonly Guid ShowVideoPreview = new Guid("3d6a2c19-7b4e-4f05-a8c1-92e5d0b7f463");
+
         public static readonly Guid Rollback = new Guid("b7d2e6f1-4a83-4c59-9e0b-1a3f5c7d8e32");
 
         /// <summary>Selects tile N of the active page (N above 64 names a monitor).</summary>

@@ -12,6 +12,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.Monitors
         IPage ActivePage { get; }
 
         /// <summary>
+        /// The monitor this context belongs to.
+        /// </summary>
+        IMonitor Monitor { get; }
+
+        /// <summary>
         /// The workspace the monitor belongs to.
         /// </summary>
         Lantedor.Epsilon.Common.Interfaces.Workspace.IWorkspace Workspace { get; }

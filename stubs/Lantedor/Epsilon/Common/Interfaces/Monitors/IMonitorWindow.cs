@@ -26,5 +26,21 @@ namespace Lantedor.Epsilon.Common.Interfaces.Monitors
         /// Hides the home page over the monitor's pages.
         /// </summary>
         void HideHomePage();
+
+        /// <summary>The workspace's monitor that the window shows.</summary>
+        IMonitor Monitor { get; }
+
+        bool IsFullscreen { get; }
+
+        event EventHandler<IsFullscreenChangedEventArgs> IsFullscreenChanged;
+
+        event EventHandler<EventArgs> WindowStateChanged;
+
+        void Maximize();
+
+        void Minimize();
+
+        /// <summary>Leaves full screen, maximized or multiple-monitor mode.</summary>
+        void Restore();
     }
 }

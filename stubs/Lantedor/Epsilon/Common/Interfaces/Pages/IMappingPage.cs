@@ -6,6 +6,8 @@ namespace Lantedor.Epsilon.Common.Interfaces.Pages
 {
     public interface IMappingPage
     {
-        CanvasMode CanvasMode { get; }
+        CanvasMode CanvasMode { get; set; }
+
+        event System.EventHandler CanvasModeChanged;
     }
 }

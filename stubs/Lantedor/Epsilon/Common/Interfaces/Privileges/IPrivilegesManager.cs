@@ -30,5 +30,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.Privileges
         /// Whether the user may create entities of the type.
         /// </summary>
         bool IsEntityCreationEnabled(EntityType entityType);
+
+        /// <summary>The privilege an access level on an entity type requires; false when none does.</summary>
+        bool GetAccessLevelOnEntityType(EntityAccessLevel accessLevel, EntityType entityType, out Guid requiredPrivilege);
+
+        /// <summary>The partitions in which the user holds the privilege; false when there is none.</summary>
+        bool GetPartitionsWithPrivilege(Guid privilege, out System.Collections.Generic.ICollection<Guid> partitions);
     }
 }

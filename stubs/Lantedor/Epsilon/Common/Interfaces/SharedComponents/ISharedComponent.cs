@@ -4,5 +4,11 @@ namespace Lantedor.Epsilon.Common.Interfaces.SharedComponents
 {
     public interface ISharedComponent
     {
+        /// <summary>
+        /// True while the component serves the workspace (or the page that shows it).
+        /// </summary>
+        bool IsInUse { get; }
+
+        event System.EventHandler IsInUseChanged;
     }
 }

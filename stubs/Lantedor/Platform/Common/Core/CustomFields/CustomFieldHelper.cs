@@ -58,5 +58,20 @@ namespace Lantedor.Platform.Common.Core.CustomFields
         {
             return GetRelatedCustomFields(proxy, new EntityTypeData(entityType));
         }
+
+        /// <summary>
+        /// Writes the value of a custom field of the entity (an image field holds the guid of its picture).
+        /// </summary>
+        public static void SetCustomFieldValue(Guid customFieldGuid, CustomFieldType valueType, ICustomFieldEntity entity, object value)
+        {
+            if (valueType == CustomFieldType.Image)
+            {
+                entity.SetCustomFieldImageValue(customFieldGuid, value is Guid ? (Guid)value : Guid.Empty);
+            }
+            else
+            {
+                entity.SetCustomFieldValue(customFieldGuid, value);
+            }
+        }
     }
 }

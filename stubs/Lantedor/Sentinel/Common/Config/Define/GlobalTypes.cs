@@ -30,6 +30,11 @@ namespace Lantedor.Sentinel.Common.Config.Define
             EntityType.UserGroup, EntityType.Folder, EntityType.Network
         };
 
+        /// <summary>
+        /// The entity types an incident may refer to: every type the directory shows.
+        /// </summary>
+        public static readonly IEnumerable<EntityType> ReferencableEntityTypes = Enum.GetValues(typeof(EntityType)).Cast<EntityType>().Where(type => !s_notDisplayed.Contains(type)).Distinct().ToList();
+
         public static EntityTypeDefinition GetEntityDefinition(EntityType type)
         {
             bool known = !s_notDisplayed.Contains(type);

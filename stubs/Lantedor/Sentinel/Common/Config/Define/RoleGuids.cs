@@ -27,6 +27,8 @@ namespace Lantedor.Sentinel.Common.Config.Define
 
         public static readonly Guid DirectoryFailover = new Guid("5b0c6a47-53d6-4e4e-9d9a-3c1f0d2a8e20");
 
+        public static readonly Guid PrivacyProtector = new Guid("5b0c6a47-53d6-4e4e-9d9a-3c1f0d2a8e21");
+
         /// <summary>
         /// The external system type that a role of that type gives its entities (the byte sub-type of roles in queries).
         /// </summary>
@@ -49,6 +51,22 @@ namespace Lantedor.Sentinel.Common.Config.Define
                 return ExternalSystemType.Other;
             }
             return ExternalSystemType.Lantedor;
+        }
+
+        /// <summary>
+        /// The first type of role of the table whose roles give their entities the external system type.
+        /// </summary>
+        public static Guid GetRoleType(ExternalSystemType externalSystemType)
+        {
+            foreach (System.Reflection.FieldInfo field in typeof(RoleGuids).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
+            {
+                var roleType = (Guid)field.GetValue(null);
+                if (GetExternalSystemType(roleType) == externalSystemType)
+                {
+                    return roleType;
+                }
+            }
+            return Guid.Empty;
         }
     }
 }

@@ -4,8 +4,11 @@
 // "externalSystemType" and "externalSystem", and its description from "description".
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Linq;
+using Lantedor.Sentinel.Common.Interfaces.CustomFields;
 using Lantedor.DirectoryServer;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
@@ -45,9 +48,33 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
         public StringSearchMode NameSearchMode { get; set; }
 
         /// <summary>
-        /// When set, an entity whose description matches Name is found too.
+        /// How Description is matched (Contains when not set); without a Description, when set, an entity whose
+        /// description matches Name is found too.
         /// </summary>
         public StringSearchMode? DescriptionSearchMode { get; set; }
+
+        /// <summary>
+        /// When set, only the entities whose description matches it are found.
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
+        /// Only the entities whose custom field values lie in all these ranges are found (a value kept as the entity's
+        /// customFieldValue element).
+        /// </summary>
+        public List<ICustomFieldRange> CustomFields { get; } = new List<ICustomFieldRange>();
+
+        /// <summary>
+        /// Whether only the entities that ExternalSystem masters are found, not those it only shares; the in-process
+        /// directory keeps only an entity's master system ("externalSystem"), so both find the same entities.
+        /// </summary>
+        public bool ExternalSystemMasterOnly { get; set; }
+
+        /// <summary>
+        /// Whether only the entities that match the query are returned, without the related ones a directory may add;
+        /// the in-process directory adds none.
+        /// </summary>
+        public bool StrictResults { get; set; }
 
         public int? LogicalId { get; set; }
 
@@ -221,14 +248,23 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
             {
                 return false;
             }
+            if (!string.IsNullOrEmpty(Description) && !Matches(entity["description"], Description, DescriptionSearchMode ?? StringSearchMode.Contains))
+            {
+                return false;
+            }
+            if (!CustomFields.All(range => IsInRange(entity, range)))
+            {
+                return false;
+            }
             if (string.IsNullOrEmpty(Name))
             {
                 return true;
             }
-            return Matches(entity.Name, NameSearchMode) || (DescriptionSearchMode.HasValue && Matches(entity["description"], DescriptionSearchMode.Value));
+            return Matches(entity.Name, Name, NameSearchMode)
+                || (string.IsNullOrEmpty(Description) && DescriptionSearchMode.HasValue && Matches(entity["description"], Name, DescriptionSearchMode.Value));
         }
 
-        private bool Matches(string text, StringSearchMode mode)
+        private static bool Matches(string text, string pattern, StringSearchMode mode)
         {
             if (text == null)
             {
@@ -237,13 +273,59 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
             switch (mode)
             {
                 case StringSearchMode.StartsWith:
-                    return text.StartsWith(Name, StringComparison.CurrentCultureIgnoreCase);
+                    return text.StartsWith(pattern, StringComparison.CurrentCultureIgnoreCase);
                 case StringSearchMode.EndsWith:
-                    return text.EndsWith(Name, StringComparison.CurrentCultureIgnoreCase);
+                    return text.EndsWith(pattern, StringComparison.CurrentCultureIgnoreCase);
                 case StringSearchMode.Equals:
-                    return string.Equals(text, Name, StringComparison.CurrentCultureIgnoreCase);
+                    return string.Equals(text, pattern, StringComparison.CurrentCultureIgnoreCase);
                 default:
-                    return text.IndexOf(Name, StringComparison.CurrentCultureIgnoreCase) >= 0;
+                    return text.IndexOf(pattern, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            }
+        }
+
+        /// <summary>
+        /// Whether the entity's value of the range's custom field lies within the range's bounds (a range of
+        /// CustomFieldRange&lt;T&gt;); an entity without a value is out of any bounded range.
+        /// </summary>
+        private static bool IsInRange(DirectoryEntity entity, ICustomFieldRange range)
+        {
+            Type rangeType = range.GetType();
+            if (!rangeType.IsGenericType || rangeType.GetGenericTypeDefinition() != typeof(CustomFieldRange<>))
+            {
+                return true;
+            }
+            var lowerOperator = (FieldRangeType)rangeType.GetProperty("LowerBoundOperator").GetValue(range);
+            var upperOperator = (FieldRangeType)rangeType.GetProperty("UpperBoundOperator").GetValue(range);
+            if (lowerOperator == FieldRangeType.None && upperOperator == FieldRangeType.None)
+            {
+                return true;
+            }
+            XElement element = entity.Element.Elements("customFieldValue").FirstOrDefault(e => (Guid?)e.Attribute("guid") == range.CustomFieldGuid);
+            if (element == null)
+            {
+                return false;
+            }
+            Type valueType = rangeType.GetGenericArguments()[0];
+            object value = TypeDescriptor.GetConverter(valueType).ConvertFromString(null, CultureInfo.InvariantCulture, element.Value);
+            return IsWithin(value, rangeType.GetProperty("LowerBound").GetValue(range), lowerOperator, true)
+                && IsWithin(value, rangeType.GetProperty("UpperBound").GetValue(range), upperOperator, false);
+        }
+
+        private static bool IsWithin(object value, object bound, FieldRangeType boundOperator, bool isLowerBound)
+        {
+            int comparison = boundOperator == FieldRangeType.None || boundOperator == FieldRangeType.Custom ? 0 : System.Collections.Comparer.DefaultInvariant.Compare(value, bound);
+            switch (boundOperator)
+            {
+                case FieldRangeType.GreaterOrEqual:
+                    return comparison >= 0;
+                case FieldRangeType.LessOrEqual:
+                    return comparison <= 0;
+                case FieldRangeType.LessThan:
+                    return isLowerBound ? comparison > 0 : comparison < 0;
+                case FieldRangeType.Equal:
+                    return comparison == 0;
+                default:
+                    return true;
             }
         }
     }

@@ -3,11 +3,17 @@
 using System;
 using System.Windows;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
+using Lantedor.Synergis.Common.Interfaces.Commands;
+using Lantedor.Synergis.Windows.Data.Commands;
+using Lantedor.Workspace.Commands;
 
 namespace Lantedor.Sentinel.Common.Interfaces.Pages
 {
     public abstract class PageLayoutBase : DependencyObject, IDisposable, Lantedor.Workspace.Pages.IPage
     {
+        private readonly CommandThunkHelper m_commandThunkHelper = new CommandThunkHelper();
+        private string m_name;
+
         /// <summary>
         /// The workspace the page belongs to.
         /// </summary>
@@ -16,7 +22,21 @@ namespace Lantedor.Sentinel.Common.Interfaces.Pages
         /// <summary>
         /// The name of the page.
         /// </summary>
-        public virtual string Name { get; set; }
+        public virtual string Name
+        {
+            get { return m_name; }
+            set { m_name = OnNameCoerceValue(value); }
+        }
+
+        /// <summary>
+        /// Whether the user may rename the page.
+        /// </summary>
+        public virtual bool IsRenamable => true;
+
+        /// <summary>
+        /// Whether Initialize has readied the page.
+        /// </summary>
+        public bool IsInitialized { get; private set; }
 
         /// <summary>
         /// Whether the page changed since it was saved.
@@ -67,10 +87,58 @@ namespace Lantedor.Sentinel.Common.Interfaces.Pages
         /// </summary>
         public virtual void Initialize()
         {
+            ApplyDefaultResources();
+            AddCommandHandlers();
             if (View == null)
             {
                 View = CreateView();
             }
+            IsInitialized = true;
+        }
+
+        /// <summary>
+        /// Gives the page its default resources (its name...) before its view is made.
+        /// </summary>
+        protected virtual void ApplyDefaultResources()
+        {
+        }
+
+        /// <summary>
+        /// Registers the handlers of the workspace commands the page carries out (AddCommandHandler).
+        /// </summary>
+        protected virtual void AddCommandHandlers()
+        {
+        }
+
+        /// <summary>
+        /// Has the page evaluate and carry out a workspace command while it is active.
+        /// </summary>
+        protected void AddCommandHandler(Guid commandId, Action<IWorkspaceCommand, EvaluateCommandEventArgs> evaluateCommand, Action<IWorkspaceCommand, ExecuteCommandEventArgs> executeCommand)
+        {
+            m_commandThunkHelper.AddCommandHandler(new CommandHandler(commandId, evaluateCommand, executeCommand));
+        }
+
+        /// <summary>
+        /// Coerces a name given to the page.
+        /// </summary>
+        protected virtual string OnNameCoerceValue(string proposedName)
+        {
+            return proposedName;
+        }
+
+        /// <summary>
+        /// Called when the page is about to close; true keeps it open.
+        /// </summary>
+        protected virtual bool OnClosing()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Called when the page becomes active or inactive.
+        /// </summary>
+        protected virtual void OnIsActiveChanged()
+        {
         }
 
         /// <summary>
@@ -84,11 +152,18 @@ namespace Lantedor.Sentinel.Common.Interfaces.Pages
         public virtual void OnActivated(Lantedor.Workspace.Monitors.IMonitor monitor)
         {
             IsActive = true;
+            if (Workspace != null && Workspace.CommandManager != null)
+            {
+                m_commandThunkHelper.Subscribe(Workspace.CommandManager);
+            }
+            OnIsActiveChanged();
         }
 
         public virtual void OnDeactivated(Lantedor.Workspace.Monitors.IMonitor monitor)
         {
             IsActive = false;
+            m_commandThunkHelper.Unsubscribe();
+            OnIsActiveChanged();
         }
 
         /// <summary>
@@ -122,6 +197,7 @@ namespace Lantedor.Sentinel.Common.Interfaces.Pages
         {
             if (!IsDisposed)
             {
+                m_commandThunkHelper.Unsubscribe();
                 Dispose(true);
                 IsDisposed = true;
             }

@@ -9,13 +9,21 @@ using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
 
 namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
 {
-    public interface IDatastoreProxy : IDisposable
+    public interface IDatastoreProxy : IDisposable, Lantedor.Sentinel.DSProxy.ITodoRemoveFromProxy
     {
         IEntityManager EntityManager { get; }
+
+        /// <summary>
+        /// Sends events and actions to the directory.
+        /// </summary>
+        IEventManager EventManager { get; }
 
         Guid CurrentUserGuid { get; }
 
         Guid ApplicationGuid { get; }
+
+        /// <summary>The name of the application that logs on with the proxy.</summary>
+        string ApplicationName { get; }
 
         bool IsAdministrator { get; }
 
@@ -93,6 +101,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// Runs the system's macros.
         /// </summary>
         IMacroManager MacroManager { get; }
+
+        /// <summary>Makes, saves and finds the incidents.</summary>
+        Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager IncidentManager { get; }
 
         /// <summary>
         /// Runs the report queries.

@@ -89,7 +89,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         /// <summary>Saves the changes made to the entities; the result is read with EndUpdateDS.</summary>
         IAsyncResult BeginUpdateDS(AsyncCallback callback, object state);
 
-        bool EndUpdateDS(IAsyncResult asyncResult);
+        UpdateDSResult EndUpdateDS(IAsyncResult asyncResult);
 
         /// <summary>Saves the changes made to the entities; false when nothing could be saved.</summary>
         bool SafeUpdateDS();

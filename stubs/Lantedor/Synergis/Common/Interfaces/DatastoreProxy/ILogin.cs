@@ -11,6 +11,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy
         bool IsService { get; }
 
         /// <summary>
+        /// The log of the log-ons.
+        /// </summary>
+        Lantedor.Diagnostics.Logging.ILogger Logger { get; }
+
+        /// <summary>
         /// How long a log-on may take before it fails.
         /// </summary>
         System.TimeSpan LogonTimeout { get; set; }

@@ -29,11 +29,24 @@ namespace Lantedor.Synergis.Common.Interfaces.Pages
         public TaskCustomItem[] SupportedCustomItems { get; set; } = new TaskCustomItem[0];
 
         /// <summary>
+        /// The task categories whose role types the page also shows.
+        /// </summary>
+        public string[] TaskRoleCategories { get; set; }
+
+        /// <summary>
+        /// Whether the page shows the entity: its type is one the page supports.
+        /// </summary>
+        public bool Supports(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOEntity entity)
+        {
+            return entity != null && SupportedEntityTypes.Contains(entity.Type);
+        }
+
+        /// <summary>
         /// The sub-tasks that can be offered: an entity type needs a connected directory to be offered.
         /// </summary>
-        public IEnumerable<object> GetAvailableSubTasks(IDatastoreProxy proxy)
+        public IList<object> GetAvailableSubTasks(IDatastoreProxy proxy)
         {
-            return SubTasks.Where(subTask => proxy != null || !(subTask is EntityType));
+            return SubTasks.Where(subTask => proxy != null || !(subTask is EntityType)).ToList();
         }
     }
 }

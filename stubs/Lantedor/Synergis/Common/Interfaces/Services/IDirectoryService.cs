@@ -47,6 +47,11 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         /// </summary>
         void CancelLogOn();
 
+        /// <summary>
+        /// Logs on to the directory at the end point with the credentials (a token of a passive sign-in...).
+        /// </summary>
+        System.Threading.Tasks.Task<Lantedor.Synergis.Common.Enumerations.LogonResult> LogOnAsync(string directoryEndpoint, Lantedor.Platform.Security.Credentials.ILoginCredential credentials, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken));
+
         void LogOff();
 
         /// <summary>

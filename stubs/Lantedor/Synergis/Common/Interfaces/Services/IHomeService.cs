@@ -71,5 +71,30 @@ namespace Lantedor.Synergis.Common.Interfaces.Services
         /// Reads the private folders again, for the folder tree of the task editor.
         /// </summary>
         void BuildPrivateTreeViewHierarchy();
+
+        /// <summary>
+        /// Whether the home page shows the public saved tasks now (rather than the private ones).
+        /// </summary>
+        bool IsPublicTaskActive { get; set; }
+
+        /// <summary>
+        /// The text searched on the home page; it filters <see cref="FilteredItems"/>.
+        /// </summary>
+        string SearchFilter { get; set; }
+
+        /// <summary>
+        /// The groups of the registered items, each showing the items that match <see cref="SearchFilter"/>.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<Lantedor.Platform.Interfaces.Home.IHomeGroup> FilteredItems { get; }
+
+        /// <summary>
+        /// The items the user ran last, the last one first.
+        /// </summary>
+        System.Collections.ObjectModel.ReadOnlyObservableCollection<Lantedor.Platform.Interfaces.Home.IHomeItem> RecentlyUsedItems { get; }
+
+        /// <summary>
+        /// The items the user made favorites.
+        /// </summary>
+        System.Collections.ObjectModel.ObservableCollection<Lantedor.Platform.Interfaces.Home.IHomeItem> FavoritesItems { get; }
     }
 }

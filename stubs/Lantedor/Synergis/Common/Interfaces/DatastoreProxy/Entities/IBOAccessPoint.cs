@@ -26,5 +26,15 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         bool RemoveCamera(Guid camera);
 
         Lantedor.Synergis.Common.Enumerations.AccessPointType SubType { get; }
+
+        /// <summary>
+        /// The kind of access point (door side, turnstile, ...).
+        /// </summary>
+        Lantedor.Synergis.Common.Enumerations.AccessPointType AccessPointType { get; }
+
+        /// <summary>
+        /// The door the access point is a side of, or Guid.Empty.
+        /// </summary>
+        Guid Door { get; }
     }
 }

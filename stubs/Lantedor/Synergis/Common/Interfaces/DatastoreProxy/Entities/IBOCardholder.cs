@@ -21,5 +21,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// The email address of the recipient (empty when it has none).
         /// </summary>
         string EmailAddress { get; }
+
+        Lantedor.Synergis.Common.Enumerations.AccessStatus AccessStatus { get; }
     }
 }

@@ -9,5 +9,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// The cardholder the credential is assigned to, or Guid.Empty when it is unassigned.
         /// </summary>
         Guid Cardholder { get; }
+
+        Lantedor.Synergis.Common.Enumerations.AccessStatus AccessStatus { get; }
     }
 }

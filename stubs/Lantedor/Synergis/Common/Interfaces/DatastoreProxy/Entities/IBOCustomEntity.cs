@@ -13,5 +13,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Guid CustomEntityType { get; }
 
         Lantedor.Synergis.Common.CustomEntityTypeDescriptor TypeDescriptor { get; }
+
+        /// <summary>
+        /// Whether the entity's custom type has all the given capabilities.
+        /// </summary>
+        bool HasCapabilities(Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities capabilities);
     }
 }

@@ -26,5 +26,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// The interface module the device belongs to, or Guid.Empty.
         /// </summary>
         Guid InterfaceModule { get; }
+
+        /// <summary>
+        /// The unit the device physically belongs to.
+        /// </summary>
+        Guid PhysicalParent { get; }
     }
 }

@@ -120,7 +120,7 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// </summary>
         bool IsBeingEdited { get; }
 
-        void BeginEdit();
+        bool BeginEdit();
 
         void EndEdit();
 
@@ -148,5 +148,20 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// Takes the entity's configuration from the system that hosts it (federation, active directory).
         /// </summary>
         void SynchronizeFromHost();
+
+        /// <summary>
+        /// Whether the logged-on user may delete the entity.
+        /// </summary>
+        bool IsDeletable { get; }
+
+        /// <summary>
+        /// A text naming the entity for the logs: its name, type and guid.
+        /// </summary>
+        string DebugDisplay { get; }
+
+        /// <summary>
+        /// The actions configured on the entity's events; false when it has none.
+        /// </summary>
+        bool GetEvent2Action(out System.Collections.ObjectModel.Collection<Lantedor.Sentinel.Common.Interfaces.IActionEventInfo> actions);
     }
 }

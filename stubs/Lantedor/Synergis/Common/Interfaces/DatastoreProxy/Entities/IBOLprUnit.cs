@@ -21,5 +21,8 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         TimeZoneInfo TimeZone { get; }
 
         string Username { get; }
+
+        /// <summary>The kind of unit.</summary>
+        Lantedor.Synergis.Common.Enumerations.LprUnitType LprUnitType { get; }
     }
 }

@@ -41,5 +41,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// Takes the partition's access from the user (or user group).
         /// </summary>
         bool RemoveUserAccess(Guid privilegedEntity);
+
+        /// <summary>
+        /// What the user's rights say of the privilege in this partition.
+        /// </summary>
+        Lantedor.Synergis.Common.Interfaces.DatastoreProxy.PrivilegeInfo UserHasEntityPrivilege(Guid user, Guid privilege);
     }
 }

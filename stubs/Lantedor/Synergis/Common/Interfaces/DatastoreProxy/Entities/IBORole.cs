@@ -37,5 +37,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// Sends an action to the role, which carries it out.
         /// </summary>
         void SendAction(Lantedor.Synergis.Routables.Actions.RoutableAction action);
+
+        /// <summary>
+        /// Whether the role is being deleted (set by the client that deletes it).
+        /// </summary>
+        bool IsBeingDeleted { get; set; }
     }
 }

@@ -59,5 +59,10 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         /// Whether the server runs in backward compatibility mode (an older version than the directory's).
         /// </summary>
         bool IsInBackwardCompatibilityMode { get; }
+
+        /// <summary>
+        /// The entities (roles, agents) that are configured to run on the server.
+        /// </summary>
+        List<Guid> GetServerReferences();
     }
 }

@@ -37,6 +37,16 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         Lantedor.Sentinel.Common.Interfaces.License.ITLicenseInfo License { get; }
 
         /// <summary>
+        /// The categories an incident may be filed under.
+        /// </summary>
+        System.Collections.Generic.List<string> GetIncidentCategories();
+
+        /// <summary>
+        /// When the updater service last reached the update server, and the error it met.
+        /// </summary>
+        UpdaterServiceData UpdaterServiceData { get; }
+
+        /// <summary>
         /// The largest size of an image that a custom field stores, in kilobytes.
         /// </summary>
         int MaxImageFileSizeInKB { get; }
