@@ -34,6 +34,14 @@ namespace Lantedor.Platform.Windows.Controls
         {
             EmoMessageBoxResult result = EmoMessageBox.Show(message, details, button1, button2, button3, null, image, input, ActiveWindow);
 
+            // Asked for all the answers, the buttons give OK, Cancel and Yes in turn.
+            if (input == EmoMessageBoxInput.All)
+            {
+                result.Input = result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.OK
+                    : result.Input == EmoMessageBoxInput.Button3 ? EmoMessageBoxInput.Yes : EmoMessageBoxInput.Cancel;
+                return result;
+            }
+
             // Asked for an answer such as Ok or Yes, the first button gives it.
             bool isAnswer = input != EmoMessageBoxInput.None && input != EmoMessageBoxInput.Button1 && input != EmoMessageBoxInput.Button2 && input != EmoMessageBoxInput.Button3;
             if (isAnswer && result.Input == EmoMessageBoxInput.Button1)

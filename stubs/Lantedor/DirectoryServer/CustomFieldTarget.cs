@@ -1,6 +1,8 @@
 // Stand-in for the directory client (the directory server is not rebuilt here): answers a custom field definition from
 // its element of the system configuration in the directory's data file:
-//   <customField guid="..." fieldName="Speed" valueType="Int32" entityType="Camera" defaultValue="12" isMandatory="true">
+//   <customField guid="..." fieldName="Speed" valueType="Int32" entityType="Camera" defaultValue="12" isMandatory="true"
+//                showInReports="false"  not shown by reports and searches (default: shown)
+//                partition="...">      seen only by the administrators and the partition's members (default: all)
 //     <value>12</value><value>30</value>                  the values the field is picked from (none: typed freely)
 //   </customField>
 using System;
@@ -32,6 +34,10 @@ namespace Lantedor.DirectoryServer
         public object DefaultValue => (string)m_element.Attribute("defaultValue");
 
         public bool IsMandatory => (bool?)m_element.Attribute("isMandatory") ?? false;
+
+        public Guid Partition => (Guid?)m_element.Attribute("partition") ?? Guid.Empty;
+
+        public bool ShowInReports => (bool?)m_element.Attribute("showInReports") ?? true;
 
         public IList<string> ValueList => m_element.Elements("value").Select(value => value.Value).ToList();
     }

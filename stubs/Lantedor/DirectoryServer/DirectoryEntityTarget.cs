@@ -16,7 +16,7 @@ using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.DirectoryServer
 {
-    public class DirectoryEntityTarget : IDynamicMembers
+    public class DirectoryEntityTarget : IDynamicMembers, Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.ICustomFieldEntity
     {
         readonly DirectoryClient m_client;
 

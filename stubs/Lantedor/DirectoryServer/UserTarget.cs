@@ -1,8 +1,10 @@
 // Stand-in for the directory server's client entities (the directory server is not rebuilt here): answers the members
 // of a user (IBOUser) from a User entity of the in-process directory. The entity's attributes passwordExpiration (days,
 // 0 or none for never) and passwordLastModified (UTC) give the password's expiry; the user's privileges are those
-// SecurityManagerTarget finds; the password is the directory's (the data file's user and password).
+// SecurityManagerTarget finds; the password is the directory's (the data file's user and password). A user who is no
+// administrator (administrator="false") sees the entities of the partitions he is a member of.
 using System;
+using System.Linq;
 using System.Net;
 using System.Security;
 using Lantedor.Synergis.Common.Enumerations;
@@ -33,6 +35,12 @@ namespace Lantedor.DirectoryServer
         public bool IsGranted(Privilege privilege)
         {
             return new SecurityManagerTarget(m_client).IsPrivilegeGranted(privilege.Id, Entity.Guid, Guid.Empty);
+        }
+
+        public bool HasAccess(Guid entity)
+        {
+            return !string.Equals(Entity["administrator"], "false", StringComparison.OrdinalIgnoreCase)
+                || m_client.Directory.Entities.Any(e => ParseType(e.Type) == EntityType.Partition && e.Members.Contains(Entity.Guid) && e.Members.Contains(entity));
         }
 
         public bool ChangePassword(SecureString oldPassword, SecureString newPassword)

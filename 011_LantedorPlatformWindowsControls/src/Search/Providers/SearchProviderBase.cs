@@ -764,7 +764,7 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
         {
             if (m_fields == null)
             {
-                m_fields = new Synergis.Windows.Data.Fields.FieldCollection();
+                m_fields = new Synergis.Common.Interfaces.Reporting.FieldCollection();
             }
             else
             {
@@ -1061,6 +1061,15 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
         /// <summary>
         /// Initializes the search results table
         /// </summary>
+        /// <summary>
+        /// Takes the data templates of the search fields (NameSearchField, DateSearchField, CardholderPictureConverter)
+        /// from the search results resources.
+        /// </summary>
+        private void InitializeResources()
+        {
+            m_resourceDictionary.MergedDictionaries.Add(new Synergis.Windows.Data.SearchResultsResources());
+        }
+
         private void InitializeResultsTable()
         {
             m_resultsTable.Rows.Clear();

@@ -23,6 +23,8 @@ namespace Lantedor.Tests.PlatformWindowsControls.TypedFields
             public EntityType EntityType { get; set; }
             public object DefaultValue { get; set; }
             public bool IsMandatory { get; set; }
+            public bool ShowInReports { get; set; }
+            public Guid Partition { get; set; }
             public IList<string> ValueList { get; set; } = new List<string>();
         }
 

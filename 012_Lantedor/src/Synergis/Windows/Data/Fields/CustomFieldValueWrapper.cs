@@ -13,6 +13,17 @@ namespace Lantedor.Synergis.Windows.Data.Fields
             Value = value;
         }
 
+        public CustomFieldValueWrapper(Guid entity, Guid customField, object value)
+            : this(customField, value)
+        {
+            Entity = entity;
+        }
+
+        /// <summary>
+        /// Gets the entity whose value it is (empty when not given).
+        /// </summary>
+        public Guid Entity { get; }
+
         /// <summary>
         /// Gets the custom field.
         /// </summary>

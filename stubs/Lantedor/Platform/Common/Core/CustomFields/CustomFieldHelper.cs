@@ -1,5 +1,5 @@
 // Stand-in for the framework's custom field helpers (the framework assembly is not here): finds a custom field
-// definition in the system configuration and writes a custom field value as text.
+// definition in the system configuration, lists the fields of an entity type, and reads and writes a custom field value.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -57,6 +57,55 @@ namespace Lantedor.Platform.Common.Core.CustomFields
         public static IList<ICustomField> GetRelatedCustomFields(IDatastoreProxy proxy, EntityType entityType)
         {
             return GetRelatedCustomFields(proxy, new EntityTypeData(entityType));
+        }
+
+        /// <summary>
+        /// Returns the custom fields of the entity type that the user may see: those of the partitions he is no member
+        /// of are hidden from a user who is no administrator (the field's partition attribute names its partition).
+        /// </summary>
+        public static IList<ICustomField> GetRelatedCustomFields(IDatastoreProxy proxy, EntityTypeData entityType, bool onlyAccessible, Guid userGuid)
+        {
+            IList<ICustomField> fields = GetRelatedCustomFields(proxy, entityType);
+            IBOUser user = onlyAccessible ? proxy.EntityManager.GetEntity<IBOUser>(userGuid) : null;
+            return user == null ? fields : fields.Where(field => field.Partition == Guid.Empty || user.HasAccess(field.Partition)).ToList();
+        }
+
+        public static IList<ICustomField> GetRelatedCustomFields(IDatastoreProxy proxy, EntityType entityType, bool onlyAccessible, Guid userGuid)
+        {
+            return GetRelatedCustomFields(proxy, new EntityTypeData(entityType), onlyAccessible, userGuid);
+        }
+
+        /// <summary>
+        /// The name of the column that holds a custom field of an entity type in a result table.
+        /// </summary>
+        public static string GetCustomFieldUniqueColumnName(ICustomField customField, EntityType entityType)
+        {
+            return entityType + "_" + customField.Guid.ToString("N");
+        }
+
+        public static string GetCustomFieldUniqueColumnName(ICustomField customField, EntityTypeData entityType)
+        {
+            return GetCustomFieldUniqueColumnName(customField, entityType.Type);
+        }
+
+        /// <summary>
+        /// Reads the value of a custom field of the entity: a picture field gives its picture when loadPicture is set
+        /// (else the picture's guid); an unset field gives the field's default value when useDefaultValue is set.
+        /// </summary>
+        public static object GetCustomFieldValue(IDatastoreProxy proxy, ICustomField customField, Guid entityGuid, bool loadPicture, bool useDefaultValue)
+        {
+            var entity = proxy.EntityManager.GetEntity<IBOEntity>(entityGuid) as ICustomFieldEntity;
+            object value = entity?.GetCustomFieldValue(customField.Guid);
+            if (value == null)
+            {
+                return useDefaultValue ? customField.DefaultValue : null;
+            }
+            if (customField.ValueType != CustomFieldType.Picture || !loadPicture)
+            {
+                return value;
+            }
+            Guid imageGuid = value is Guid ? (Guid)value : Guid.Empty;
+            return imageGuid == Guid.Empty ? null : proxy.FileCacheManager.GetCustomFieldPicture(entityGuid, imageGuid, customField.Guid);
         }
 
         /// <summary>

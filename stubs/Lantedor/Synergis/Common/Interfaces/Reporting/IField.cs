@@ -17,5 +17,8 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
         bool IsVisible { get; set; }
 
         double Width { get; set; }
+
+        /// <summary>Who may see the field's values.</summary>
+        FieldSecurity Security { get; }
     }
 }

@@ -16,6 +16,9 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         string Description { get; set; }
 
+        /// <summary>When the entity was created (its creationTime attribute).</summary>
+        DateTime CreationTime { get; }
+
         int LogicalId { get; set; }
 
         bool IsRunning { get; }

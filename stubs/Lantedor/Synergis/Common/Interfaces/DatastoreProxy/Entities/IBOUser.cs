@@ -30,6 +30,11 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
         string FirstName { get; }
 
         /// <summary>
+        /// Whether the user may see the entity: an administrator sees all, another user the entities of his partitions.
+        /// </summary>
+        bool HasAccess(Guid entity);
+
+        /// <summary>
         /// The map (or the area whose map) the user sees first.
         /// </summary>
         Guid DefaultMapId { get; }

@@ -21,6 +21,12 @@ namespace Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities
 
         bool IsMandatory { get; }
 
+        /// <summary>Whether reports and searches show the field.</summary>
+        bool ShowInReports { get; }
+
+        /// <summary>The partition whose members may see the field; empty for all users.</summary>
+        Guid Partition { get; }
+
         /// <summary>
         /// The values that the field's value is picked from; empty when it is typed freely.
         /// </summary>
