@@ -8,7 +8,7 @@ namespace Lantedor.Platform.Windows.Controls
     /// </summary>
     public class WebBrowserDlg : Form
     {
-        private readonly WebBrowser m_browser = new WebBrowser { Dock = DockStyle.Fill, ScriptErrorsSuppressed = true };
+        private readonly System.Windows.Forms.WebBrowser m_browser = new System.Windows.Forms.WebBrowser { Dock = DockStyle.Fill, ScriptErrorsSuppressed = true };
 
         public WebBrowserDlg()
         {

@@ -33,6 +33,8 @@ namespace Lantedor.Platform.Workspace.Client
             Services.Add(new DirectoryService(((TDSProxy)Proxy).Client));
             Services.Add(new ReportService(this));
             Services.Add(new DirectoryActionService(InProcessDirectory.Default));
+            Services.Add(new DirectoryAlarmService(InProcessDirectory.Default));
+            Services.Add(new DirectoryEventService(InProcessDirectory.Default));
         }
 
         /// <summary>

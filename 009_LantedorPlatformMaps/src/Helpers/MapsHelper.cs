@@ -60,10 +60,13 @@ namespace Lantedor.Platform.Maps.Helpers
     public static class MapsHelper
     {
         /// <summary>
-        /// Menu separator style read once by the static constructor. It stays null when no WPF
-        /// Application exists, and separators are then added without a style.
+        /// Menu separator style read once, on the first menu built, so that the class itself loads without WPF. It stays
+        /// null when no WPF Application exists, and separators are then added without a style.
         /// </summary>
-        private static readonly Style m_separatorStyle;
+        private static class SeparatorStyle
+        {
+            internal static readonly Style m_separatorStyle = System.Windows.Application.Current != null ? System.Windows.Application.Current.Resources["PianoGlassMenuSeparator"] as Style : null;
+        }
         /// <summary>
         /// Holds one lock object per map id, created on first use by GetMapStatus or SaveMapStatus.
         /// Reads and writes of the same map's status file run one at a time in this process, while
@@ -89,12 +92,6 @@ namespace Lantedor.Platform.Maps.Helpers
         /// </summary>
         static MapsHelper()
         {
-            // Application resources exist only when running inside a WPF application; elsewhere
-            // the separator style stays null.
-            if (System.Windows.Application.Current != null)
-            {
-                m_separatorStyle = System.Windows.Application.Current.Resources["PianoGlassMenuSeparator"] as Style;
-            }
             // The cast yields null for any configuration that is not a UI configuration, which
             // leaves all three settings at their initializer values.
             var appSetting = ApplicationConfigurationBase.GetCurrentConfiguration() as UiApplicationConfigurationBase;
@@ -332,7 +329,7 @@ namespace Lantedor.Platform.Maps.Helpers
                 if (specificItems != null)
                 {
                     // Null entries returned by the item are dropped before they reach the menu.
-                    menuItems.AddRange(specificItems.Where(item => item != null));
+                    menuItems.AddRange(specificItems.OfType<Control>());
                 }
 
                 // Called after both groups are in the list, so it sees the final order of items
@@ -406,8 +403,8 @@ namespace Lantedor.Platform.Maps.Helpers
                     // To avoid a InvalidOperationException "Specified Visual is already a child of another visual or the root of a CompositionTarget"
                     // We need to use of a new Separator object at each call.
                     var separator = new Separator();
-                    // The style comes from the static constructor and may be null.
-                    separator.Style = m_separatorStyle;
+                    // The style is read once and may be null.
+                    separator.Style = SeparatorStyle.m_separatorStyle;
                     menuItems.Add(separator);
                 }
             }

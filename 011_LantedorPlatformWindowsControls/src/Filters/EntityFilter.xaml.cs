@@ -46,6 +46,11 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             AreOfflineEntitiesShown = 1,
             AutoCheckParent = 2,
             IsCheckable = 4,
+            AcceptEmptyGuid = 8,
+            ShowMembers = 16,
+            ShowInactive = 32,
+            Users = 64,
+            NotSortedByEntityTypeId = 128,
             Default = 7
         }
 

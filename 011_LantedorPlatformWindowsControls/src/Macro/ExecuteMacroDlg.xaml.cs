@@ -41,9 +41,9 @@ namespace Lantedor.Platform.Windows.Controls.Macro
                 m_entityBrowser.Initialize(Workspace);
                 m_entityBrowser.ViewType = typeof(EntityBrowserFlatView);
                 m_entityBrowser.EntityTypes.Clear();
-                m_entityBrowser.EntityTypes.Add(EntityType.MacroEntity, Array.Empty<byte>());
+                m_entityBrowser.EntityTypes.Add(EntityType.Macro, Array.Empty<byte>());
                 m_entityBrowser.SelectableEntityTypes.Clear();
-                m_entityBrowser.SelectableEntityTypes.Add(EntityType.MacroEntity);
+                m_entityBrowser.SelectableEntityTypes.Add(EntityType.Macro);
                 m_entityBrowser.Refresh();
             }
         }

@@ -31,7 +31,7 @@ namespace Lantedor.DirectoryServer
                 client.Directory, () => client.IsLoggedOn ? client.CurrentUser?.Name ?? client.Directory.User : null);
             NetworkManager = MemberDispatchProxy.Create<INetworkManager>(new NetworkManagerTarget(client));
             SdkCertificateManager = MemberDispatchProxy.Create<ISdkCertificateManager>(new SdkCertificateManagerTarget(client));
-            FileCacheManager = MemberDispatchProxy.Create<IFileCacheManager>(new FileCacheManagerTarget());
+            FileCacheManager = MemberDispatchProxy.Create<IFileCacheManager>(new FileCacheManagerTarget(client));
             AuditTrailsManager = new AuditTrailsManager(client);
             EventManager = MemberDispatchProxy.Create<IEventManager>(new EventManagerTarget(client));
             IncidentManager = MemberDispatchProxy.Create<Lantedor.Synergis.Common.Interfaces.Incident.IIncidentManager>(new IncidentManagerTarget(client));
@@ -137,6 +137,16 @@ namespace Lantedor.DirectoryServer
         {
             LogonStatus?.Invoke(m_client.Proxy, e);
         }
+
+        /// <summary>
+        /// Whether the client hides the entities' names (the data file says obfuscateEntityNames="true").
+        /// </summary>
+        public bool ObfuscateEntityNames => string.Equals((string)m_client.Directory.Document.Root.Attribute("obfuscateEntityNames"), "true", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// The visitors that are not entities of the directory (see VisitorManagerTarget).
+        /// </summary>
+        public IVisitorManager VisitorManager => MemberDispatchProxy.Create<IVisitorManager>(new VisitorManagerTarget(m_client));
 
         public ApplicationType ApplicationType => m_client.ApplicationType;
 

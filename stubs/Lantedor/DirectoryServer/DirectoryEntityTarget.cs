@@ -95,6 +95,31 @@ namespace Lantedor.DirectoryServer
             m_client.EndEdit(Entity);
         }
 
+        /// <summary>
+        /// Whether the logged-on user has the access to the entity (see SecurityManagerTarget).
+        /// </summary>
+        public bool LoggedOnUserHasAccess(EntityAccessLevel accessLevel)
+        {
+            return new SecurityManagerTarget(m_client).AreAccessLevelsOnLoggedOnUserSufficient(accessLevel, Entity.Guid);
+        }
+
+        /// <summary>
+        /// The access point group (door, elevator, area...) that holds the access point: the first entity that holds it
+        /// as a member, else none.
+        /// </summary>
+        public Guid GetParentAPG()
+        {
+            return Parents.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// What the server answers about itself (see ServerInformationServiceTarget).
+        /// </summary>
+        public Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService GetServerInformationService()
+        {
+            return MemberDispatchProxy.Create<Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService>(new ServerInformationServiceTarget(Entity));
+        }
+
         public string DebugDisplay => string.Format(CultureInfo.InvariantCulture, "{0} ({1} {2})", Entity.Name, Entity.Type, Entity.Guid);
 
         /// <summary>

@@ -81,6 +81,7 @@ namespace Lantedor.DirectoryServer
             m_client.Directory.Document.Root.Add(entity.Element);
             m_client.Directory.Add(entity);
             HasChanges = true;
+            EntityAdded?.Invoke(m_client.Proxy.EntityManager, new EntityAddedEventArgs(new List<EventInsertData> { new EventInsertData(entity.Guid, type, ValidFlags.All) }, true));
             return m_client.GetEntity(entity) as T;
         }
 
@@ -98,7 +99,9 @@ namespace Lantedor.DirectoryServer
             entity.Element.Remove();
             m_client.Forget(entityGuid);
             HasChanges = true;
-            return m_client.Directory.Remove(entityGuid);
+            bool removed = m_client.Directory.Remove(entityGuid);
+            EntityRemoved?.Invoke(m_client.Proxy.EntityManager, new EntityRemovedEventArgs(new List<EventInsertData> { new EventInsertData(entityGuid, DirectoryEntityTarget.ParseType(entity.Type), ValidFlags.All) }));
+            return removed;
         }
 
         public IBOUser CurrentUser => m_client.GetEntity(m_client.CurrentUser) as IBOUser;

@@ -4,6 +4,7 @@
 //     <license szPackageName="..."/>                                   the system's licence (none: no licence)
 //     <customEvent eventID="-1" eventName="..." supportedEntityType="Door"/>
 //     <customField guid="..." fieldName="..." valueType="Int32" entityType="Camera"/>  (see CustomFieldTarget)
+//     <customEntityType id="guid" name="..." capabilities="None"/>   a custom entity type (CustomEntityTypeCapabilities)
 //     <configElement type="EventTypes" owner="guid" id="guid">text</configElement>
 //     <updaterService lastConnectionTime="2024-01-01T00:00:00Z" connectionError="..."/>
 //   </entity>
@@ -61,6 +62,20 @@ namespace Lantedor.DirectoryServer
         public IList<ICustomEvent> CustomEvents => Entity.Element.Elements("customEvent").Select(e => MemberDispatchProxy.Create<ICustomEvent>(new ElementTarget(e))).ToList();
 
         public IList<ICustomField> CustomFields => Entity.Element.Elements("customField").Select(e => MemberDispatchProxy.Create<ICustomField>(new CustomFieldTarget(e))).ToList();
+
+        public IEnumerable<Lantedor.Synergis.Common.CustomEntityTypeDescriptor> ListCustomEntityTypeDescriptors()
+        {
+            return Entity.Element.Elements("customEntityType").Select(e => new Lantedor.Synergis.Common.CustomEntityTypeDescriptor((Guid)e.Attribute("id"), (string)e.Attribute("name") ?? string.Empty,
+                e.Attribute("capabilities") == null ? CustomEntityTypeCapabilities.None : (CustomEntityTypeCapabilities)Enum.Parse(typeof(CustomEntityTypeCapabilities), (string)e.Attribute("capabilities"), true))).ToList();
+        }
+
+        /// <summary>
+        /// The custom entity type of the id, or null when the system defines none of that id.
+        /// </summary>
+        public Lantedor.Synergis.Common.CustomEntityTypeDescriptor GetCustomEntityTypeDescriptor(Guid id)
+        {
+            return ListCustomEntityTypeDescriptors().FirstOrDefault(descriptor => descriptor.Id == id);
+        }
 
         public ICustomField GetCustomField(Guid customFieldGuid)
         {

@@ -1,20 +1,27 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Xml.Linq;
 using Lantedor.LicensePlateManagement.Contracts.Enumerations;
 using Lantedor.LicensePlateManagement.DataSet.ReportQuery;
+using Lantedor.Platform.Interfaces.LicensePlateManagement;
 using Lantedor.Platform.Windows.Controls.Filters;
+using Lantedor.Sentinel.Common.DataSet;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.EventArgs;
+using Lantedor.Synergis.Common.Interfaces.XmlBusinessObject;
 using Lantedor.Synergis.Reporting.AutoVu;
 using Lantedor.Synergis.Reporting.AutoVu.Filters;
+using Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis;
 using Xunit;
 using ReportHitType = Lantedor.Synergis.Reporting.AutoVu.Enumerations.HitType;
 
 namespace Lantedor.Tests.ReportingAutoVu
 {
     /// <summary>
-    /// The reads and hits reports, each from its filters to its rows; the data the LPR report tests share.
+    /// The reads, hits and multi-region reports, each from its filters to its rows; the data the LPR report tests share.
     /// </summary>
     public class LprReportsTests
     {
@@ -83,20 +90,6 @@ namespace Lantedor.Tests.ReportingAutoVu
         }
 
         [Fact]
-        public void LprReadsReport_CountOnlyAddsTheCountsOfTheAnswers()
-        {
-            LprTestDirectory directory = CreateDirectory();
-            var report = new LprReadsReport { IsReportCountOnly = true };
-            report.Initialize(directory.Workspace);
-            ((LprReadsReportFilter)report.Filter).EventTime = Day5();
-
-            LprTestDirectory.RunAndWait(report);
-
-            Assert.Equal(3, report.TotalCount);
-            Assert.Equal(0, report.Result.Data.Rows.Count);
-        }
-
-        [Fact]
         public void LprHitsReport_QueriesTheHitTypesAndActionsAndShowsTheHits()
         {
             LprTestDirectory directory = CreateDirectory();
@@ -122,16 +115,100 @@ namespace Lantedor.Tests.ReportingAutoVu
         }
 
         [Fact]
-        public void LprHitsReport_CountOnlyCountsTheHits()
+        public void CountOnly_AddsTheCountsOfEveryAnswerWithOrWithoutStatistics()
         {
             LprTestDirectory directory = CreateDirectory();
-            var report = new LprHitsReport { IsReportCountOnly = true };
+            var reads = new LprReadsReport { IsReportCountOnly = true };
+            reads.Initialize(directory.Workspace);
+            ((LprReadsReportFilter)reads.Filter).EventTime = Day5();
+            var hits = new LprHitsReport { IsReportCountOnly = true };
+            hits.Initialize(directory.Workspace);
+            ((LprHitsReportFilter)hits.Filter).EventTime = Day5();
+
+            LprTestDirectory.RunAndWait(reads);
+            LprTestDirectory.RunAndWait(hits);
+
+            Assert.Equal(3, reads.TotalCount);
+            Assert.Equal(0, reads.Result.Data.Rows.Count);
+            Assert.Equal(2, hits.TotalCount);
+
+            // Answers without statistics add the rows of their own table: one read, two hits each.
+            var readsOnly = new CountedReadsReport { IsReportCountOnly = true };
+            var hitsOnly = new CountedHitsReport { IsReportCountOnly = true };
+            readsOnly.Receive(Answer());
+            readsOnly.Receive(Answer());
+            hitsOnly.Receive(Answer());
+            hitsOnly.Receive(Answer());
+            Assert.Equal(2, readsOnly.TotalCount);
+            Assert.Equal(4, hitsOnly.TotalCount);
+        }
+
+        static AutoVuDataSet Answer()
+        {
+            var answer = new AutoVuDataSet();
+            answer.Reads.AddReadsRow(answer.Reads.NewReadsRow());
+            answer.Hits.AddHitsRow(answer.Hits.NewHitsRow());
+            answer.Hits.AddHitsRow(answer.Hits.NewHitsRow());
+            return answer;
+        }
+
+        sealed class CountedReadsReport : LprReadsReport
+        {
+            public void Receive(AutoVuDataSet answer) => MergeQueryResult(new ReportQueryResultReceivedEventArgs(0, answer));
+        }
+
+        sealed class CountedHitsReport : LprHitsReport
+        {
+            public void Receive(AutoVuDataSet answer) => MergeQueryResult(new ReportQueryResultReceivedEventArgs(0, answer));
+        }
+
+        [Fact]
+        public void MultiRegionReadReport_KeepsThePlatesReadInEveryRegion()
+        {
+            XElement farRead = Read(Guid.NewGuid(), "ABC123", "2026-01-05T12:00:00Z", LprTestDirectory.Unit);
+            farRead.SetAttributeValue("x", -73.0);
+            farRead.SetAttributeValue("y", 45.0);
+            LprTestDirectory directory = CreateDirectory();
+            directory.Directory.Document.Root.Add(farRead);
+            var report = new MultiRegionReadReport();
             report.Initialize(directory.Workspace);
-            ((LprHitsReportFilter)report.Filter).EventTime = Day5();
+            var filter = (MultiRegionReportFilter)report.Filter;
+            filter.EventTime = Day5();
+            filter.Regions.Regions.Add(new Square(-73.5, 45.5));
+            filter.Regions.Regions.Add(new Square(-73.0, 45.0));
 
             LprTestDirectory.RunAndWait(report);
 
-            Assert.Equal(2, report.TotalCount);
+            DataRow[] rows = report.Result.Data.Rows.Cast<DataRow>().ToArray();
+            Assert.Equal(3, rows.Length);
+            Assert.All(rows, row => Assert.Equal("ABC123", row["LprPlate"]));
+        }
+
+        /// <summary>
+        /// A region of 0.2 degrees around a point, as the map draws it.
+        /// </summary>
+        sealed class Square : IPolygon
+        {
+            readonly List<XmlCoordinate> m_points;
+
+            public Square(double longitude, double latitude)
+            {
+                m_points = new List<XmlCoordinate>
+                {
+                    new XmlCoordinate(longitude - 0.1, latitude - 0.1), new XmlCoordinate(longitude + 0.1, latitude - 0.1),
+                    new XmlCoordinate(longitude + 0.1, latitude + 0.1), new XmlCoordinate(longitude - 0.1, latitude + 0.1)
+                };
+            }
+
+            public Guid UniqueId { get; } = Guid.NewGuid();
+
+            public string Name => UniqueId.ToString();
+
+            public object Clone() => this;
+
+            public IEnumerator<XmlCoordinate> GetEnumerator() => m_points.GetEnumerator();
+
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         }
     }
 }

@@ -1059,9 +1059,6 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
         }
 
         /// <summary>
-        /// Initializes the search results table
-        /// </summary>
-        /// <summary>
         /// Takes the data templates of the search fields (NameSearchField, DateSearchField, CardholderPictureConverter)
         /// from the search results resources.
         /// </summary>
@@ -1070,6 +1067,9 @@ namespace Lantedor.Platform.Windows.Controls.Search.Providers
             m_resourceDictionary.MergedDictionaries.Add(new Synergis.Windows.Data.SearchResultsResources());
         }
 
+        /// <summary>
+        /// Initializes the search results table
+        /// </summary>
         private void InitializeResultsTable()
         {
             m_resultsTable.Rows.Clear();
