@@ -611,7 +611,7 @@ namespace Lantedor.Platform.Windows.Controls
 		/// </summary>
 		private readonly HashSet<Guid> m_setChildren = new HashSet<Guid>();
 
-		public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register("ToolTipText", typeof(string), typeof(EntityItem), new PropertyMetadata(string.Empty));
+		public static readonly DependencyProperty ToolTipTextProperty = DependencyProperty.Register("ToolTipText", typeof(string), typeof(BrowserItem), new PropertyMetadata(string.Empty));
 
 		/// <summary>
 		/// One static worker shared by all items, so fetching and prefetching for every item in the

@@ -167,8 +167,18 @@ namespace Lantedor.DirectoryServer
             return SafeUpdateDS();
         }
 
+        /// <summary>
+        /// Saves at once; a caller on a window's thread has its callback called through the window's dispatcher, once it
+        /// has gone back to it (as when it waits in a dialog for the save to end).
+        /// </summary>
         public IAsyncResult BeginUpdateDS(AsyncCallback callback, object state)
         {
+            var context = System.Threading.SynchronizationContext.Current as System.Windows.Threading.DispatcherSynchronizationContext;
+            if (context != null && callback != null)
+            {
+                AsyncCallback direct = callback;
+                callback = asyncResult => context.Post(_ => direct(asyncResult), null);
+            }
             var result = new AsyncResult<UpdateDSResult>(callback, state);
             SystemError error;
             bool success = SafeUpdateDS(out error);
@@ -195,13 +205,21 @@ namespace Lantedor.DirectoryServer
         }
 
         /// <summary>
-        /// Runs the query on a worker thread; the callback is called with the result when it is done.
+        /// Runs the query on a worker thread; the callback is called with the result when it is done. A caller on a
+        /// window's thread has its callback called through the window's dispatcher, so that it has kept the result
+        /// returned before the callback comes; waiting for the result does not need the dispatcher.
         /// </summary>
         public IAsyncResult BeginEntityQuery(EntityQueryBase query, AsyncCallback callback, object state)
         {
             if (query == null)
             {
                 throw new ArgumentNullException(nameof(query));
+            }
+            var context = System.Threading.SynchronizationContext.Current as System.Windows.Threading.DispatcherSynchronizationContext;
+            if (context != null && callback != null)
+            {
+                AsyncCallback direct = callback;
+                callback = asyncResult => context.Post(_ => direct(asyncResult), null);
             }
             var result = new AsyncResult<WFEntityQueryResult>(callback, state);
             System.Threading.ThreadPool.QueueUserWorkItem(_ =>

@@ -88,7 +88,7 @@ namespace Lantedor.Tests.PlatformWindowsControls.EntityBrowser
             CustomEntityTypeDescriptor tank = system.ListCustomEntityTypeDescriptors().Single();
             Assert.Equal("Tank", tank.Name);
             Assert.True(tank.HasCapability(Lantedor.Synergis.Common.Config.CustomEntityTypeCapabilities.UserCreatedAtProvisioning));
-            Assert.Same(null, system.GetCustomEntityTypeDescriptor(Guid.NewGuid()));
+            Assert.Null(system.GetCustomEntityTypeDescriptor(Guid.NewGuid()));
             Assert.False(proxy.ObfuscateEntityNames);
 
             Guid icon = Guid.NewGuid();
