@@ -1,6 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
 using GMap.NET;
 using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Platform.Maps.Tiles;
@@ -26,13 +32,13 @@ namespace Lantedor.Tests.PlatformMaps
             }
         }
 
-        IBOMap Map(Guid version)
+        IBOMap Map(Guid version, params string[] serverUris)
         {
             return Fake<IBOMap>.Of(new Dictionary<string, Func<object[], object>>
             {
                 ["get_EntityGuid"] = args => m_map,
                 ["get_Version"] = args => version,
-                ["get_ServerUris"] = args => new List<string>()
+                ["get_ServerUris"] = args => new List<string>(serverUris)
             });
         }
 
@@ -41,6 +47,96 @@ namespace Lantedor.Tests.PlatformMaps
             var configuration = Fake<IBOSystemConfiguration>.Of(new Dictionary<string, Func<object[], object>> { ["get_MapManagerId"] = args => Guid.Empty });
             var entityManager = Fake<IEntityManager>.Of(new Dictionary<string, Func<object[], object>> { ["get_SystemConfiguration"] = args => configuration });
             return Fake<IDatastoreProxy>.Of(new Dictionary<string, Func<object[], object>> { ["get_EntityManager"] = args => entityManager });
+        }
+
+        /// <summary>
+        /// The directory's chain from the map manager role to its current server, whose stored certificate is pinned.
+        /// </summary>
+        static IDatastoreProxy Proxy(IBOMap map, X509Certificate2 pinned)
+        {
+            Guid roleGuid = Guid.NewGuid(), serverGuid = Guid.NewGuid();
+            var entities = new Dictionary<Guid, object>
+            {
+                [map.EntityGuid] = map,
+                [roleGuid] = Fake<IBORole>.Of(new Dictionary<string, Func<object[], object>> { ["get_CurrentServer"] = args => serverGuid }),
+                [serverGuid] = Fake<IBOServer>.Of(new Dictionary<string, Func<object[], object>> { ["get_ServerCertificate"] = args => pinned.Thumbprint })
+            };
+            var configuration = Fake<IBOSystemConfiguration>.Of(new Dictionary<string, Func<object[], object>> { ["get_MapManagerId"] = args => roleGuid });
+            var entityManager = Fake<IEntityManager>.Of(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_SystemConfiguration"] = args => configuration,
+                ["GetEntity"] = args => entities[(Guid)args[0]]
+            });
+            var certificates = Fake<IWFCertificate>.Of(new Dictionary<string, Func<object[], object>> { ["GetCertificate"] = args => Equals(args[0], pinned.Thumbprint) ? pinned : null });
+            return Fake<IDatastoreProxy>.Of(new Dictionary<string, Func<object[], object>> { ["get_EntityManager"] = args => entityManager, ["get_WFCertificate"] = args => certificates });
+        }
+
+        /// <summary>
+        /// A local HTTPS tile server on a free port: each request gets the PNG bytes, until a connection fails.
+        /// </summary>
+        static TcpListener Serve(X509Certificate2 certificate)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = listener.AcceptTcpClient())
+                        using (var ssl = new SslStream(client.GetStream()))
+                        {
+                            ssl.AuthenticateAsServer(certificate);
+                            var reader = new StreamReader(ssl, Encoding.ASCII);
+                            while (!string.IsNullOrEmpty(reader.ReadLine()))
+                            {
+                            }
+                            byte[] head = Encoding.ASCII.GetBytes($"HTTP/1.1 200 OK\r\nContent-Type: image/png\r\nContent-Length: {Png.Length}\r\nConnection: close\r\n\r\n");
+                            ssl.Write(head, 0, head.Length);
+                            ssl.Write(Png, 0, Png.Length);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // The client refused the certificate, or the server was stopped.
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
+        }
+
+        [Fact]
+        public void GetTileImage_FetchesAMissingTileFromTheMapServers_OnlyOverThePinnedCertificate()
+        {
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PlatformMaps");
+            var served = new X509Certificate2(Path.Combine(folder, "TileServer.pfx"), string.Empty);
+            var other = new X509Certificate2(Path.Combine(folder, "OtherServer.cer"));
+            Guid version = Guid.NewGuid();
+
+            TcpListener server = Serve(served);
+            string serverUri = $"127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}";
+            IBOMap map = Map(version, serverUri);
+            using (var provider = new TilesMapProvider("tiles", Proxy(map, served), map, true, 1, 19))
+            {
+                Assert.Equal(Png, provider.GetTileImage(new GPoint(3, 5), 3).Data.ToArray());
+                Assert.Equal($"https://{serverUri}/tiles/{m_map:N}", provider.CurrentBaseUri);
+            }
+            server.Stop();
+
+            // A server whose certificate is not the one the directory stores for the map manager's server gives no tile.
+            server = Serve(served);
+            map = Map(version, $"127.0.0.1:{((IPEndPoint)server.LocalEndpoint).Port}");
+            using (var provider = new TilesMapProvider("tiles", Proxy(map, other), map, true, 1, 19))
+            {
+                string error = null;
+                provider.Error += (sender, message) => error = message;
+
+                Assert.Null(provider.GetTileImage(new GPoint(3, 5), 3));
+                Assert.NotNull(error);
+                Assert.Null(provider.CurrentBaseUri);
+            }
+            server.Stop();
         }
 
         [Fact]
