@@ -54,6 +54,7 @@ using IMapObject = Lantedor.Platform.Interfaces.Maps.IMapObject;
 using IMapObjectView = Lantedor.Platform.Interfaces.Maps.IMapObjectView;
 using Lantedor.Mapping.Layers;
 using IMapLayer = Lantedor.Mapping.Interface.Layers.IMapLayer;
+using MapControl = Lantedor.Mapping.Interface.MapControl;
 using Lantedor.Platform.Interfaces.ContextualActions;
 using Polygon = System.Windows.Shapes.Polygon;
 

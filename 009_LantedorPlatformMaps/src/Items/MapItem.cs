@@ -111,6 +111,8 @@ namespace Lantedor.Platform.Maps.Items
             set { SetValue(IsSelectedProperty, value); }
         }
 
+        public bool IsEvent { get; set; }
+
         /// <summary>
         /// The ellipse of the template that shows the item is selected, when the template has one.
         /// </summary>

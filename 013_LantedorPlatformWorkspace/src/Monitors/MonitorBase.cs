@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 using Lantedor.Epsilon.Common.Interfaces.Commands;
 using Lantedor.Epsilon.Common.Interfaces.Monitors;
@@ -60,6 +61,10 @@ namespace Lantedor.Platform.Workspace.Monitors
             SubscribeProxy(); 
             // The context is created last so it sees the proxy and subscriptions already in place.
             Context = new MonitorContext(workspace, this);
+            // The monitor's pages share its mapping engine, on which the report filters draw their regions.
+            var mappingEngine = new Lantedor.Platform.Windows.Controls.Maps.MonitorMappingEngine(this);
+            SharedComponents.Add(mappingEngine);
+            mappingEngine.Initialize(workspace);
         }
 
         /// <summary>
@@ -172,6 +177,11 @@ namespace Lantedor.Platform.Workspace.Monitors
                 UnsubscribeProxy();
                 Proxy = null;
             }
+            foreach (IDisposable component in SharedComponents.OfType<IDisposable>())
+            {
+                component.Dispose();
+            }
+            SharedComponents.Clear();
             base.Dispose(disposing);
         }
     }

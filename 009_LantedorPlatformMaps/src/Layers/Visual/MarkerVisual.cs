@@ -44,6 +44,8 @@ namespace Lantedor.Platform.Maps.Layers.Visual
 
         public bool IsSelected { get; set; }
 
+        public bool IsEvent { get; set; }
+
         public Coordinate Location => new Coordinate(MapObject.Latitude, MapObject.Longitude);
 
         public Rect DesiredPosition { get; private set; } = Rect.Empty;

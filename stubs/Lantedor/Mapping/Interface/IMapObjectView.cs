@@ -13,6 +13,11 @@ namespace Lantedor.Mapping.Interface
 
         bool IsSelected { get; set; }
 
+        /// <summary>
+        /// True when the view shows an event (a report row) rather than an entity.
+        /// </summary>
+        bool IsEvent { get; }
+
         Coordinate Location { get; }
 
         /// <summary>

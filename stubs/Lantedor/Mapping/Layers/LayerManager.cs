@@ -60,6 +60,16 @@ namespace Lantedor.Mapping.Layers
             }
         }
 
+        /// <summary>
+        /// Adds a layer under an id and a name.
+        /// </summary>
+        public void AddLayer(IMapLayer layer, Guid id, string displayName)
+        {
+            layer.Id = id;
+            layer.DisplayName = displayName;
+            AddLayer(layer);
+        }
+
         public virtual void RemoveLayer(Guid id)
         {
             IMapLayer layer = GetLayer(id);

@@ -17,5 +17,7 @@ namespace Lantedor.Workspace.Pages
         /// True while the page is the one its monitor shows.
         /// </summary>
         bool IsActive { get; }
+
+        bool IsDisposed { get; }
     }
 }

@@ -8,6 +8,16 @@ namespace Lantedor.Epsilon.Common.Interfaces.Pages
     {
         CanvasMode CanvasMode { get; set; }
 
+        /// <summary>
+        /// The centre of the map the page shows.
+        /// </summary>
+        Lantedor.Geometry.Coordinate Center { get; set; }
+
+        /// <summary>
+        /// The zoom level of the map the page shows.
+        /// </summary>
+        double Zoom { get; set; }
+
         event System.EventHandler CanvasModeChanged;
     }
 }

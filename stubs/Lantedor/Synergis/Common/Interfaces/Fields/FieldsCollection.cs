@@ -26,6 +26,17 @@ namespace Lantedor.Synergis.Common.Interfaces.Fields
         }
 
         /// <summary>
+        /// The values of a report row, by the names of its columns.
+        /// </summary>
+        public FieldsCollection(System.Data.DataRow row)
+        {
+            foreach (System.Data.DataColumn column in row.Table.Columns)
+            {
+                m_values.Add(column.ColumnName, row.IsNull(column) ? null : row[column]);
+            }
+        }
+
+        /// <summary>
         /// The value of a field of the record, or null when the record has no such field.
         /// </summary>
         public object this[string name]
