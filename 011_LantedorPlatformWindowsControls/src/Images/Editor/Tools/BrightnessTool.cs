@@ -325,8 +325,11 @@ namespace Lantedor.Platform.Windows.Controls.Images.Editor.Tools
 			fixed (byte* pPixels = pixels)
 			{
 				var ptr = (IntPtr)pPixels;
-				var bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr);
-				return bitmap;
+				// The bitmap over the pinned pixels is valid only here: a copy of it is returned.
+				using (var bitmap = new Bitmap(width, height, stride, PixelFormat.Format32bppPArgb, ptr))
+				{
+					return bitmap.Clone(new Rectangle(0, 0, width, height), bitmap.PixelFormat);
+				}
 			}
 		}
 
