@@ -507,7 +507,7 @@ namespace OPC_SecurityCenter
                                 );
                 }
 
-                SecurityCenter_ConnectionStateConnected(0);
+                SecurityCenter_ConnectionStateConnected(indexSubsystem);
             }
             catch (Exception ex)
             {

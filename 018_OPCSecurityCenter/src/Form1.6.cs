@@ -26,8 +26,8 @@ namespace OPC_SecurityCenter
             if (OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState != SUBSYSTEMConnectionState.Disconnected)
             {
                 OPC_LOG(enumImageLOG.Info, "SecurityCenter", string.Format("SUBSYSTEM [{0}]: Connection State change from {1} to {2}.",
-                                                        OPCInterface.listSUBSYSTEM[0].strDescription,
-                                                       OPCInterface.listSUBSYSTEM[0].ConnectionState,
+                                                        OPCInterface.listSUBSYSTEM[indexSubsystem].strDescription,
+                                                       OPCInterface.listSUBSYSTEM[indexSubsystem].ConnectionState,
                                                        SUBSYSTEMConnectionState.Disconnected));
 
                 //ConnectionState
@@ -90,7 +90,7 @@ namespace OPC_SecurityCenter
                             string hostname = OPCInterface.listSUBSYSTEM[i].strTCP_IP;
                             string username = OPCInterface.listSUBSYSTEM[i].strTCP_UserName;
                             string password = OPCInterface.listSUBSYSTEM[i].strTCP_Password;
-                            OPC_LOG(enumImageLOG.Info, "SecurityCenter", string.Format("SUBSYSTEM({0} {1}) is not connected. BeginLogOn()", 1, OPCInterface.listSUBSYSTEM[0].strDescription));
+                            OPC_LOG(enumImageLOG.Info, "SecurityCenter", string.Format("SUBSYSTEM({0} {1}) is not connected. BeginLogOn()", i + 1, OPCInterface.listSUBSYSTEM[i].strDescription));
                             _sdk.BeginLogOn(hostname, username, password);
                         }
                         catch (UnauthorizedAccessException)

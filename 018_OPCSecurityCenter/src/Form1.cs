@@ -638,8 +638,11 @@ namespace OPC_SecurityCenter
                 catch
                 {
                     // Any exception during the build, such as a failed conversion or an
-                    // out-of-range child index, is logged as an error and not rethrown.
+                    // out-of-range child index, is logged as an error and not rethrown; the view
+                    // is repainted and a later rebuild may run again.
                     OPC_LOG(enumImageLOG.Error, "OPC Server", "OPC GUI - Tree View no created");
+                    GUI_ObjectListView.EndUpdate();
+                    lock_TreeCreation = false;
                 }
             }
         }
