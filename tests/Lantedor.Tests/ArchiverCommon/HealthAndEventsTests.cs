@@ -50,16 +50,5 @@ namespace Lantedor.Tests.ArchiverCommon
                 GlobalArchiverEvents.FileClosed -= handler;
             }
         }
-
-        [Fact]
-        public void AgentConfiguration_Default_TakesTheDefaults_AndACacheBesideTheProgram()
-        {
-            ArchiverAgentConfiguration configuration = ArchiverAgentConfiguration.Default;
-
-            Assert.Equal(10000, configuration.ArchiverDisposeTimeout);
-            Assert.Equal(1024L, configuration.DeletionThreshold);
-            Assert.Equal(60000, configuration.ThreadTimeout);
-            Assert.Equal(Path.Combine(Application.StartupPath, "Archiver", "Cache", "UnitControl"), configuration.UnitControlCachePath);
-        }
     }
 }

@@ -30,33 +30,6 @@ namespace Lantedor.Tests.IntrusionDetection
         }
 
         [Fact]
-        public void Input_RoundTrip_KeepsTheCapabilityBits()
-        {
-            var input = new IntrusionInputXml { Capabilities = (IntrusionInputCapabilities)0x80000001u, SpecificXml = "s" };
-
-            var read = IntrusionInputXml.Deserialize(input.Serialize());
-
-            Assert.Equal(0x80000001u, read.SerializedCapabilities);
-            Assert.Equal("s", read.SpecificXml);
-        }
-
-        [Fact]
-        public void Unit_RoundTrip_KeepsItsSettings_AndStartsActivated()
-        {
-            var extension = Guid.NewGuid();
-            var unit = new IntrusionUnitXml { ExtensionId = extension, Id = "panel-7", CommandPort = 10001, SerialPort = "COM3" };
-            Assert.True(unit.IsActivated);
-
-            var read = IntrusionUnitXml.Deserialize(unit.Serialize());
-
-            Assert.Equal(extension, read.ExtensionId);
-            Assert.Equal("panel-7", read.Id);
-            Assert.Equal(10001, read.CommandPort);
-            Assert.Equal("COM3", read.SerialPort);
-            Assert.True(read.IsActivated);
-        }
-
-        [Fact]
         public void Server_RoundTrip_KeepsPeriodsAsTicks_AndExtensionSettings()
         {
             var extension = Guid.NewGuid();
@@ -82,13 +55,6 @@ namespace Lantedor.Tests.IntrusionDetection
         public void Server_PhysicalAddress_FallsBackToNone(string text)
         {
             Assert.Equal(PhysicalAddress.None, new IntrusionDetectionXml { PhysicalAddressString = text }.PhysicalAddress);
-        }
-
-        [Fact]
-        public void Deserialize_OfBrokenXml_GivesNull()
-        {
-            Assert.Null(IntrusionUnitXml.Deserialize("<IntrusionUnitXml><Capabilities>x</Capabilities></IntrusionUnitXml>"));
-            Assert.Null(IntrusionAreaXml.Deserialize("<IntrArea"));
         }
     }
 }

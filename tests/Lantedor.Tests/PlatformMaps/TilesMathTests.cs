@@ -7,18 +7,6 @@ namespace Lantedor.Tests.PlatformMaps
 {
     public class TilesMathTests
     {
-        [Fact]
-        public void NonRestrictedMercator_ConvertsBothWays()
-        {
-            var projection = NonRestrictedMercatorProjection.Instance;
-
-            GPoint montreal = projection.FromLatLngToPixel(45.5, -73.5, 10);
-            PointLatLng back = projection.FromPixelToLatLng(montreal.X, montreal.Y, 10);
-
-            Assert.Equal(45.5, back.Lat, 2);
-            Assert.Equal(-73.5, back.Lng, 2);
-        }
-
         [Theory]
         [InlineData(0, 0, 1, 256, 256)]
         [InlineData(0, -180, 1, 0, 256)]

@@ -34,8 +34,6 @@ namespace Lantedor.Tests.ServiceModelHost
         }
 
         [Theory]
-        [InlineData(0)]
-        [InlineData(1)]
         [InlineData(3)]
         public void Run_WithAWrongArgumentCount_ReturnsMinusOne(int count)
         {

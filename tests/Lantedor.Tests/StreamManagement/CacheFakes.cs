@@ -46,11 +46,6 @@ namespace Lantedor.Tests.StreamManagement
         public event EventHandler<SourceChangedEventArgs> SourceChanged;
 
         public TimeSpan SequenceLifeTime => TimeSpan.FromHours(1);
-
-        public void RaiseSourceChanged(bool added, params IPlaybackSource[] removed)
-        {
-            SourceChanged?.Invoke(this, new SourceChangedEventArgs(added, removed.ToList()));
-        }
     }
 
     /// <summary>

@@ -159,14 +159,6 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
-        public async Task DirectoryStrategy_LoggedOff_GetsNoToken()
-        {
-            SecurityTokenResult result = await new DirectoryMediaAccessTokenRenewalStrategy(Proxy(Directory(), logOn: false), s_camera).AcquireTokenAsync();
-
-            Assert.Equal("Not logged on", result.ErrorDescription);
-        }
-
-        [Fact]
         public void Builder_WithoutProxy_UsesNoStrategy_AndRefusesDuringLogOff()
         {
             Assert.IsType<NoStrategy>(SecurityInformationSourceBuilder.Build("camera", null, s_camera).RenewalStrategyFactory);

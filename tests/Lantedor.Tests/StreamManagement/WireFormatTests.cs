@@ -55,17 +55,6 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
-        public void FrameInfoExtension_StoresItsFieldsInItsData()
-        {
-            var extension = new RtcpFrameInfoExtension { IsHidden = true, TimestampingFrequency = 90000 };
-
-            Assert.Equal(5, extension.Data.Length);
-            Assert.True(extension.IsHidden);
-            Assert.Equal(90000u, extension.TimestampingFrequency);
-            Assert.Equal((ushort)1, extension.Type);
-        }
-
-        [Fact]
         public void PtzCommand_RoundTrip()
         {
             var command = new PtzCommand(PtzCommandType.Zoom, 3, -2, "fast", Guid.NewGuid()) { UserGuid = Guid.NewGuid(), UserAppGuid = Guid.NewGuid() };

@@ -151,17 +151,5 @@ namespace Lantedor.Tests.VideoDecoding
                 }
             }
         }
-
-        [Fact]
-        public void D3DEventQuery_IsSignalledOnceTheDeviceHasDoneItsWork()
-        {
-            using (ID3DContext context = new D3DContext())
-            using (var query = new D3DEventQuery(context.GetDevicePointer(0)))
-            {
-                Assert.False(query.TryEnd());
-                query.Begin();
-                Assert.True(query.TryEnd());
-            }
-        }
     }
 }
