@@ -114,19 +114,6 @@ internal partial class Module1
         return mfxStatus.MFX_ERR_NONE;
     }
 
-    internal static unsafe mfxStatus MFXJoinSession(_mfxSession* session, _mfxSession* child)
-    {
-        StandInSession parent = GetSdkHandle<StandInSession>(session);
-        StandInSession joined = GetSdkHandle<StandInSession>(child);
-        if (parent == null || joined == null || joined.Parent != IntPtr.Zero)
-        {
-            return mfxStatus.MFX_ERR_INVALID_HANDLE;
-        }
-        joined.Parent = (IntPtr)session;
-        parent.Children.Add((IntPtr)child);
-        return mfxStatus.MFX_ERR_NONE;
-    }
-
     internal static unsafe mfxStatus MFXDisjoinSession(_mfxSession* session)
     {
         StandInSession child = GetSdkHandle<StandInSession>(session);

@@ -33,20 +33,6 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Bit 0 of flags decides whether the 8-byte handle storage is freed as well. Without that bit
-    /// only the GCHandle is released, for example when the storage is embedded in another object.
-    /// </summary>
-    internal unsafe static void* DeleteParserHandle(ParserHandle* self, uint flags)
-    {
-        FreeParserHandle(self);
-        if ((flags & 1u) != 0u)
-        {
-            delete((void*)self, 8ul);
-        }
-        return (void*)self;
-    }
-
-    /// <summary>
     /// Frees the GCHandle and zeroes the slot. Callbacks that arrive after this point cannot reach
     /// the parser, so the native parser must be destroyed first.
     /// </summary>

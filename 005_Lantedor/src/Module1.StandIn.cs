@@ -473,11 +473,6 @@ internal partial class Module1
         return cudaError_enum.CUDA_SUCCESS;
     }
 
-    internal static unsafe cudaError_enum cuvidCtxLockDestroy(_CUcontextlock_st* contextLock)
-    {
-        return GetHandle<StandInContextLock>(contextLock) != null && FreeHandle(contextLock) ? cudaError_enum.CUDA_SUCCESS : cudaError_enum.CUDA_ERROR_INVALID_HANDLE;
-    }
-
     internal static unsafe cudaError_enum cuGetErrorString(cudaError_enum error, sbyte** text)
     {
         string description;

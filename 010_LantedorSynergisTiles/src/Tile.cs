@@ -35,14 +35,6 @@ namespace Lantedor.Synergis.Tiles
         }
 
         /// <summary>
-        /// Gets the sequencer that sets the tile's content.
-        /// </summary>
-        public TileSequencer Sequencer
-        {
-            get { return m_sequencer; }
-        }
-
-        /// <summary>
         /// Binds the tile to its state through a new sequencer.
         /// </summary>
         public void Initialize(IWorkspace workspace, TileState state)

@@ -1,8 +1,7 @@
 /*
  * Holds what one tile of a layout shows: its content group, whether that group cycles, and whether
  * the tile is the selected one. Setting a different content or cycling flag raises the matching
- * event, which the tile's sequencer and the layout follow. GotoNextContent and GotoPrevContent ask
- * the sequencer to step through the group by hand.
+ * event, which the tile's sequencer and the layout follow.
  */
 using System;
 using Lantedor.Synergis.Common.Interfaces.Tiles;
@@ -76,26 +75,6 @@ namespace Lantedor.Synergis.Tiles
         /// Gets or sets whether the tile is the selected one of its layout.
         /// </summary>
         public bool IsSelected { get; set; }
-
-        #endregion
-
-        #region Methods
-
-        /// <summary>
-        /// Asks for the next content of the group.
-        /// </summary>
-        public void GotoNextContent()
-        {
-            GotoNextContentInCycle?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// Asks for the previous content of the group.
-        /// </summary>
-        public void GotoPrevContent()
-        {
-            GotoPrevContentInCycle?.Invoke(this, EventArgs.Empty);
-        }
 
         #endregion
     }

@@ -1,23 +1,12 @@
-using System;
-using System.Globalization;
-using System.Linq;
-using System.Windows.Data;
+using Lantedor.Windows.Data.Converters;
 
 namespace Lantedor.Platform.Windows.Controls
 {
     /// <summary>
-    /// True when any of the values is true.
+    /// True when any of the values is true (the toolkit's <see cref="OrMultiValueConverter"/> under the name the monitor
+    /// window uses).
     /// </summary>
-    public class MultiBooleanOrConverter : IMultiValueConverter
+    public class MultiBooleanOrConverter : OrMultiValueConverter
     {
-        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
-        {
-            return values != null && values.OfType<bool>().Any(value => value);
-        }
-
-        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
-        {
-            throw new NotSupportedException();
-        }
     }
 }

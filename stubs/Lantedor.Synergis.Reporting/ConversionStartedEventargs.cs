@@ -6,11 +6,5 @@ namespace Lantedor.Synergis.Reporting
 {
     public class ConversionStartedEventargs : EventArgs
     {
-        public ConversionStartedEventargs(int totalRows)
-        {
-            TotalRows = totalRows;
-        }
-
-        public int TotalRows { get; }
     }
 }

@@ -9,9 +9,6 @@ namespace Lantedor.Synergis.Reporting
     {
         public ReportConfigurationAttribute(Type configurationType)
         {
-            ConfigurationType = configurationType;
         }
-
-        public Type ConfigurationType { get; }
     }
 }

@@ -225,7 +225,7 @@ namespace Lantedor.Synergis.Reporting
 
         protected virtual void OnConversionStarted(int totalRows)
         {
-            ConversionStarted?.Invoke(this, new ConversionStartedEventargs(totalRows));
+            ConversionStarted?.Invoke(this, new ConversionStartedEventargs());
         }
 
         protected virtual void OnConversionCompleted(DataTable datatable, DataTable footer, bool success)

@@ -23,11 +23,6 @@ namespace Lantedor.Synergis.Reporting
         }
 
         /// <summary>
-        /// Raised when a report has been opened.
-        /// </summary>
-        public event EventHandler<ReportCreatedEventArgs> ReportCreated;
-
-        /// <summary>
         /// The reports opened, in order.
         /// </summary>
         public IReadOnlyList<ReportBase> Reports => m_reports;
@@ -42,7 +37,6 @@ namespace Lantedor.Synergis.Reporting
             var report = (ReportBase)Activator.CreateInstance(type);
             report.Initialize(m_workspace);
             m_reports.Add(report);
-            ReportCreated?.Invoke(this, new ReportCreatedEventArgs(report));
             return true;
         }
 

@@ -16,16 +16,6 @@ namespace Lantedor
         /// </summary>
         public static StringBuilder Output => s_output ?? (s_output = new StringBuilder());
 
-        /// <summary>
-        /// Starts a new output for this thread and returns what the previous one held.
-        /// </summary>
-        public static string TakeOutput()
-        {
-            string text = Output.ToString();
-            s_output = new StringBuilder();
-            return text;
-        }
-
         public static void SubscribeLogger(LogSeverity severities, string loggerName)
         {
             Logger.Subscribe(severities, loggerName);

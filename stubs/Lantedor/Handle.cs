@@ -17,8 +17,6 @@ namespace Lantedor
 
         public T Value => m_store.Owner;
 
-        public bool IsReleased => m_isReleased != 0;
-
         /// <summary>
         /// Where the handle was taken, when its store tracks allocations; null otherwise.
         /// </summary>

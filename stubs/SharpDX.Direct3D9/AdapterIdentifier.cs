@@ -4,6 +4,5 @@ namespace SharpDX.Direct3D9
     public class AdapterIdentifier
     {
         public string DeviceName;
-        public string Description;
     }
 }

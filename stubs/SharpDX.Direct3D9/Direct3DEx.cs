@@ -32,7 +32,7 @@ namespace SharpDX.Direct3D9
         public AdapterIdentifier GetAdapterIdentifier(int adapter)
         {
             CheckAdapter(adapter);
-            return new AdapterIdentifier { DeviceName = m_adapterNames[adapter], Description = "In-memory Direct3D 9 adapter" };
+            return new AdapterIdentifier { DeviceName = m_adapterNames[adapter] };
         }
 
         internal void CheckAdapter(int adapter)

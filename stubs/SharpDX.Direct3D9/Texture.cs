@@ -29,8 +29,6 @@ namespace SharpDX.Direct3D9
 
         public Usage Usage { get; }
 
-        public int LevelCount => Levels.Length;
-
         private Surface[] Levels
         {
             get

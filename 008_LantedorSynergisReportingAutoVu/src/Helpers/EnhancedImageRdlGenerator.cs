@@ -42,17 +42,5 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                 return graphics.MeasureString(text ?? string.Empty, font);
             }
         }
-
-        /// <summary>
-        /// The report definition of the printed rows: their fields (of the table) and the headers (name and value) printed
-        /// above them.
-        /// </summary>
-        public static string GenerateReportDefinition(DataTable data, IEnumerable<IField> fields, IList<KeyValuePair<string, string>> headers, ReportRenderingOptions options)
-        {
-            List<RdlField> rdlFields = fields.Where(f => data.Columns.Contains(f.Name)).Select(f => new RdlField(f.Name, f.Title)).ToList();
-            var mainSource = new RdlSource(data, rdlFields);
-            var sources = new RdlSourceList { mainSource };
-            return new EnhancedImageXmlWriter(sources, mainSource, headers).CreateReportDefinition(options);
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace Lantedor.Platform.Windows.Controls.Maps
 
         protected SharedComponent(Lantedor.Epsilon.Common.Interfaces.Monitors.IMonitor monitor)
         {
-            Monitor = monitor;
             DataContext = monitor;
         }
 
@@ -35,11 +34,6 @@ namespace Lantedor.Platform.Windows.Controls.Maps
         #endregion
 
         #region Properties
-
-        /// <summary>
-        /// Gets the monitor whose pages share the component.
-        /// </summary>
-        public Lantedor.Epsilon.Common.Interfaces.Monitors.IMonitor Monitor { get; private set; }
 
         /// <summary>
         /// Gets the workspace that initialized the component.

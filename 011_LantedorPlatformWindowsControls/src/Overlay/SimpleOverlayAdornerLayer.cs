@@ -12,8 +12,6 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
     {
         public SimpleOverlayAdornerLayer(SimpleOverlayAdornerDecorator decorator, Window overlayWindow, Window parentWindow, Size? minimumSize)
         {
-            Decorator = decorator;
-            ParentWindow = parentWindow;
             Child = new Grid();
             if (minimumSize.HasValue)
             {
@@ -22,9 +20,5 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
             }
             overlayWindow.Content = this;
         }
-
-        public SimpleOverlayAdornerDecorator Decorator { get; }
-
-        public Window ParentWindow { get; }
     }
 }

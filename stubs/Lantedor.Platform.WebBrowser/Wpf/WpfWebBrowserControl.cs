@@ -22,11 +22,6 @@ namespace Lantedor.Platform.WebBrowser.Wpf
 
         public WebBrowserCookies Cookies { get; }
 
-        /// <summary>
-        /// The address of the page shown, null before the first one.
-        /// </summary>
-        public Uri Address => m_browser.Source;
-
         public event EventHandler<WebBrowserRequestEventArgs> RequestStarted;
 
         public event EventHandler<WebBrowserRequestEventArgs> RequestFinished;

@@ -15,21 +15,6 @@ namespace Lantedor.Synergis.Reporting.Filters
 
         public ReportFilterAttribute(int titleId, bool isMandatory, Type filterType, int order, params object[] parameters)
         {
-            TitleId = titleId;
-            IsMandatory = isMandatory;
-            FilterType = filterType;
-            Order = order;
-            Parameters = parameters ?? new object[0];
         }
-
-        public int TitleId { get; }
-
-        public bool IsMandatory { get; }
-
-        public Type FilterType { get; }
-
-        public int Order { get; }
-
-        public object[] Parameters { get; }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the WPF toolkit's Windows Forms wizard page (not available here): a wizard page drawn with Windows Forms.
+// Stand-in for the WPF toolkit's Windows Forms wizard page (not available here): a wizard page drawn with Windows Forms;
+// the wizards here make none, and it leads to no other page.
 using System;
 
 namespace Lantedor.Windows.Controls.Wizards
@@ -13,17 +14,13 @@ namespace Lantedor.Windows.Controls.Wizards
 
         public virtual bool IsStateValid => true;
 
-        public virtual bool CanGoBack => BackPage != null;
+        public virtual bool CanGoBack => false;
 
         public IWizardStep Step => m_step ?? (m_step = new WizardStep(this));
 
-        public GetPageDelegate BackPage { get; set; }
+        public IWizardPage GetBackPage() => null;
 
-        public GetPageDelegate NextPage { get; set; }
-
-        public IWizardPage GetBackPage() => BackPage?.Invoke();
-
-        public IWizardPage GetNextPage() => NextPage?.Invoke();
+        public IWizardPage GetNextPage() => null;
 
         public virtual void BeforeShowing()
         {

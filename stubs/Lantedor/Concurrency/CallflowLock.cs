@@ -42,17 +42,6 @@ namespace Lantedor.Concurrency
             }
         }
 
-        public bool IsLocked
-        {
-            get
-            {
-                lock (m_lock)
-                {
-                    return m_queue.Count > 0;
-                }
-            }
-        }
-
         /// <summary>
         /// Goes on once the turn last queued on this thread holds the lock (at once when it does already, or when the
         /// lock is disposed).

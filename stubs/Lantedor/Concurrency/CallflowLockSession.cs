@@ -24,11 +24,6 @@ namespace Lantedor.Concurrency
         public bool IsWrite { get; }
 
         /// <summary>
-        /// True once the session holds the lock.
-        /// </summary>
-        public bool IsHeld { get; private set; }
-
-        /// <summary>
         /// Asks for the lock; the continuation goes on when it is held, or when the lock was disposed first.
         /// </summary>
         public IContinuation Lock()
@@ -99,7 +94,6 @@ namespace Lantedor.Concurrency
                 }
                 m_isDone = true;
                 m_error = error;
-                IsHeld = error == null;
                 resume = m_resume;
                 m_resume = null;
             }

@@ -156,17 +156,6 @@ namespace Lantedor.DirectoryServer
             m_client.LogOff();
         }
 
-        /// <summary>
-        /// Locks the logged-on workspace until the user logs on again (the host calls it when the user was idle too long).
-        /// </summary>
-        public void EnterIdleMode()
-        {
-            if (m_client.IsLoggedOn)
-            {
-                IsIdleMode = true;
-            }
-        }
-
         public void ResumeFromIdleMode()
         {
             IsIdleMode = false;

@@ -111,15 +111,5 @@ namespace Lantedor.DirectoryServer
         {
             m_tilePluginDownloadCallback = callback;
         }
-
-        /// <summary>
-        /// Whether the callback lets a tile plug-in be downloaded (none set: it may not).
-        /// </summary>
-        public bool MayDownloadTilePlugin(string fileName)
-        {
-            var args = new TilePluginDownloadEventArgs(fileName);
-            m_tilePluginDownloadCallback?.Invoke(this, args);
-            return !args.Cancel;
-        }
     }
 }

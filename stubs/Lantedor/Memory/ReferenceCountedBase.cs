@@ -20,8 +20,6 @@ namespace Lantedor.Memory
 
         public bool Disposed { get; private set; }
 
-        public int ReferenceCount => Volatile.Read(ref m_references);
-
         public void AddRef()
         {
             if (Interlocked.Increment(ref m_references) <= 1)

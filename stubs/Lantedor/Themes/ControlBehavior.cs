@@ -27,25 +27,9 @@ namespace Lantedor.Themes
             element.SetValue(IsReadOnlyProperty, value);
         }
 
-        /// <summary>
-        /// The name of the property that holds the control's value.
-        /// </summary>
-        public static string GetValueProperty(DependencyObject element)
-        {
-            return (string)element.GetValue(ValuePropertyProperty);
-        }
-
         public static void SetValueProperty(DependencyObject element, string value)
         {
             element.SetValue(ValuePropertyProperty, value);
-        }
-
-        /// <summary>
-        /// The converter that gives the text of the control's value.
-        /// </summary>
-        public static IValueConverter GetValueConverterProperty(DependencyObject element)
-        {
-            return (IValueConverter)element.GetValue(ValueConverterPropertyProperty);
         }
 
         public static void SetValueConverterProperty(DependencyObject element, IValueConverter value)

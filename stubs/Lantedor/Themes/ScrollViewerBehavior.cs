@@ -8,15 +8,5 @@ namespace Lantedor.Themes
     {
         public static readonly DependencyProperty FixScrollingProperty = DependencyProperty.RegisterAttached("FixScrolling", typeof(bool), typeof(ScrollViewerBehavior),
             new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.Inherits));
-
-        public static bool GetFixScrolling(DependencyObject element)
-        {
-            return (bool)element.GetValue(FixScrollingProperty);
-        }
-
-        public static void SetFixScrolling(DependencyObject element, bool value)
-        {
-            element.SetValue(FixScrollingProperty, value);
-        }
     }
 }

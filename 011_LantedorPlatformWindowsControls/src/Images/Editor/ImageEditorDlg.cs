@@ -71,11 +71,6 @@ namespace Lantedor.Platform.Windows.Controls.Images.Editor
 		/// </summary>
 		public BitmapSource CapturedSource { get; private set; }
 
-		public ITool ActiveTool
-		{
-			get { return m_activeTool; }
-		}
-
 		public void CaptureSource()
 		{
 			CapturedSource = m_source;

@@ -17,13 +17,7 @@ namespace Lantedor.Media.Ptz
 
         public AggregatePtzCoordinatesManager(IDatastoreProxy proxy, Guid networkId)
         {
-            Proxy = proxy;
-            NetworkId = networkId;
         }
-
-        public IDatastoreProxy Proxy { get; }
-
-        public Guid NetworkId { get; }
 
         public bool IsDisposed { get; private set; }
 

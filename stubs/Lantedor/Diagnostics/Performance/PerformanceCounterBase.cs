@@ -35,11 +35,6 @@ namespace Lantedor.Diagnostics.Performance
             return Interlocked.Increment(ref Value.Value);
         }
 
-        public long IncrementBy(long value)
-        {
-            return Interlocked.Add(ref Value.Value, value);
-        }
-
         public bool IsDisposed { get; private set; }
 
         /// <summary>

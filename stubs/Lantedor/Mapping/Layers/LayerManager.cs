@@ -102,11 +102,6 @@ namespace Lantedor.Mapping.Layers
             GetLayer(id)?.Show();
         }
 
-        public void HideLayer(Guid id)
-        {
-            GetLayer(id)?.Hide();
-        }
-
         /// <summary>
         /// Removes every layer.
         /// </summary>

@@ -18,11 +18,6 @@ namespace Lantedor.Threading.Tasks
             }
         }
 
-        public bool IsSet
-        {
-            get { lock (m_lock) { return m_signal.Task.IsCompleted; } }
-        }
-
         public void Set()
         {
             lock (m_lock)

@@ -18,7 +18,6 @@ namespace Lantedor.Workspace.Commands
 
         readonly Dictionary<Guid, IWorkspaceCommand> m_commands = new Dictionary<Guid, IWorkspaceCommand>();
         readonly Dictionary<string, Action> m_handlers = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
-        readonly Dictionary<Key, Guid> m_gestures = new Dictionary<Key, Guid>();
         readonly List<IKeyboardInputManagerService> m_inputManagers = new List<IKeyboardInputManagerService>();
         int m_scratchPad = -1;
 
@@ -73,30 +72,9 @@ namespace Lantedor.Workspace.Commands
             m_commands[command.Id] = command;
         }
 
-        /// <summary>
-        /// Binds a key to a command: the key runs the command with the scratchpad as its parameter.
-        /// </summary>
-        public void RegisterGesture(Key key, Guid commandId)
-        {
-            m_gestures[key] = commandId;
-        }
-
         public void RegisterHandler(string name, Action handler)
         {
             m_handlers[name] = handler;
-        }
-
-        /// <summary>
-        /// Runs the handler of a text command; false when none has that name.
-        /// </summary>
-        public bool ExecuteHandler(string name)
-        {
-            if (!m_handlers.TryGetValue(name, out Action handler))
-            {
-                return false;
-            }
-            handler();
-            return true;
         }
 
         public void RegisterInputManager(IKeyboardInputManagerService inputManager)
@@ -229,12 +207,11 @@ namespace Lantedor.Workspace.Commands
         }
 
         /// <summary>
-        /// The command bound to the key of the input, or null.
+        /// The command one of whose input gestures the input matches, or null.
         /// </summary>
         protected IWorkspaceCommand FindCommand(InputEventArgs args)
         {
-            var keyArgs = args as KeyEventArgs;
-            return keyArgs != null && m_gestures.TryGetValue(keyArgs.Key, out Guid commandId) ? this[commandId] : null;
+            return m_commands.Values.FirstOrDefault(command => command.InputGestures != null && command.InputGestures.Cast<InputGesture>().Any(gesture => gesture.Matches(null, args)));
         }
 
         /// <summary>

@@ -26,11 +26,6 @@ namespace Lantedor.Workspace.Options
         /// </summary>
         public virtual string InternalName => GetType().Name;
 
-        /// <summary>
-        /// Whether an import is writing the options.
-        /// </summary>
-        public bool IsImporting => m_isImporting;
-
         public object this[string key]
         {
             get { return FindOption(key)?.GetValue(this, null); }

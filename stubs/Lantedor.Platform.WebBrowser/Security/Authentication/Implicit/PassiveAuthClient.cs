@@ -20,13 +20,7 @@ namespace Lantedor.Platform.Security.Authentication.Implicit
         public PassiveAuthClient(WpfWebBrowserControl browser, EndPoint roleEndPoint)
         {
             m_browser = browser ?? throw new ArgumentNullException(nameof(browser));
-            RoleEndPoint = roleEndPoint;
         }
-
-        /// <summary>
-        /// The directory role that the token is for.
-        /// </summary>
-        public EndPoint RoleEndPoint { get; }
 
         /// <summary>
         /// Raised when the identity provider's page (the domain signed in to) is shown.

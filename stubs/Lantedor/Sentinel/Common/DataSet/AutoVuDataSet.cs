@@ -14,7 +14,7 @@ namespace Lantedor.Sentinel.Common.DataSet
             DataSetName = "AutoVuDataSet";
             Tables.Add(Reads = new ReadsDataTable());
             Tables.Add(Hits = new HitsDataTable());
-            Tables.Add(PatrollerPositions = new PatrollerPositionsDataTable());
+            Tables.Add(new PatrollerPositionsDataTable());
             Tables.Add(LoginRecorderPerPatrollerReport = new LoginRecorderPerPatrollerReportDataTable());
             Tables.Add(ReadsHitsStatsPerRule = new ReadsHitsStatsPerRuleDataTable());
             Tables.Add(Statistics = new StatisticsDataTable());
@@ -23,8 +23,6 @@ namespace Lantedor.Sentinel.Common.DataSet
         public ReadsDataTable Reads { get; }
 
         public HitsDataTable Hits { get; }
-
-        public PatrollerPositionsDataTable PatrollerPositions { get; }
 
         public LoginRecorderPerPatrollerReportDataTable LoginRecorderPerPatrollerReport { get; }
 
@@ -205,20 +203,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.ReadIdColumn] = value; }
             }
 
-            public bool IsReadIdNull()
-            {
-                return IsNull(m_table.ReadIdColumn);
-            }
-
             public string Plate
             {
                 get { return (string)this[m_table.PlateColumn]; }
                 set { this[m_table.PlateColumn] = value; }
-            }
-
-            public bool IsPlateNull()
-            {
-                return IsNull(m_table.PlateColumn);
             }
 
             public string PlateState
@@ -227,20 +215,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.PlateStateColumn] = value; }
             }
 
-            public bool IsPlateStateNull()
-            {
-                return IsNull(m_table.PlateStateColumn);
-            }
-
             public DateTime TimestampUtc
             {
                 get { return (DateTime)this[m_table.TimestampUtcColumn]; }
                 set { this[m_table.TimestampUtcColumn] = value; }
-            }
-
-            public bool IsTimestampUtcNull()
-            {
-                return IsNull(m_table.TimestampUtcColumn);
             }
 
             public DateTime TimestampImported
@@ -249,20 +227,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.TimestampImportedColumn] = value; }
             }
 
-            public bool IsTimestampImportedNull()
-            {
-                return IsNull(m_table.TimestampImportedColumn);
-            }
-
             public DateTime TimestampUtcImported
             {
                 get { return (DateTime)this[m_table.TimestampUtcImportedColumn]; }
                 set { this[m_table.TimestampUtcImportedColumn] = value; }
-            }
-
-            public bool IsTimestampUtcImportedNull()
-            {
-                return IsNull(m_table.TimestampUtcImportedColumn);
             }
 
             public double X
@@ -348,20 +316,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.LprCameraDeviceIdColumn] = value; }
             }
 
-            public bool IsLprCameraDeviceIdNull()
-            {
-                return IsNull(m_table.LprCameraDeviceIdColumn);
-            }
-
             public bool IsManualRead
             {
                 get { return (bool)this[m_table.IsManualReadColumn]; }
                 set { this[m_table.IsManualReadColumn] = value; }
-            }
-
-            public bool IsIsManualReadNull()
-            {
-                return IsNull(m_table.IsManualReadColumn);
             }
 
             public bool IsEditedRead
@@ -381,31 +339,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.IsHitColumn] = value; }
             }
 
-            public bool IsIsHitNull()
-            {
-                return IsNull(m_table.IsHitColumn);
-            }
-
             public bool IsProtected
             {
                 get { return (bool)this[m_table.IsProtectedColumn]; }
                 set { this[m_table.IsProtectedColumn] = value; }
-            }
-
-            public bool IsIsProtectedNull()
-            {
-                return IsNull(m_table.IsProtectedColumn);
-            }
-
-            public DateTime ProtectionExpirationUtc
-            {
-                get { return (DateTime)this[m_table.ProtectionExpirationUtcColumn]; }
-                set { this[m_table.ProtectionExpirationUtcColumn] = value; }
-            }
-
-            public bool IsProtectionExpirationUtcNull()
-            {
-                return IsNull(m_table.ProtectionExpirationUtcColumn);
             }
 
             public Guid ZoneId
@@ -447,31 +384,16 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.InventoryIndexColumn] = value; }
             }
 
-            public bool IsInventoryIndexNull()
-            {
-                return IsNull(m_table.InventoryIndexColumn);
-            }
-
             public int TimeSpanParked
             {
                 get { return (int)this[m_table.TimeSpanParkedColumn]; }
                 set { this[m_table.TimeSpanParkedColumn] = value; }
             }
 
-            public bool IsTimeSpanParkedNull()
-            {
-                return IsNull(m_table.TimeSpanParkedColumn);
-            }
-
             public int ProcessedFlag
             {
                 get { return (int)this[m_table.ProcessedFlagColumn]; }
                 set { this[m_table.ProcessedFlagColumn] = value; }
-            }
-
-            public bool IsProcessedFlagNull()
-            {
-                return IsNull(m_table.ProcessedFlagColumn);
             }
 
             public string AttributesXml
@@ -491,31 +413,16 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.LprImageColumn] = value; }
             }
 
-            public bool IsLprImageNull()
-            {
-                return IsNull(m_table.LprImageColumn);
-            }
-
             public byte[] ContextImage
             {
                 get { return (byte[])this[m_table.ContextImageColumn]; }
                 set { this[m_table.ContextImageColumn] = value; }
             }
 
-            public bool IsContextImageNull()
-            {
-                return IsNull(m_table.ContextImageColumn);
-            }
-
             public byte[] OverviewOrTireImage
             {
                 get { return (byte[])this[m_table.OverviewOrTireImageColumn]; }
                 set { this[m_table.OverviewOrTireImageColumn] = value; }
-            }
-
-            public bool IsOverviewOrTireImageNull()
-            {
-                return IsNull(m_table.OverviewOrTireImageColumn);
             }
 
             public byte[] LprThumbnailImage
@@ -771,20 +678,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.HitIdColumn] = value; }
             }
 
-            public bool IsHitIdNull()
-            {
-                return IsNull(m_table.HitIdColumn);
-            }
-
             public int HitType
             {
                 get { return (int)this[m_table.HitTypeColumn]; }
                 set { this[m_table.HitTypeColumn] = value; }
-            }
-
-            public bool IsHitTypeNull()
-            {
-                return IsNull(m_table.HitTypeColumn);
             }
 
             public int UserActionType
@@ -793,20 +690,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.UserActionTypeColumn] = value; }
             }
 
-            public bool IsUserActionTypeNull()
-            {
-                return IsNull(m_table.UserActionTypeColumn);
-            }
-
             public DateTime TimestampUtc
             {
                 get { return (DateTime)this[m_table.TimestampUtcColumn]; }
                 set { this[m_table.TimestampUtcColumn] = value; }
-            }
-
-            public bool IsTimestampUtcNull()
-            {
-                return IsNull(m_table.TimestampUtcColumn);
             }
 
             public DateTime TimestampImported
@@ -815,20 +702,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.TimestampImportedColumn] = value; }
             }
 
-            public bool IsTimestampImportedNull()
-            {
-                return IsNull(m_table.TimestampImportedColumn);
-            }
-
             public DateTime TimestampUtcImported
             {
                 get { return (DateTime)this[m_table.TimestampUtcImportedColumn]; }
                 set { this[m_table.TimestampUtcImportedColumn] = value; }
-            }
-
-            public bool IsTimestampUtcImportedNull()
-            {
-                return IsNull(m_table.TimestampUtcImportedColumn);
             }
 
             public Guid LprRuleId
@@ -859,31 +736,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.IsProtectedColumn] = value; }
             }
 
-            public bool IsIsProtectedNull()
-            {
-                return IsNull(m_table.IsProtectedColumn);
-            }
-
-            public DateTime ProtectionExpirationUtc
-            {
-                get { return (DateTime)this[m_table.ProtectionExpirationUtcColumn]; }
-                set { this[m_table.ProtectionExpirationUtcColumn] = value; }
-            }
-
-            public bool IsProtectionExpirationUtcNull()
-            {
-                return IsNull(m_table.ProtectionExpirationUtcColumn);
-            }
-
             public int ProcessedFlag
             {
                 get { return (int)this[m_table.ProcessedFlagColumn]; }
                 set { this[m_table.ProcessedFlagColumn] = value; }
-            }
-
-            public bool IsProcessedFlagNull()
-            {
-                return IsNull(m_table.ProcessedFlagColumn);
             }
 
             public string AttributesXml
@@ -1093,39 +949,6 @@ namespace Lantedor.Sentinel.Common.DataSet
             public bool IsRead1AttributesXmlNull()
             {
                 return IsNull(m_table.Read1AttributesXmlColumn);
-            }
-
-            public byte[] Read1LprImage
-            {
-                get { return (byte[])this[m_table.Read1LprImageColumn]; }
-                set { this[m_table.Read1LprImageColumn] = value; }
-            }
-
-            public bool IsRead1LprImageNull()
-            {
-                return IsNull(m_table.Read1LprImageColumn);
-            }
-
-            public byte[] Read1ContextImage
-            {
-                get { return (byte[])this[m_table.Read1ContextImageColumn]; }
-                set { this[m_table.Read1ContextImageColumn] = value; }
-            }
-
-            public bool IsRead1ContextImageNull()
-            {
-                return IsNull(m_table.Read1ContextImageColumn);
-            }
-
-            public byte[] Read1OverviewOrTireImage
-            {
-                get { return (byte[])this[m_table.Read1OverviewOrTireImageColumn]; }
-                set { this[m_table.Read1OverviewOrTireImageColumn] = value; }
-            }
-
-            public bool IsRead1OverviewOrTireImageNull()
-            {
-                return IsNull(m_table.Read1OverviewOrTireImageColumn);
             }
 
             public byte[] Read1LprThumbnailImage
@@ -1359,39 +1182,6 @@ namespace Lantedor.Sentinel.Common.DataSet
                 return IsNull(m_table.Read2AttributesXmlColumn);
             }
 
-            public byte[] Read2LprImage
-            {
-                get { return (byte[])this[m_table.Read2LprImageColumn]; }
-                set { this[m_table.Read2LprImageColumn] = value; }
-            }
-
-            public bool IsRead2LprImageNull()
-            {
-                return IsNull(m_table.Read2LprImageColumn);
-            }
-
-            public byte[] Read2ContextImage
-            {
-                get { return (byte[])this[m_table.Read2ContextImageColumn]; }
-                set { this[m_table.Read2ContextImageColumn] = value; }
-            }
-
-            public bool IsRead2ContextImageNull()
-            {
-                return IsNull(m_table.Read2ContextImageColumn);
-            }
-
-            public byte[] Read2OverviewOrTireImage
-            {
-                get { return (byte[])this[m_table.Read2OverviewOrTireImageColumn]; }
-                set { this[m_table.Read2OverviewOrTireImageColumn] = value; }
-            }
-
-            public bool IsRead2OverviewOrTireImageNull()
-            {
-                return IsNull(m_table.Read2OverviewOrTireImageColumn);
-            }
-
             public byte[] Read2LprThumbnailImage
             {
                 get { return (byte[])this[m_table.Read2LprThumbnailImageColumn]; }
@@ -1445,16 +1235,6 @@ namespace Lantedor.Sentinel.Common.DataSet
 
             public DataColumn YColumn { get; }
 
-            public PatrollerPositionsRow NewPatrollerPositionsRow()
-            {
-                return (PatrollerPositionsRow)NewRow();
-            }
-
-            public void AddPatrollerPositionsRow(PatrollerPositionsRow row)
-            {
-                Rows.Add(row);
-            }
-
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
             {
                 return new PatrollerPositionsRow(builder);
@@ -1486,11 +1266,6 @@ namespace Lantedor.Sentinel.Common.DataSet
             {
                 get { return (DateTime)this[m_table.TimestampUtcColumn]; }
                 set { this[m_table.TimestampUtcColumn] = value; }
-            }
-
-            public bool IsTimestampUtcNull()
-            {
-                return IsNull(m_table.TimestampUtcColumn);
             }
 
             public double X
@@ -1581,11 +1356,6 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.DateColumn] = value; }
             }
 
-            public bool IsDateNull()
-            {
-                return IsNull(m_table.DateColumn);
-            }
-
             public Guid UserId
             {
                 get { return (Guid)this[m_table.UserIdColumn]; }
@@ -1601,22 +1371,6 @@ namespace Lantedor.Sentinel.Common.DataSet
             {
                 get { return (DateTime)this[m_table.LoginColumn]; }
                 set { this[m_table.LoginColumn] = value; }
-            }
-
-            public bool IsLoginNull()
-            {
-                return IsNull(m_table.LoginColumn);
-            }
-
-            public DateTime Logout
-            {
-                get { return (DateTime)this[m_table.LogoutColumn]; }
-                set { this[m_table.LogoutColumn] = value; }
-            }
-
-            public bool IsLogoutNull()
-            {
-                return IsNull(m_table.LogoutColumn);
             }
         }
 
@@ -1677,20 +1431,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.RuleIdColumn] = value; }
             }
 
-            public bool IsRuleIdNull()
-            {
-                return IsNull(m_table.RuleIdColumn);
-            }
-
             public int NbReads
             {
                 get { return (int)this[m_table.NbReadsColumn]; }
                 set { this[m_table.NbReadsColumn] = value; }
-            }
-
-            public bool IsNbReadsNull()
-            {
-                return IsNull(m_table.NbReadsColumn);
             }
 
             public int NbHits
@@ -1699,20 +1443,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.NbHitsColumn] = value; }
             }
 
-            public bool IsNbHitsNull()
-            {
-                return IsNull(m_table.NbHitsColumn);
-            }
-
             public int NbHitsEnforced
             {
                 get { return (int)this[m_table.NbHitsEnforcedColumn]; }
                 set { this[m_table.NbHitsEnforcedColumn] = value; }
-            }
-
-            public bool IsNbHitsEnforcedNull()
-            {
-                return IsNull(m_table.NbHitsEnforcedColumn);
             }
 
             public int NbHitsNotEnforced
@@ -1721,20 +1455,10 @@ namespace Lantedor.Sentinel.Common.DataSet
                 set { this[m_table.NbHitsNotEnforcedColumn] = value; }
             }
 
-            public bool IsNbHitsNotEnforcedNull()
-            {
-                return IsNull(m_table.NbHitsNotEnforcedColumn);
-            }
-
             public int NbHitsRejected
             {
                 get { return (int)this[m_table.NbHitsRejectedColumn]; }
                 set { this[m_table.NbHitsRejectedColumn] = value; }
-            }
-
-            public bool IsNbHitsRejectedNull()
-            {
-                return IsNull(m_table.NbHitsRejectedColumn);
             }
         }
 
@@ -1747,16 +1471,6 @@ namespace Lantedor.Sentinel.Common.DataSet
             }
 
             public DataColumn CountColumn { get; }
-
-            public StatisticsRow NewStatisticsRow()
-            {
-                return (StatisticsRow)NewRow();
-            }
-
-            public void AddStatisticsRow(StatisticsRow row)
-            {
-                Rows.Add(row);
-            }
 
             protected override DataRow NewRowFromBuilder(DataRowBuilder builder)
             {
@@ -1778,11 +1492,6 @@ namespace Lantedor.Sentinel.Common.DataSet
             {
                 get { return (int)this[m_table.CountColumn]; }
                 set { this[m_table.CountColumn] = value; }
-            }
-
-            public bool IsCountNull()
-            {
-                return IsNull(m_table.CountColumn);
             }
         }
     }

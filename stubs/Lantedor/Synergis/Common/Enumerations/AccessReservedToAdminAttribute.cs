@@ -13,10 +13,7 @@ namespace Lantedor.Synergis.Common.Enumerations
 
         public AccessReservedToAdminAttribute(bool isReserved)
         {
-            IsReserved = isReserved;
         }
-
-        public bool IsReserved { get; }
 
         /// <summary>
         /// Whether the administrators of a partition have the access too.

@@ -24,17 +24,11 @@ namespace Lantedor.Synergis.Routables.Actions
             {
                 EntityId = entityId;
                 EntityType = entityType;
-                DeleteMedia = deleteMedia;
             }
 
             public Guid EntityId { get; }
 
             public EntityType EntityType { get; }
-
-            /// <summary>
-            /// Whether the entity's recorded media is deleted with it.
-            /// </summary>
-            public bool DeleteMedia { get; }
         }
     }
 }

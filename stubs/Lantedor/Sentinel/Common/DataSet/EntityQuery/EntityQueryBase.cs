@@ -1,8 +1,6 @@
 // Stand-in for the SDK's entity queries (the framework assembly is not here): what every entity query carries, and how the
 // in-process directory answers it (stubs/Lantedor/DirectoryServer): the entities of the directory filtered by the query.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Lantedor.DirectoryServer;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces;
@@ -50,14 +48,6 @@ namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
                 }
             }
             return states;
-        }
-
-        /// <summary>
-        /// The partitions (entities of type Partition) that hold a directory entity as a member.
-        /// </summary>
-        public static IEnumerable<Guid> GetPartitions(InProcessDirectory directory, Guid entityGuid)
-        {
-            return directory.OfType(EntityType.Partition.ToString()).Where(p => p.Members.Contains(entityGuid)).Select(p => p.Guid);
         }
     }
 }

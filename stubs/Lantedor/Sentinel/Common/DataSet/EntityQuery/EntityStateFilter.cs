@@ -1,38 +1,21 @@
-// Stand-in for the SDK's entity queries (the framework assembly is not here): the states an entity must have, or must not
-// have, to be in the results of a query.
+// Stand-in for the SDK's entity queries (the framework assembly is not here): the states an entity must not have to be in
+// the results of a query.
 using Lantedor.Synergis.Common.Enumerations;
 
 namespace Lantedor.Sentinel.Common.DataSet.EntityQuery
 {
     public sealed class EntityStateFilter
     {
-        public States MustBeOn { get; private set; }
-
         public States MustBeOff { get; private set; }
-
-        public void StateMustBeOn(States state)
-        {
-            MustBeOn |= state;
-            MustBeOff &= ~state;
-        }
 
         public void StateMustBeOff(States state)
         {
             MustBeOff |= state;
-            MustBeOn &= ~state;
         }
 
         public bool Matches(States states)
         {
-            return (states & MustBeOn) == MustBeOn && (states & MustBeOff) == States.None;
-        }
-
-        /// <summary>
-        /// The state (given as its flags' value) must be on.
-        /// </summary>
-        public void StateMustBeOn(long state)
-        {
-            StateMustBeOn((States)state);
+            return (states & MustBeOff) == States.None;
         }
 
         /// <summary>

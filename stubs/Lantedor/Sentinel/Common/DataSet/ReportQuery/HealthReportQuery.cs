@@ -19,10 +19,7 @@ namespace Lantedor.Sentinel.Common.DataSet.ReportQuery
 
         public HealthReportQuery(bool useDeviceTimeZones)
         {
-            UseDeviceTimeZones = useDeviceTimeZones;
         }
-
-        public bool UseDeviceTimeZones { get; }
 
         /// <summary>
         /// Whether entities of the type report health events.

@@ -18,18 +18,12 @@ namespace Lantedor.Synergis.Common.Interfaces.Reporting
         {
             Title = title;
             Message = message;
-            IsBlocking = isBlocking;
             Mode = mode;
         }
 
         public string Title { get; }
 
         public string Message { get; }
-
-        /// <summary>
-        /// Whether the report cannot run while the warning stands.
-        /// </summary>
-        public bool IsBlocking { get; }
 
         public WarningMode Mode { get; }
     }
