@@ -1,6 +1,6 @@
 // Stand-in for the workspace host's monitor base (the host framework is not here; WPF, which does not run under Mono):
-// one screen of the workspace, with its window and its pages. Adding a page asks the workspace first (PageAdding,
-// which may cancel it); removing one tells it (PageRemoved). The active page is the last one added or shown.
+// one screen of the workspace, with its window and its pages. Closing the pages tells of it (PageRemoved); a change of
+// the active page tells the pages.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -32,8 +32,6 @@ namespace Lantedor.Workspace.Monitors
             UniqueId = ++s_nextUniqueId;
             Pages = new PageCollection();
         }
-
-        public event EventHandler<PageAddingEventArgs> PageAdding;
 
         public event EventHandler<PageRemovedEventArgs> PageRemoved;
 
@@ -92,36 +90,6 @@ namespace Lantedor.Workspace.Monitors
         public virtual void Initialize(IWorkspace workspace)
         {
             Workspace = workspace;
-        }
-
-        /// <summary>
-        /// Adds a page unless the workspace refuses it; the page becomes the active page.
-        /// </summary>
-        public bool AddPage(IPage page)
-        {
-            var args = new PageAddingEventArgs(this, page);
-            PageAdding?.Invoke(this, args);
-            if (args.Cancel)
-            {
-                return false;
-            }
-            Pages.Add(page);
-            ActivePage = page;
-            return true;
-        }
-
-        public bool RemovePage(IPage page)
-        {
-            if (!Pages.Remove(page))
-            {
-                return false;
-            }
-            if (ActivePage == page)
-            {
-                ActivePage = Pages.Count > 0 ? Pages[Pages.Count - 1] : null;
-            }
-            PageRemoved?.Invoke(this, new PageRemovedEventArgs(new[] { page }));
-            return true;
         }
 
         /// <summary>
