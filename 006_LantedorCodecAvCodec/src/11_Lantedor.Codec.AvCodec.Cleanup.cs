@@ -1,5 +1,5 @@
 /*
- * The Cleanup of each wrapper: it frees the native objects once, whether called from Dispose or the finalizer.
+ * The Cleanup of each wrapper: it frees the native objects it allocated once, whether called from Dispose or the finalizer.
  */
 using FFmpeg.AutoGen;
 
@@ -13,7 +13,10 @@ namespace Lantedor.Codec.AvCodec
 			{
 				this.m_isDisposed = true;
 				AVFrame* frame = this.m_frame;
-				Lantedor_Codec_AvCodec_ffmpeg_module.av_frame_free(&frame);
+				if (frame != null)
+				{
+					Lantedor_Codec_AvCodec_ffmpeg_module.av_frame_free(&frame);
+				}
 				this.m_frame = null;
 			}
 		}
@@ -27,9 +30,15 @@ namespace Lantedor.Codec.AvCodec
 			{
 				this.m_isDisposed = true;
 				AVCodecContext* context = this.m_avCodecContext;
-				Lantedor_Codec_AvCodec_ffmpeg_module.avcodec_free_context(&context);
+				if (context != null)
+				{
+					Lantedor_Codec_AvCodec_ffmpeg_module.avcodec_free_context(&context);
+				}
 				AVPacket* packet = this.m_packet;
-				Lantedor_Codec_AvCodec_ffmpeg_module.av_packet_free(&packet);
+				if (packet != null)
+				{
+					Lantedor_Codec_AvCodec_ffmpeg_module.av_packet_free(&packet);
+				}
 				this.m_avCodecContext = null;
 				this.m_packet = null;
 				this.m_avCodec = null;
@@ -45,9 +54,15 @@ namespace Lantedor.Codec.AvCodec
 			{
 				this.m_isDisposed = true;
 				AVCodecContext* context = this.m_avCodecContext;
-				Lantedor_Codec_AvCodec_ffmpeg_module.avcodec_free_context(&context);
+				if (context != null)
+				{
+					Lantedor_Codec_AvCodec_ffmpeg_module.avcodec_free_context(&context);
+				}
 				AVPacket* packet = this.m_packet;
-				Lantedor_Codec_AvCodec_ffmpeg_module.av_packet_free(&packet);
+				if (packet != null)
+				{
+					Lantedor_Codec_AvCodec_ffmpeg_module.av_packet_free(&packet);
+				}
 				this.m_avCodecContext = null;
 				this.m_packet = null;
 				this.m_avCodec = null;

@@ -83,6 +83,7 @@ namespace Lantedor.DirectX
             }
 
             var isUvInterlaced = frame.Format == VideoFrameFormat.Nv12;
+            var bytesPerSample = frame.Format == VideoFrameFormat.P010 ? 2 : 1;
 
             YUVTextures textures = null;
             Texture ytexture = null;
@@ -99,7 +100,7 @@ namespace Lantedor.DirectX
                 vtexture = new Texture(device, uvWidth, uvHeight, 1, Usage.Dynamic, Format.L16, Pool.Default);
 
                 textures = new YUVTextures(ytexture, utexture, vtexture);
-                ConvertYuv(textures, frameData, isUvInterlaced);
+                ConvertYuv(textures, frameData, isUvInterlaced, bytesPerSample);
             }
             catch (Exception)
             {
@@ -123,14 +124,15 @@ namespace Lantedor.DirectX
         /// <param name="textures">Output textures.</param>
         /// <param name="frameData">Input frame</param>
         /// <param name="isUvInterlaced">Is UV inerlaced.</param>
-        private static void ConvertYuv(YUVTextures textures, IDecodedFrameData frameData, bool isUvInterlaced)
+        /// <param name="bytesPerSample">Bytes of one sample of the frame's format.</param>
+        private static void ConvertYuv(YUVTextures textures, IDecodedFrameData frameData, bool isUvInterlaced, int bytesPerSample)
         {
-            CopyComponentToTexture(textures.YTexture, frameData, frameData.StrideY, 0, false);
-            CopyComponentToTexture(textures.UTexture, frameData, frameData.StrideUv, frameData.UOffset, isUvInterlaced);
-            CopyComponentToTexture(textures.VTexture, frameData, frameData.StrideUv, frameData.VOffset, isUvInterlaced);
+            CopyComponentToTexture(textures.YTexture, frameData, frameData.StrideY, 0, false, bytesPerSample);
+            CopyComponentToTexture(textures.UTexture, frameData, frameData.StrideUv, frameData.UOffset, isUvInterlaced, bytesPerSample);
+            CopyComponentToTexture(textures.VTexture, frameData, frameData.StrideUv, frameData.VOffset, isUvInterlaced, bytesPerSample);
         }
 
-        static void CopyComponentToTexture(Texture destination, IDecodedFrameData source, int sourceStride, int offset, bool isInterlaced)
+        static void CopyComponentToTexture(Texture destination, IDecodedFrameData source, int sourceStride, int offset, bool isInterlaced, int bytesPerSample)
         {
             int destHeight = destination.GetLevelDescription(0).Height;
 
@@ -155,7 +157,7 @@ namespace Lantedor.DirectX
                 {
                     int sourceStart = offset + sourceRow * sourceStride;
                     int destStart = destinationRow * destinationSurfaceRect.Pitch;
-                    Marshal.Copy(source.InternalData, sourceStart, destinationSurfaceRect.DataPointer + destStart, destWidth * 2);
+                    Marshal.Copy(source.InternalData, sourceStart, destinationSurfaceRect.DataPointer + destStart, destWidth * bytesPerSample);
                     sourceRow += stepSize;
                 }
             }

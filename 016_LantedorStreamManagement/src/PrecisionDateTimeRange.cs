@@ -29,6 +29,9 @@ namespace Lantedor.StreamManagement
 				var swap = stopTime;
 				stopTime = startTime;
 				startTime = swap;
+				var swapRtp = rtpStop;
+				rtpStop = rtpStart;
+				rtpStart = swapRtp;
 			}
 
 			if (startTime == DateTime.MinValue)

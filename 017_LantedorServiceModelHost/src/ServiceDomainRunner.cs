@@ -1,6 +1,7 @@
 using Lantedor.Diagnostics;
 using System;
 using System.Diagnostics;
+using System.Threading;
 using Lantedor.Diagnostics.Logging;
 using Lantedor.Diagnostics.Logging.Core;
 using Lantedor.Diagnostics.Performance;
@@ -61,6 +62,11 @@ namespace Lantedor.ServiceModel.Host
                 {
                     //Wait forever, die with your parent
                     parent.WaitForExit();
+                    // Mono returns from WaitForExit at once for a process that is not its child: poll until the parent has exited.
+                    while (!parent.HasExited)
+                    {
+                        Thread.Sleep(200);
+                    }
 
                     //Normal path
                     Environment.Exit(0);

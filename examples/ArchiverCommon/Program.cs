@@ -1,11 +1,17 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Lantedor;
 using Lantedor.Archiver.Common;
 using Lantedor.Archiver.Common.Enums;
 using Lantedor.Archiver.Common.HeathMonitoring;
+using Lantedor.DirectoryServer;
+using Lantedor.Sentinel.Common.XmlBusinessObjects;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
+using Lantedor.Synergis.Common.XmlBusinessObjects.Agent;
+using Lantedor.VideoSurveillance.BusinessObjects;
 
 namespace ArchiverCommonExample
 {
@@ -72,6 +78,15 @@ namespace ArchiverCommonExample
             var usedPorts = new[] { 554, 555, 575, 15000, 16000 };
             Console.WriteLine("Free port for a new service: {0}", PortAllocator.FindFirstAvailablePort(usedPorts, 555));
             Console.WriteLine("Device ports of a new agent: {0}", PortAllocator.FindFirstAvailablePortRange(usedPorts, 5000, 15000, 65535));
+
+            // A new agent set up on the recording server of the in-process directory (the file LANTEDOR_DIRECTORY names,
+            // else directory.xml here): the server's drives, and ports off those the server and its roles take.
+            var entities = new DirectoryClient(InProcessDirectory.Default).Proxy.EntityManager;
+            var agent = entities.GetEntity<IBOArchiverAgent>(new Guid("6f1c2b5e-0c1d-4c57-9a33-0d9b3e0a0402"));
+            ArchiverConfigHelper.InitializeAgentToDefaultValues(agent, entities.GetEntity<IBOServer>(new Guid("6f1c2b5e-0c1d-4c57-9a33-0d9b3e0a0400")));
+            var xml = (ArchiverAgentXml)XmlBusinessObjectBase.Deserialize(agent.SpecificConfigXml, typeof(ArchiverAgentXml));
+            Console.WriteLine("Drives of the new agent: {0}", string.Join(", ", XmlDriveGroup.Deserialize(xml.DriveGroups[0]).Drives.Select(d => d.FilePath + (d.Enabled ? " (archives)" : ""))));
+            Console.WriteLine("Backup folder {0}, RTSP port {1}, unit control port {2}, device ports {3}-{4}", xml.ArchiveBackupPath, xml.RtspPort, xml.RtspPortUnitControl, xml.DeviceStartPort, xml.DeviceEndPort);
         }
     }
 }

@@ -23,9 +23,7 @@ namespace Lantedor.Examples.PlatformWindowsData
             var arguments = new DefaultCommandLineArguments();
             CommandLine.Process(arguments, args);
             string user = arguments.Username ?? "admin";
-            // The client's own arguments leave /password to the caller: it stays among the unparsed ones.
-            int passwordAt = arguments.Unparsed.IndexOf("/password");
-            string password = passwordAt >= 0 && passwordAt + 1 < arguments.Unparsed.Count ? arguments.Unparsed[passwordAt + 1] : "admin";
+            string password = arguments.Password ?? "admin";
 
             var client = new DirectoryClient(InProcessDirectory.Default);
             EventMetadataManager.Instance.Initialize(client.Proxy);

@@ -35,6 +35,7 @@ namespace Lantedor.Platform.Workspace.Client
             Services.Add(new DirectoryActionService(InProcessDirectory.Default));
             Services.Add(new DirectoryAlarmService(InProcessDirectory.Default));
             Services.Add(new DirectoryEventService(InProcessDirectory.Default));
+            Services.Add(new DirectoryAutoVuImageService(InProcessDirectory.Default));
             Services.Add(new Lantedor.Platform.Windows.Controls.Search.SearchService(this));
         }
 

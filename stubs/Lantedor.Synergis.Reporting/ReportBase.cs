@@ -1,6 +1,7 @@
 // Stand-in for the reporting framework (the framework assembly is not here): a report: its filters, fields, commands and
 // result. Initialize makes its filter and result; the report's page asks for its fields and commands when it shows them.
-// Run empties the result and runs the report (Execute); the report ends with OnCompleted, which post-processes the result.
+// Run asks the report for the reason it is run (none given: it does not run), empties the result and runs the report
+// (Execute); the report ends with OnCompleted, which post-processes the result.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -116,10 +117,15 @@ namespace Lantedor.Synergis.Reporting
         }
 
         /// <summary>
-        /// Runs the report: empties its result, tells it started and runs its query.
+        /// Runs the report: asks for the reason it is run (when required; without one it does not run), empties its
+        /// result, tells it started and runs its query.
         /// </summary>
         public void Run()
         {
+            if (!RetrieveRequiredReason())
+            {
+                return;
+            }
             lock (m_syncRoot)
             {
                 Errors.Clear();

@@ -136,7 +136,8 @@ namespace Lantedor.Windows.Controls
         }
 
         /// <summary>
-        /// Asks with a primary and a secondary button; the primary one answers EmoMessageBoxInput.Primary.
+        /// Asks with a primary and a secondary button; the primary one answers EmoMessageBoxInput.Primary (OK when the
+        /// input asked for is None, the second button or closing the box then answering None).
         /// </summary>
         public static EmoMessageBoxResult Show(string message, string details, string primary, string secondary, EmoMessageBoxImage image, EmoMessageBoxInput input)
         {
@@ -145,6 +146,10 @@ namespace Lantedor.Windows.Controls
             {
                 // A yes/no question: the first button answers Yes, the second No.
                 return new EmoMessageBoxResult(result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.Yes : EmoMessageBoxInput.No, result.IsOptionalChecked);
+            }
+            if (input == EmoMessageBoxInput.None)
+            {
+                return new EmoMessageBoxResult(result.Input == EmoMessageBoxInput.Button1 ? EmoMessageBoxInput.OK : EmoMessageBoxInput.None, result.IsOptionalChecked);
             }
             return result.Input == EmoMessageBoxInput.Button1 ? new EmoMessageBoxResult(EmoMessageBoxInput.Primary, result.IsOptionalChecked) : result;
         }

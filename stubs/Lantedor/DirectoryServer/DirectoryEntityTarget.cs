@@ -120,6 +120,47 @@ namespace Lantedor.DirectoryServer
             return MemberDispatchProxy.Create<Lantedor.Synergis.Common.Interfaces.Services.IServerInformationService>(new ServerInformationServiceTarget(Entity));
         }
 
+        /// <summary>
+        /// The server's drives, as its information service gives them.
+        /// </summary>
+        public IAsyncResult BeginGetDrives(AsyncCallback callback, object state)
+        {
+            return new ServerInformationServiceTarget(Entity).BeginGetDrives(callback, state);
+        }
+
+        public IEnumerable<Lantedor.Synergis.Common.Interfaces.Services.DriveItemInfo> EndGetDrives(IAsyncResult asyncResult)
+        {
+            return new ServerInformationServiceTarget(Entity).EndGetDrives(asyncResult);
+        }
+
+        /// <summary>
+        /// The ports configured on the server: the &lt;port number&gt; elements of the server and of the entities that run on it.
+        /// </summary>
+        public List<ushort> GetListOfConfiguredPorts()
+        {
+            return new[] { Entity.Guid }.Concat(GetServerReferences()).Select(m_client.Directory.Find).Where(e => e != null)
+                .SelectMany(e => e.Element.Elements("port")).Select(port => (ushort)(int)port.Attribute("number")).ToList();
+        }
+
+        /// <summary>
+        /// Keeps an agent's database configuration in its attributes "databaseInstance" and "databaseName".
+        /// </summary>
+        public void SetDatabaseConfiguration(Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IDatabaseConfiguration databaseConfiguration)
+        {
+            Entity.Element.SetAttributeValue("databaseInstance", databaseConfiguration.DatabaseInstance);
+            Entity.Element.SetAttributeValue("databaseName", databaseConfiguration.DatabaseName);
+            m_client.OnEntityChanged(Entity, ValidFlags.Properties);
+        }
+
+        /// <summary>
+        /// Binds an agent to the server it runs on: its attribute "currentServer" (the end point is not kept).
+        /// </summary>
+        public void SetServer(Guid serverGuid, string endPoint)
+        {
+            Entity.Element.SetAttributeValue("currentServer", serverGuid);
+            m_client.OnEntityChanged(Entity, ValidFlags.Properties);
+        }
+
         public string DebugDisplay => string.Format(CultureInfo.InvariantCulture, "{0} ({1} {2})", Entity.Name, Entity.Type, Entity.Guid);
 
         /// <summary>

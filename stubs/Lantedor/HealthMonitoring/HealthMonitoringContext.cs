@@ -10,7 +10,6 @@ namespace Lantedor.HealthMonitoring
         {
             switch (applicationType)
             {
-                case ApplicationType.SecurityDesk:
                 case ApplicationType.Configuration:
                 case ApplicationType.Administration:
                 case ApplicationType.Monitoring:

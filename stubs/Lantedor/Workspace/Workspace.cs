@@ -1,7 +1,7 @@
 // Stand-in for the workspace host's shell base (the host framework is not here; WPF, which does not run under Mono):
 // the workspace of a client application. Initialize creates its options, components, root task, command manager (with
 // the workspace's own commands: the options, sorting a monitor's pages) and modules in that order and then tells it is
-// initialized; no monitor (screen window) is added here, the host's windows being WPF. The derived shell fills the Create*
+// initialized; the application adds its monitors (screen windows) with AddMonitor. The derived shell fills the Create*
 // members with its own classes.
 using System;
 using System.Collections.Generic;
@@ -124,6 +124,23 @@ namespace Lantedor.Workspace
         public event EventHandler IsMultipleMonitorPropertyChanged;
 
         public IMonitor DefaultMonitor => m_monitors.FirstOrDefault(monitor => monitor.IsDefault) ?? m_monitors.FirstOrDefault();
+
+        /// <summary>
+        /// Adds a monitor (a screen window) to the workspace: initializes it, lets the workspace approve the pages added to
+        /// it and hear of those removed and of its window closing, and makes it the active monitor.
+        /// </summary>
+        public void AddMonitor(MonitorBase monitor)
+        {
+            monitor.Initialize(this);
+            monitor.Pages.PageAdding += OnMonitorPageAdding;
+            monitor.Pages.PageRemoved += OnMonitorPageRemoved;
+            if (monitor.Window != null)
+            {
+                monitor.Window.Closing += OnMainWindowClosing;
+            }
+            m_monitors.Add(monitor);
+            SetActiveMonitor(monitor);
+        }
 
         public void SetActiveMonitor(MonitorBase monitor)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the workspace host's application base (the host framework is not here; a WPF application, which does
 // not run under Mono): starts a client application: reads its command line, checks that it runs once (a named mutex
-// per application), sets up its skin and creates its workspace.
+// per application; a second start hands its command line to the running one over a named pipe), sets up its skin and
+// creates its workspace.
 using System;
 using System.Threading;
 using System.Windows;
@@ -49,11 +50,18 @@ namespace Lantedor.Workspace
             TraceCommandLineParameters();
 
             bool createdNew;
-            m_singleInstance = new Mutex(true, "Lantedor." + GetType().FullName, out createdNew);
+            string name = "Lantedor." + GetType().FullName;
+            m_singleInstance = new Mutex(true, name, out createdNew);
+            name += "." + System.Diagnostics.Process.GetCurrentProcess().SessionId;
             if (!createdNew && !OnSingleInstanceCheckFailed())
             {
+                SingleInstancePipe.Send(name, CommandLineArguments, 5000);
                 Shutdown();
                 return;
+            }
+            if (createdNew)
+            {
+                SingleInstancePipe.Listen(name, commandLine => Dispatcher.BeginInvoke(new Action(() => OnStartupNextInstance(new StartupNextInstanceEventArgs(commandLine)))));
             }
 
             InitializeApplicationSkin();

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Lantedor.Archiver.Common;
+using Lantedor.DirectoryServer;
 using Lantedor.Sentinel.Common.XmlBusinessObjects;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Common.Interfaces.Services;
@@ -66,6 +69,29 @@ namespace Lantedor.Tests.ArchiverCommon
             var database = (IDatabaseConfiguration)agent.Calls["SetDatabaseConfiguration"][0];
             Assert.Equal(@"(local)\SQLEXPRESS", database.DatabaseInstance);
             Assert.Equal("Archiver", database.DatabaseName);
+        }
+
+        [Fact]
+        public void InitializeAgentToDefaultValues_ThroughTheDirectory_TakesTheServersDrivesAndFreePorts()
+        {
+            Guid server = Guid.NewGuid(), agent = Guid.NewGuid();
+            var directory = new InProcessDirectory(new XDocument(new XElement("directory",
+                new XElement("entity", new XAttribute("type", "Server"), new XAttribute("guid", server), new XAttribute("defaultDatabaseServer", @"(local)\SQLEXPRESS"),
+                    new XElement("port", new XAttribute("number", 555)), new XElement("port", new XAttribute("number", 556))),
+                new XElement("entity", new XAttribute("type", "Role"), new XAttribute("guid", Guid.NewGuid()), new XAttribute("currentServer", server), new XElement("port", new XAttribute("number", 575))),
+                new XElement("entity", new XAttribute("type", "ArchiverAgent"), new XAttribute("guid", agent)))));
+            var entities = new DirectoryClient(directory).Proxy.EntityManager;
+
+            ArchiverConfigHelper.InitializeAgentToDefaultValues(entities.GetEntity<IBOArchiverAgent>(agent), entities.GetEntity<IBOServer>(server));
+
+            var xml = (ArchiverAgentXml)XmlBusinessObjectBase.Deserialize(entities.GetEntity<IBOArchiverAgent>(agent).SpecificConfigXml, typeof(ArchiverAgentXml));
+            Assert.Equal(DriveInfo.GetDrives().Where(d => d.IsReady && (d.DriveType == DriveType.Fixed || d.DriveType == DriveType.Network)).Select(d => d.Name),
+                XmlDriveGroup.Deserialize(Assert.Single(xml.DriveGroups)).Drives.ConvertAll(d => d.FilePath));
+            Assert.Equal(557, xml.RtspPort);
+            Assert.Equal(576, xml.RtspPortUnitControl);
+            XElement stored = directory.Find(agent).Element;
+            Assert.Equal(new[] { @"(local)\SQLEXPRESS", "Archiver", server.ToString() },
+                new[] { "databaseInstance", "databaseName", "currentServer" }.Select(name => (string)stored.Attribute(name)));
         }
 
         [Fact]

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using Lantedor.DirectoryServer;
+using Lantedor.Platform.Security.Credentials;
 using Lantedor.Platform.Windows.Data.Certificates;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Windows.Data.CommandLine;
 using Lantedor.Synergis.Windows.Data.Extensions;
+using Lantedor.Utils;
 using Xunit;
 
 namespace Lantedor.Tests.PlatformWindowsData
@@ -16,9 +20,16 @@ namespace Lantedor.Tests.PlatformWindowsData
         [Fact]
         public void CommandLineOfAnotherInstanceIsSplitAndRead()
         {
-            string[] tokens = CommandLine.SplitArguments("/directory \"main server\" /username admin /fullscreen /opentasks:a,b /appmode normal");
+            // A second start hands its command line to the running instance, which splits it.
+            string[] secondStart = { "/directory", "main server", "/username", "admin", "/fullscreen", "/opentasks:a,b", "/appmode", "normal" };
+            string pipe = "h17b-" + Guid.NewGuid().ToString("N");
+            var received = new BlockingCollection<string>();
+            SingleInstancePipe.Listen(pipe, received.Add);
+            SingleInstancePipe.Send(pipe, secondStart, 5000);
+            Assert.True(received.TryTake(out string commandLine, 5000));
+            string[] tokens = CommandLine.SplitArguments(commandLine);
 
-            Assert.Equal(new[] { "/directory", "main server", "/username", "admin", "/fullscreen", "/opentasks:a,b", "/appmode", "normal" }, tokens);
+            Assert.Equal(secondStart, tokens);
 
             var arguments = new DefaultCommandLineArguments();
             CommandLine.Process(arguments, tokens);
@@ -29,6 +40,27 @@ namespace Lantedor.Tests.PlatformWindowsData
             Assert.Equal(ApplicationMode.Normal, arguments.Mode);
             Assert.Equal("admin", arguments.CreateDirectoryConnection().UserName);
             Assert.Throws<ArgumentException>(() => CommandLine.Process(new DefaultCommandLineArguments(), new[] { "/directory" }));
+        }
+
+        [Fact]
+        public void CommandLineConnectionLogsOnOnlyWithTheRightPassword()
+        {
+            foreach (string password in new[] { "secret", "wrong" })
+            {
+                var arguments = new DefaultCommandLineArguments();
+                CommandLine.Process(arguments, new[] { "/directory", "localhost", "/username", "admin", "/password", password });
+                var connection = arguments.CreateDirectoryConnection();
+                var credential = (LoginCredentials)connection.UserCredential;
+                var directory = new TestDirectory();
+                var service = new DirectoryService(directory.Client);
+                LogonResult? result = null;
+                service.LogonStatus += (sender, e) => result = e.Code;
+                service.LogonFailed += (sender, e) => result = e.Code;
+
+                Assert.True(service.LogOn(credential.TryGetUsername(), credential.Password, connection.Directory, false, null, null));
+                Assert.Equal(password == "secret" ? LogonResult.Success : LogonResult.InvalidCredentials, result);
+                Assert.Equal(password == "secret", directory.Client.IsLoggedOn);
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using Lantedor.DirectoryServer;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
@@ -40,6 +41,20 @@ namespace Lantedor.Tests.PlatformWindowsData
             directory.Directory.Find(TestDirectory.Partition).Members.Add(TestDirectory.Admin);
             Assert.True(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
             Assert.Null(EntityRelation.GetManager(EntityType.Camera, directory.Workspace));
+        }
+
+        [Fact]
+        public void CardholderGroupTakesACardholder()
+        {
+            var directory = new TestDirectory().LogOn();
+            Guid cardholder = Guid.NewGuid(), group = Guid.NewGuid();
+            directory.Directory.Add(new DirectoryEntity(TestDirectory.Entity(EntityType.Cardholder, cardholder, "Ada Keller")));
+            directory.Directory.Add(new DirectoryEntity(TestDirectory.Entity(EntityType.CardholderGroup, group, "Night shift")));
+            var entities = directory.Client.Proxy.EntityManager;
+
+            Assert.IsType<CardholderHierarchicalRelation>(EntityRelation.GetManager(EntityType.Cardholder, directory.Workspace));
+            Assert.True(EntityRelation.GetManager(EntityType.CardholderGroup, directory.Workspace).AddChild(entities.GetEntity<IBOEntity>(group), entities.GetEntity<IBOEntity>(cardholder)));
+            Assert.Contains(cardholder, directory.Directory.Find(group).Members);
         }
 
         [Fact]

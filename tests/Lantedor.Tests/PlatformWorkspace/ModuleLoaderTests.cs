@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using Lantedor.DirectoryServer;
 using Lantedor.Platform.Workspace.Modules;
@@ -8,6 +9,7 @@ using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Windows.Data.FeatureManager;
+using Lantedor.Synergis.Windows.Data.Modules.Loaders;
 using Lantedor.Workspace;
 using Lantedor.Workspace.Modules;
 using Xunit;
@@ -107,6 +109,10 @@ namespace Lantedor.Tests.PlatformWorkspace
             Assert.Equal("Lantedor.Synergis.Tiles.TilesModule", module.GetType().FullName);
             Assert.True(tiles.Module.AssemblyLoaded);
             Assert.Same(module, tiles.Module.Instance);
+
+            // In the monitoring client the tiles module loads the content builder extensions (its loading runs WPF).
+            var loaders = (System.Collections.IEnumerable)typeof(Lantedor.Workspace.Modules.ModuleBase).GetProperty("Loaders", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(module);
+            Assert.Single(loaders.OfType<ContentBuildersLoader>());
         }
 
         [Fact]

@@ -116,6 +116,13 @@ namespace Lantedor.Tests.ReportingAutoVu
 
             public ServiceCollection Services { get; } = new ServiceCollection();
 
+            public Epsilon.Common.Interfaces.Privileges.IPrivilegesManager Privileges => MemberDispatchProxy.Create<Epsilon.Common.Interfaces.Privileges.IPrivilegesManager>(this);
+
+            /// <summary>
+            /// Whether the directory grants the privilege to the logged-on user.
+            /// </summary>
+            public bool HasPrivilege(Privilege privilege) => m_client.Proxy.SecurityManager.IsPrivilegeGranted(privilege, m_client.Proxy.CurrentUserGuid, Guid.Empty);
+
             public bool IsInitialized => true;
 
             public bool IsConnected => m_client.IsLoggedOn;

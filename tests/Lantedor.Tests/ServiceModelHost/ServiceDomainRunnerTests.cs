@@ -33,6 +33,27 @@ namespace Lantedor.Tests.ServiceModelHost
             }
         }
 
+        [Fact]
+        public void TheHost_RunsUntilItsParentExits_AndEndsAtOnceWhenTheParentIsGone()
+        {
+            string host = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Lantedor.ServiceModel.Host.exe");
+            Func<int, Process> startHost = parentId => Process.Start(new ProcessStartInfo("/bin/sh", $"-c \"LANTEDOR_SERVICEMODEL_WRITE_PIPE=3 mono '{host}' dom1 {parentId} 3>&1\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            using (Process parent = Process.Start("sleep", "2"))
+            using (Process hostProcess = startHost(parent.Id))
+            {
+                Assert.Equal("dom1", hostProcess.StandardOutput.ReadLine());
+                Assert.True(hostProcess.WaitForExit(20000));
+                Assert.True(parent.HasExited);
+                Assert.Equal(0, hostProcess.ExitCode);
+
+                using (Process orphan = startHost(parent.Id))
+                {
+                    Assert.True(orphan.WaitForExit(20000));
+                    Assert.Equal(0, orphan.ExitCode);
+                }
+            }
+        }
+
         [Theory]
         [InlineData(3)]
         public void Run_WithAWrongArgumentCount_ReturnsMinusOne(int count)

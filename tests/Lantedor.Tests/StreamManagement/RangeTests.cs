@@ -16,6 +16,8 @@ namespace Lantedor.Tests.StreamManagement
             var swapped = new PrecisionDateTimeRange(s_start.AddMinutes(1), 7, s_start, 5);
 
             Assert.Equal(s_start, swapped.StartTime);
+            Assert.Equal(5u, swapped.StartRtpTimestamp);
+            Assert.Equal(7u, swapped.StopRtpTimestamp);
             Assert.Throws<ArgumentException>(() => new PrecisionDateTimeRange(s_start.AddMinutes(1), 7, s_start, 5, false));
             Assert.Null(new PrecisionDateTimeRange(DateTime.MinValue, 3, s_start, 4).StartRtpTimestamp);
         }

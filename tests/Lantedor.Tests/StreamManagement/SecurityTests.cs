@@ -22,10 +22,12 @@ namespace Lantedor.Tests.StreamManagement
         private static readonly Guid s_camera = new Guid("6f1c2b5e-0c1d-4c57-9a33-0d9b3e0a0001");
         private static readonly Guid s_otherCamera = new Guid("6f1c2b5e-0c1d-4c57-9a33-0d9b3e0a0002");
 
+        private const string MediaRouterCertificate = "MIIBhTCCASugAwIBAgIUP3iZ17oXOCFaBcYBI3g3hgab9PAwCgYIKoZIzj0EAwIwFzEVMBMGA1UEAwwMTWVkaWEgcm91dGVyMCAXDTI2MTIxODE5MDIwMFoYDzIxMjYxMTI0MTkwMjAwWjAXMRUwEwYDVQQDDAxNZWRpYSByb3V0ZXIwWTATBgcqhkjOPQIBBggqhkjOPQMBBwNCAASikSVD7b6bV0ptxFoY0BI65vhFOEk6TRFcFffb8v8PcgOk+PaVctMlqQCIQlQou3j+9pW/tpF1zJ8d39gzBJrEo1MwUTAdBgNVHQ4EFgQUAJKPzvh2ftawiEnQdRaAdOdDXsgwHwYDVR0jBBgwFoAUAJKPzvh2ftawiEnQdRaAdOdDXsgwDwYDVR0TAQH/BAUwAwEB/zAKBggqhkjOPQQDAgNIADBFAiBzbTygpsGNwc48urcsjQt+OPwPWVH6MjasUVBboKlykwIhAK9TIXtEt0QukMLfXyIML8eiM9BK9bVcLZxMVbtUBKUZ";
+
         private static InProcessDirectory Directory()
         {
             return new InProcessDirectory(XDocument.Parse(
-                "<directory user='admin' password='secret'>" +
+                "<directory user='admin' password='secret' supportsRtsps='true' mediaRouterCertificate='" + MediaRouterCertificate + "'>" +
                 "<entity type='Camera' guid='" + s_camera + "' name='Lobby' privileges='ViewLiveVideo' />" +
                 "<entity type='Camera' guid='" + s_otherCamera + "' name='Parking' />" +
                 "</directory>"));
@@ -162,7 +164,24 @@ namespace Lantedor.Tests.StreamManagement
         public void Builder_WithoutProxy_UsesNoStrategy_AndRefusesDuringLogOff()
         {
             Assert.IsType<NoStrategy>(SecurityInformationSourceBuilder.Build("camera", null, s_camera).RenewalStrategyFactory);
-            Assert.Throws<SecurityValidationDuringLogOffException>(() => SecurityInformationSourceBuilder.Build("camera", Proxy(Directory()), s_camera));
+            Assert.Throws<SecurityValidationDuringLogOffException>(() => SecurityInformationSourceBuilder.Build("camera", Proxy(Directory(), logOn: false), s_camera));
+        }
+
+        [Fact]
+        public async Task MediaRouterStrategy_RenewsAnExpiredToken_AndKeepsItWhenTheRouterIsUnreachable()
+        {
+            IDatastoreProxy proxy = Proxy(Directory());
+            SecurityInformationSource source = SecurityInformationSourceBuilder.Build("camera", proxy, s_camera);
+            SecurityTokenResult token = await new DirectoryMediaAccessTokenRenewalStrategy(proxy, s_camera).AcquireTokenAsync();
+            DateTime expired = DateTime.UtcNow.AddMinutes(-1);
+
+            SecurityTokenResult renewed = await new MediaRouterRenewalStrategy("rtsp://localhost/" + s_camera, token.TokenString, expired, source.MediaRouterCertificateBase64, null).Create().AcquireTokenAsync();
+            SecurityTokenResult kept = await new MediaRouterRenewalStrategy("rtsp://elsewhere/" + s_camera, token.TokenString, expired, source.MediaRouterCertificateBase64, null).Create().AcquireTokenAsync();
+
+            Assert.Equal(MediaRouterCertificate, source.MediaRouterCertificateBase64);
+            Assert.NotEqual(token.TokenString, renewed.TokenString);
+            Assert.True(renewed.ValidUntil > DateTime.UtcNow);
+            Assert.Equal(expired, kept.ValidUntil);
         }
 
         [Fact]

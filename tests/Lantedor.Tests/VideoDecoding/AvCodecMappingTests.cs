@@ -34,5 +34,16 @@ namespace Lantedor.Tests.VideoDecoding
             Assert.Equal(YuvColorSpace.BT_601, AvFrame.ToColorSpace(AVColorSpace.AVCOL_SPC_SMPTE170M));
             Assert.Equal(YuvColorSpace.Unknown, AvFrame.ToColorSpace(AVColorSpace.AVCOL_SPC_UNSPECIFIED));
         }
+
+        [Fact]
+        public void Cleanup_WithoutFFmpeg_FreesNothingThatWasNeverAllocated()
+        {
+            // FFmpeg is not on this machine: the frame's allocation fails, and its finalizer must not end the process.
+            Assert.ThrowsAny<Exception>(() => new AvFrame());
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            new AvCodecNativeDecoder().Dispose();
+            new AvCodecNativeEncoder().Dispose();
+        }
     }
 }

@@ -129,7 +129,7 @@ namespace Lantedor.Tests.VideoDecoding
         }
 
         [Fact]
-        public void BitmapToDxSurfaces_UploadsPixels_AndWholeRowsOfSixteenBitPlanes()
+        public void BitmapToDxSurfaces_UploadsPixels_AndWholeRowsOfEachFormatsPlanes()
         {
             using (ID3DContext context = new D3DContext())
             using (var device = new DeviceEx(context.GetDevicePointer(0)))
@@ -148,6 +148,14 @@ namespace Lantedor.Tests.VideoDecoding
                     Assert.Equal(planes.Skip(8).Take(8).ToArray(), ReadRow(textures.YTexture, 1, 8));
                     Assert.Equal(planes.Skip(20).Take(4).ToArray(), ReadRow(textures.UTexture, 1, 4));
                     Assert.Equal(planes.Skip(28).Take(4).ToArray(), ReadRow(textures.VTexture, 1, 4));
+                }
+
+                // YV12, 4x2: one byte a sample; the V plane ends the frame, so a row of two-byte samples would run past it.
+                byte[] yv12 = planes.Take(12).ToArray();
+                using (YUVTextures textures = BitmapToDxSurfaces.YuvToDxSurfaces(new TestFrame(new Size(4, 2), VideoFrameFormat.Yv12, yv12, 4, 2, 8, 10), device, new MemoryBufferPool()))
+                {
+                    Assert.Equal(yv12.Skip(4).Take(4).ToArray(), ReadRow(textures.YTexture, 1, 4));
+                    Assert.Equal(yv12.Skip(10).Take(2).ToArray(), ReadRow(textures.VTexture, 0, 2));
                 }
             }
         }

@@ -30,7 +30,7 @@ namespace Lantedor.Workspace.Monitors
         protected MonitorBase()
         {
             UniqueId = ++s_nextUniqueId;
-            Pages = new PageCollection();
+            Pages = new PageCollection(this);
         }
 
         public event EventHandler<PageRemovedEventArgs> PageRemoved;

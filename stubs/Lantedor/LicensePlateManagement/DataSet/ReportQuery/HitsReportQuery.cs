@@ -145,13 +145,14 @@ namespace Lantedor.LicensePlateManagement.DataSet.ReportQuery
             {
                 { "Id", "id" }, { "Plate", "plate" }, { "PlateState", "state" }, { "TimestampUtc", "timestamp" }, { "X", "x" }, { "Y", "y" },
                 { "CivicNumber", "civicNumber" }, { "Street", "street" }, { "PatrollerId", "patroller" }, { "UnitId", "unit" }, { "UserId", "user" },
-                { "LprCameraDeviceId", "camera" }, { "IsManualRead", "manual" }, { "IsEditedRead", "edited" }, { "ZoneId", "zone" }, { "LotId", "lot" },
+                { "IsManualRead", "manual" }, { "IsEditedRead", "edited" }, { "ZoneId", "zone" }, { "LotId", "lot" },
                 { "PermitCategoryId", "permitCategory" }
             };
             foreach (KeyValuePair<string, string> column in columns)
             {
                 LprData.Set(row, row.Table.Columns[prefix + column.Key], read, column.Value);
             }
+            row[prefix + "LprCameraDeviceId"] = LprData.GetGuid(read, "camera");
             string attributes = LprData.GetAttributesXml(read);
             if (attributes != null)
             {

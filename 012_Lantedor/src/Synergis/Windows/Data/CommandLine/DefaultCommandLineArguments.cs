@@ -48,6 +48,11 @@ namespace Lantedor.Synergis.Windows.Data.CommandLine
         public string Username { get; set; }
 
         /// <summary>
+        /// Gets or sets the user's password.
+        /// </summary>
+        public string Password { get; set; }
+
+        /// <summary>
         /// Gets or sets the name of the supervisor who approves the log-on.
         /// </summary>
         public string SupervisorName { get; set; }
@@ -62,7 +67,7 @@ namespace Lantedor.Synergis.Windows.Data.CommandLine
         /// </summary>
         public IDirectoryConnection CreateDirectoryConnection()
         {
-            return new DirectoryConnection(Directory, Username, SupervisorName, UseWindowsAuthentication ?? false, AutoConnect ?? false);
+            return new DirectoryConnection(Directory, Username, Password, SupervisorName, UseWindowsAuthentication ?? false, AutoConnect ?? false);
         }
     }
 }

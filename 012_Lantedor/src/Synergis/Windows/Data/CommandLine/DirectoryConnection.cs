@@ -1,3 +1,4 @@
+using System.Net;
 using System.Security;
 using Lantedor.Platform.Security.Credentials;
 using Lantedor.Synergis.Common.Interfaces.Services;
@@ -9,10 +10,13 @@ namespace Lantedor.Synergis.Windows.Data.CommandLine
     /// </summary>
     public sealed class DirectoryConnection : IDirectoryConnection
     {
-        public DirectoryConnection(string directory, string userName, string supervisorName, bool useWindowsAuthentication, bool autoConnect)
+        readonly string m_password;
+
+        public DirectoryConnection(string directory, string userName, string password, string supervisorName, bool useWindowsAuthentication, bool autoConnect)
         {
             Directory = directory;
             UserName = userName;
+            m_password = password;
             SupervisorName = supervisorName;
             UseWindowsAuthentication = useWindowsAuthentication;
             AutoConnect = autoConnect;
@@ -29,11 +33,11 @@ namespace Lantedor.Synergis.Windows.Data.CommandLine
         public bool AutoConnect { get; }
 
         /// <summary>
-        /// The Windows user's credentials, or the user's name with no password (the command line gives none).
+        /// The Windows user's credentials, or the user's name with the password the command line gives (empty when none).
         /// </summary>
         public ILoginCredential UserCredential => UseWindowsAuthentication
             ? new IntegratedCredentials()
-            : string.IsNullOrEmpty(UserName) ? null : (ILoginCredential)new LoginCredentials(UserName, new SecureString());
+            : string.IsNullOrEmpty(UserName) ? null : (ILoginCredential)new LoginCredentials(UserName, new NetworkCredential(string.Empty, m_password).SecurePassword);
 
         public ILoginCredential SupervisorCredential => string.IsNullOrEmpty(SupervisorName) ? null : new LoginCredentials(SupervisorName, new SecureString());
     }

@@ -1,8 +1,9 @@
-// Stand-in for the RTSP/RTP streaming library (not available here): an RTSP client. No RTSP server can be reached from
-// here: GET_PARAMETER ends with a status that holds the connection error.
+// Stand-in for the RTSP/RTP streaming library (not available here): an RTSP client. Only the in-process media router
+// (stubs/Lantedor/MediaRouter) answers: GET_PARAMETER to another address ends with a status that holds the connection error.
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
+using Lantedor.MediaRouter;
 using Lantedor.Net.Streaming.Rtsp.Header;
 
 namespace Lantedor.Net.Streaming.Rtsp.Client
@@ -25,7 +26,7 @@ namespace Lantedor.Net.Streaming.Rtsp.Client
         public IAsyncResult BeginGetParam(RtspUrl url, string session, string contentType, string body, IEnumerable<RtspHeaderField> headers, AsyncCallback callback, object state)
         {
             var ar = new AsyncResult(callback, state);
-            ar.Complete(new RtspRequestStatus(null, new SocketException((int)SocketError.HostUnreachable)), true);
+            ar.Complete(InProcessMediaRouter.Serves(url) ? new RtspRequestStatus(InProcessMediaRouter.GetParameter(headers)) : new RtspRequestStatus(null, new SocketException((int)SocketError.HostUnreachable)), true);
             return ar;
         }
 
