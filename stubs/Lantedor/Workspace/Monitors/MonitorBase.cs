@@ -1,6 +1,6 @@
 // Stand-in for the workspace host's monitor base (the host framework is not here; WPF, which does not run under Mono):
-// one screen of the workspace, with its window and its pages. Closing the pages tells of it (PageRemoved); a change of
-// the active page tells the pages.
+// one screen of the workspace, with its window and its pages (their list tells of the pages closed); a change of the
+// active page tells the pages.
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -32,8 +32,6 @@ namespace Lantedor.Workspace.Monitors
             UniqueId = ++s_nextUniqueId;
             Pages = new PageCollection(this);
         }
-
-        public event EventHandler<PageRemovedEventArgs> PageRemoved;
 
         public IWorkspace Workspace { get; private set; }
 
@@ -97,11 +95,8 @@ namespace Lantedor.Workspace.Monitors
         /// </summary>
         public virtual void CleanupPages()
         {
-            var pages = new IPage[Pages.Count];
-            Pages.CopyTo(pages, 0);
             Pages.Clear();
             ActivePage = null;
-            PageRemoved?.Invoke(this, new PageRemovedEventArgs(pages));
         }
 
         public virtual void EvaluateCommand(IWorkspaceCommand command, EvaluateCommandEventArgs args)
