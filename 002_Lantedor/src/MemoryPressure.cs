@@ -22,9 +22,10 @@ internal class MemoryPressure : IDisposable
 
 	protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 	{
-		if (disposing)
+		if (disposing && m_bytesAllocated > 0)
 		{
 			GC.RemoveMemoryPressure(m_bytesAllocated);
+			m_bytesAllocated = 0;
 		}
 	}
 
