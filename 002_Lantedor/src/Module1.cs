@@ -172,6 +172,10 @@ internal partial class Module1
 		// The handle is read before the source is cleared. When self and h are the same holder, it
 		// therefore keeps its handle instead of ending up zero.
 		void* handle = *(void**)h;
+		if (self != h && *(void**)self != null)
+		{
+			CloseHandle(*(void**)self);
+		}
 		*(long*)h = 0L;
 		*(void**)self = handle;
 		return self;
