@@ -34,7 +34,7 @@ namespace Lantedor.ServiceModel.Host
 			appDomain.SetData("ParentProcessId", parentProcessId);
 			// With an empty assemblyPath this yields the bare file name, so it resolves against
 			// the current directory.
-			var assembly = Path.Combine(assemblyPath, "Lantedor.ServiceModel.Publishing.dll");
+			var assembly = Path.Combine(assemblyPath ?? string.Empty, "Lantedor.ServiceModel.Publishing.dll");
 			// In a separate domain this returns a proxy, so calls to RegisterBridge run inside
 			// that domain.
 			var serviceDomainBridgeLoader = (IServiceDomainBridgeLoader)appDomain.CreateInstanceFromAndUnwrap(assembly, "Lantedor.ServiceModel.Publishing.ServiceDomainBridgeLoader");
