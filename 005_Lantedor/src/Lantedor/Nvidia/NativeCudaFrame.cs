@@ -215,7 +215,11 @@ namespace Lantedor.Nvidia
         protected override unsafe cudaError_enum Allocate(UInt64* ptr, DWORD* stride)
         {
             // Calls to native Cuda methods
-            return cuMemAllocPitch_v2(ptr, (UInt64*)stride, (UInt64)m_width, (UInt64)(m_height * 3 / 2), 16);
+            UInt64 pitch = 0;
+            var result = cuMemAllocPitch_v2(ptr, &pitch, (UInt64)m_width, (UInt64)(m_height * 3 / 2), 16);
+            if (result == cudaError_enum.CUDA_SUCCESS)
+                *stride = (DWORD)pitch;
+            return result;
         }
 
         public override int DataSize
@@ -243,7 +247,11 @@ namespace Lantedor.Nvidia
         protected override unsafe cudaError_enum Allocate(UInt64* ptr, DWORD* stride)
         {
             // Calls to native Cuda methods
-            return cuMemAllocPitch_v2(ptr, (UInt64*)stride, (UInt64)(m_width * 4), (UInt64)(m_height), 4);
+            UInt64 pitch = 0;
+            var result = cuMemAllocPitch_v2(ptr, &pitch, (UInt64)(m_width * 4), (UInt64)(m_height), 4);
+            if (result == cudaError_enum.CUDA_SUCCESS)
+                *stride = (DWORD)pitch;
+            return result;
         }
 
         public override int DataSize
