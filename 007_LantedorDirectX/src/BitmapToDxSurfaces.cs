@@ -1,3 +1,4 @@
+using Lantedor.Diagnostics.Logging;
 using Lantedor.Memory;
 using Lantedor.VideoSurveillance.Common.Definitions;
 using Lantedor.VideoSurveillance.Common.Enumerations;
@@ -14,6 +15,8 @@ namespace Lantedor.DirectX
     /// </summary>
     public static class BitmapToDxSurfaces
     {
+        private static readonly ILogger s_logger = GlobalLogManager.GetClassLogger(typeof(BitmapToDxSurfaces));
+
         #region Public methods
 
         /// <summary>
@@ -102,8 +105,9 @@ namespace Lantedor.DirectX
                 textures = new YUVTextures(ytexture, utexture, vtexture);
                 ConvertYuv(textures, frameData, isUvInterlaced, bytesPerSample);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                s_logger.TraceError(ex, "YuvToDxSurfaces failed to create or fill textures");
                 ytexture?.Dispose();
                 utexture?.Dispose();
                 vtexture?.Dispose();
