@@ -239,7 +239,11 @@ namespace Lantedor.DirectX
 
             try
             {
-                memcpy(buffer, locked.DataPointer, (UIntPtr)(ulong)numberOfBytesToCopy);
+                int rowBytes = m_width * 4;
+                for (int row = 0; row < m_height; row++)
+                {
+                    memcpy(IntPtr.Add(buffer, row * rowBytes), IntPtr.Add(locked.DataPointer, row * locked.Pitch), (UIntPtr)(ulong)rowBytes);
+                }
             }
             finally
             {
