@@ -56,6 +56,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         private bool m_isInitializing;
         private Lantedor.Synergis.Common.Interfaces.MappingEngine.IMappingEngine m_mapEngine;
         private IPage m_page;
+        private IMonitor m_monitor;
         private bool m_areRegionsVisible = true;
         private RegionCriteria m_criteria = new RegionCriteria();
         #endregion
@@ -132,9 +133,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
                     m_mapEngine = null;
                 }
 
-                if (Workspace?.ActiveMonitor != null)
+                if (m_monitor != null)
                 {
-                    Workspace.ActiveMonitor.ActivePageChanged -= OnActivePageChanged;
+                    m_monitor.ActivePageChanged -= OnActivePageChanged;
                 }
             }
         }
@@ -466,6 +467,15 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
                     }
                 }
             }
+            else if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                m_regions.Clear();
+                if (!m_isInitializing)
+                {
+                    m_criteria.Regions.Clear();
+                    OnValueChanged();
+                }
+            }
         }
 
         /// <summary>
@@ -486,6 +496,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
             }
 
             DataContextChanged += OnDataContextChanged;
+            m_monitor = Workspace.ActiveMonitor;
             m_page = Workspace.ActiveMonitor.ActivePage;
             Workspace.ActiveMonitor.ActivePageChanged += OnActivePageChanged;
             SubscribeToReportPage();
@@ -506,6 +517,10 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         public void SetRegionVisibility(bool isVisible)
         {
             m_areRegionsVisible = isVisible;
+            if (m_mapEngine == null)
+            {
+                return;
+            }
             if (m_areRegionsVisible)
             {
                 m_mapEngine.ShowRegions();
@@ -655,7 +670,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
         private void Restore()
         {
             InternalClearRegions();
+            m_isInitializing = true;
             Reset();
+            m_isInitializing = false;
             if (!m_page.IsActive)
             {
                 return;
@@ -710,7 +727,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
 
         private void UnsubscribeFromReportPage()
         {
-            var mappingPage = Workspace.ActiveMonitor.ActivePage as IMappingPage;
+            var mappingPage = m_page as IMappingPage;
             if (mappingPage != null)
             {
                 mappingPage.CanvasModeChanged -= OnCanvasModeChanged;
