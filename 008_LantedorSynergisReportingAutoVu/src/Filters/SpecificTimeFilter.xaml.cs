@@ -120,8 +120,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Filters
       {
         m_criteria = (SpecificTimeCriteria)Value;
 
+        bool isNow = m_criteria.IsNow;
         SpecificTime = m_criteria.SpecificTime;
-        IsNow = m_criteria.IsNow;
+        IsNow = isNow;
       }
       ValidateState();
     }
