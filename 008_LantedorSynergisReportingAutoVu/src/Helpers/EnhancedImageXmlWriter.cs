@@ -107,10 +107,10 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteStartElement("Textbox");
             m_xmlWriter.WriteAttributeString("Name", $"{tableName}{"Field"}{Guid.NewGuid():N}");
             m_xmlWriter.WriteElementString("CanGrow", "false");
-            m_xmlWriter.WriteElementString("Width", $"{columnWidth}in");
-            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset}in");
-            m_xmlWriter.WriteElementString("Height", $"{height}in");
-            m_xmlWriter.WriteElementString("Top", $"{verticalOffset}in");
+            m_xmlWriter.WriteElementString("Width", $"{columnWidth.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Height", $"{height.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Top", $"{verticalOffset.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteElementString("Value", textToPut);
             m_xmlWriter.WriteStartElement("Style");
             m_xmlWriter.WriteElementString("TextAlign", "Center");
@@ -190,7 +190,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                 }
 
                 m_xmlWriter.WriteStartElement("Body");
-                m_xmlWriter.WriteElementString("Height", $"{m_renderingOptions.AvailableHeight}in");
+                m_xmlWriter.WriteElementString("Height", $"{m_renderingOptions.AvailableHeight.ToString(CultureInfo.InvariantCulture)}in");
                 m_xmlWriter.WriteStartElement("ReportItems");
 
                 if (m_renderingOptions.UseListRdlControl)
@@ -288,7 +288,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
 
             //Create all the textbox header of the table item
             double tableHeaderCellsHeight = .25;
-            double tableContentCellsHeight = ClampExtension.Clamp(m_renderingOptions.RowHeights.Max(x => x.Value),
+            double tableContentCellsHeight = ClampExtension.Clamp(m_renderingOptions.RowHeights
+                    .DefaultIfEmpty(new KeyValuePair<int, double>(0, 150))
+                    .Max(x => x.Value),
                 0,
                 0.5);
 
@@ -415,11 +417,11 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                 m_xmlWriter.WriteElementString("Source", "Database");
                 m_xmlWriter.WriteElementString("Sizing",
                     $"{RdlHelper.RdlImageSizing[strategyForImage.ReportDefinitionLanguageImageSizing]}");
-                m_xmlWriter.WriteElementString("Height", $"{imageActualHeightInInch}in");
-                m_xmlWriter.WriteElementString("Left", $"{horizontalOffsetInInch}in");
+                m_xmlWriter.WriteElementString("Height", $"{imageActualHeightInInch.ToString(CultureInfo.InvariantCulture)}in");
+                m_xmlWriter.WriteElementString("Left", $"{horizontalOffsetInInch.ToString(CultureInfo.InvariantCulture)}in");
                 m_xmlWriter.WriteElementString("Top",
-                    $"{verticalInchOffset + headerHeightInInch + offsetBetweenHeaderAndImagesInInches}in");
-                m_xmlWriter.WriteElementString("Width", $"{eachImagePossibleWidth}in");
+                    $"{(verticalInchOffset + headerHeightInInch + offsetBetweenHeaderAndImagesInInches).ToString(CultureInfo.InvariantCulture)}in");
+                m_xmlWriter.WriteElementString("Width", $"{eachImagePossibleWidth.ToString(CultureInfo.InvariantCulture)}in");
                 m_xmlWriter.WriteStartElement("Style");
                 m_xmlWriter.WriteElementString("TextAlign", "Center");
                 m_xmlWriter.WriteElementString("VerticalAlign", "Middle");
@@ -679,13 +681,13 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteStartElement("PageFooter");
             m_xmlWriter.WriteElementString("PrintOnFirstPage", "1");
             m_xmlWriter.WriteElementString("PrintOnLastPage", "1");
-            m_xmlWriter.WriteElementString("Height", $"{footerHeight}in");
+            m_xmlWriter.WriteElementString("Height", $"{footerHeight.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteStartElement("ReportItems");
 
             m_xmlWriter.WriteStartElement("Rectangle");
             m_xmlWriter.WriteAttributeString("Name", $"{"RectangleFooter"}{Guid.NewGuid():N}");
-            m_xmlWriter.WriteElementString("Width", $"{footerWidth}in");
-            m_xmlWriter.WriteElementString("Height", $"{footerHeight}in");
+            m_xmlWriter.WriteElementString("Width", $"{footerWidth.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Height", $"{footerHeight.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteStartElement("ReportItems");
 
             foreach (var header in m_dataHeaders)
@@ -760,7 +762,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteStartElement("List");
             m_xmlWriter.WriteAttributeString("Name", "MainList");
             m_xmlWriter.WriteElementString("DataSetName", m_mainDataSource.Data.TableName);
-            m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth}in");
+            m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteElementString("KeepTogether", "1");
 
             m_xmlWriter.WriteStartElement("ReportItems");
@@ -768,8 +770,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             //Create a container rectangle to hold the translation information
             m_xmlWriter.WriteStartElement("Rectangle");
             m_xmlWriter.WriteAttributeString("Name", $"{"RectangleContainerForImageAndTable"}");
-            m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth}in");
-            m_xmlWriter.WriteElementString("Height", $"{availableHeightForAnElementOfTheList}in");
+            m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Height", $"{availableHeightForAnElementOfTheList.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteStartElement("ReportItems");
 
             double currentHeigthTracker = m_renderingOptions.DocumentMargins.Top / 100f;
@@ -778,8 +780,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             {
                 m_xmlWriter.WriteStartElement("Rectangle");
                 m_xmlWriter.WriteAttributeString("Name", $"RectangleContainerForImageAndTable_R{j}");
-                m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth}in");
-                m_xmlWriter.WriteElementString("Height", $"{availableHeightForAnElementOfTheList}in");
+                m_xmlWriter.WriteElementString("Width", $"{m_renderingOptions.AvailableWidth.ToString(CultureInfo.InvariantCulture)}in");
+                m_xmlWriter.WriteElementString("Height", $"{availableHeightForAnElementOfTheList.ToString(CultureInfo.InvariantCulture)}in");
                 m_xmlWriter.WriteStartElement("Visibility");
                 m_xmlWriter.WriteElementString("Hidden", $"={j} >= Fields!{s_compositeRowCountFieldName}.Value");
                 m_xmlWriter.WriteEndElement();
@@ -908,10 +910,10 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteAttributeString("Name",
                 $"{fieldName}{"NoDataWarning"}{Guid.NewGuid():N}");
             m_xmlWriter.WriteElementString("CanGrow", 0.ToString());
-            m_xmlWriter.WriteElementString("Width", $"{width}in");
-            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset}in");
-            m_xmlWriter.WriteElementString("Height", $"{textHeight}in");
-            m_xmlWriter.WriteElementString("Top", $"{verticalOffset}in");
+            m_xmlWriter.WriteElementString("Width", $"{width.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Height", $"{textHeight.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Top", $"{verticalOffset.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteElementString("Value", textIfEmpty);
             m_xmlWriter.WriteStartElement("Visibility");
             m_xmlWriter.WriteElementString("Hidden",
@@ -1075,11 +1077,11 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                     m_xmlWriter.WriteElementString("Source", "Embedded");
                     m_xmlWriter.WriteElementString("Sizing",
                         $"{RdlHelper.RdlImageSizing[strategyForImage.ReportDefinitionLanguageImageSizing]}");
-                    m_xmlWriter.WriteElementString("Height", $"{m_renderingOptions.ImageContainerHeight}in");
+                    m_xmlWriter.WriteElementString("Height", $"{m_renderingOptions.ImageContainerHeight.ToString(CultureInfo.InvariantCulture)}in");
                     m_xmlWriter.WriteElementString("Left",
-                        $"{(m_renderingOptions.DocumentMargins.Left / 100f) + (offset * childWidth)}in");
-                    m_xmlWriter.WriteElementString("Top", $"{currentHeigthTracker}in");
-                    m_xmlWriter.WriteElementString("Width", $"{childWidth}in");
+                        $"{((m_renderingOptions.DocumentMargins.Left / 100f) + (offset * childWidth)).ToString(CultureInfo.InvariantCulture)}in");
+                    m_xmlWriter.WriteElementString("Top", $"{currentHeigthTracker.ToString(CultureInfo.InvariantCulture)}in");
+                    m_xmlWriter.WriteElementString("Width", $"{childWidth.ToString(CultureInfo.InvariantCulture)}in");
                     m_xmlWriter.WriteStartElement("Style");
                     m_xmlWriter.WriteElementString("TextAlign", "Center");
                     m_xmlWriter.WriteElementString("VerticalAlign", "Middle");
@@ -1163,7 +1165,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteStartElement("Details");
             m_xmlWriter.WriteStartElement("TableRows");
             m_xmlWriter.WriteStartElement("TableRow");
-            m_xmlWriter.WriteElementString("Height", $"{heigthInPx}in");
+            m_xmlWriter.WriteElementString("Height", $"{heigthInPx.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteStartElement("TableCells");
 
             foreach (var field in mainRdlTableFields)
@@ -1198,10 +1200,10 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
             m_xmlWriter.WriteStartElement("Textbox");
             m_xmlWriter.WriteAttributeString("Name", $"{"Footer"}{Guid.NewGuid():N}");
             m_xmlWriter.WriteElementString("CanGrow", "false");
-            m_xmlWriter.WriteElementString("Width", $"{columnWidth}in");
-            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset}in");
-            m_xmlWriter.WriteElementString("Height", $"{height}in");
-            m_xmlWriter.WriteElementString("Top", $"{verticalOffset}in");
+            m_xmlWriter.WriteElementString("Width", $"{columnWidth.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Left", $"{horizontalOffset.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Height", $"{height.ToString(CultureInfo.InvariantCulture)}in");
+            m_xmlWriter.WriteElementString("Top", $"{verticalOffset.ToString(CultureInfo.InvariantCulture)}in");
             m_xmlWriter.WriteElementString("Value", textToPut);
             m_xmlWriter.WriteStartElement("Style");
             m_xmlWriter.WriteElementString("TextAlign", "Left");
