@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Lantedor.Synergis.Reporting.AutoVu.Enumerations;
 
 namespace Lantedor.Synergis.Reporting.AutoVu.Items
@@ -31,7 +32,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Items
             double speed = 0;
             VehicleSpeedUnit unit = VehicleSpeedUnit.Unknown;
 
-            if (split.Length == 2 && double.TryParse(split[0], out speed))
+            if (split.Length == 2 && double.TryParse(split[0], NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
             {
                 if (split[1].Equals("km/h", StringComparison.InvariantCultureIgnoreCase))
                 {
