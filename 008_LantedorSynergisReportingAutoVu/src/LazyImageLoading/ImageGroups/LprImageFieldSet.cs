@@ -79,7 +79,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.LazyImageLoading.ImageGroups
             Guard.ArgumentNotNull(imageData, "imageData");
 
             PlateReadInfo plateInfo = GetPlateReadInfo(row);
-            if (!plateInfo.ImageKey.Equals(imageData.ImageKey))
+            if (plateInfo == null || !plateInfo.ImageKey.Equals(imageData.ImageKey))
             {
                 return false;
             }
