@@ -63,9 +63,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                     AutoVuReportHelper.SynchronizeImagesRows(dt, hitTable.Read1LprImageColumn, hitTable.Read1LprThumbnailImageColumn);
                     AutoVuReportHelper.SynchronizeImagesRows(dt, hitTable.Read1ContextImageColumn, hitTable.Read1ContextThumbnailImageColumn);
                     AutoVuReportHelper.SynchronizeImagesRows(dt, hitTable.Read1OverviewOrTireImageColumn, hitTable.Read1OverviewOrTireThumbnailImageColumn);
-                }
 
-                AutoVuReportHelper.AppendCustomColumns(Proxy, hitTable);
+                    AutoVuReportHelper.AppendCustomColumns(Proxy, hitTable);
+                }
             }
 
             return base.MergeResult(dt);
@@ -79,9 +79,14 @@ namespace Lantedor.Synergis.Reporting.AutoVu
         /// <returns></returns>
         protected override bool MergeAssociatedColumns(DataTable dataTable, DataColumn dataColumn)
         {
-            // The direct cast means this override expects a hit table; any other table type throws
-            // here.
-            var hitTable = (AutoVuDataSet.HitsDataTable)dataTable;
+            // A table that is not a hit table gets only the base result and the two helper merges.
+            var hitTable = dataTable as AutoVuDataSet.HitsDataTable;
+            if (hitTable == null)
+            {
+                return base.MergeAssociatedColumns(dataTable, dataColumn)
+                    | AutoVuReportHelper.MergeLprHitId(Proxy, dataTable, dataColumn)
+                    | AutoVuReportHelper.MergeLprHitType(Proxy, dataTable, dataColumn);
+            }
 
             // Replace UserId N/A value with Read2UserId in case a manual entry was performed on the second plate.
             if (dataColumn.ColumnName == hitTable.Read1UserIdColumn.ColumnName)
