@@ -231,6 +231,7 @@ namespace Lantedor.Platform.Maps.Audit
             else
             {
                 mask = deserialized.ChangeType == ListItemAdditionType.Added ? TLanguage.GetString(TID.PluginUiControlText_Add) : TLanguage.GetString(TID.PluginUiControlText_Remove);
+                layerName = string.Join(", ", names);
             }
             // An empty ItemName splits to one empty entry, so layerName stays empty and Message is
             // never set.
