@@ -497,8 +497,17 @@ namespace Lantedor.Platform.Maps.Controls
         protected virtual void Dispose(bool disposing)
         {
 
-            // Only empties the presenter list. It is the m_isDisposed flag that makes the deferred
-            // initialisation and queued PTZ updates skip their work.
+            // Removes the presenters from their adorner layer and empties the list. It is the
+            // m_isDisposed flag that makes the deferred initialisation and queued PTZ updates skip
+            // their work.
+            if (disposing && m_fieldOfViewArcThumbsPresenter != null)
+            {
+                foreach (var presenter in m_fieldOfViewArcThumbsPresenter)
+                {
+                    (VisualTreeHelper.GetParent(presenter) as AdornerLayer)?.Remove(presenter);
+                }
+            }
+
             m_fieldOfViewArcThumbsPresenter?.Clear();
 
             m_isDisposed = true;
@@ -577,7 +586,7 @@ namespace Lantedor.Platform.Maps.Controls
 
             var xPos = relativeMouseLocation.X;
             var yPos = relativeMouseLocation.Y;
-            var pos = new Point(m_fieldOfViewMapItem.ActualHeight / 2, m_fieldOfViewMapItem.ActualWidth / 2);
+            var pos = new Point(m_fieldOfViewMapItem.ActualWidth / 2, m_fieldOfViewMapItem.ActualHeight / 2);
 
             // The value is in degrees. Atan of dy/dx alone covers only -90 to 90, so the pointer's
             // side is checked next. Traced: straight above the reference point, dx is 0 and dy
@@ -614,7 +623,7 @@ namespace Lantedor.Platform.Maps.Controls
                 m_pan -= 360;
             }
 
-            var distance = Math.Sqrt(Math.Pow(xPos - m_fieldOfViewMapItem.ActualWidth / 2, 2) + Math.Pow(yPos, 2));
+            var distance = Math.Sqrt(Math.Pow(xPos - m_fieldOfViewMapItem.ActualWidth / 2, 2) + Math.Pow(yPos - m_fieldOfViewMapItem.ActualHeight / 2, 2));
             // The pixel length is converted to meters using the map scale at the item's latitude,
             // then capped at MaxDistance so the tilt never aims past reach.
             var distanceInMeters = ComputeCurrentDistanceFromPixelToMeters(distance);
