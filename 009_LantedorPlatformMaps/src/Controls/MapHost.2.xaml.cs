@@ -96,9 +96,9 @@ namespace Lantedor.Platform.Maps.Controls
             }
             m_refreshCurrentMap = false;
 
-            // True here only for engines that match this type test; for every other engine
+            // False here only for engines that match this type test; for those engines
             // IsMapEngineReady stays false until OnMapEngineReady sets it.
-            IsMapEngineReady = MapEngine is IBeNomadEngine;
+            IsMapEngineReady = !(MapEngine is IBeNomadEngine);
 
             // Queued instead of called directly, so map objects load after this handler returns
             // and after the readiness flags above are set.
@@ -410,7 +410,7 @@ namespace Lantedor.Platform.Maps.Controls
         public double GetScaleFactor(double latitude)
         {
             // Returns NaN when no engine is loaded.
-            return MapEngine?.GetScale(Center.Latitude) ?? Double.NaN;
+            return MapEngine?.GetScale(latitude) ?? Double.NaN;
         }
 
         /// <summary>
@@ -894,7 +894,7 @@ namespace Lantedor.Platform.Maps.Controls
                 {
                     TileBubbleHost tileBubble = m_bubbleManager.AssignTileBubble(mapObject, m_viewboxContainer);
                     tileBubble.Attach(mapObject, this, content);
-                    m_currentlyMonitoring.Add(mapObject.UniqueId, tileBubble.TileBox.State);
+                    m_currentlyMonitoring[mapObject.UniqueId] = tileBubble.TileBox.State;
                     RefreshDisplayedContent();
                 }
             }
