@@ -320,6 +320,7 @@ namespace Lantedor.Platform.Maps.Controls
                     }
                     catch
                     {
+                        needToReexpandClusters = true;
                     }
 
                     // Alarm notifications are refreshed at once only when no re-expansion is
