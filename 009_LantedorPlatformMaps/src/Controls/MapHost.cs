@@ -417,6 +417,8 @@ namespace Lantedor.Platform.Maps.Controls
             ClusterizeAnimation(toTranslate, toTranslate as FrameworkElement, target);
         }
 
+        private readonly HashSet<FrameworkElement> m_clusterizingViews = new HashSet<FrameworkElement>();
+
         private void ClusterizeAnimation(IMapObjectView source, FrameworkElement toTranslate,
             IMapObjectView target)
         {
@@ -431,10 +433,8 @@ namespace Lantedor.Platform.Maps.Controls
                 }
 
                 // We don't want to have multiple animations for the same view
-                var oldClusterizeAnimation =
-                    toTranslate.GetAnimationBaseValue(UIElement.OpacityProperty) as DoubleAnimation;
-                // The name checked here is the one given to the fade-out animation below.
-                if (oldClusterizeAnimation != null && oldClusterizeAnimation.Name == "ClusterizeOpacityAnimation")
+                // Views stay in this set while the fade-out animation below is running.
+                if (m_clusterizingViews.Contains(toTranslate))
                 {
                     return;
                 }
@@ -476,6 +476,7 @@ namespace Lantedor.Platform.Maps.Controls
 
                 opacityFadeOut.Completed += (sender, args) =>
                 {
+                    m_clusterizingViews.Remove(toTranslate);
                     toTranslate.Visibility = Visibility.Hidden;
                     // The pre-animation transform is restored once the view is hidden, dropping
                     // the translation added below.
@@ -497,6 +498,7 @@ namespace Lantedor.Platform.Maps.Controls
                 Timeline.SetDesiredFrameRate(yMove, 20);
                 Timeline.SetDesiredFrameRate(opacityFadeOut, 20);
 
+                m_clusterizingViews.Add(toTranslate);
                 toTranslate.BeginAnimation(UIElement.OpacityProperty, opacityFadeOut);
 
                 ((TranslateTransform)transformGroup.Children[transformGroup.Children.Count - 1]).BeginAnimation(
