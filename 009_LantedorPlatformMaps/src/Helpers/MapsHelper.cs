@@ -600,8 +600,8 @@ namespace Lantedor.Platform.Maps.Helpers
                 if (sysConfig != null)
                 {
                     // Reads the system's own map management element from the system configuration.
-                    List<XmlMapProviderConfiguration> mapproviders = XmlMapManagement.Deserialize(sysConfig.GetSystemConfigElement(SystemConfigurationType.MapManagementEsri, Guids.SystemConfiguration)).MapProviders;
-                    foreach (var configuration in mapproviders)
+                    List<XmlMapProviderConfiguration> mapproviders = XmlMapManagement.Deserialize(sysConfig.GetSystemConfigElement(SystemConfigurationType.MapManagementEsri, Guids.SystemConfiguration))?.MapProviders;
+                    foreach (var configuration in mapproviders ?? Enumerable.Empty<XmlMapProviderConfiguration>())
                     {
                         if (configuration.IsDefault)
                         {
