@@ -39,7 +39,7 @@ namespace Lantedor.Platform.Maps.Items
         public static readonly DependencyProperty StateProperty = DependencyProperty.Register(nameof(State), typeof(AlarmState), typeof(Alarm), new PropertyMetadata(AlarmState.Inactive, OnPropertyStateChanged));
 
         /// <summary>
-        /// Cached by Initialize and null until then, or when the workspace is null or the lookup
+        /// Cached by Initialize and refreshed when the entity id changes; null until then, or when the workspace is null or the lookup
         /// finds nothing; the icon logic in IsUpdateRequired and Update is skipped while it is
         /// null.
         /// </summary>
@@ -284,6 +284,8 @@ namespace Lantedor.Platform.Maps.Items
         protected override void OnEntityIdChanged()
         {
             base.OnEntityIdChanged();
+
+            m_boAlarm = Proxy?.EntityManager.GetEntity<IBOAlarm>(EntityId);
 
             // The reset runs only while the host is monitoring, so that notifications are not left
             // for the previous entity.
