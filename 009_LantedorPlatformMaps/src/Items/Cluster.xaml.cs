@@ -96,7 +96,7 @@ namespace Lantedor.Platform.Maps.Items
                 if (item.Fields.GetValueOrDefault<Guid>("AlarmGuid") != Guid.Empty)
                 {
                     containsAlarm = true;
-                    if (bestFields == null)
+                    if (bestFields == null || bestFields.GetValueOrDefault<Guid>("AlarmGuid") == Guid.Empty)
                     {
                         bestFields = item.Fields;
                     }
