@@ -468,7 +468,7 @@ set
                 // UpdateState checks MapHost; while it is null it only queues a transparent brush
                 // and an inactive flag.
                 UpdateState();
-                Background = new SolidColorBrush(Colors.Green);
+                Background = Background ?? new SolidColorBrush(Colors.Green);
             }
 
             // An empty color list is seeded from InputState, so each state that carries a color
