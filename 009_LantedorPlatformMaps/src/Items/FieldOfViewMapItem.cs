@@ -707,7 +707,7 @@ namespace Lantedor.Platform.Maps.Items
         /// For an offline entity that is not federated, the field of view is hidden and the method
         /// returns early, skipping the ViewChanged hook. The lookup is skipped in designer mode or
         /// with an empty id. Otherwise ShowFieldOfView is restored from the stored entity and
-        /// ViewChanged is hooked; each call adds another handler.
+        /// ViewChanged is hooked; each call replaces any handler added by an earlier call.
         /// </summary>
         protected override void OnIsOnlineChanged(bool newValue)
         {
@@ -731,6 +731,7 @@ namespace Lantedor.Platform.Maps.Items
 
             if (MapEngine != null)
             {
+                MapEngine.ViewChanged -= new EventHandler(OnMapEngineViewChanged);
                 MapEngine.ViewChanged += new EventHandler(OnMapEngineViewChanged);
             }
         }
