@@ -212,7 +212,7 @@ namespace Lantedor.Platform.Maps.Kml
             }
             using (var memStream = new MemoryStream(kmzFile.ReadFile(path)))
             {
-                m_kmzImage.Add(path.ToLower(), memStream.ToArray());
+                m_kmzImage[path.ToLower()] = memStream.ToArray();
             }
         }
 
