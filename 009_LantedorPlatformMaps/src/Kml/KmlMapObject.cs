@@ -201,7 +201,8 @@ namespace Lantedor.Platform.Maps.Kml
         /// <summary>
         /// Returns false for an empty point list and true if any point lies in the view. Otherwise
         /// the minimum and maximum longitude and latitude of the points are passed with the view
-        /// corners to Utilities.SegmentIntersectRectangle, and that result is ORed in.
+        /// corners to Utilities.SegmentIntersectRectangle, and that result is ORed in, as is
+        /// whether the points' bounding box overlaps the view.
         /// </summary>
         public bool IsPartOfArea(LatLngRectangle viewArea)
         {
@@ -226,6 +227,12 @@ namespace Lantedor.Platform.Maps.Kml
 
             partOf |= Utilities.SegmentIntersectRectangle(minLongitude, minLatitude, maxLongitude, maxLatitude,
                 viewArea.TopLeft.Longitude, viewArea.TopLeft.Latitude, viewArea.BottomRight.Longitude, viewArea.BottomRight.Latitude);
+
+            // An object whose bounding box overlaps the view may cross or enclose it without a vertex inside.
+            partOf |= minLongitude <= Math.Max(viewArea.TopLeft.Longitude, viewArea.BottomRight.Longitude) &&
+                maxLongitude >= Math.Min(viewArea.TopLeft.Longitude, viewArea.BottomRight.Longitude) &&
+                minLatitude <= Math.Max(viewArea.TopLeft.Latitude, viewArea.BottomRight.Latitude) &&
+                maxLatitude >= Math.Min(viewArea.TopLeft.Latitude, viewArea.BottomRight.Latitude);
 
             return (partOf);
         }
