@@ -106,6 +106,7 @@ namespace Lantedor.Platform.Maps.Layers.Visuals
 
             m_fovMonitoring = new MapFieldOfViewsMonitoring();
             m_fovMonitoring.Initialize(workspace);
+            m_fovMonitoring.IsMonitoring = IsMonitoring;
         }
 
         /// <inheritdoc />
