@@ -109,17 +109,22 @@ namespace Lantedor.Platform.Maps.Logic.Cluster
             IEnumerable<IMapObject> clusteredObjects = itemsToClusterize;
             // A full refresh or a batch of more than 100 items cancels the earlier pass, while a
             // partial batch of, say, 20 items leaves it running. In every case the field is
-            // replaced below, so a pass that was not cancelled here can no longer be cancelled
-            // through this field.
+            // replaced below, and a pass that was not cancelled here is cancelled along with the
+            // new token.
+            var previousTokenSource = m_displayCancellationTokenSource;
             if (includesAllItems || items.Count > 100)
             {
-                m_displayCancellationTokenSource?.Cancel(false);
+                previousTokenSource?.Cancel(false);
             }
 
             // Each call gets its own token, which both the clustering task and the dispatcher
             // callback check.
             m_displayCancellationTokenSource = new CancellationTokenSource();
             var cancelToken = m_displayCancellationTokenSource.Token;
+            if (previousTokenSource != null && !previousTokenSource.IsCancellationRequested)
+            {
+                cancelToken.Register(() => previousTokenSource.Cancel(false));
+            }
 
             // Clustering runs only when it is enabled, there is something to cluster, the layer
             // with this fixed identifier is visible and the canvas is below its maximum zoom.
