@@ -199,14 +199,14 @@ namespace Lantedor.Platform.Maps.Logic.SmartClick
                     }
 
                     // FOV Height in Pixel
-                    direction = new Point(direction.X, itemHeight);
+                    var fieldOfViewOrigin = new Point(direction.X, itemHeight);
 
                     // Side view: a ray falls from the item at its height to the click at ground
                     // level, and the crossed edge becomes a wall of the blocking height. For
                     // example, with the item at X 100 and height 10, the click at X 0 and a wall
                     // at X 50 of height 6, the ray is at height 5 at the wall, so the view is
                     // blocked.
-                    var fieldOfViewSegment = new Segment(direction, new Point(pixelClickPosition.X, 0));
+                    var fieldOfViewSegment = new Segment(fieldOfViewOrigin, new Point(pixelClickPosition.X, 0));
                     shapeSegment = new Segment(new Point(intersection.X, 0), new Point(intersection.X, itemBlockingHeight));
 
                     if (fieldOfViewSegment.Intersects(shapeSegment))
