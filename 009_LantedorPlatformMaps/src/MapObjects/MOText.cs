@@ -171,7 +171,10 @@ namespace Lantedor.Platform.Maps.MapObjects
                 Text = d.Text;
                 TextAlignment = d.TextAlignment;
                 TextDecorations = d.TextDecorations;
-                TextDecorations.Freeze();
+                if (TextDecorations != null)
+                {
+                    TextDecorations.Freeze();
+                }
                 // The stored Entity is loaded into EntityId, whereas the save constructor takes it
                 // from Link.
                 EntityId = d.Entity;
