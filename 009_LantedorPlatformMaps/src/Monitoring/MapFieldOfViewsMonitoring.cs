@@ -231,6 +231,7 @@ namespace Lantedor.Platform.Maps.Monitoring
                                     {
                                         Items.Remove(cameraIdentity);
                                         UnsubscribeFieldOfView(item);
+                                        m_allFieldOfViews.Remove(item);
                                     }
                                 }
                             }
@@ -252,9 +253,9 @@ namespace Lantedor.Platform.Maps.Monitoring
         }
 
         /// <summary>
-        /// The adorner is always unsubscribed if it was tracked. The camera is unregistered and its
-        /// key dropped only when the manager exists and the adorner sits past the first position of
-        /// that camera's list.
+        /// The adorner is always unsubscribed if it was tracked. When the manager exists, the
+        /// adorner leaves that camera's list, and the camera is unregistered and its key dropped
+        /// once the list is empty.
         /// </summary>
         public void RemoveItem(FieldOfViewAdorner item)
         {
@@ -270,7 +271,8 @@ namespace Lantedor.Platform.Maps.Monitoring
 
                 if (m_aggregatePtzCoordinatesManager != null && Items.ContainsKey(key) && Items.TryGetValue(key, out var fieldOfView))
                 {
-                    if (fieldOfView.IndexOf(item) > 0)
+                    fieldOfView.Remove(item);
+                    if (fieldOfView.Count == 0)
                     {
                         List<CameraIdentity> cameras = new List<CameraIdentity> { key };
                         m_aggregatePtzCoordinatesManager.RemoveCamera(cameras);
@@ -341,7 +343,7 @@ namespace Lantedor.Platform.Maps.Monitoring
                     {
                         // An ArgumentOutOfRangeException from the stream lookup is treated as
                         // having no PTZ stream.
-                        stream = sourceObject.GetStreams(m_networkId).Get(StreamingType.Ptz, StreamingMode.Unicast).FirstOrDefault();
+                        stream = sourceObject.GetStreams(m_networkId).Get(StreamingType.Ptz, StreamingMode.Unicast).FirstOrDefault() ?? string.Empty;
                     }
                     catch (ArgumentOutOfRangeException)
                     {
@@ -354,7 +356,8 @@ namespace Lantedor.Platform.Maps.Monitoring
         }
 
         /// <summary>
-        /// Moves adorners from the old camera's list to the new camera's list when both keys exist.
+        /// Moves adorners from the old camera's list to the new camera's list, or through AddItem
+        /// when the new camera is not tracked yet.
         /// If nothing is moved, the sender goes through AddItem as a new adorner, which subscribes
         /// it only if it was not subscribed already.
         /// </summary>
@@ -373,7 +376,11 @@ namespace Lantedor.Platform.Maps.Monitoring
                     Items[oldId].Remove(value);
                     if (Items.ContainsKey(newId))
                     {
-                        Items[newId].AddRange(targetItems);
+                        Items[newId].Add(value);
+                    }
+                    else
+                    {
+                        AddItem(value);
                     }
                 }
             }
