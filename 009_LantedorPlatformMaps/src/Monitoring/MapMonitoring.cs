@@ -627,7 +627,10 @@ namespace Lantedor.Platform.Maps.Monitoring
             }
 
             // Redraws every remaining active alarm, not just the changed ones.
-            DisplayAlarms(m_activeAlarms);
+            lock (m_alarmsLock)
+            {
+                DisplayAlarms(m_activeAlarms);
+            }
         }
 
         /// <summary>
@@ -660,7 +663,7 @@ namespace Lantedor.Platform.Maps.Monitoring
 
             var alarmsToRemove = new List<AlarmItem>();
 
-            lock (m_activeAlarms)
+            lock (m_alarmsLock)
             {
                 // Except compares by AlarmItem equality, so alarms still present on the service
                 // are kept.
