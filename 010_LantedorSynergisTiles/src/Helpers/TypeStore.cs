@@ -63,7 +63,10 @@ namespace Lantedor.Synergis.Tiles.Helpers
         {
             // The defaults are cleared too, so their names go back through Type.GetType on the
             // next Get.
-            m_dicTypes.Clear();
+            lock (m_dicTypes)
+            {
+                m_dicTypes.Clear();
+            }
             Log("Type store has been cleaned.\r\n");
         }
 
@@ -81,12 +84,15 @@ namespace Lantedor.Synergis.Tiles.Helpers
             buffer.AppendLine(string.Format("Count = {0}", m_dicTypes.Count));
             buffer.AppendLine("- - - - - - - - - - - - - - - - - - - - - - - - - - - - -");
             int index = 1;
-            foreach (KeyValuePair<string, Type> current in m_dicTypes)
+            lock (m_dicTypes)
             {
-                // Each entry shows a two-digit 1-based index, the name and whether a type is
-                // mapped. Index 7 with name FileDrop and no type prints 07: FileDrop
-                // (IsValid=False).
-                buffer.AppendLine(string.Format("{0:00}: {1} (IsValid={2})", index++, current.Key, current.Value != null));
+                foreach (KeyValuePair<string, Type> current in m_dicTypes)
+                {
+                    // Each entry shows a two-digit 1-based index, the name and whether a type is
+                    // mapped. Index 7 with name FileDrop and no type prints 07: FileDrop
+                    // (IsValid=False).
+                    buffer.AppendLine(string.Format("{0:00}: {1} (IsValid={2})", index++, current.Key, current.Value != null));
+                }
             }
             buffer.AppendLine("---------------------------------------------------------");
             buffer.AppendLine();
@@ -113,23 +119,26 @@ namespace Lantedor.Synergis.Tiles.Helpers
         public Type Get(string typeName)
         {
             Type format = null;
-            // A cached null is returned as is, so a name that resolved to nothing is never looked
-            // up again.
-            if (m_dicTypes.ContainsKey(typeName))
+            lock (m_dicTypes)
             {
-                format = m_dicTypes[typeName];
-            }
-            else
-            {
-                try
+                // A cached null is returned as is, so a name that resolved to nothing is never looked
+                // up again.
+                if (m_dicTypes.ContainsKey(typeName))
                 {
-                    // With a plain name, Type.GetType only searches the calling assembly and
-                    // mscorlib and returns null otherwise, and that null is cached too. If it
-                    // throws, nothing is cached and the next call tries again.
-                    format = Type.GetType(typeName);
-                    m_dicTypes.Add(typeName, format);
+                    format = m_dicTypes[typeName];
                 }
-                catch { }
+                else
+                {
+                    try
+                    {
+                        // With a plain name, Type.GetType only searches the calling assembly and
+                        // mscorlib and returns null otherwise, and that null is cached too. If it
+                        // throws, nothing is cached and the next call tries again.
+                        format = Type.GetType(typeName);
+                        m_dicTypes.Add(typeName, format);
+                    }
+                    catch { }
+                }
             }
             return format;
         }
@@ -224,17 +233,20 @@ namespace Lantedor.Synergis.Tiles.Helpers
                 }
 
 
-                foreach (var type in contentTypes)
+                lock (m_dicTypes)
                 {
-                    var fullName = type.FullName;
-                    if (!string.IsNullOrEmpty(fullName))
+                    foreach (var type in contentTypes)
                     {
-                        // A name that is already present keeps its entry, even a null one cached
-                        // by Get, so the scanned type does not replace it. Types without a full
-                        // name are skipped.
-                        if (!m_dicTypes.ContainsKey(fullName))
+                        var fullName = type.FullName;
+                        if (!string.IsNullOrEmpty(fullName))
                         {
-                            m_dicTypes.Add(fullName, type);
+                            // A name that is already present keeps its entry unless that entry is
+                            // null, in which case the scanned type replaces it. Types without a full
+                            // name are skipped.
+                            if (!m_dicTypes.ContainsKey(fullName) || m_dicTypes[fullName] == null)
+                            {
+                                m_dicTypes[fullName] = type;
+                            }
                         }
                     }
                 }
