@@ -140,7 +140,8 @@ namespace Lantedor.Synergis.Tiles.Layouts
         public static readonly DependencyProperty RequiresMappingEngineProperty =
             DependencyProperty.Register("RequiresMappingEngine",
                                         typeof(bool),
-                                        typeof(MappingLayout));
+                                        typeof(MappingLayout),
+                                        new PropertyMetadata(false, OnPropertyRequiresMappingEngineChanged));
 
         /// <summary>
         /// Gets or sets the RequiresMappingEngine value
@@ -151,6 +152,11 @@ namespace Lantedor.Synergis.Tiles.Layouts
             // None.
             get => (bool)GetValue(RequiresMappingEngineProperty);
             set => SetValue(RequiresMappingEngineProperty, value);
+        }
+
+        private static void OnPropertyRequiresMappingEngineChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            d.CoerceValue(CanvasModeProperty);
         }
 
         /// <summary>
