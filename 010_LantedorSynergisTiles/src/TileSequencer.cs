@@ -388,6 +388,14 @@ namespace Lantedor.Synergis.Tiles
                 // Set before the Idle transition below so that transition does not write the
                 // cycling flag back to State.
                 m_isApplyingContent = true;
+                if (m_oldContent != null)
+                {
+                    // A delayed replacement is still pending; hand the subscriptions to the group
+                    // being replaced now and cancel the pending replacement.
+                    m_timerReplacement.Stop();
+                    UnsubscribeContent(m_oldContent);
+                    SubscribeContent(oldContent);
+                }
                 m_oldContent = oldContent;
                 // Stops any cycle in progress and resets the counters; the baseline flag is
                 // cleared so no leftover baseline wait applies to the new content.
@@ -433,7 +441,7 @@ namespace Lantedor.Synergis.Tiles
                         if (nextContent != null)
                         {
                             // Check if the content can prepare, as some content types do not.
-                            if (oldContent.CanPrepare(new List<ITileContent> { nextContent }))
+                            if (PreparationTime > TimeSpan.Zero && oldContent.CanPrepare(new List<ITileContent> { nextContent }))
                             {
                                 // Entities take 1 second, so we prepare it prior to the current dwell time ending.
                                 SetReplacementTimer(PreparationTime);
@@ -1019,6 +1027,9 @@ namespace Lantedor.Synergis.Tiles
             if (disposing)
             {
                 s_masterTimer.Tick -= OnMasterTimerTick;
+                UnsubscribeState(State);
+                UnsubscribeContent(Content);
+                UnsubscribeContent(m_oldContent);
 
                 if (m_timerReplacement != null)
                 {
