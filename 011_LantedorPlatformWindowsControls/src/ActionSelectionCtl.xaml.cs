@@ -260,7 +260,7 @@ public partial class ActionSelectionCtl : UserControl, IDisposable
 		}
 		else if (ActionType == Action.ActionType)
 		{
-			m_actionCtl.UpdateAction(action);
+			m_actionCtl?.UpdateAction(action);
 		}
 		else
 		{
@@ -388,6 +388,8 @@ public partial class ActionSelectionCtl : UserControl, IDisposable
 	{
 		if (Action == null)
 		{
+			MissingPrivilegesError = string.Empty;
+			m_warningMessages.Clear();
 			return;
 		}
 		IList<Guid> list = new List<Guid>();
