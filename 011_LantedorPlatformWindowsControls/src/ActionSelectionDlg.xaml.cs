@@ -80,7 +80,7 @@ namespace Lantedor.Platform.Windows.Controls
             }
         }
 
-        private void OnActionSelectionCtlActionModified(object sender, EventArgs e)
+        private async void OnActionSelectionCtlActionModified(object sender, EventArgs e)
         {
             if (string.IsNullOrWhiteSpace(Description) || !m_descriptionChangedByUser)
             {
@@ -98,19 +98,20 @@ namespace Lantedor.Platform.Windows.Controls
 
             if ((m_actionSelectionCtl.ActionType == ActionType.NotifyPersonnel || m_actionSelectionCtl.ActionType == SendEmail.StaticActionType || m_actionSelectionCtl.ActionType == ExportReport.StaticActionType) && m_serverInformationService != null)
             {
+                bool notConfigured;
+                try
+                {
+                    notConfigured = !await m_serverInformationService.IsSmtpServerConfigured().ConfigureAwait(false);
+                }
+                catch (Exception ex)
+                {
+                    notConfigured = false;
+                    ex.ToString();
+                }
                 Dispatcher.SafeInvoke(
                     () =>
                     {
-                        try
-                        {
-                            DisplayEmailNotConfiguredMessage = !m_serverInformationService.IsSmtpServerConfigured().Result;
-                        }
-                        catch (Exception ex)
-                        {
-                            DisplayEmailNotConfiguredMessage = false;
-                            ex.ToString();
-                        }
-                        
+                        DisplayEmailNotConfiguredMessage = notConfigured;
                     });
             }
             else
