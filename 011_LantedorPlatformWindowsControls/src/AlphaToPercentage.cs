@@ -24,9 +24,9 @@ namespace Lantedor.Platform.Windows.Controls
             if (value != null && value is byte)
             {
                 byte valueBytes = (byte)value;
-                // Rounds up, so only alpha 0 shows as 0%. For example, 128 gives 128 * 100 / 255 =
-                // 50.2, which is shown as 51.
-                return (int)Math.Ceiling(valueBytes * 100d / max);
+                // Rounds to the nearest percent. For example, 128 gives 128 * 100 / 255 =
+                // 50.2, which is shown as 50.
+                return (int)Math.Round(valueBytes * 100d / max);
             }
 
             // Null or non-byte input returns decimal 100, whereas byte input returns an int.
@@ -45,10 +45,10 @@ namespace Lantedor.Platform.Windows.Controls
             if (value != null && value is decimal)
             {
                 decimal valueBytes = (decimal)value;
-                // The cast truncates, so a round trip can drift: 51 gives 51 * 255 / 100 = 130.05,
-                // which is stored as 130 rather than 128. A result outside 0 to 255 makes the
+                // Rounds to the nearest byte, so a round trip stays stable: 50 gives 50 * 255 / 100 = 127.5,
+                // which is stored as 128. A result outside 0 to 255 makes the
                 // decimal-to-byte cast throw OverflowException.
-                return (byte)((valueBytes) * 255M / 100M);
+                return (byte)Math.Round((valueBytes) * 255M / 100M);
             }
 
             return (byte)255;
