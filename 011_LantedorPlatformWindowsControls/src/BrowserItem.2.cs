@@ -632,7 +632,7 @@ namespace Lantedor.Platform.Windows.Controls
 		public static readonly DependencyProperty IsLackingPrivilegeToDropProperty = DependencyProperty.Register("IsLackingPrivilegeToDrop", typeof(bool), typeof(BrowserItem), new PropertyMetadata(false));
 
 		/// <summary>
-		/// The last assignment decides AutoExpandEmptyItems. The animation flag comes from the UI
+		/// The UI configuration decides AutoExpandEmptyItems; compact mode turns it on. The animation flag comes from the UI
 		/// configuration and stays false when none is available.
 		/// </summary>
 		static BrowserItem()
@@ -644,7 +644,7 @@ namespace Lantedor.Platform.Windows.Controls
 				BrowserItem.AutoExpandEmptyItems = uiApplicationConfigurationBase.Presentation.AutoExpandEmptyItems;
 				BrowserItem.s_areAnimationsActive = !uiApplicationConfigurationBase.Animations.Disabled;
 			}
-			BrowserItem.AutoExpandEmptyItems = FeatureAvailabilityManager.IsSecurityCenterCompact;
+			BrowserItem.AutoExpandEmptyItems |= FeatureAvailabilityManager.IsSecurityCenterCompact;
 		}
 
 		/// <summary>
