@@ -44,5 +44,22 @@ namespace Lantedor.Platform.Windows.Controls {
 
             return other.SpecificPartition == SpecificPartition;
         }
+
+        /// <summary>
+        /// Determines whether the given object is a context with the same entity and partition.
+        /// </summary>
+        /// <param name="obj">The other object</param>
+        /// <returns>true if both contexts are the same</returns>
+        public override bool Equals(object obj) {
+            return Equals(obj as BrowserItemContext);
+        }
+
+        /// <summary>
+        /// Gets a hash code based on the entity and partition.
+        /// </summary>
+        /// <returns>The hash code</returns>
+        public override int GetHashCode() {
+            return unchecked((EntityGuid.GetHashCode() * 397) ^ SpecificPartition.GetHashCode());
+        }
     }
 }
