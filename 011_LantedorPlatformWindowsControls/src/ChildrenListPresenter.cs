@@ -99,8 +99,8 @@ namespace Lantedor.Platform.Windows.Controls
             set
             {
                 m_boEntity = value;
-                // Assigning even the same entity clears and reloads the list; Refresh ignores the
-                // assignment while an earlier refresh is still pending.
+                // Assigning even the same entity clears and reloads the list; an assignment made
+                // while an earlier refresh is still pending reloads once that refresh ends.
                 Refresh();
             }
         }
@@ -224,16 +224,20 @@ namespace Lantedor.Platform.Windows.Controls
         public void Refresh()
         {
             // m_isRefreshing is set in OnRefreshing and cleared in OnRefreshed on the worker
-            // thread, so a call made before that point is dropped, not queued.
+            // thread, so a call made before that point is queued and runs once that refresh ends.
             if (m_isRefreshing)
             {
+                m_isRefreshPending = true;
                 return;
             }
 
             OnRefreshing();
             // The collections are emptied on the calling thread now; the view itself is refreshed
             // only by the dispatcher action that DeferedRefresh posts.
-            ClearItems();
+            lock (m_dicItems)
+            {
+                ClearItems();
+            }
             // The child lookup and the prefetch query run away from the caller's thread in
             // DeferedRefresh.
             ThreadPool.QueueUserWorkItem(DeferedRefresh);
@@ -292,15 +296,15 @@ namespace Lantedor.Platform.Windows.Controls
 
                 if (isViewChanged)
                 {
-                    // m_view belongs to the dispatcher thread. Invoke waits for the refresh, so
-                    // the view is refreshed before the lock is released.
+                    // m_view belongs to the dispatcher thread. Off that thread the refresh is
+                    // posted without waiting, so the lock is never held across a dispatcher wait.
                     if (Dispatcher.CheckAccess())
                     {
                         m_view.Refresh();
                     }
                     else
                     {
-                        Dispatcher.Invoke(new Action(m_view.Refresh));
+                        Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(m_view.Refresh));
                     }
                 }
             }
@@ -461,17 +465,25 @@ namespace Lantedor.Platform.Windows.Controls
         private void DeferedRefresh(object state)
         {
             HashSet<Guid> lstChildren = null;
-            if (m_boEntity != null)
+            m_isRefreshPending = false;
+            try
             {
-                bool isQueryNeeded = EnsureQueryIsNeeded();
-                if (isQueryNeeded)
+                if (m_boEntity != null)
                 {
-                    // The Children snapshot is taken on the worker thread and captured by the
-                    // action. It stays null when there is no entity or no query is needed, and the
-                    // rebuild then leaves the list empty.
-                    lstChildren = new HashSet<Guid>(m_boEntity.Children);
-                    Prefetch(lstChildren);
+                    bool isQueryNeeded = EnsureQueryIsNeeded();
+                    if (isQueryNeeded)
+                    {
+                        // The Children snapshot is taken on the worker thread and captured by the
+                        // action. It stays null when there is no entity or no query is needed, and the
+                        // rebuild then leaves the list empty.
+                        lstChildren = new HashSet<Guid>(m_boEntity.Children);
+                        Prefetch(lstChildren);
+                    }
                 }
+            }
+            catch
+            {
+                lstChildren = null;
             }
 
             Action action = new Action(() =>
@@ -502,6 +514,11 @@ namespace Lantedor.Platform.Windows.Controls
             Dispatcher.BeginInvoke(DispatcherPriority.Normal, action);
 
             OnRefreshed();
+            if (m_isRefreshPending)
+            {
+                m_isRefreshPending = false;
+                Refresh();
+            }
         }
 
         /// <summary>
@@ -519,6 +536,7 @@ namespace Lantedor.Platform.Windows.Controls
         #region State variables
 
         private bool m_isRefreshing;
+        private volatile bool m_isRefreshPending;
 
         #endregion
 
@@ -549,9 +567,20 @@ namespace Lantedor.Platform.Windows.Controls
 
         private void OnProxyLogOff(object sender, LoggedOffEventArgs args)
         {
-            // Empties the collections without refreshing the view; the entity is kept, so a later
+            // Empties the collections and refreshes the view; the entity is kept, so a later
             // Refresh reloads its children.
-            ClearItems();
+            lock (m_dicItems)
+            {
+                ClearItems();
+            }
+            if (Dispatcher.CheckAccess())
+            {
+                m_view.Refresh();
+            }
+            else
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(m_view.Refresh));
+            }
         }
 
         /// <summary>
