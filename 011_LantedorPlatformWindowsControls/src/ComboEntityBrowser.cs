@@ -531,8 +531,8 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         public string SupportsTransparency
         {
-            get { return (string)GetValue(SupportsTransparencyProperty); }
-            set { SetValue(SupportsTransparencyProperty, value); }
+            get { return GetValue(SupportsTransparencyProperty).ToString(); }
+            set { SetValue(SupportsTransparencyProperty, bool.Parse(value)); }
         }
 
         /// <summary>
@@ -1043,7 +1043,10 @@ namespace Lantedor.Platform.Windows.Controls
             // stored as the pending selection that RefreshBrowser passes into the refresh.
             if (!m_browser.Refreshed)
             {
-                m_entityToSelect = new BrowserItemContext(SelectedEntity);
+                if (m_entityToSelect == null || m_entityToSelect.EntityGuid != SelectedEntity)
+                {
+                    m_entityToSelect = new BrowserItemContext(SelectedEntity);
+                }
             }
             else if (!m_isUserSelection)
             {
