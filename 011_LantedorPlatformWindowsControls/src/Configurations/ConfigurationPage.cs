@@ -682,8 +682,9 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                             {
                                 EntityConfigurationHelper.HandleProxyException(exception, currentTabPage);
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                EmoMessageBox.Show(ex.Message, string.Empty, Common.GetString(25), EmoMessageBoxImage.Error);
                             }
                             return false;
                         // No
@@ -865,8 +866,9 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 {
                     currentTabPage.RollbackConfiguration();
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    EmoMessageBox.Show(e.Message, string.Empty, Common.GetString(25), EmoMessageBoxImage.Error);
                 }
             }
         }
@@ -1182,7 +1184,11 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                         {
                             // Build an entity browser according to the entity types declared in the sub task.
                             SubTask task = (SubTask)subTask;
-                            NavigationBarItem = AddNavigationBarItem(configPageAttribute, task);
+                            ConfigToolNavigationBarItem navItem = AddNavigationBarItem(configPageAttribute, task);
+                            if (m_navigationItems.Contains(navItem))
+                            {
+                                NavigationBarItem = navItem;
+                            }
                         }
                     }
                 }
@@ -1430,6 +1436,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                         control.Preview(DisplayedEntity);
 
                         ClosePreviewControl();
+                        m_isInPreviewVideoMode = true;
 
                         PreviewControl = control;
 
@@ -1959,7 +1966,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                     }
                 }
             }
-            else if (items.Count() == 0)
+            else if (items == null || items.Count() == 0)
             {
                 DisplayEntity(Guid.Empty);
                 ShowPreviewVideo();
@@ -1986,7 +1993,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 return;
             }
 
-            if (DefaultViewType.IsSubclassOf(typeof(EntityBrowserPartitionView)) || DefaultViewType == typeof(EntityBrowserPartitionView))
+            if (DefaultViewType != null && (DefaultViewType.IsSubclassOf(typeof(EntityBrowserPartitionView)) || DefaultViewType == typeof(EntityBrowserPartitionView)))
             {
                 // Default view supports partitions
                 return;
