@@ -451,6 +451,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 				throw new ArgumentNullException();
 
 			Workspace = workspace;
+			UnsubscribeProxy();
 			Proxy = workspace.Proxy;
 			SubscribeProxy();
 
@@ -623,6 +624,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 			catch (Exception ex)
 			{
 				string message = $"Exception occured while commiting the changes: {ex.Message}";
+				global::System.Diagnostics.Trace.TraceError(message);
 			}
 
 			return result;
