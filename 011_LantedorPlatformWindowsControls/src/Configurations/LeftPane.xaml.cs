@@ -443,7 +443,10 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 if (m_EntityBrowserViewTypeDescriptor == null)
                     m_EntityBrowserViewTypeDescriptor = DependencyPropertyDescriptor.FromProperty(EntityBrowser.ViewTypeProperty, typeof (EntityBrowser));
                 if (m_EntityBrowserViewTypeDescriptor != null)
+                {
+                    m_EntityBrowserViewTypeDescriptor.RemoveValueChanged(m_entityBrowser, OnEntityBrowserViewTypeChanged);
                     m_EntityBrowserViewTypeDescriptor.AddValueChanged(m_entityBrowser, OnEntityBrowserViewTypeChanged);
+                }
             }
         }
 
@@ -565,6 +568,8 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             }
             if (m_entityBrowser != null)
             {
+                if (m_EntityBrowserViewTypeDescriptor != null)
+                    m_EntityBrowserViewTypeDescriptor.RemoveValueChanged(m_entityBrowser, OnEntityBrowserViewTypeChanged);
                 m_entityBrowser.Dispose();
                 m_entityBrowser = null;
             }
