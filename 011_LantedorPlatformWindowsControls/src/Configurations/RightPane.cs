@@ -416,7 +416,6 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
             {
                 Mouse.OverrideCursor = Cursors.AppStarting;
                 m_configurationService.Release(m_configPages);
-                m_configPages.Clear();
                 IList<IConfigurationTabPage> pages = GetEntityPages(m_entity);
                 m_isLoadingPages = true;
 
@@ -428,6 +427,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                     }
                     m_page.CurrentTabPage = null;
                 }
+                m_configPages.Clear();
 
                 if (pages != null)
                 {
@@ -601,6 +601,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                         finally
                         {
@@ -687,7 +688,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                         m_pluginPages.Add(presenter);
                         m_configurationService.SubscribePage(presenter);
                         presenter.SetContent(additionalPage);
-                        pages.Insert(index++, presenter);
+                        pages.Insert(Math.Min(index++, pages.Count), presenter);
                     }
                 }
             }
