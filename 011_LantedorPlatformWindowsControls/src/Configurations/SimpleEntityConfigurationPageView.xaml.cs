@@ -510,9 +510,6 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
                 // Releasing pages
                 m_configurationService.Release(m_configPages);
 
-                // Cleaning
-                m_configPages.Clear();
-
                 var pages = GetEntityPages(m_entity);
 
                 m_isLoadingPages = true;
@@ -526,6 +523,9 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
                     CurrentTabPage = null;
                 }
+
+                // Cleaning
+                m_configPages.Clear();
 
                 if (pages != null)
                 {
@@ -713,9 +713,10 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
                             InsertPluginPages(entity, ref entityPages);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
                             // because we are in loading and need fail in this point to continue to load the others page we permit the fail in the init.
+                            ApplicationDiagnostic.Trace($"Error occured while loading pages of entity {entity.EntityGuid}", ex);
                         }
                         finally
                         { m_isLoadingPages = false; }
@@ -790,7 +791,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
         {
             DisposePlugins();
 
-            int pos = 1;
+            int pos = Math.Min(1, pages.Count);
 
             var pCS = Workspace.Services.Get<IConfigurationService>();
 
