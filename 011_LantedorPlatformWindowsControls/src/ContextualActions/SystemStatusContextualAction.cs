@@ -69,7 +69,7 @@ namespace Lantedor.Platform.Windows.Controls.ContextualActions
         /// <returns>True if the provider is of the type given, false otherwise</returns>
         protected bool ProviderIsOfType(ISystemStatusProvider provider, Type type)
         {
-            return provider.GetType().IsAssignableFrom(type) || provider.GetType().IsSubclassOf(type);
+            return type.IsAssignableFrom(provider.GetType()) || provider.GetType().IsSubclassOf(type);
         }
     }
 }
