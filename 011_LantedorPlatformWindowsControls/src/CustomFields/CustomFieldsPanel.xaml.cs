@@ -95,6 +95,7 @@ namespace Lantedor.Platform.Windows.Controls.CustomFields
             {
                 panel.UnsubscribeCustomFieldItems(e.OldValue as INotifyCollectionChanged);
                 panel.UpdateGroupCollection();
+                panel.HasMandatoryFields = panel.CustomFieldItems != null && panel.CustomFieldItems.Any(field => field.IsMandatory);
                 panel.SubscribeCustomFieldItems(e.NewValue as INotifyCollectionChanged);
             }
         }
@@ -132,6 +133,7 @@ namespace Lantedor.Platform.Windows.Controls.CustomFields
         }
         private void OnScrollViewerLoaded(object sender, RoutedEventArgs e)
         {
+            m_list.RemoveHandler(ScrollViewer.MouseWheelEvent, new RoutedEventHandler(OnHandleMouseWheel));
             m_list.AddHandler(ScrollViewer.MouseWheelEvent, new RoutedEventHandler(OnHandleMouseWheel), true);
         }
 
