@@ -225,6 +225,7 @@ namespace Lantedor.Platform.Windows.Controls
                                     var png = new PngBitmapEncoder();
                                     png.Frames.Add(BitmapFrame.Create(newBitmapSource));
                                     png.Save(stream);
+                                    stream.Position = 0;
 
                                     success = Workspace.Proxy.FileCacheManager.SetCustomIcon(Guids.SystemConfiguration, System.Drawing.Image.FromStream(stream), customIcon, true);
                                 }
@@ -232,7 +233,10 @@ namespace Lantedor.Platform.Windows.Controls
                             else
                             {
                                 // Save the bitmap in the system configuration with a new identifier
-                                success = Workspace.Proxy.FileCacheManager.SetCustomIcon(Guids.SystemConfiguration, System.Drawing.Image.FromFile(fileName), customIcon, true);
+                                using (var image = System.Drawing.Image.FromFile(fileName))
+                                {
+                                    success = Workspace.Proxy.FileCacheManager.SetCustomIcon(Guids.SystemConfiguration, image, customIcon, true);
+                                }
                             }
 
                             if (success)
