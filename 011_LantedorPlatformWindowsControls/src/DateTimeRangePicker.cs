@@ -773,7 +773,7 @@ namespace Lantedor.Platform.Windows.Controls
             }
             else
             {
-                this.SetCurrentValue(TimeFromProperty, TimeTo.Subtract(InitialOffset));
+                this.SetCurrentValue(TimeFromProperty, now.Subtract(InitialOffset));
             }
 
             if (!IsToTimeSet)
