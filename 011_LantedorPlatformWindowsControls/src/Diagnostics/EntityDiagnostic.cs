@@ -412,7 +412,7 @@ namespace Lantedor.Platform.Windows.Controls.Diagnostics
 
                         // Role header diagnostics
                         var roleDescriptor = RolesProvider.GetRoleDescriptor(role.RoleType, true);
-                        if (roleDescriptor.MinimumServerVersion != null && role.RoleServers.Count > 0)
+                        if (roleDescriptor != null && roleDescriptor.MinimumServerVersion != null && role.RoleServers.Count > 0)
                         {
                             foreach (var server in role.RoleServers)
                             {
