@@ -352,7 +352,7 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs {
                 return;
             }
             EmoMessageBox.Show(TLanguage.GetString(322), string.Empty, TLanguage.GetString(19), EmoMessageBoxImage.Warning, null);
-            if (m_selectedEntities.Count > 1 && IsActionAvailable(Proxy, m_selectedEntities) != true) {
+            if (m_selectedEntities.Count > 1 && !IsActionAvailable(Proxy, m_selectedEntities).HasValue) {
                 DialogResult = null;
                 Close();
                 return;
@@ -451,6 +451,7 @@ namespace Lantedor.Platform.Windows.Controls.Dialogs {
                             names.AddRange(unit.Cameras
                                 .Where(i => i != guid)
                                 .Select(i => workspace.Proxy.EntityManager.GetEntity<IBOEntity>(i))
+                                .Where(bo => bo != null)
                                 .Where(bo => workspace.Privileges.HasPrivilege(bo.EntityGuid, Privilege.CameraMaintenanceMode))
                                 .Select(bo => bo.Name));
                             Paragraph header = new Paragraph();
