@@ -27,10 +27,10 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
             Style treeDefaultItemContainerStyle = Application.Current.Resources[typeof (TreeViewItem)] as Style;
 
             // copy it for our own, so we don't break greek tree nodes
-            if ((treeDefaultItemContainerStyle != null) && !Application.Current.Resources.Contains(typeof(ItemsCountDrillDownTreeNode)))
+            if ((treeDefaultItemContainerStyle != null) && !Application.Current.Resources.Contains(typeof(AdministratorMessageDrillDownTreeNode)))
             {
-                Style newItemsCountStyle = new Style(typeof (ItemsCountDrillDownTreeNode), treeDefaultItemContainerStyle);
-                Application.Current.Resources.Add(typeof (ItemsCountDrillDownTreeNode), newItemsCountStyle);
+                Style newItemsCountStyle = new Style(typeof (AdministratorMessageDrillDownTreeNode), treeDefaultItemContainerStyle);
+                Application.Current.Resources.Add(typeof (AdministratorMessageDrillDownTreeNode), newItemsCountStyle);
             }
         }
 
