@@ -538,7 +538,10 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                             category.Remove(node);
                         }
                     }
-                    m_htMonitoredEntities.Remove(evt.EntityGuid);
+                    lock (m_oSyncLock)
+                    {
+                        m_htMonitoredEntities.Remove(evt.EntityGuid);
+                    }
                 }
             }
         }
