@@ -228,6 +228,7 @@ namespace Lantedor.Platform.Windows.Controls.Email
             if (emailAction != null)
             {
                 m_plainMessage = string.Empty;
+                MessagePreview = GetMessagePreview(m_plainMessage);
                 if (!string.IsNullOrEmpty(emailAction.Message))
                 {
                     var document = new FlowDocument();
