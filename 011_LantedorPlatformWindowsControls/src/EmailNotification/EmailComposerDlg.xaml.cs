@@ -713,7 +713,7 @@ namespace Lantedor.Platform.Windows.Controls.EmailNotification
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return System.Convert.ToBoolean(value) ? 500 : 560;
+            return System.Convert.ToBoolean(value) ? 500.0 : 560.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
