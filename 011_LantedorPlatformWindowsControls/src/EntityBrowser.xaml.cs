@@ -2445,15 +2445,15 @@ namespace Lantedor.Platform.Windows.Controls
                         }
                         else
                         {
-                            // The tile route needs a workspace, because Workspace.Services is used
-                            // without a null check.
+                            // The tile route is tried only with a workspace and with
+                            // ShowInTileOnDoubleClick on.
                             if (SelectedEntityItems.Count > 0)
                             {
                                 BrowserItem target = SelectedEntityItems.First();
 
                                 if (target != null)
                                 {
-                                    ITileContentBuilderService tileContentBuilderService = Workspace.Services.Get<ITileContentBuilderService>();
+                                    ITileContentBuilderService tileContentBuilderService = Workspace != null && ShowInTileOnDoubleClick ? Workspace.Services.Get<ITileContentBuilderService>() : null;
                                     if (tileContentBuilderService != null)
                                     {
                                         IContent content = tileContentBuilderService.Build(target.Guid);
@@ -3775,7 +3775,7 @@ namespace Lantedor.Platform.Windows.Controls
             }
             else
             {
-                EnsureVisible(context.EntityGuid);
+                EnsureVisible(context.EntityGuid, context.SpecificPartition);
             }
 
             return retVal;
