@@ -62,7 +62,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// <param name="addCustom">True to add custom menu items to the items.</param>
         public virtual void AddMenuItems(IList items, IList<Guid> selectedEntities, UIElement target, bool supportSorting, bool addCustom)
         {
-            bool customItemAdded = AddCustomMenuItems(items, selectedEntities, target);
+            bool customItemAdded = addCustom && AddCustomMenuItems(items, selectedEntities, target);
 
             if (customItemAdded)
             {
