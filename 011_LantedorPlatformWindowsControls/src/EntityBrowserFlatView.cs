@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading;
 using System.Windows.Data;
 using Lantedor.Epsilon.Common.Interfaces.Workspace;
 using Lantedor.Sentinel.Common.Config;
@@ -28,6 +29,7 @@ namespace Lantedor.Platform.Windows.Controls
         private readonly ObservableCollection<BrowserItem> m_items = new ObservableCollection<BrowserItem>();
         private IAsyncResult m_currentAsyncResult;
         private IAsyncResult m_currentLogicalIdAsyncResult;
+        private int m_pendingQueries;
         #region Properties
 
         /// <summary>
@@ -382,6 +384,8 @@ namespace Lantedor.Platform.Windows.Controls
 
                 OnBeforeQueryLaunched(query);
 
+                m_pendingQueries = ShowLogicalId && !string.IsNullOrWhiteSpace(filter.TextFilter) && int.TryParse(filter.TextFilter, out _) ? 2 : 1;
+
                 m_currentAsyncResult = Proxy.EntityManager.BeginEntityQuery(query, (ar) =>
                 {
                     OnEntityQueryCompleted(ar);
@@ -396,7 +400,7 @@ namespace Lantedor.Platform.Windows.Controls
                 // looks for entities whose logical id matches that number.
                 if (ShowLogicalId && !string.IsNullOrWhiteSpace(filter.TextFilter) && int.TryParse(filter.TextFilter, out int logicalId))
                 {
-                    var logicalIdResults = new AsyncResult(callback, state);
+                    var logicalIdResults = result;
                     var logicalIdQuery = CreatePageQuery();
                     logicalIdQuery.Name = null;
                     logicalIdQuery.LogicalId = logicalId;
@@ -422,6 +426,11 @@ namespace Lantedor.Platform.Windows.Controls
                         logicalIdQuery.EntityExternalSystemTypes = EntityOwnerTypes;
                     }
 
+                    if (ExternalSystem != Guid.Empty)
+                    {
+                        logicalIdQuery.ExternalSystem = ExternalSystem;
+                    }
+
                     //Request only the number of items to display in the browser.
                     logicalIdQuery.Page = 1;
                     logicalIdQuery.PageSize = -1;
@@ -439,6 +448,11 @@ namespace Lantedor.Platform.Windows.Controls
                         OnSearchLogicalIdEntityQueryCompleted(m_currentLogicalIdAsyncResult, true);
                     }
                 }
+            }
+            else
+            {
+                Presenter.EnqueueRefreshCallback(result);
+                OnRefreshed();
             }
             return result;
         }
@@ -528,6 +542,10 @@ namespace Lantedor.Platform.Windows.Controls
             }
 
             InsertQueryResults(entities);
+            if (Interlocked.Decrement(ref m_pendingQueries) > 0)
+            {
+                return;
+            }
             Presenter.EnqueueRefreshCallback((AsyncResult)ar.AsyncState);
 
             OnRefreshed();
