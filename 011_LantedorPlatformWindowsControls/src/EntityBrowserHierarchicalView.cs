@@ -124,7 +124,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// <param name="e"></param>
         private void OnProxyEntityQueryCompleted(object sender, EntityQueryCompletedEventArgs e)
         {
-            if (e.UniqueId != m_queryId && e.UniqueId != m_logicalIdQueryId)
+            if (e.UniqueId == -1 || (Interlocked.CompareExchange(ref m_queryId, -1, e.UniqueId) != e.UniqueId && Interlocked.CompareExchange(ref m_logicalIdQueryId, -1, e.UniqueId) != e.UniqueId))
             {
                 return;
             }
@@ -234,8 +234,14 @@ namespace Lantedor.Platform.Windows.Controls
         public override void Cancel()
         {
             // Set both ids to non valid id.
-            m_queryId = -1;
-            m_logicalIdQueryId = -1;
+            if (Interlocked.Exchange(ref m_queryId, -1) != -1)
+            {
+                StopRefresh();
+            }
+            if (Interlocked.Exchange(ref m_logicalIdQueryId, -1) != -1)
+            {
+                StopRefresh();
+            }
         }
 
         /// <summary>
@@ -354,7 +360,7 @@ namespace Lantedor.Platform.Windows.Controls
                 Roots = CreateRootItems();
                 if (Roots != null)
                 {
-                    asyncExpanding = Roots.Count <= MaxRootsToExpand;
+                    asyncExpanding = Roots.Count > 0 && Roots.Count <= MaxRootsToExpand;
                     int expandedCount = 0;
                     int expandingCount = 0;
                     foreach (var root in Roots)
@@ -1007,7 +1013,17 @@ namespace Lantedor.Platform.Windows.Controls
             query.NameOrder = SortingOption.Ascending;
 
             OnBeforeQueryLaunched(query);
+            int previousQueryId = Interlocked.Exchange(ref m_queryId, -1);
             ExecuteQuery(query);
+
+            if (previousQueryId != -1)
+            {
+                StopRefresh();
+            }
+            if (Interlocked.Exchange(ref m_logicalIdQueryId, -1) != -1)
+            {
+                StopRefresh();
+            }
 
             int id;
             if (ShowLogicalId && !string.IsNullOrWhiteSpace(filter.TextFilter) && int.TryParse(filter.TextFilter, out id))
