@@ -81,7 +81,7 @@ namespace Lantedor.Platform.Windows.Controls
 
         public override IAsyncResult Refresh(EntityBrowserFilter filter, AsyncCallback callback, object state)
         {
-            var ar = new AsyncResult();
+            var ar = new AsyncResult(null, state);
             StartRefresh();
             m_callflowExecutor.BeginExecute(RefreshAsync(filter, callback, state), cfAr =>
             {
@@ -93,6 +93,7 @@ namespace Lantedor.Platform.Windows.Controls
                 catch (Exception e)
                 {
                     ar.Complete(e);
+                    callback?.Invoke(ar);
                 }
                 finally
                 {
