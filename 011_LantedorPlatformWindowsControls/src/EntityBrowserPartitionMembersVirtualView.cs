@@ -24,10 +24,10 @@ namespace Lantedor.Platform.Windows.Controls
         public override void OnBeforeSearchQueryLaunched(EntityPageQuery query)
         {
             base.OnBeforeSearchQueryLaunched(query);
-            query.Partition = Partition.EntityGuid.ObjectToList();
+            if (Partition != null) query.Partition = Partition.EntityGuid.ObjectToList();
 
             query.State.StateMustBeOff(States.Deleted | States.ForReplication);
-            query.ExcludedGuids.Add(Partition.EntityGuid);
+            if (Partition != null) query.ExcludedGuids.Add(Partition.EntityGuid);
         }
 
         /// <summary>
