@@ -1237,7 +1237,6 @@ namespace Lantedor.Platform.Windows.Controls
         {
             this.m_provider.Cancel();
             this.OnError(EntityBrowserError.Timeout);
-            this.OnQueryCompleted();
         }
 
         /// <summary>
@@ -1342,10 +1341,10 @@ namespace Lantedor.Platform.Windows.Controls
         /// <param name="clear">True to clear previous highlighted items</param>
         public void HighlightItems(IList<Guid> items, bool clear)
         {
-            this.m_highlightedItems.Clear();
-
             if (clear)
             {
+                this.m_highlightedItems.Clear();
+
                 foreach (BrowserItem item in this.m_provider.Items)
                 {
                     item.IsBold = false;
