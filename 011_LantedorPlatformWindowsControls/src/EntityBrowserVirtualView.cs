@@ -295,7 +295,7 @@ namespace Lantedor.Platform.Windows.Controls
             IEnumerable<Guid> entities;
             if (this.Filter != null && this.Filter.DataSource != null)
             {
-                entities = this.Filter.DataSource;
+                entities = this.Filter.DataSource.Where(guid => this.Proxy.EntityManager.GetEntity<IBOEntity>(guid) != null).Skip(startIndex).Take(count).ToList();
             }
             else
             {
