@@ -332,7 +332,7 @@ namespace Lantedor.Platform.Windows.Controls
         {
             // Process status
 
-            if (flags.HasFlag(ValidFlags.Status))
+            if (flags.HasFlag(ValidFlags.Status) && m_boEntity != null)
             {
                 // Offline is the negation of Running, and warnings hold only while RunningState is
                 // exactly Warning.
@@ -342,7 +342,7 @@ namespace Lantedor.Platform.Windows.Controls
 
             // Process icons
 
-            if (flags.HasFlag(ValidFlags.SynchronizationStatus) || flags.HasFlag(ValidFlags.StateDescriptor))
+            if ((flags.HasFlag(ValidFlags.SynchronizationStatus) || flags.HasFlag(ValidFlags.StateDescriptor)) && m_boEntity != null)
             {
                 // This check is required to stop undesirable recursion loop.
                 // If the IsSynchronizing status is the same as the entity item synchronization status, we can refresh the icon.
