@@ -121,6 +121,11 @@ namespace Lantedor.Platform.Windows.Controls
 
         private void OnEntityItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                InternalEntityItems.Clear();
+            }
+
             if (e.OldItems != null)
             {
                 // OfType skips any entries that are not Guids. Removals run even before
@@ -182,6 +187,7 @@ namespace Lantedor.Platform.Windows.Controls
                 SynchronizeInternalCollection();
             }
 
+            UnsubscribeCollection(EntityItems);
             SubscribeCollection(EntityItems);
             SubscribeProxy();
         }
