@@ -155,8 +155,8 @@ namespace Lantedor.Platform.Windows.Controls
       string text = Text;
       StringBuilder sb = new StringBuilder();
 
-      // With empty Text or no Workspace the method does nothing, so the previous document and
-      // tooltip stay as they were.
+      // With no Workspace the method does nothing, so the previous document and tooltip stay as
+      // they were. Empty Text clears the document and tooltip.
       if (String.IsNullOrEmpty(text) == false && Workspace != null)
       {
        
@@ -167,9 +167,9 @@ namespace Lantedor.Platform.Windows.Controls
         // "Door ", one button, then the run " opened".
         while (text.Length > 0)
         {
-          // Matches 8-4-4-4-12 hexadecimal digits in either case, with each enclosing brace
-          // optional.
-          Regex regex = new Regex(@"(\{){0,1}[0-9A-F]{8}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{12}(\}){0,1}", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+          // Matches 8-4-4-4-12 hexadecimal digits in either case, either bare or enclosed in a
+          // pair of braces.
+          Regex regex = new Regex(@"(\{[0-9A-F]{8}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{12}\}|[0-9A-F]{8}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{4}\-[0-9A-F]{12})", RegexOptions.IgnoreCase | RegexOptions.Compiled);
           Match matchEntity = regex.Match(text);
 
           if (matchEntity.Success)
@@ -245,6 +245,11 @@ namespace Lantedor.Platform.Windows.Controls
         {
           ToolTip = sb.ToString();
         }
+      }
+      else if (String.IsNullOrEmpty(text))
+      {
+        m_text.Document = new FlowDocument();
+        ToolTip = null;
       }
     }
 
