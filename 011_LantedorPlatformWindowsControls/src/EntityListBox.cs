@@ -214,8 +214,8 @@ namespace Lantedor.Platform.Windows.Controls
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    // A Reset carries no item list, so all tracking is emptied.
-                    m_items.Clear();
+                    // A Reset carries no item list, so tracking is rebuilt from the items now shown.
+                    RetrackItems();
                     break;
             }
         }
@@ -231,7 +231,20 @@ namespace Lantedor.Platform.Windows.Controls
 
             // Tracking starts over for the new source; otherwise entries from the old source would
             // keep receiving ShowStatus and invalidation updates.
+            RetrackItems();
+        }
+
+        private void RetrackItems()
+        {
             m_items.Clear();
+            foreach (EntityItem item in Items.OfType<EntityItem>())
+            {
+                if (!m_items.ContainsKey(item.Guid))
+                {
+                    item.ShowStatus = ShowStatus;
+                    m_items.Add(item.Guid, item);
+                }
+            }
         }
 
         /// <summary>
