@@ -299,7 +299,10 @@ namespace Lantedor.Platform.Windows.Controls
             {
                 foreach (var guid in dlg.SelectedEntities)
                 {
-                    m_selectedEntities.Add(guid);
+                    if (!m_selectedEntities.Contains(guid))
+                    {
+                        m_selectedEntities.Add(guid);
+                    }
                 }
                 raiseSelectionChanged = true;
             }
@@ -525,7 +528,7 @@ namespace Lantedor.Platform.Windows.Controls
         /// <param name="e">The <see cref="EntityInvalidatedEventArgs" /> instance containing the event data.</param>
         private void OnProxyEntityInvalidated(object sender, EntityInvalidatedEventArgs e)
         {
-            IList<Guid> updatedEntities = e.Updates.Where(update => EntityTypes.Contains(update.EntityType)).Select(d => d.EntityGuid).ToList();
+            IList<Guid> updatedEntities = e.Updates.Where(update => EntityTypes.Count == 0 || EntityTypes.Contains(update.EntityType)).Select(d => d.EntityGuid).ToList();
             Action updateItems = () =>
             {
                 foreach (Guid entity in updatedEntities)
