@@ -103,13 +103,17 @@ namespace Lantedor.Platform.Windows.Controls
 
             EntityTypeDefinition typeDefinition = GlobalTypes.GetEntityDefinition(type);
 
-            // When no definition is found for the type, Name stays null even if typeName was
-            // passed, because typeName is only used inside this branch.
+            // When no definition is found for the type, Name is the passed typeName, which may be
+            // null.
             if (typeDefinition != null)
             {
                 // A passed typeName takes precedence over the localized name from the definition's
                 // resource id.
                 Name = typeName ?? TLanguage.GetString(typeDefinition.NameResourceID);
+            }
+            else
+            {
+                Name = typeName;
             }
         }
 
@@ -131,9 +135,9 @@ namespace Lantedor.Platform.Windows.Controls
                 return 0;
             }
 
-            // string.CompareTo compares using the current culture, so the sort order follows the
+            // string.Compare compares using the current culture, so the sort order follows the
             // displayed, localized names.
-            return Name.CompareTo(other.Name);
+            return string.Compare(Name, other.Name);
         }
     }
 }
