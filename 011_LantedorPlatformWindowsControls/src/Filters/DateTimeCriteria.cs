@@ -104,7 +104,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     this.Quanta = (int)(timeSpanValue.TotalDays / 31);
                     this.TimeUnit = RelativeTimeUnit.Months;
                 }
-                else if (timeSpanValue.TotalDays > 0)
+                else if (timeSpanValue.TotalDays >= 1)
                 {
                     // Massage it to be the last day.
                     this.Quanta = (int)timeSpanValue.TotalDays;
@@ -414,7 +414,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     return false;
                 }
 
-                if (FromTime >= ToTime)
+                if (IsFrom && IsTo && FromTime >= ToTime)
                 {
                     return false;
                 }
