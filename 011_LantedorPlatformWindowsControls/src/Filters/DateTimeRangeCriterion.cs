@@ -183,6 +183,8 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                 TimeUnit = newValue.TimeUnit;
                 IsFrom = newValue.IsFrom;
                 IsTo = newValue.IsTo;
+                IsFromTimeSet = newValue.IsFromTimeSet;
+                IsToTimeSet = newValue.IsToTimeSet;
                 TimeFrom = newValue.TimeFrom;
                 TimeTo = newValue.TimeTo;
             }
