@@ -55,8 +55,8 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         /// ------------------------------------------------------------------------------------------------
         public EntityCriteria(EntityCriteria value)
         {
-            IncludedEntities = value.IncludedEntities;
-            ExcludedEntities = value.ExcludedEntities;
+            IncludedEntities = value.IncludedEntities == null ? null : new List<Guid>(value.IncludedEntities);
+            ExcludedEntities = value.ExcludedEntities == null ? null : new List<Guid>(value.ExcludedEntities);
             RequiresExpansion = value.RequiresExpansion;
         }
 
