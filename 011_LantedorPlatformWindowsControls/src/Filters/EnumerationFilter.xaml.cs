@@ -377,8 +377,9 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             HasParentItems = false;
 
             var tempItems = new List<EnumerationItem>(items);
-            foreach (EnumerationItem item in items)
+            for (int index = 0; index < tempItems.Count; index++)
             {
+                EnumerationItem item = tempItems[index];
                 ParentEnumerationAttribute parentInfo = item.Value.GetParentEnumerationAttribute();
                 if (parentInfo != null)
                 {
