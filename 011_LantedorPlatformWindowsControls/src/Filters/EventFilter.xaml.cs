@@ -68,7 +68,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
                     }
                 }
 
-                if (objParams[startIndex] is Type) //config
+                if (startIndex < objParams.Length && objParams[startIndex] is Type) //config
                 {
                     Type configType = (Type)objParams[startIndex];
                     if (configType.IsSubclassOf(typeof(EventFilterConfig)))
