@@ -3,8 +3,8 @@
  * run. When the template is applied, the control finds its inner TextBlock. UpdateHighlight then
  * rebuilds that block's inlines from alternating plain and highlighted pieces cut from the
  * original text, so the original casing is kept even when matching ignores case. Changes to
- * SearchText or Foreground rebuild the runs, while the other properties with callbacks only
- * invalidate the visual. OnRender writes the plain text into the inner block when highlighting is
+ * any property with a callback rebuild the runs and invalidate the visual. OnRender writes the
+ * plain text into the inner block when highlighting is
  * off or there is nothing to search for.
  */
 using System;
@@ -266,9 +266,10 @@ namespace Lantedor.Platform.Windows.Controls.HighlightedTextBlock
                 return;
             }
 
-            // Empty or null Text leaves the inner block untouched; only the base rendering runs.
+            // Empty or null Text clears the inner block before the base rendering runs.
             if (string.IsNullOrEmpty(this.Text))
             {
+                this.m_displayTextBlock.Text = string.Empty;
                 base.OnRender(drawingContext);
                 return;
             }
@@ -287,12 +288,13 @@ namespace Lantedor.Platform.Windows.Controls.HighlightedTextBlock
         }
 
         /// <summary>
-        /// Shared change callback for most properties. It only schedules a new render, which can
-        /// reach OnRender's plain-text path but does not rebuild highlight runs.
+        /// Shared change callback for most properties. It rebuilds the highlight runs and
+        /// schedules a new render, which can reach OnRender's plain-text path.
         /// </summary>
         private static void UpdateControlCallBack(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var hightlightedTextBlock = d as HighlightedTextBlock;
+            hightlightedTextBlock?.UpdateHighlight();
             hightlightedTextBlock?.InvalidateVisual();
         }
 
@@ -336,6 +338,7 @@ namespace Lantedor.Platform.Windows.Controls.HighlightedTextBlock
             // the existing inlines are kept.
             if (this.m_displayTextBlock == null || string.IsNullOrEmpty(this.Text) || string.IsNullOrEmpty(this.SearchText))
             {
+                this.InvalidateVisual();
                 return;
             }
             string searchString = this.SearchText;
