@@ -21,8 +21,8 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
         {
             if (values.Length == 2)
             {
-                var isMonitorFocus = (bool)values[0];
-                var isPageCounterDisplayed = (bool)values[1];
+                var isMonitorFocus = values[0] is bool && (bool)values[0];
+                var isPageCounterDisplayed = values[1] is bool && (bool)values[1];
                 return isMonitorFocus && isPageCounterDisplayed ? Visibility.Visible : Visibility.Collapsed;
             }
 
