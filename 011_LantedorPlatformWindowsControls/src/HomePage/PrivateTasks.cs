@@ -69,6 +69,9 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             var ar = new AsyncResult<List<Tuple<object, Guid>>>(callback, null);
             WaitCallback BeginLoadData = a =>
             {
+                lock (m_privateTasks)
+                lock (m_privateTaskGroups)
+                {
                 m_existingTasks.Clear();
                 m_ignoredTasks.Clear();
 
@@ -118,6 +121,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 }
 
                 ar.Complete(tasks);
+                }
             };
             ThreadPool.QueueUserWorkItem(BeginLoadData);
             return ar;
@@ -151,8 +155,10 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
         private void PrefetchTasks()
         {
-            m_privateTasks.Clear();
-            m_privateTaskGroups.Clear();
+            lock (m_privateTasks)
+                m_privateTasks.Clear();
+            lock (m_privateTaskGroups)
+                m_privateTaskGroups.Clear();
             Sentinel.Common.XmlBusinessObjects.User.UserLayouts uerLayouts = Sentinel.Common.XmlBusinessObjects.User.UserLayouts.Deserialize(Proxy.EntityManager.CurrentUser.XmlLayouts);
             if (uerLayouts == null)
                 return;
@@ -279,6 +285,8 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             Action finishLoading = () =>
                 {
                     Tasks.Clear();
+                    UnregisterTasks(AllTasks.ToList());
+                    AllTasks.Clear();
                     CreateBackButton(CurrentFolderGuid);
 
                     if (privateTasks != null)
