@@ -73,7 +73,10 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             CurrentFolderGuid = folderToLoad;
             Tasks.Clear();
             AllTasks.Clear();
-            PrefetchTasks();
+            lock (m_publicTaskGroups)
+            {
+                PrefetchTasks();
+            }
             BuildBreadcrumbHeader(folderToLoad);
             BeginLoadPublicTasks(OnLoadPublicTasksCompleted);
 
@@ -186,6 +189,10 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             while (headerItem != Guid.Empty)
             {
                 var item = m_publicTaskGroups.Find(x => x.Guid == headerItem);
+                if (item == null)
+                {
+                    break;
+                }
                 crumbItems.Add(item.Guid, item.Name);
                 headerItem = item.Parent;
             }
@@ -244,16 +251,20 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
             WaitCallback cb = delegate (object asyncState)
             {
+                var tasks = new List<Tuple<object, Guid>>();
+                lock (m_publicTaskGroups)
+                {
                 m_existingTasks.Clear();
                 m_ignoredTasks.Clear();
-
-                var tasks = new List<Tuple<object, Guid>>();
 
                 IFolderItem currentFolderItem = null;
                 if (CurrentFolderGuid != Guid.Empty)
                 {
                     currentFolderItem = m_publicTaskGroups.Find(x => x.Guid == CurrentFolderGuid);
-                    AddExistingTasks(currentFolderItem.Children);
+                    if (currentFolderItem != null)
+                    {
+                        AddExistingTasks(currentFolderItem.Children);
+                    }
                 }
 
                 List<IFolderItem> taskGroupCopy = new List<IFolderItem>(m_publicTaskGroups);
@@ -295,6 +306,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                             tasks.Add(item);
                         }
                     }
+                }
                 }
 
                 ar.Complete(tasks);
@@ -340,6 +352,8 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             Action callback = delegate
             {
                 Tasks.Clear();
+                UnregisterTasks(AllTasks.ToList());
+                AllTasks.Clear();
 
                 CreateBackButton(CurrentFolderGuid);
                 var userTasks = PrefetchUserTasks();
