@@ -38,7 +38,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
         /// <summary>
         /// See all results item.
         /// </summary>
-        private static readonly ResultItem SeeAllResultsItem = new ResultItem()
+        private readonly ResultItem SeeAllResultsItem = new ResultItem()
         {
             Name = TLanguage.GetString(9783),
             Priority = SeeAllResultsPriority
