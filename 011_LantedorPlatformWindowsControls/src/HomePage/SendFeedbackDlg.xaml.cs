@@ -51,7 +51,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
         private bool m_isReadyToSend;
         private IBackgroundProcessNotificationService m_notificationService;
         private Guid m_notificationToken;
-        public string FeedbackSessionFolder = Path.Combine(FeedbackFolder, string.Format("{0:yyyy-MM-dd_hh-mm-ss}", DateTime.Now));
+        public string FeedbackSessionFolder = Path.Combine(FeedbackFolder, string.Format("{0:yyyy-MM-dd_HH-mm-ss}", DateTime.Now));
         /// <summary>
         /// Default constructor.
         /// </summary>
@@ -176,7 +176,10 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 var configFile = Path.Combine(directoryName, "SystemInformationHarvesterFeedbackConfiguration.xml");
 
                 psi.Arguments = string.Format("/s /c \"{0}\" /d \"{1}\"", configFile, Path.Combine(FeedbackSessionFolder,"SIH"));
-                Process.Start(psi).WaitForExit();
+                using (var process = Process.Start(psi))
+                {
+                    process.WaitForExit();
+                }
             }
             catch (Exception)
             {
@@ -212,13 +215,13 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
                             encoder.Frames.Add(newFrame);
 
-                            var filePath = Path.Combine(FeedbackSessionFolder, $"Monitor {monitor.LogicalId} screenshot - {$"{DateTime.Now:yyyy-MM-dd_hh-mm-ss}"}.jpg");
+                            var filePath = Path.Combine(FeedbackSessionFolder, $"Monitor {monitor.LogicalId} screenshot - {$"{DateTime.Now:yyyy-MM-dd_HH-mm-ss-fff}"}.jpg");
                             if (!System.IO.Directory.Exists(FeedbackSessionFolder))
                             {
                                 System.IO.Directory.CreateDirectory(FeedbackSessionFolder);
                             }
 
-                            using (var stream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite))
+                            using (var stream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
                             {
                                 encoder.Save(stream);
                             }
@@ -317,6 +320,20 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 System.IO.Directory.CreateDirectory(FeedbackFolder);
             }
 
+            if (!IsSystemInformationChecked)
+            {
+                try
+                {
+                    File.Delete(Path.Combine(FeedbackSessionFolder, "sih.zip"));
+                    var sihFolderPath = Path.Combine(FeedbackSessionFolder, "SIH");
+                    if (System.IO.Directory.Exists(sihFolderPath))
+                    {
+                        System.IO.Directory.Delete(sihFolderPath, true);
+                    }
+                }
+                catch { }
+            }
+
             //Create feedback .zip
             var outPathname = Path.Combine(FeedbackFolder, "Feedback.zip");
             CreateZipFile(outPathname, FeedbackSessionFolder, Files);
@@ -356,34 +373,46 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 message = TLanguage.GetString(10415);
             }
 
-            m_notificationService.EndProcess(m_notificationToken, result, message);
+            m_notificationService?.EndProcess(m_notificationToken, result, message);
             m_notificationToken = Guid.Empty;
         }
 
         private void OnUploadProgressChanged(object sender, CloudClient.UploadProgressChangedEventArgs e)
         {
-            m_notificationService.UpdateProgress(m_notificationToken, e.Progress);
+            m_notificationService?.UpdateProgress(m_notificationToken, e.Progress);
         }
 
         public void CreateZipFile(string outPathname, string folderName, IEnumerable<string> individualFiles)
         {
             FileStream fsOut = File.Create(outPathname);
             var zipStream = new ZipOutputStream(fsOut);
-
-            zipStream.SetLevel(6);
-
-            var folderOffset = folderName.Length + (folderName.EndsWith("\\") ? 0 : 1);
-
-            CompressFolder(folderName, zipStream, folderOffset);
-
-            foreach (string file in individualFiles)
-            {
-                folderOffset = file.Length - Path.GetFileName(file).Length;
-                CompressFile(zipStream, folderOffset, file);
-            }
-
             zipStream.IsStreamOwner = true;
-            zipStream.Close();
+
+            try
+            {
+                zipStream.SetLevel(6);
+
+                var folderOffset = folderName.Length + (folderName.EndsWith("\\") ? 0 : 1);
+
+                CompressFolder(folderName, zipStream, folderOffset);
+
+                foreach (string file in individualFiles)
+                {
+                    folderOffset = file.Length - Path.GetFileName(file).Length;
+                    CompressFile(zipStream, folderOffset, file);
+                }
+            }
+            finally
+            {
+                try
+                {
+                    zipStream.Close();
+                }
+                finally
+                {
+                    fsOut.Close();
+                }
+            }
         }
 
         public void Initialize(IWorkspace workspace, ApplicationData data)
