@@ -994,8 +994,9 @@ namespace Lantedor.Platform.Windows.Controls.Incidents {
 
 			for (int i = 0; i < tmpList.Count; i++) {
 				var index = tmpList.LastIndexOf(tmpList[i]);
-				if (index != i) {
+				while (index != i) {
 					tmpList.RemoveAt(index);
+					index = tmpList.LastIndexOf(tmpList[i]);
 				}
 			}
 
