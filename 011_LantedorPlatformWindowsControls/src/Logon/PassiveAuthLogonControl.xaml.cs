@@ -444,7 +444,7 @@ namespace Lantedor.Platform.Windows.Controls.Logon
             }
 
             // retry starts false and is set only after a completed logon, so a pass ended by
-            // cancellation repeats only if an earlier pass returned ResendTokenNeeded.
+            // cancellation does not repeat.
             bool retry = false;
             LogonResult result;
             do
@@ -543,8 +543,9 @@ namespace Lantedor.Platform.Windows.Controls.Logon
                     m_cancellationTokenSource = new CancellationTokenSource();
                     previous.Dispose();
 
-                    // continue jumps to the loop condition, so the loop ends unless an earlier
-                    // pass set retry and the control is still visible.
+                    // retry is cleared so that continue, which jumps to the loop condition, ends
+                    // the loop.
+                    retry = false;
                     continue;
                 }
                 finally
