@@ -1523,7 +1523,7 @@ namespace Lantedor.Platform.Windows.Controls
         {
             // Reloads history and overrides each time the panel becomes visible, except in idle
             // mode, where the logged-on session's values are kept for the resume check.
-            if (IsVisible && !IsIdleMode)
+            if (IsVisible && !IsIdleMode && Workspace != null)
             {
                 LoadPreferences();
                 LoadOverrideUserConnectionData(m_directoryConnection);
