@@ -60,8 +60,12 @@ namespace Lantedor.Platform.Windows.Controls.Macro
 
 		private void OnWorkspaceChanged()
 		{
-			// This runs on every change of the property, including a change to null, and it reads
-			// Workspace.Proxy without a check.
+			// This runs on every change of the property, including a change to null, which leaves
+			// the selector as it is.
+			if (Workspace == null)
+			{
+				return;
+			}
 			IDatastoreProxy proxy = Workspace.Proxy;
 
 			m_entitiesList.Initialize(Workspace);
