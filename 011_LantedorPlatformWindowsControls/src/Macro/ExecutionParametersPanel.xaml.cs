@@ -170,6 +170,7 @@ namespace Lantedor.Platform.Windows.Controls.Macro
 				else
 				{
 					// Update it
+					macroParameter.ProxyParameter = variable;
 					macroParameter.Value = variable.Value;
 				}
 			}
