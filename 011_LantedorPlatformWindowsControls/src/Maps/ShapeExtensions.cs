@@ -89,6 +89,8 @@ namespace Lantedor.Platform.Windows.Controls.Maps
             foreach(var point in shape.Points)
             {
                 var coordinate = mapEngine.PixelToCoordinate(point);
+                if (coordinate == null)
+                    return null;
                 result.Add(new XmlCoordinate(coordinate.Longitude, coordinate.Latitude));
             }
             // UniqueId is set only when a Guid is given. Otherwise it keeps whatever the new
