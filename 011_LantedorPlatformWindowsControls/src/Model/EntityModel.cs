@@ -200,8 +200,8 @@ namespace Lantedor.Platform.Windows.Controls.Model
                     if (IsInitialized || !value)
                     {
                         m_isDirty = value;
+                        IsDirtyChanged?.Invoke(this, new EventArgs<bool>(IsDirty));
                     }
-                    IsDirtyChanged?.Invoke(this, new EventArgs<bool>(IsDirty));
                 }
             }
         }
@@ -521,7 +521,11 @@ namespace Lantedor.Platform.Windows.Controls.Model
                 clone.IsFederated = IsFederated;
                 clone.IsImportedFromExternalSystem = IsImportedFromExternalSystem;
                 clone.Name = Name;
-                clone.Partitions = Partitions;
+                clone.Partitions = Partitions != null ? new ObservableCollection<Guid>(Partitions) : null;
+                if (clone.Partitions != null)
+                {
+                    clone.Partitions.CollectionChanged += clone.OnPartitionsCollectionChanged;
+                }
                 clone.Running = Running;
                 clone.SharedOverride = SharedOverride;
                 clone.Shared = Shared;
@@ -632,7 +636,7 @@ namespace Lantedor.Platform.Windows.Controls.Model
                 EntityType = boEntity.Type;
 
                 IsImportedFromExternalSystem = boEntity.IsImportedFromExternalSystem && boEntity.Owners.MasterRoleType != Synergis.Common.Enumerations.ExternalSystemType.LPR;
-                IsFederated = IsImportedFromExternalSystem && boEntity.Owners.MasterRoleType != Synergis.Common.Enumerations.ExternalSystemType.Federation;
+                IsFederated = IsImportedFromExternalSystem && boEntity.Owners.MasterRoleType == Synergis.Common.Enumerations.ExternalSystemType.Federation;
 
                 Running = boEntity.Running;
                 Shared = boEntity.Shared;
@@ -648,6 +652,7 @@ namespace Lantedor.Platform.Windows.Controls.Model
 
             if (Partitions != null)
             {
+                Partitions.CollectionChanged -= OnPartitionsCollectionChanged;
                 Partitions.CollectionChanged += OnPartitionsCollectionChanged;
             }
 
