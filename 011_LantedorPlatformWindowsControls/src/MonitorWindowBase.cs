@@ -496,7 +496,7 @@ namespace Lantedor.Platform.Windows.Controls
                 {
                     // Windows enables Win+Left/Right docking when ResizeMode is CanResize,
                     // so we have to set it to CanResize before sending Win+Left/Right.
-                    SetResizeMode(ResizeMode.CanResize);
+                    ResizeMode = ResizeMode.CanResize;
 
                     // Restore Win+Left/Right functionality
                     INPUT inputWinDown = new INPUT { Type = INPUT_Flags.INPUT_KEYBOARD, Data = { Keyboard = new KEYBDINPUT() { Vk = (ushort)VirtualKeyShort.LWIN } } };
