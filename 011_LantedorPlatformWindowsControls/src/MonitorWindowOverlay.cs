@@ -63,6 +63,7 @@ namespace Lantedor.Platform.Windows.Controls
         public void Dispose()
         {
             UnsubscribeProxy();
+            m_idleTimer.Stop();
             m_idleTimer.Tick -= OnIdleTimerTick;
         }
 
