@@ -107,6 +107,7 @@ namespace Lantedor.Platform.Windows.Controls
             // default, which WPF shares among all presenters. The assignment fires
             // OnPropertyTypesChanged, which does nothing yet because no item has been chosen.
             RoleTypes = new List<Guid>();
+            ApplicationTypes = new List<ApplicationType>();
             OverridenProviders = new Dictionary<EntityType, Type>();
             OverridenSelectableEntityTypes = new Dictionary<EntityType, List<EntityType>>();
             SelectableEntitySubTypes = new ObservableCollection<byte>();
@@ -500,6 +501,7 @@ namespace Lantedor.Platform.Windows.Controls
             // The All item and the three grouped collections are rebuilt from scratch on every
             // call.
             m_allItem = null;
+            m_logicalViewItem = null;
             HierarchicalEntityTypes.Clear();
             UsersEntityTypes.Clear();
             CardholdersEntityTypes.Clear();
