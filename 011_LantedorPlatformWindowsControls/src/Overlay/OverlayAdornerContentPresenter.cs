@@ -227,7 +227,7 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
         /// <summary>
         /// Runs whenever the adorner is attached to or detached from its adorner layer. The
         /// not-scaled host is taken from the Viewbox's Child under the nearest
-        /// RatioViewboxContainer and is kept when no such ancestor exists. m_overlayWindow becomes
+        /// RatioViewboxContainer and is cleared when no such ancestor exists. m_overlayWindow becomes
         /// null when the adorner is not inside a window.
         /// </summary>
         protected override void OnVisualParentChanged(DependencyObject oldParent)
@@ -242,8 +242,20 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                     var viewbox = DependencyObjectHelper.FindFirstVisualChildOfType<Viewbox>(ratioViewbox);
                     m_firstNotScaledHost = viewbox.Child;
                 }
+                else
+                {
+                    m_firstNotScaledHost = null;
+                }
             }
             m_overlayWindow = Window.GetWindow(this);
+            m_element.IsVisibleChanged -= OnAdornedElementIsVisibleChanged;
+            m_element.SizeChanged -= OnAdornedElementSizeChanged;
+            if (VisualParent != null)
+            {
+                m_element.IsVisibleChanged += OnAdornedElementIsVisibleChanged;
+                m_element.SizeChanged += OnAdornedElementSizeChanged;
+                UpdateVisibility();
+            }
         }
 
         private void OnAdornedElementIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
