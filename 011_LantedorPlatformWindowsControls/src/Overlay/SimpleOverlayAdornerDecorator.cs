@@ -452,7 +452,7 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                 if (cx <= 0 || cy <= 0)
                 {
                     // Prevent IWindowsAPI.SetWindowPos -> 87 ERROR_INVALID_PARAMETER ("The parameter is incorrect.")
-                    WindowsAPI.DeferWindowPos(hdwp, hwnd, new IntPtr(1000), x, y, cx, cy, flags);
+                    WindowsAPI.DeferWindowPos(hdwp, hwnd, IntPtr.Zero, x, y, cx, cy, flags);
                 }
                 else
                 {
@@ -722,6 +722,11 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                     {
                         UnsubscribeParentWindow();
                         m_parentWindow = null;
+                    }
+
+                    if (m_window != null)
+                    {
+                        s_overlaysHandles.Remove(m_window.GetHandle());
                     }
 
                     if (m_hwndSource != null)
