@@ -382,7 +382,7 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser.IO
                 return;
             }
 
-            pathInfoBox.IsNetworkShare = pathInfoBox.PathInfo != null && (string.IsNullOrEmpty(pathInfoBox.PathInfo.Username) || pathInfoBox.PathInfo.Password.Length != 0);
+            pathInfoBox.IsNetworkShare = pathInfoBox.PathInfo != null && (!string.IsNullOrEmpty(pathInfoBox.PathInfo.Username) || pathInfoBox.PathInfo.Password.Length != 0);
             pathInfoBox.ShowPathError = false;
             pathInfoBox.ShowUsernameError = false;
             pathInfoBox.ShowPasswordsError = false;
@@ -572,7 +572,7 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser.IO
                 dlg.Owner = Application.Current.MainWindow;
                 if (dlg.ShowDialog() == true)
                 {
-                    PathInfo = new PathInfo(dlg.SelectedPath, PathInfo.Username, this.m_passwordBox.SecurePassword.Copy(), true);
+                    PathInfo = new PathInfo(dlg.SelectedPath, PathInfo.Username, m_isPasswordAvailable ? this.m_passwordBox.SecurePassword.Copy() : m_password, true);
                 }
             }
         }
@@ -1036,11 +1036,19 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser.IO
                 failureReasonUsername = isUsernameValid.IsValid ? FailureReason.None : FailureReason.UsernameInvalid;
             }
 
-            if (string.IsNullOrEmpty(m_passwordBox.Password) || string.IsNullOrEmpty(m_passwordBox2.Password))
+            string password1 = null;
+            string password2 = null;
+            Dispatcher.Invoke(DispatcherPriority.Send, (Action)(() =>
+            {
+                password1 = m_passwordBox.Password;
+                password2 = m_passwordBox2.Password;
+            }));
+
+            if (string.IsNullOrEmpty(password1) || string.IsNullOrEmpty(password2))
             {
                 failureReasonPassword = FailureReason.PasswordRequired;
             }
-            else if (!string.Equals(m_passwordBox.Password, m_passwordBox2.Password, StringComparison.CurrentCulture))
+            else if (!string.Equals(password1, password2, StringComparison.CurrentCulture))
             {
                 failureReasonPassword = FailureReason.PasswordMismatch;
             }
