@@ -40,7 +40,7 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser {
 		private readonly IServerInformationService m_server;
 		/// <summary>
 		/// Limits navigation: the starting-folder walk stops here, and NavigateToPath rejects any
-		/// path that does not contain this string as a substring.
+		/// path that is not this folder or inside it.
 		/// </summary>
 		private readonly string m_rootPath = string.Empty;
 
@@ -515,15 +515,28 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser {
 					this.Dispatcher.BeginInvoke(navigate);
 				}
 				catch {
+					this.Dispatcher.BeginInvoke(new Action(() => {
+						DisplayInvalidPathMessage();
+						RootItem.LoadChildren().CreateContinuation();
+					}));
 				}
 			};
 
 			ThreadPool.QueueUserWorkItem(callback);
 		}
 
+		private bool IsWithinRoot(string path) {
+			if (string.IsNullOrEmpty(m_rootPath))
+				return true;
+			string root = m_rootPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			if (!path.StartsWith(root, StringComparison.OrdinalIgnoreCase))
+				return false;
+			return path.Length == root.Length || path[root.Length] == Path.DirectorySeparatorChar || path[root.Length] == Path.AltDirectorySeparatorChar;
+		}
+
 		/// <summary>
 		/// An empty path clears the current folder. A path that is missing on the server, or that
-		/// lacks the root path text, shows a message and changes nothing.
+		/// lies outside the root path, shows a message and changes nothing.
 		/// </summary>
 		private void NavigateToPath(string path) {
 			if (string.IsNullOrEmpty(path)) {
@@ -534,7 +547,7 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser {
 			}
 
 			// Ensure the path is valid.
-			if (!m_server.DirectoryExists(path) || path.Contains(m_rootPath) == false) {
+			if (!m_server.DirectoryExists(path) || IsWithinRoot(path) == false) {
 				DisplayInvalidPathMessage();
 				return;
 			}
