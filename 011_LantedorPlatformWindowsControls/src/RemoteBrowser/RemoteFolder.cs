@@ -146,13 +146,26 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 			var getDirCb = new AsyncContinuation();
 			// Both requests go out before either is awaited, so they run concurrently; no async
 			// state is passed with them.
-			Server.BeginGetFiles(path2,
-				getFileCb.Callback,
-				null);
+			try
+			{
+				Server.BeginGetFiles(path2,
+					getFileCb.Callback,
+					null);
 
-			Server.BeginGetDirectories(path2,
-				getDirCb.Callback,
-				null);
+				Server.BeginGetDirectories(path2,
+					getDirCb.Callback,
+					null);
+			}
+			catch (Exception)
+			{
+				LoadingCountdown = 0;
+				Children.Add(DummyChild);
+				lock (this)
+				{
+					m_isLoadChildrenInitiated = false;
+				}
+				throw;
+			}
 
 			// Directories are awaited first and their handler is started before waiting for files,
 			// so subfolders can be added while the file listing is still outstanding.
@@ -417,9 +430,11 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 			// changed.
 			CommandManager.InvalidateRequerySuggested();
 
-			// Continues a pending path preselection into the new subfolders; with m_path null this
-			// simply returns.
-			var c = Callflow.CreateContinuation(PreloadSubdirectories(m_path));
+			// Continues a pending path preselection into the new subfolders, once; with m_path
+			// null this simply returns.
+			var pending = m_path;
+			m_path = null;
+			var c = Callflow.CreateContinuation(PreloadSubdirectories(pending));
 			yield return c;
 			c.EndContinuation();
 
@@ -442,9 +457,6 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 		/// <param name="path">RemoteServer location to take info from</param>
 		protected void SetSubFiles(IEnumerable<FileItemInfo> list, List<string> path)
 		{
-			// Counts the file listing as done.
-			LoadingCountdown--;
-
 			var regex = GetRegex(FileType);
 
 			foreach (var file in list)
@@ -470,6 +482,9 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 				}
 			}
 
+			// Counts the file listing as done.
+			LoadingCountdown--;
+
 			System.Windows.Input.CommandManager.InvalidateRequerySuggested();
 		}
 
@@ -481,7 +496,7 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 		private static Regex GetRegex(string fileType)
 		{
 			// Setup for case-insensitive.
-			if (String.IsNullOrEmpty(fileType))
+			if (String.IsNullOrEmpty(fileType) || fileType == "*")
 				return null;
 			// Builds an anchored, case-insensitive pattern from a name.extension wildcard.
 			StringBuilder regex = new StringBuilder();
