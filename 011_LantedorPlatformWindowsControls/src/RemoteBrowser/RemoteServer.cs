@@ -162,9 +162,9 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
                 LoadingCountdown--;
             }
 
-            // Removes the dummy even after a failed request, so a later expand does not retry the
+            // Removes the dummy only after a successful request, so a later expand retries the
             // drive request.
-            if (HasDummyChild)
+            if (HasDummyChild && driveList != null)
                 Children.Clear();
 
             if (driveList != null)
