@@ -167,7 +167,7 @@ namespace Lantedor.Platform.Windows.Controls.Search.Dialogs
         private void UpdateButtons()
         {
             CanMoveUp = m_lvFields.SelectedIndex > 0;
-            CanMoveDown = m_lvFields.SelectedIndex >= 0 && m_lvFields.SelectedIndex < m_colFields.Count - 1;
+            CanMoveDown = m_lvFields.SelectedIndex >= 0 && m_lvFields.SelectedIndex < m_lvFields.Items.Count - 1;
         }
 
         #endregion Methods
