@@ -172,6 +172,11 @@ namespace Lantedor.Platform.Windows.Controls.Search
             {
                 if (!ReferenceEquals(m_provider, value))
                 {
+                    IEntitySearchProvider oldProvider = m_provider;
+                    if (oldProvider != null && oldProvider.AlreadySubscribeToSearchCompleted)
+                    {
+                        oldProvider.SearchCompleted -= OnSearchCompleted;
+                    }
                     m_provider = value as SearchProviderBase;
                     OnProviderChanged();
                 }
@@ -286,7 +291,7 @@ namespace Lantedor.Platform.Windows.Controls.Search
                 return;
 
             EventHandler<EntityQueryCompletedEventArgs> filterResults = FilterResults;
-            if (filterResults != null)
+            if (filterResults != null && e != null)
             {
                 filterResults(this, e);
             }
@@ -379,6 +384,7 @@ namespace Lantedor.Platform.Windows.Controls.Search
 
             if (EntityTypeMask == null || EntityTypeMask.EntityTypes.Count <= 0)
             {
+                m_searchPresenterActivated = true;
                 OnSearchCompleted(this, null);
                 return;
             }
