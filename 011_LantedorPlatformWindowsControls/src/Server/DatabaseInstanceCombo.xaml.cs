@@ -227,6 +227,9 @@ namespace Lantedor.Platform.Windows.Controls.Server
             databases.Sort();
             Action a = () =>
                 {
+                    if (!ReferenceEquals(m_asyncResult, ar))
+                        return;
+
                     m_asyncResult = null;
                     m_timer.Stop();
 
@@ -262,6 +265,7 @@ namespace Lantedor.Platform.Windows.Controls.Server
             {
                 // The request took too long: stop waiting for it.
                 m_asyncResult = null;
+                m_timer.Stop();
                 IsRefreshing = false;
             }
         }
