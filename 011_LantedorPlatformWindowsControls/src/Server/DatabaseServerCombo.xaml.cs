@@ -158,6 +158,7 @@ namespace Lantedor.Platform.Windows.Controls.Server
             {
                 // The request took too long: stop waiting for it.
                 m_asyncResult = null;
+                m_timer.Stop();
                 IsRefreshing = false;
             }
         }
@@ -180,6 +181,9 @@ namespace Lantedor.Platform.Windows.Controls.Server
             databaseServers.Sort();
             Action a = () =>
                 {
+                    if (m_asyncResult != ar)
+                        return;
+
                     m_asyncResult = null;
                     m_timer.Stop();
 
