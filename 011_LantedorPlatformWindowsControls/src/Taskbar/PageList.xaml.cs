@@ -202,6 +202,11 @@ namespace Lantedor.Platform.Windows.Controls.Taskbar
         {
             _pages.Dispose();
 
+            if (Monitor != null)
+            {
+                Monitor.Pages.CollectionChanged -= OnPagesCollectionChanged;
+            }
+
             if (Workspace != null)
             {
                 Workspace.Connected -= OnWorkspaceConnected;
