@@ -124,7 +124,10 @@ public partial class SystemButtons : UserControl, IDisposable
     protected override void OnLostFocus(RoutedEventArgs e)
     {
         base.OnLostFocus(e);
-        Workspace.CommandManager.Context.IsLocal = true;
+        if (Workspace is not null)
+        {
+            Workspace.CommandManager.Context.IsLocal = true;
+        }
     }
 
     private void OnCloseClick(object sender, RoutedEventArgs e)
@@ -142,6 +145,7 @@ public partial class SystemButtons : UserControl, IDisposable
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
+        UnsubscribeMonitorWindow();
         SubscribeMonitorWindow();
         RefreshButtonState();
         RefreshMaximizeRestoreButton();
