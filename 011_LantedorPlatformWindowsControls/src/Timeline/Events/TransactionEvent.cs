@@ -15,9 +15,7 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 {
     public sealed class TransactionEvent : ITimelineEvent
     {
-        [ThreadStatic]
         private static readonly SolidColorBrush s_solidBrush;
-        [ThreadStatic]
         private static readonly LinearGradientBrush s_gradientBrush;
 
         #region Interface (ITimelineEvent)
@@ -74,6 +72,7 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
         }
 
         private TimeSpan m_originalDuration = TimeSpan.Zero;
+        private bool m_hasOriginalDuration;
 
         public TransactionEvent(Guid source, DateTime beginTime, TimeSpan duration)
         {
@@ -141,9 +140,10 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 
         public void Merge(ITimelineEvent eventToMerge)
         {
-            if (m_originalDuration == TimeSpan.Zero)
+            if (!m_hasOriginalDuration)
             {
                 m_originalDuration = Duration;
+                m_hasOriginalDuration = true;
             }
 
             // The same stretch as the video cache span, from this start to the other event's end:
@@ -153,10 +153,11 @@ namespace Lantedor.Platform.Windows.Controls.Timeline.Events
 
         public void Reset()
         {
-            if (m_originalDuration != TimeSpan.Zero)
+            if (m_hasOriginalDuration)
             {
                 Duration = m_originalDuration;
                 m_originalDuration = TimeSpan.Zero;
+                m_hasOriginalDuration = false;
             }
         }
 
