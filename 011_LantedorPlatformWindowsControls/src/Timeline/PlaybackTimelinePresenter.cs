@@ -440,7 +440,10 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             // removes it whenever any provider clears events. RefreshEvents then asks the sequence
             // providers to reload.
             InsertEventAndNotify(timelineEvent);
-            m_customTimelineBookmarkEvents.Add(timelineEvent);
+            lock (m_customTimelineBookmarkEvents)
+            {
+                m_customTimelineBookmarkEvents.Add(timelineEvent);
+            }
             RefreshEvents();
         }
 
@@ -626,9 +629,12 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
                     provider.IsSeekingEvents = isSeekingEvents;
                     // The identifier is registered before the provider's query starts, so its
                     // QueryCompleted can be matched.
-                    if (isSeekingEvents && !m_seekingProviders.Contains(provider.Identifier))
+                    lock (m_seekingProviders)
                     {
-                        m_seekingProviders.Add(provider.Identifier);
+                        if (isSeekingEvents && !m_seekingProviders.Contains(provider.Identifier))
+                        {
+                            m_seekingProviders.Add(provider.Identifier);
+                        }
                     }
 
                     provider.LaunchQuery(query);
@@ -772,7 +778,10 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             // The flag is set and the seeking list emptied before the query starts, so only
             // providers registered by this LaunchQuery count toward completion.
             IsSeekingEvents = true;
-            m_seekingProviders.Clear();
+            lock (m_seekingProviders)
+            {
+                m_seekingProviders.Clear();
+            }
 
             var query = new TimelineEventsQuery(contentGroup, start, end);
             LaunchQuery(query, true);
@@ -1303,12 +1312,15 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
         {
             // Only providers registered for the current seek count. Completions outside a seek, or
             // from unregistered providers, are ignored.
-            if (IsSeekingEvents && m_seekingProviders.Contains(e.ProviderIdentifier))
+            lock (m_seekingProviders)
             {
-                m_seekingProviders.Remove(e.ProviderIdentifier);
-                if (m_seekingProviders.Count == 0)
+                if (IsSeekingEvents && m_seekingProviders.Contains(e.ProviderIdentifier))
                 {
-                    m_seekingMutex.Set();
+                    m_seekingProviders.Remove(e.ProviderIdentifier);
+                    if (m_seekingProviders.Count == 0)
+                    {
+                        m_seekingMutex.Set();
+                    }
                 }
             }
         }
@@ -1352,7 +1364,11 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             // Snapshots are taken on the raising thread. Every custom bookmark is appended, so a
             // clear from any provider removes all bookmarks as well.
             ITimelineEvent[] eventsItr = e.Events.ToArray();
-            ITimelineEvent[] eventsItrCustom = m_customTimelineBookmarkEvents.ToArray();
+            ITimelineEvent[] eventsItrCustom;
+            lock (m_customTimelineBookmarkEvents)
+            {
+                eventsItrCustom = m_customTimelineBookmarkEvents.ToArray();
+            }
             ITimelineEvent[] events = new ITimelineEvent[eventsItr.Length + eventsItrCustom.Length];
             eventsItr.CopyTo(events, 0);
             eventsItrCustom.CopyTo(events, eventsItr.Length);
@@ -1367,7 +1383,10 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
                         {
                             m_colSequences.Remove(timelineEvent);
                             m_colEvents.Remove(timelineEvent);
-                            m_customTimelineBookmarkEvents.Remove(timelineEvent);
+                            lock (m_customTimelineBookmarkEvents)
+                            {
+                                m_customTimelineBookmarkEvents.Remove(timelineEvent);
+                            }
                             double rounded = GetTotalMinutes(timelineEvent.EventTime);
                             List<ITimelineEvent> colEvents;
                             if (m_lstEvents.TryGetValue(rounded, out colEvents))
