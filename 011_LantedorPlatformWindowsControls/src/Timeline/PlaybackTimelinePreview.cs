@@ -214,11 +214,11 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             bool SecondTimeTick = m_tickInterval.MilliSec < 10000;
             bool MinuteTimeTick = m_tickInterval.MilliSec < 600000;
             bool HourTimeTick = m_tickInterval.MilliSec < 14400000;
-            int msFromMidnight = BeginTime.Millisecond;
+            long msFromMidnight = BeginTime.Millisecond;
             if (!MsTimeTick) msFromMidnight += BeginTime.Second * 1000;
             if (!SecondTimeTick) msFromMidnight += BeginTime.Minute * 60000;
             if (!MinuteTimeTick) msFromMidnight += BeginTime.Hour * 3600000;
-            if (!HourTimeTick) msFromMidnight += BeginTime.Day * 86400000;
+            if (!HourTimeTick) msFromMidnight += BeginTime.Day * 86400000L;
 
             DateTimeFormatInfo info = CultureInfo.CurrentCulture.DateTimeFormat;
             string format = info.ShortTimePattern;
@@ -241,7 +241,7 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
 
             for (int i = 0; i <= divisions; ++i)
             {
-                DateTime tick = BeginTime + new TimeSpan(0, 0, 0, 0, i * m_tickInterval.MilliSec - msFromMidnight);
+                DateTime tick = BeginTime + TimeSpan.FromMilliseconds((long)i * m_tickInterval.MilliSec - msFromMidnight);
                 double x = GetXFromPos(tick);
                 double tickHeight = ActualHeight * (11 / 100.0);
 
@@ -406,6 +406,11 @@ namespace Lantedor.Platform.Windows.Controls.Timeline
             {
                 if (i < (tickIntervals.Count - 1))
                 {
+                    if (msMagnitude < tickIntervals[i].MilliSec)
+                    {
+                        m_tickInterval = tickIntervals[i];
+                        return;
+                    }
                     if (msMagnitude >= tickIntervals[i].MilliSec)
                     {
                         if (msMagnitude < tickIntervals[i + 1].MilliSec)
