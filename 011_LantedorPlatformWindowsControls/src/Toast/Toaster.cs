@@ -151,6 +151,10 @@ namespace Lantedor.Platform.Windows.Controls.Toast
 			DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(ToastVisibilityTime) };
 			timer.Tick += OnTimerTick;
 			m_toastTimers.Add(timer);
+			if (!m_isMouseOverAToast)
+			{
+				timer.Start();
+			}
 
 			Toast toast = new Toast();
 			toast.Content = toastContent;
@@ -212,6 +216,7 @@ namespace Lantedor.Platform.Windows.Controls.Toast
 
 			toast.ToastClosed -= OnToastClosed;
 
+			timer.Stop();
 			timer.Tick -= OnTimerTick;
 
 			m_toastTimers.Remove(timer);
@@ -264,6 +269,10 @@ namespace Lantedor.Platform.Windows.Controls.Toast
 				DoubleAnimation fadeInAnimation = new DoubleAnimation(1, new Duration(TimeSpan.FromMilliseconds(500)));
 				toast.BeginAnimation(UIElement.OpacityProperty, fadeInAnimation);
 			}
+			else
+			{
+				toast.Opacity = 1;
+			}
 		}
 
 		void UpdateToastsPosition()
@@ -283,6 +292,10 @@ namespace Lantedor.Platform.Windows.Controls.Toast
 					{
 						DoubleAnimation slideUpAnimation = new DoubleAnimation(top, new Duration(TimeSpan.FromMilliseconds(500)));
 						toast.BeginAnimation(Toast.TopProperty, slideUpAnimation);
+					}
+					else
+					{
+						toast.Top = top;
 					}
 				}
 			}
