@@ -40,7 +40,7 @@ namespace Lantedor.Platform.Windows.Controls.Tree
             if (value != true)
             {
                 _shouldPropagate = false;
-                IsChecked = Children?.Any(c => c.IsChecked == true) == true ? null : (bool?)false;
+                IsChecked = Children?.Any(c => c.IsChecked != false) == true ? null : (bool?)false;
                 _shouldPropagate = true;
             }
             else
@@ -55,6 +55,7 @@ namespace Lantedor.Platform.Windows.Controls.Tree
         {
             if (!_shouldPropagate)
             {
+                m_parent?.OnChildIsCheckedChanged(previous, value);
                 return;
             }
             
