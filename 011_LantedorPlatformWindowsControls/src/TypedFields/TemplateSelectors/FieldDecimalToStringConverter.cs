@@ -37,6 +37,8 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TemplateSelectors
                                                     NumberStyles.AllowThousands |
                                                     NumberStyles.AllowExponent,
                                 CultureInfo.InvariantCulture.NumberFormat, out dblValue);
+                if (!parsed)
+                    return Binding.DoNothing;
 
             }
             return dblValue;
