@@ -69,6 +69,8 @@ namespace Lantedor.Platform.Windows.Controls.TypedFields.TypedFieldItems
         {
             if (DefaultValue is Guid)
                 this.SetValue((Guid)DefaultValue);
+            else
+                EntityValue = Guid.Empty;
         }
 
         public override bool IsValueValid()

@@ -45,6 +45,17 @@ namespace Lantedor.Tests.PlatformWindowsControls.TypedFields
         }
 
         [Fact]
+        public void EntityField_WithoutDefault_IsResetToNoEntity()
+        {
+            var item = new TypedFieldItemEntity(Guid.NewGuid());
+            item.SetValue(Guid.NewGuid());
+
+            item.ResetToDefaultValue();
+
+            Assert.Equal(Guid.Empty, item.Value);
+        }
+
+        [Fact]
         public void SearchItem_ReadsASavedTextValueInItsOwnType_AndMatchesIt()
         {
             var item = (TypedFieldItemValueBase)TypedFieldItemHelper.CreateTypedFieldSearchItem(null, CustomFieldType.Decimal, "Weight", "2.5");
