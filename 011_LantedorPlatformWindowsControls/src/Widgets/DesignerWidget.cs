@@ -61,12 +61,11 @@ namespace Lantedor.Platform.Windows.Controls.Widgets
         /// </summary>
         public DesignerWidget()
         {
-            // Assigning the collection runs the SelectedItems callback once. The collection is
+            // Assigning the collection runs the SelectedItems callback once, which attaches the
+            // change handler so later adds and removes also resync SelectedItem. The collection is
             // empty, so SelectedItem is set to null, which is already its value, and no
             // SelectedItem callback runs.
             SelectedItems = new ObservableCollection<object>();
-            // Attached after the assignment, so later adds and removes also resync SelectedItem.
-            SelectedItems.CollectionChanged += OnSelectedItemsCollectionChanged;
         }
 
         #endregion
@@ -101,6 +100,13 @@ namespace Lantedor.Platform.Windows.Controls.Widgets
 
             if (dsgnWidget != null)
             {
+                var oldItems = e.OldValue as ObservableCollection<object>;
+                if (oldItems != null)
+                    oldItems.CollectionChanged -= dsgnWidget.OnSelectedItemsCollectionChanged;
+                var newItems = e.NewValue as ObservableCollection<object>;
+                if (newItems != null)
+                    newItems.CollectionChanged += dsgnWidget.OnSelectedItemsCollectionChanged;
+
                 // m_isRefreshing is raised around the resync so that FireConfigurationChanged, if
                 // an override calls it, does nothing while selection is recomputed; the flag is
                 // reset afterwards.
