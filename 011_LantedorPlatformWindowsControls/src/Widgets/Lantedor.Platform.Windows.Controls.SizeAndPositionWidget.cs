@@ -510,7 +510,9 @@ namespace Lantedor.Platform.Windows.Controls.Widgets
         {
             if (SelectedItem != null)
             {
-                m_fixedRatio = SelectedItem.Width / SelectedItem.Height;
+                var width = double.IsNaN(SelectedItem.Width) ? SelectedItem.ActualWidth : SelectedItem.Width;
+                var height = double.IsNaN(SelectedItem.Height) ? SelectedItem.ActualHeight : SelectedItem.Height;
+                m_fixedRatio = width / height;
             }
         }
 
