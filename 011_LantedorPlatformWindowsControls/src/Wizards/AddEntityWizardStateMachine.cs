@@ -353,7 +353,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards
         protected void PostCreation(ref AddEntityOutcome oOutcome, IBOEntity entity, string errorMessage)
         {
             bool assignSucceed = false;
-            bool bCreationSucceed = (errorMessage == string.Empty);
+            bool bCreationSucceed = string.IsNullOrEmpty(errorMessage);
 
             string message = string.IsNullOrEmpty(errorMessage) ?
                 $"{TLanguage.GetString(518)} - {TLanguage.GetString(GlobalTypes.GetEntityDefinition(EntityTypeToCreate).NameResourceID)}" : 
