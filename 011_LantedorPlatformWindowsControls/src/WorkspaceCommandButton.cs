@@ -225,6 +225,8 @@ public class WorkspaceCommandButton : IconButton, IDisposable
     public void Dispose()
     {
         UnsubscribeCommandManager();
+        UnsubscribeCommand(InternalCommand);
+        UnsubscribeWorkspace();
     }
 
     #endregion
@@ -287,7 +289,10 @@ public class WorkspaceCommandButton : IconButton, IDisposable
         var instance = sender as WorkspaceCommandButton;
 
         if (instance != null)
+        {
+            instance.MoveWorkspaceSubscriptions(e.OldValue as IWorkspace);
             instance.OnWorkspaceChanged();
+        }
     }
     #endregion
 
@@ -583,6 +588,9 @@ public class WorkspaceCommandButton : IconButton, IDisposable
 
         if (this.Workspace == null || this.Workspace != workspace)
             this.Workspace = workspace;
+
+        if (m_isInitialized)
+            return;
 
         if (!workspace.IsInitialized)
             SubscribeWorkspace();
@@ -928,6 +936,26 @@ public class WorkspaceCommandButton : IconButton, IDisposable
     {
         if (Workspace != null)
             Workspace.Initialized -= OnWorkspaceInitialized;
+    }
+
+    private void MoveWorkspaceSubscriptions(IWorkspace oldWorkspace)
+    {
+        if (!m_isInitialized)
+            return;
+
+        if (oldWorkspace != null)
+        {
+            if (oldWorkspace.CommandManager != null)
+                oldWorkspace.CommandManager.CommandInvalidated -= OnCommandManagerCommandInvalidated;
+            oldWorkspace.Initialized -= OnWorkspaceInitialized;
+        }
+
+        SubscribeCommandManager();
+
+        if (Workspace != null && !Workspace.IsInitialized)
+            SubscribeWorkspace();
+
+        Update();
     }
 
     private void UpdateContent()
