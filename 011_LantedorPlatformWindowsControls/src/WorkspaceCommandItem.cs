@@ -281,6 +281,8 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         protected WorkspaceCommandItem()
         {
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
         }
 
         private void SubscribeCommandManager()
@@ -434,6 +436,14 @@ namespace Lantedor.Platform.Windows.Controls
             var command = sender as WorkspaceCommandItem;
             if (command != null)
             {
+                var oldWorkspace = e.OldValue as IWorkspace;
+                if (oldWorkspace != null && command.m_isInitialized)
+                {
+                    oldWorkspace.Initialized -= command.OnWorkspaceInitialized;
+                    if (oldWorkspace.CommandManager != null)
+                        oldWorkspace.CommandManager.CommandInvalidated -= command.OnCommandManagerCommandInvalidated;
+                    command.m_isInitialized = false;
+                }
                 command.OnWorkspaceChanged();
             }
         }
@@ -443,6 +453,24 @@ namespace Lantedor.Platform.Windows.Controls
             if (e.Command.Id == CommandId && e.Context == Context)
             {
                 Update();
+            }
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (m_isInitialized)
+            {
+                UnsubscribeCommandManager();
+                SubscribeCommandManager();
+                Update();
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (m_isInitialized)
+            {
+                UnsubscribeCommandManager();
             }
         }
 
