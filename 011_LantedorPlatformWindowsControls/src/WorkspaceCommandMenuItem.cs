@@ -240,6 +240,8 @@ namespace Lantedor.Platform.Windows.Controls
 		public void Dispose()
 		{
 			UnsubscribeCommandManager();
+			UnsubscribeCommand(InternalCommand);
+			UnsubscribeWorkspace();
 			AppearanceManager.ConditionsChanged -= OnAppearanceManagerConditionsChanged;
 		}
 
@@ -316,6 +318,17 @@ namespace Lantedor.Platform.Windows.Controls
 			var control = sender as WorkspaceCommandMenuItem;
 			if (control != null)
 			{
+				var oldWorkspace = e.OldValue as IWorkspace;
+				if (control.m_isInitialized && oldWorkspace != null)
+				{
+					if (oldWorkspace.CommandManager != null)
+					{
+						oldWorkspace.CommandManager.CommandInvalidated -= control.OnCommandManagerCommandInvalidated;
+					}
+
+					control.SubscribeCommandManager();
+				}
+
 				control.OnWorkspaceChanged();
 			}
 		}
@@ -623,6 +636,7 @@ namespace Lantedor.Platform.Windows.Controls
 					else
 					{
 						Header = command.Name;
+						ToolTip = command.Name;
 					}
 				}
 				else
