@@ -322,6 +322,8 @@ namespace Lantedor.Platform.Windows.Controls
         public void Dispose()
         {
             UnsubscribeCommandManager();
+            UnsubscribeWorkspace();
+            UnsubscribeCommand(InternalCommand);
         }
 
         #region Dependency Properties Callbacks
@@ -399,7 +401,16 @@ namespace Lantedor.Platform.Windows.Controls
         {
             var control = sender as WorkspaceCommandToggleButton;
             if (control != null)
+            {
+                if (control.m_isInitialized)
+                {
+                    var oldWorkspace = e.OldValue as IWorkspace;
+                    if (oldWorkspace != null && oldWorkspace.CommandManager != null)
+                        oldWorkspace.CommandManager.CommandInvalidated -= control.OnCommandManagerCommandInvalidated;
+                    control.SubscribeCommandManager();
+                }
                 control.OnWorkspaceChanged();
+            }
         }
 
         #endregion
@@ -622,8 +633,8 @@ namespace Lantedor.Platform.Windows.Controls
         /// </summary>
         private void OnWorkspaceInitialized(object sender, InitializedEventArgs e)
         {
-            UpdateContent();
             Update();
+            UpdateContent();
             UnsubscribeWorkspace();
         }
 
@@ -641,6 +652,9 @@ namespace Lantedor.Platform.Windows.Controls
             if (Workspace == null || Workspace != workspace)
                 Workspace = workspace;
 
+            if (m_isInitialized)
+                return;
+
             if (!workspace.IsInitialized)
                 SubscribeWorkspace();
 
@@ -650,8 +664,8 @@ namespace Lantedor.Platform.Windows.Controls
 
             m_hasCustomContent = HasContent;
 
-            UpdateContent();
             Update();
+            UpdateContent();
         }
 
         /// <summary>
