@@ -31,6 +31,8 @@ namespace Lantedor.Platform.Windows.Controls
 		public void Dispose()
 		{
 			UnsubscribeCommandManager();
+			UnsubscribeWorkspace();
+			UnsubscribeCommand( InternalCommand );
 		}
 
 		#endregion
@@ -119,6 +121,11 @@ namespace Lantedor.Platform.Windows.Controls
 				if( Workspace == null || Workspace != workspace )
 				{
 					Workspace = workspace;
+				}
+
+				if( m_isInitialized )
+				{
+					return;
 				}
 
 				// If the workspace hasn't been initialized, we must defer our initialization and wait
@@ -619,6 +626,17 @@ namespace Lantedor.Platform.Windows.Controls
 
 			if( vectorButton != null )
 			{
+				if( vectorButton.m_isInitialized )
+				{
+					var oldWorkspace = e.OldValue as IWorkspace;
+					if( oldWorkspace != null && oldWorkspace.CommandManager != null )
+					{
+						oldWorkspace.CommandManager.CommandInvalidated -= vectorButton.OnCommandManagerCommandInvalidated;
+					}
+
+					vectorButton.SubscribeCommandManager();
+				}
+
 				vectorButton.OnWorkspaceChanged();
 			}
 		}
@@ -644,6 +662,11 @@ namespace Lantedor.Platform.Windows.Controls
 		/// </summary>
 		protected virtual void OnIsLabelVisibleChanged()
 		{
+			if( m_isInitialized && Workspace != null )
+			{
+				UpdateContent();
+			}
+
 			Update();
 		}
 
