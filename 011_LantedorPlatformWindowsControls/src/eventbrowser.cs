@@ -309,7 +309,7 @@ namespace Lantedor.Platform.Windows.Controls
 				{
 					EventTypeData = SelectedEvent.EventTypeData.Type == (int)EventType.UserDefinedEvent ? new EventTypeData(SelectedEvent.EventId) : SelectedEvent.EventTypeData;
 				}
-				else
+				else if (SelectedEvent == null)
 				{
 					EventTypeData = new EventTypeData(EventType.NoEvent);
 				}
