@@ -231,6 +231,12 @@ namespace Lantedor.Platform.Windows.Controls
         {
             m_floatingControl.Visibility = Visibility.Visible;
 
+            if (IsPinned && m_pinnedColumn.Width.Value == 0)
+            {
+                m_pinnedColumn.Width = new GridLength(m_persistedPinnedWidth);
+                m_pinnedColumn.MinWidth = 200;
+            }
+
             RefreshVisuals();
             ValidatePosition();
         }
@@ -285,7 +291,8 @@ namespace Lantedor.Platform.Windows.Controls
             else if (!IsPinned && !m_floatingCanvas.Children.Contains(m_floatingControl))
             {
                 // Persist pinned width
-                m_persistedPinnedWidth = m_pinnedColumn.ActualWidth;
+                if (!IsMaximized)
+                    m_persistedPinnedWidth = m_pinnedColumn.ActualWidth;
 
                 // Step 1 - Disable splitter
                 m_splitter.Visibility = Visibility.Hidden;
@@ -706,18 +713,20 @@ namespace Lantedor.Platform.Windows.Controls
                 return;
 
             // Make sure size respects bounds
+            double width = Math.Min(FloatWidth, m_floatingCanvas.ActualWidth);
             if (FloatWidth > m_floatingCanvas.ActualWidth)
                 FloatWidth = m_floatingCanvas.ActualWidth;
 
+            double height = Math.Min(FloatHeight, m_floatingCanvas.ActualHeight);
             if (FloatHeight > m_floatingCanvas.ActualHeight)
                 FloatHeight = m_floatingCanvas.ActualHeight;
 
             // Make sure position respects bounds
-            if (FloatLeft + FloatWidth > m_floatingCanvas.ActualWidth)
-                FloatLeft = m_floatingCanvas.ActualWidth - FloatWidth;
+            if (FloatLeft + width > m_floatingCanvas.ActualWidth)
+                FloatLeft = m_floatingCanvas.ActualWidth - width;
 
-            if (FloatTop + FloatHeight > m_floatingCanvas.ActualHeight)
-                FloatTop = m_floatingCanvas.ActualHeight - FloatHeight;
+            if (FloatTop + height > m_floatingCanvas.ActualHeight)
+                FloatTop = m_floatingCanvas.ActualHeight - height;
         }
     }
 }
