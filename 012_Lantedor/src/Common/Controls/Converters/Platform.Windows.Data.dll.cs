@@ -145,8 +145,8 @@ namespace Lantedor.Platform.Windows.Data
         /// </summary>
         private static PlatformApplication s_current;
         /// <summary>
-        /// Replaced in Initialize by the saved or default mode; SwitchMode changes this instance in
-        /// place before saving it.
+        /// Replaced in Initialize by the saved or default mode; SwitchMode changes this instance, or
+        /// a copy of the shared default, before saving it.
         /// </summary>
         private PlatformApplicationMode m_mode = PlatformApplicationMode.Default;
 
@@ -736,6 +736,10 @@ namespace Lantedor.Platform.Windows.Data
                     // A mode given on the command line replaces the saved Mode value but keeps the
                     // saved UseBranding flag; a null m_parameters throws here and the catch
                     // returns the default.
+                    if (object.ReferenceEquals(mode, PlatformApplicationMode.Default))
+                    {
+                        mode = new PlatformApplicationMode();
+                    }
                     mode.Mode = m_parameters.Mode;
                 }
             }
@@ -836,6 +840,10 @@ namespace Lantedor.Platform.Windows.Data
         /// </summary>
         public virtual bool SwitchMode(ApplicationMode mode)
         {
+            if (object.ReferenceEquals(m_mode, PlatformApplicationMode.Default))
+            {
+                m_mode = new PlatformApplicationMode { UseBranding = m_mode.UseBranding, Mode = m_mode.Mode };
+            }
             m_mode.Mode = mode;
             return SetApplicationMode(m_mode);
         }
