@@ -144,13 +144,13 @@ namespace Lantedor
                                 EnumerationAttribute attribute = @enum.GetEnumerationAttribute(ignoreFlags);
                                 if (attribute != null)
                                 {
-                                    text.Append(TLanguage.GetString(attribute.ResourceId));
+                                    text.Append(isNumeric ? value.ToString() : TLanguage.GetString(attribute.ResourceId));
                                 }
                                 else
                                 {
                                     // Falls back to the framework name, which for a combination
                                     // with no defined member is a comma list or a number.
-                                    text.Append(@enum.ToString());
+                                    text.Append(isNumeric ? value.ToString() : @enum.ToString());
                                 }
                             }
                             return Format(text.ToString(), maxLength);
