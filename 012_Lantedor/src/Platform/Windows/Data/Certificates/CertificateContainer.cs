@@ -72,9 +72,9 @@ namespace Lantedor.Platform.Windows.Data.Certificates
 			if (error != null)
 				{
 				cert = new X509Certificate2(fileName, password);
-				cert.PrivateKey = null;
 				}
 			var certItem = BuildCertificateItem(cert);
+			cert.Reset();
 			return certItem;
 			}
 
