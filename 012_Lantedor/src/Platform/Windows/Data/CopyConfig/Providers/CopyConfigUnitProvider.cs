@@ -51,6 +51,8 @@ namespace Lantedor.Platform.Windows.Data.CopyConfig.Providers
 		#endregion
 
 		#region Methods
+		private readonly HashSet<Guid> m_expandingGroups = new HashSet<Guid>();
+
 		private void GetRoleTypes(IEntityTypeCollection entityType)
 			{
 			RoleTypes = new List<Guid>();
@@ -79,8 +81,9 @@ namespace Lantedor.Platform.Windows.Data.CopyConfig.Providers
 					{
 					case EntityType.RoleGroup:
 						{
+						List<Guid> expanding = itemsPerType.Value.Where(m_expandingGroups.Add).ToList();
 						List<Guid> childrenRoles = new List<Guid>();
-						foreach (Guid id in itemsPerType.Value)
+						foreach (Guid id in expanding)
 							{
 							IBORole child = proxy.EntityManager.GetEntity<IBORole>(id);
 							if (child != null)
@@ -96,7 +99,7 @@ namespace Lantedor.Platform.Windows.Data.CopyConfig.Providers
 							}
 
 						//TFS #166486: The children of some entity types, such as units, includes themselves and some cycling issue is created when
-						//executing this part of the source code.We catch this exception to support this case. This case should be fixed if we support move and hook up
+						//executing this part of the source code.Groups already being expanded are skipped to support this case. This case should be fixed if we support move and hook up
 						//mode of bulk copy configuration.
 						IList<Guid> children = null;
 						try
@@ -110,6 +113,7 @@ namespace Lantedor.Platform.Windows.Data.CopyConfig.Providers
 							}
 						finally
 							{
+							m_expandingGroups.ExceptWith(expanding);
 							if (children != null)
 								{
 								result.AddRange(children);
