@@ -27,7 +27,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
         /// </returns>
         public override object Convert(object value, Type typeTarget, object parameter, CultureInfo culture)
         {
-            if (Proxy == null || value == null)
+            if (Proxy == null || value == null || !(value is Guid))
             {
                 return EntityType.None;
             }
