@@ -29,10 +29,10 @@ namespace Lantedor.Synergis.Windows.Data.Converters
             if (value is double)
             {
                 var valueAsInt = (double)value;
-                return (valueAsInt - IconWidth < 0) ? (object)0 : valueAsInt - IconWidth;
+                return (valueAsInt - IconWidth < 0) ? (object)0.0 : valueAsInt - IconWidth;
             }
 
-            return 0;
+            return 0.0;
         }
 
         /// <summary>
