@@ -209,15 +209,19 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                     expandChildrenTask.ContinueWith(x =>
                         {
                             // once result is available, attempt to add it to folder and continue with UI feedback...
-                            var entitiesAndChildren = expandChildrenTask.Result;
-                            entitiesAndChildren.Add(child.EntityGuid);
-                            var addTask = Task.Factory.StartNew(() => AddChildrenExpanded(Proxy, entitiesAndChildren, new List<IBOPartition> { specificPartition }));
+                            Task addTask = x;
+                            if (!x.IsFaulted)
+                            {
+                                var entitiesAndChildren = expandChildrenTask.Result;
+                                entitiesAndChildren.Add(child.EntityGuid);
+                                addTask = Task.Factory.StartNew(() => AddChildrenExpanded(Proxy, entitiesAndChildren, new List<IBOPartition> { specificPartition }));
+                            }
 
                             addTask
                                 .ContinueWith(y =>
                                 {
                                     // feedback after task has been terminated.
-                                    success = true;
+                                    success = y.Exception == null;
 
                                     if (waitingDlg != null)
                                     {
@@ -364,20 +368,24 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                     expandChildrenTask.ContinueWith(x =>
                         {
                             // once result is available, attempt to remove it from folder and continue with UI feedback...
-                            var entitiesAndChildren = new HashSet<Guid>();
-                            entitiesAndChildren.Add(child.EntityGuid);
-                            foreach (var item in expandChildrenTask.Result)
+                            Task addTask = x;
+                            if (!x.IsFaulted)
                             {
-                                entitiesAndChildren.Add(item);
-                            }
+                                var entitiesAndChildren = new HashSet<Guid>();
+                                entitiesAndChildren.Add(child.EntityGuid);
+                                foreach (var item in expandChildrenTask.Result)
+                                {
+                                    entitiesAndChildren.Add(item);
+                                }
 
-                            var addTask = Task.Factory.StartNew(() => RemoveChildrenExpanded(Proxy, entitiesAndChildren, new List<IBOPartition> { specificPartition }));
+                                addTask = Task.Factory.StartNew(() => RemoveChildrenExpanded(Proxy, entitiesAndChildren, new List<IBOPartition> { specificPartition }));
+                            }
 
                             addTask
                                 .ContinueWith(y =>
                                 {
                                     // feedback after task has been terminated.
-                                    success = true;
+                                    success = y.Exception == null;
 
                                     if (waitingDlg != null)
                                     {
