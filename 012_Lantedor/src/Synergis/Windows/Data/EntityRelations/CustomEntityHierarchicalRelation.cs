@@ -59,6 +59,7 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
             }
             else
             {
+                hierarchicalRelationHasChanged = true;
                 hierarchicalRelationHasChanged |= specificPartition.AddChild(child.EntityGuid);
             }
 
