@@ -489,6 +489,7 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
 
             if (!HasAccess(parent, child))
             {
+                insufficientPrivilege = true;
                 return false;
             }
             return true;
