@@ -7,6 +7,7 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
     using Lantedor.Windows.Controls;
     using System;
     using System.Collections.Generic;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Windows;
 
@@ -93,6 +94,9 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
         /// <returns></returns>
         public override bool AddChild(IBOEntity parent, IBOEntity child, IBOPartition specificPartition)
         {
+            if (parent != null && parent.EntityGuid == Guids.SystemConfiguration)
+                parent = Proxy.EntityManager.GetEntity<IBOPartition>(Guids.RootPartition);
+
             IBOPartition partition = parent as IBOPartition;
             if (partition == null)
                 return false;
@@ -120,6 +124,16 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                     });
                     expandChildrenTask.ContinueWith((x) =>
                     {
+                        if (x.IsFaulted)
+                        {
+                            // Close the waiting window
+                            Task.Factory.StartNew(() =>
+                            {
+                                waitingDlg.IsWaiting = false;
+                                waitingDlg.WaitingMessages.Clear();
+                            }, CancellationToken.None, TaskCreationOptions.None, uiScheduler);
+                            return;
+                        }
                         List<Guid> entitiesAndChildren = expandChildrenTask.Result;
                         entitiesAndChildren.Add(child.EntityGuid);
                         // Add in the new partition
@@ -194,6 +208,16 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                     });
                     expandChildrenTask.ContinueWith((x) =>
                     {
+                        if (x.IsFaulted)
+                        {
+                            // Close the waiting window
+                            Task.Factory.StartNew(() =>
+                            {
+                                waitingDlg.IsWaiting = false;
+                                waitingDlg.WaitingMessages.Clear();
+                            }, CancellationToken.None, TaskCreationOptions.None, uiScheduler);
+                            return;
+                        }
                         HashSet<Guid> entitiesAndChildren = new HashSet<Guid>();
                         entitiesAndChildren.Add(child.EntityGuid);
                         foreach (Guid entity in expandChildrenTask.Result)
@@ -264,7 +288,10 @@ namespace Lantedor.Synergis.Windows.Data.EntityRelations
                 return false;
 
             if (!HasAccess(parent, child))
+            {
+                insufficientPrivilege = true;
                 return false;
+            }
 
             // Check that the current user privilege are at least "Assign" on the child's partition
             if (!Proxy.SecurityManager.AreAccessLevelsOnLoggedOnUserSufficient(EntityAccessLevel.Assign, child.EntityGuid))
