@@ -283,7 +283,7 @@ namespace Lantedor.Synergis.Windows.Data.Events
                     m_items.Add(panelNode);
                     m_dicItems.Add((int)EventType.PanelReset, panelNode);
                     // this event doesn't need a source : add it to the exclusion list
-                    exclusions.Add(panelNode.EventTypeData);
+                    exclusions = new List<EventTypeData>(exclusions) { panelNode.EventTypeData };
                 }
             }
 
