@@ -501,6 +501,7 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
                     }
 
                     xmlFieldPreferences = new List<FieldPreference>(fieldPreferences);
+                    preference.FieldsPreference = xmlFieldPreferences;
                     taskFieldsPreference.Add(preference);
 
                     currentUser.TasksFieldsPreference = taskFieldsPreference;
@@ -583,6 +584,11 @@ namespace Lantedor.Synergis.Windows.Data.Layouts
                 fieldPreferences = new List<FieldPreference>(tempFieldPreferences);
 
                 var task = this as IUserTaskPage;
+                if (task == null)
+                {
+                    return;
+                }
+
                 var preference = new TaskFieldsPreference {Task = TaskProvider.GetTaskGuid(task.TaskType)};
                 var xmlFieldPreferences = preference.SecondaryFieldsPreference;
                 SaveFieldPreferences(ref fieldPreferences, ref xmlFieldPreferences, ref preference);
