@@ -421,7 +421,8 @@ namespace Lantedor.Synergis.Windows.Data
                     AllowOfflineExecutionAttribute allowOfflineExecutionAsttribute;
                     if (type.TryGetFirstAttribute(out allowOfflineExecutionAsttribute))
                     {
-                        m_discoveredTypes.Add(new TypeDefinition(Workspace, type, false, DiscoveredType.AvailableOffline));
+                        if (m_discoveredTypes.All(c => c.Type != type))
+                            m_discoveredTypes.Add(new TypeDefinition(Workspace, type, false, DiscoveredType.AvailableOffline));
                     }
                     else
                     {
