@@ -106,7 +106,7 @@ namespace Lantedor.Synergis.Windows.Data.Notifications
         /// Compare this object to another.
         /// </summary>
         /// <param name="other">The notification to compare.</param>
-        /// <returns>Zero if equal, -1 if <paramref name="other"/> is null, otherwise 1.</returns>
+        /// <returns>Zero if equal, -1 if <paramref name="other"/> is null, otherwise the order by message type, then body.</returns>
         public int CompareTo(INotification other)
         {
             if (other != null)
@@ -115,7 +115,8 @@ namespace Lantedor.Synergis.Windows.Data.Notifications
                 {
                     return 0;
                 }
-                return 1;
+                int result = ((int)MessageType).CompareTo((int)other.MessageType);
+                return result != 0 ? result : string.CompareOrdinal(Body, other.Body);
             }
 
             return -1;
