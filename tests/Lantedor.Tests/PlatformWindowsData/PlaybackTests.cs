@@ -24,6 +24,7 @@ namespace Lantedor.Tests.PlatformWindowsData
             Assert.Equal(Speed.SlowReverse1by3x, PlaybackHelper.ConvertSpeedToEnumValue(PlaybackHelper.ConvertEnumValueToSpeed(Speed.SlowReverse1by3x)));
             Assert.Equal(Speed.SlowForward1by8x, PlaybackHelper.ConvertSpeedToEnumValue(0.125));
             Assert.False(PlaybackHelper.IsSupportedSpeed(3));
+            Assert.False(PlaybackHelper.IsSupportedSpeed(1.5));
             Assert.True(PlaybackHelper.IsSupportedSpeed(-0.5));
             Assert.True(PlaybackHelper.IsReverseSlowMotion(-0.25));
             Assert.False(PlaybackHelper.IsSlowMotion(-1));

@@ -340,9 +340,9 @@ namespace Lantedor.Synergis.Windows.Data
         public static bool IsSupportedSpeed(double speed)
         {
             // A rate is supported when it converts to a step other than the Forward1x fallback, or
-            // when its truncated integer part is 1, which lets a real 1x rate through. For
-            // example, 0.5 and 1 give true, and 3 gives false.
-            return ConvertSpeedToEnumValue(speed) != ePlaybackSpeed.Forward1x || (int)speed == 1;
+            // when its truncated hundredths are 100, which lets a real 1x rate through. For
+            // example, 0.5 and 1 give true, and 1.5 and 3 give false.
+            return ConvertSpeedToEnumValue(speed) != ePlaybackSpeed.Forward1x || (int)(speed * 100) == 100;
         }
 
         /// <summary>
