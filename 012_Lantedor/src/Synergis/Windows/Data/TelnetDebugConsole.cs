@@ -188,8 +188,8 @@ namespace Lantedor.Synergis.Windows.Data
         {
             // Only the process name is used. For a process named Client and the message "Disk
             // full", the result is "Client - Disk full".
-            var currentProcess = Process.GetCurrentProcess();
-            return $"{currentProcess.ProcessName} - {message}";
+            using (var currentProcess = Process.GetCurrentProcess())
+                return $"{currentProcess.ProcessName} - {message}";
         }
     }
 }
