@@ -162,8 +162,8 @@ namespace Lantedor.Platform.Workspace.Command
 
         public void DispatchCommand(Guid commandId, Object param)
         {
-            // When remote, an unknown command or a local-only command does nothing at all; it is
-            // not run locally.
+            // When remote, an unknown command does nothing at all; a local-only command is run
+            // locally.
             if (m_context.IsLocal == false)
             {
                 IWorkspaceCommand command;
@@ -188,6 +188,8 @@ namespace Lantedor.Platform.Workspace.Command
 
                     return;
                 }
+
+                ExecuteCommand(commandId, param);
             }
             else
             {
