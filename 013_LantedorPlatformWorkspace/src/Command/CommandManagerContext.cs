@@ -265,9 +265,8 @@ namespace Lantedor.Platform.Workspace.Command
             foreach (IMonitor monitor in Workspace.Monitors)
             {
                 Int32 logicalId = monitor.LogicalId;
-                // A match with any monitor of this workspace makes the target local; a monitor
-                // whose logical id is 0 makes every target local.
-                if (logicalId == 0 || logicalId == Monitor)
+                // A match with any monitor of this workspace makes the target local.
+                if (logicalId == Monitor)
                 {
                     isLocal = true;
                     break;
