@@ -76,7 +76,7 @@ namespace Lantedor.Platform.Workspace.Monitors
             // suppressed by m_cleaningPages, so one change event is raised at the end, from the
             // original page to the final one.
             var initialActivePage = ActivePage;
-            IPage newActivePage = null;
+            IPage newActivePage = initialActivePage;
             try
             {
                 m_cleaningPages = true;
@@ -96,7 +96,7 @@ namespace Lantedor.Platform.Workspace.Monitors
                 m_cleaningPages = false;
                 // The event is raised in the finally block, so it fires even if a Close throws, as
                 // long as the active page changed before that.
-                if (newActivePage != null && newActivePage != initialActivePage)
+                if (newActivePage != initialActivePage)
                     OnActivePageChanged(initialActivePage, newActivePage);
             }
         }
