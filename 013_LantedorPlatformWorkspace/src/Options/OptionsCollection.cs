@@ -215,13 +215,15 @@ namespace Lantedor.Platform.Workspace.Options
                         // Moves onto the root element. A missing IsEnabled attribute keeps flag
                         // true; an unparseable value makes TryParse set it to false, disabling the
                         // import.
-                        reader.Read();
+                        reader.MoveToContent();
                         bool flag = true;
                         if (reader.HasAttributes)
                         {
-                            reader.MoveToAttribute(IsEnabledTag);
-                            reader.ReadAttributeValue();
-                            bool.TryParse(reader.Value, out flag);
+                            if (reader.MoveToAttribute(IsEnabledTag))
+                            {
+                                reader.ReadAttributeValue();
+                                bool.TryParse(reader.Value, out flag);
+                            }
                             stringBuilder.AppendLine("IsEnabled: " + flag);
                             reader.MoveToAttribute(VersionTag);
                             reader.ReadAttributeValue();
