@@ -27,7 +27,7 @@ namespace Lantedor.Archiver.Common
         /// </summary>
         public bool Equals(LocatorInfo other)
         {
-            return ListEqualsHelper.ListEquals(LocatorEndPoints, other.LocatorEndPoints, true, false, null) && string.Equals(Certificate, other.Certificate) && SecureCommunication == other.SecureCommunication;
+            return !ReferenceEquals(other, null) && ListEqualsHelper.ListEquals(LocatorEndPoints, other.LocatorEndPoints, true, false, null) && string.Equals(Certificate, other.Certificate) && SecureCommunication == other.SecureCommunication;
         }
     }
 }

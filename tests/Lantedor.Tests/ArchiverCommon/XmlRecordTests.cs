@@ -116,6 +116,7 @@ namespace Lantedor.Tests.ArchiverCommon
             Assert.True(first.Equals(second));
             second.SecureCommunication = true;
             Assert.False(first.Equals(second));
+            Assert.False(first.Equals(null));
         }
     }
 }
