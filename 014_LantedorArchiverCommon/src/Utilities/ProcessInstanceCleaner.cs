@@ -70,6 +70,7 @@ namespace Lantedor.Archiver.Common.Utilities
                 // Every process with this name is visited; only validProcessId is spared, so
                 // passing the caller's own PID keeps the caller alive.
                 foreach (var process in Process.GetProcessesByName(processName))
+                using (process)
                 {
                     if (process.Id != validProcessId)
                     {
@@ -139,7 +140,11 @@ namespace Lantedor.Archiver.Common.Utilities
             // the value may be null when it cannot be read.
             using (var searcher = new ManagementObjectSearcher($"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {processId}"))
             {
-                return searcher.Get().Cast<ManagementObject>().First()["CommandLine"] as string;
+                using (var results = searcher.Get())
+                using (var result = results.Cast<ManagementObject>().First())
+                {
+                    return result["CommandLine"] as string;
+                }
             }
         }
 
