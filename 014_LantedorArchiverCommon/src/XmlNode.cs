@@ -167,10 +167,10 @@ namespace Lantedor.Archiver.Common
                 ServerId = ServerId,
                 NetworkPhysicalAddress = NetworkPhysicalAddress,
                 DatabaseConfiguration = DatabaseConfiguration.Clone(),
-                DriveGroups = DriveGroups,
+                DriveGroups = DriveGroups != null ? new List<XmlDriveGroup>(DriveGroups) : null,
                 RtspPort = RtspPort,
                 UnitControlRtspPort = UnitControlRtspPort,
-                LocatorEndPoints = LocatorEndPoints
+                LocatorEndPoints = LocatorEndPoints != null ? new List<string>(LocatorEndPoints) : null
             };
         }
 
@@ -223,14 +223,14 @@ namespace Lantedor.Archiver.Common
                 return base.Equals(obj);
 
             if (!(obj is XmlNode))
-                throw new InvalidCastException("The specified object is not of type XmlNode");
+                return false;
 
             return Equals(obj as XmlNode);
         }
 
         public override int GetHashCode()
         {
-            int hash = base.GetHashCode() ^ RtspPort.GetHashCode();
+            int hash = RtspPort.GetHashCode();
             hash = hash ^ UnitControlRtspPort;
             hash ^= AgentId.GetHashCode();
             hash ^= ServerId.GetHashCode();
@@ -241,9 +241,9 @@ namespace Lantedor.Archiver.Common
             if(DatabaseConfiguration!=null)
                 hash ^= DatabaseConfiguration.GetHashCode();
             if (DriveGroups != null)
-                hash ^= DriveGroups.GetHashCode();
+                hash ^= DriveGroups.Count;
             if(LocatorEndPoints!=null )
-                hash ^= LocatorEndPoints.GetHashCode();
+                hash ^= LocatorEndPoints.Count;
             return hash;
         }
 

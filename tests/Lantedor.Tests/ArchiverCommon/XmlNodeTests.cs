@@ -51,7 +51,20 @@ namespace Lantedor.Tests.ArchiverCommon
             clone = node.Clone();
             clone.DriveGroups = new List<XmlDriveGroup>();
             Assert.False(node.Equals(clone));
-            Assert.Throws<InvalidCastException>(() => node.Equals("node"));
+            Assert.False(node.Equals("node"));
+        }
+
+        [Fact]
+        public void Clone_KeepsItsOwnLists_AndHashesAsTheOriginal()
+        {
+            XmlNode node = CreateNode();
+            XmlNode clone = node.Clone();
+            Assert.Equal(node.GetHashCode(), clone.GetHashCode());
+
+            clone.LocatorEndPoints.Add("other:4590");
+            clone.DriveGroups.Clear();
+            Assert.Single(node.LocatorEndPoints);
+            Assert.Single(node.DriveGroups);
         }
     }
 }
