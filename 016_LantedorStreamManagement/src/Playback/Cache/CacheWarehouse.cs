@@ -172,11 +172,11 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         if ((isForward && availableCacheItem.Value.DataRange.EndTime <= originalRequest.PartialRequestTime) ||
                             (!isForward && availableCacheItem.Value.DataRange.StartTime >= originalRequest.PartialRequestTime))
                         {
-                            m_logger.Debug.Maybe(logger => logger.Trace(new TraceEntry("Existing cache found but does not contain interesting data. Partial request time will be updated to {0}...", availableCacheItem.Value.QueryRange.EndTime.ToLogTime(true))
+                            m_logger.Debug.Maybe(logger => logger.Trace(new TraceEntry("Existing cache found but does not contain interesting data. Partial request time will be updated to {0}...", (isForward ? availableCacheItem.Value.QueryRange.EndTime : availableCacheItem.Value.QueryRange.StartTime).ToLogTime(true))
                                                                     .SetDetailedMessage(availableCacheItem.Value.ToString(true))));
 
                             // Cache was found to not contain data being asked for...
-                            originalRequest.PartialRequestTime = availableCacheItem.Value.QueryRange.EndTime;
+                            originalRequest.PartialRequestTime = isForward ? availableCacheItem.Value.QueryRange.EndTime : availableCacheItem.Value.QueryRange.StartTime;
                             // The handle is released before the next lookup because it is not
                             // returned to the caller.
                             availableCacheItem.Release();
