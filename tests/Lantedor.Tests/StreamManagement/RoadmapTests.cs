@@ -121,6 +121,36 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
+        public void SequenceBin_JoinsASequenceWithBothNeighbours_AndBoundsABackwardSetByItsSequences()
+        {
+            var a = Sources.Archiver(1);
+            using (var bin = new SequenceBin(Context()))
+            {
+                bin.AddSequences(new DateTimeRange(At(0), At(30)), new[] { Sources.Sequence(a, At(0), At(10)), Sources.Sequence(a, At(20), At(30)) });
+
+                Assert.Equal(new DateTimeRange(At(5), At(25)), bin.GetSequenceSet(new DateTimeRange(At(5), At(25)), false).CacheQueryRange);
+
+                bin.AddSequences(new DateTimeRange(At(0), At(30)), new[] { Sources.Sequence(a, At(10), At(20)) });
+
+                Assert.Equal(new DateTimeRange(At(0), At(30)), bin.GetAllSequences()[a].Single().Range);
+            }
+        }
+
+        [Fact]
+        public void SequenceBin_ExpandedToTheLeft_KeepsTheRoadmapInTimeOrder()
+        {
+            var a = Sources.Archiver(1);
+            using (var bin = new SequenceBin(Context()))
+            {
+                bin.AddSequences(new DateTimeRange(At(20), At(30)), new[] { Sources.Sequence(a, At(20), At(30)), Sources.Sequence(Sources.Archiver(2), At(25), At(30)) });
+                bin.GetRoadMap(new DateTimeRange(At(20), At(30)));
+                bin.AddSequences(new DateTimeRange(At(0), At(20)), new[] { Sources.Sequence(a, At(0), At(5)), Sources.Sequence(a, At(10), At(15)) });
+
+                Assert.Equal(new[] { At(0), At(10), At(20) }, bin.GetRoadMap(new DateTimeRange(At(0), At(30))).Select(s => s.Range.StartTime));
+            }
+        }
+
+        [Fact]
         public void FindNearest_SkipsTheSequenceThatEndsAtTheTime()
         {
             var roadmap = new Roadmap();

@@ -115,11 +115,10 @@ namespace Lantedor.StreamManagement.Playback.Cache
         public IDateTimeRange NearLiveAwareCoveredRange
         {
             // Gives a covered range whose end takes clock drift into account. The lock taken here
-            // is on the dictionary, not on m_syncRoot, so it does not exclude the other members,
-            // which lock m_syncRoot.
+            // is m_syncRoot, the same one the other members take.
             get
             {
-                lock (m_sequences)
+                lock (m_syncRoot)
                 {
                     // Now in UTC
                     DateTime now = DateTime.UtcNow.Subtract(CacheConfiguration.Default.ClockDriftTolerance);
@@ -499,10 +498,10 @@ namespace Lantedor.StreamManagement.Playback.Cache
 
                     bool expandToStart = node != null && !node.Value.IsCompatible(sequence);
                     
-                    // The list order is reversed here, so these bounds take the found sequence's
-                    // start and the earliest sequence's end. They are not the span of the set.
-                    DateTime intersectionStart = DateTimeHelper.Max(requestedRange.StartTime, sequences.First().Range.StartTime);
-                    DateTime intersectionEnd = DateTimeHelper.Min(requestedRange.EndTime, sequences.Last().Range.EndTime);
+                    // The list order is reversed here, so these bounds take the earliest
+                    // sequence's start and the found sequence's end.
+                    DateTime intersectionStart = DateTimeHelper.Max(requestedRange.StartTime, sequences.Last().Range.StartTime);
+                    DateTime intersectionEnd = DateTimeHelper.Min(requestedRange.EndTime, sequences.First().Range.EndTime);
 
                     return new SequenceSet(foundSequenceSource, expandToStart, expandFwd, sequences, intersectionStart, intersectionEnd);
                 }
@@ -765,9 +764,11 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         SourceSequence seqComb;
                         // Combining with the previous sequence replaces that node. When the new
                         // sequence had already been merged into the next node, that combined node
-                        // stays in the list as well.
+                        // is replaced as well.
                         if ( prevSeqNode.Value.TryCombine( newSequence, out seqComb))
                         {
+                            if (combinedWithAfter)
+                                list.Remove(prevSeqNode.Next);
                             list.AddAfter( prevSeqNode, seqComb);
                             list.Remove( prevSeqNode);
 
@@ -961,9 +962,9 @@ namespace Lantedor.StreamManagement.Playback.Cache
                 {
                     m_logger.Info?.Trace($"Building roadmap from left of {rightEnd}");
                     var start = BuildRoadmap(null, rightEnd, leftDirty);
-                    // AddFirst puts each item at the front, so the built list ends up in reverse
-                    // order ahead of the clean part.
-                    foreach (var item in start)
+                    // AddFirst puts each item at the front, so the built list is walked backwards
+                    // to keep its order ahead of the clean part.
+                    foreach (var item in start.Reverse())
                         cleanRoadmap.AddFirst(item);
                 }
                 else
