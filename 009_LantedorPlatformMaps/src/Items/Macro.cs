@@ -72,8 +72,8 @@ namespace Lantedor.Platform.Maps.Items
         /// </summary>
         private FrameworkElement m_popupContent;
         /// <summary>
-        /// Set only in Initialize, and only when a workspace is given. While it is null,
-        /// IsUpdateRequired adds no icon check and Update stops after the base call.
+        /// Set in Initialize, when a workspace is given, and again when the entity id changes.
+        /// While it is null, IsUpdateRequired adds no icon check and Update stops after the base call.
         /// </summary>
         private IBOMacro m_boMacro;
         #endregion
@@ -336,6 +336,13 @@ namespace Lantedor.Platform.Maps.Items
         protected override IMapObject CreateMapObject()
         {
             return new MOMacro();
+        }
+
+        protected override void OnEntityIdChanged()
+        {
+            base.OnEntityIdChanged();
+
+            m_boMacro = Proxy?.EntityManager.GetEntity<IBOMacro>(EntityId);
         }
 
         private void EnsureContentBuilt()
