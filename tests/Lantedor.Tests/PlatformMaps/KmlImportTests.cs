@@ -151,6 +151,13 @@ namespace Lantedor.Tests.PlatformMaps
             MapSymbol gate = recorder.Layers.Single().MapSymbols.Single();
             Assert.Equal(Png, gate.IconUri.Image);
             Assert.Equal("<img src='data:image/png;base64," + Convert.ToBase64String(Png) + "'> main gate", gate.Description);
+
+            // Two images whose paths differ only in case still import the layers.
+            path = WriteKmz("cased.kmz", Entry("files/pin.png", Png), Entry("files/PIN.png", Png), Entry("doc.kml", Encoding.UTF8.GetBytes(Document)));
+            parser = new KmlFileParser();
+            recorder = new Recorder(parser);
+            Assert.True(parser.Parse(path));
+            Assert.Equal(Png, recorder.Layers.Single().MapSymbols.Single().IconUri.Image);
         }
 
         [Fact]
@@ -226,6 +233,13 @@ namespace Lantedor.Tests.PlatformMaps
 
             Assert.True(crossing.IsPartOfArea(view));
             Assert.False(crossing.IsPartOfArea(new LatLngRectangle(30, 30, 20, 40)));
+
+            // Its first segment crosses the view, but the diagonal of its bounds misses it.
+            var bent = new MapLine();
+            bent.Add(new MapPoint(0, -5));
+            bent.Add(new MapPoint(0, 5));
+            bent.Add(new MapPoint(10, 5));
+            Assert.True(new KmlMapObject(bent, Guid.NewGuid(), "layer").IsPartOfArea(view));
             Assert.False(new KmlMapObject(new MapLine(), Guid.Empty, "empty").IsPartOfArea(view));
         }
     }
