@@ -108,6 +108,31 @@ namespace Lantedor.Tests.PlatformWindowsControls.Filters
         }
 
         [Fact]
+        public void EntityCriteria_Copy_DoesNotShareItsEntityListsWithTheOriginal()
+        {
+            Guid a = Guid.NewGuid();
+            var original = new EntityCriteria { IncludedEntities = { a } };
+            var copy = new EntityCriteria(original);
+
+            copy.IncludedEntities.Add(Guid.NewGuid());
+            copy.ExcludedEntities.Add(a);
+
+            Assert.Equal(new[] { a }, original.IncludedEntities);
+            Assert.Empty(original.ExcludedEntities);
+        }
+
+        [Fact]
+        public void DateTimeCriteria_AcceptsAnOpenEndedRange_AndReadsASpanShorterThanADayInHours()
+        {
+            Assert.True(new DateTimeCriteria(new DateTime(2024, 5, 1), default(DateTime), true, false).IsValid());
+            Assert.False(new DateTimeCriteria(new DateTime(2024, 5, 2), new DateTime(2024, 5, 1)).IsValid());
+
+            var relative = new DateTimeCriteria();
+            relative.InitializeFromFields(null, "Time", TimeSpan.FromHours(3), null);
+            Assert.Equal(new object[] { 3, RelativeTimeUnit.Hours }, new object[] { relative.Quanta, relative.TimeUnit });
+        }
+
+        [Fact]
         public void DateTimeRangeCriterion_Range_FollowsItsRelativeOrAbsoluteBounds()
         {
             Guid field = Guid.NewGuid();
