@@ -66,6 +66,11 @@ namespace Lantedor.Tests.PlatformWorkspace
             Assert.Contains("Importing extension DisplayOptions", log);
             // The imported extension is saved at once, in the folder of its local options.
             Assert.Contains("<TileCount>9</TileCount>", File.ReadAllText(Path.Combine(Lantedor.Workspace.Options.OptionsCollection.GetPersistenceAttributeFolder(typeof(LocalPersistenceAttribute)), "DisplayOptions.xml")));
+
+            // A file that starts with an XML declaration, or whose root has no IsEnabled, is imported too.
+            var declared = new DisplayOptions();
+            Assert.True(m_options.Import("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + xml.Replace("IsEnabled=\"true\" ", ""), LocalAndUser, new IOptionsExtension[] { declared }, out log), log);
+            Assert.Equal(9, declared.TileCount);
         }
 
         [Fact]
