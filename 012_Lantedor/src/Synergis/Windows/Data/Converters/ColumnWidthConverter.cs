@@ -60,7 +60,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
                     return remainingWidth;
                 }
 
-                return defaultValue;
+                return (double)defaultValue;
             }
         }
 
@@ -111,7 +111,7 @@ namespace Lantedor.Synergis.Windows.Data.Converters
                     return remainingWidth;
                 }
 
-                return defaultValue;
+                return (double)defaultValue;
             }
         }
 
