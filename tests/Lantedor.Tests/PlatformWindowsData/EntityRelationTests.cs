@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using Lantedor.DirectoryServer;
+using Lantedor.Platform.Windows.Data.CopyConfig.Providers;
 using Lantedor.Synergis.Common;
 using Lantedor.Synergis.Common.Enumerations;
+using Lantedor.Synergis.Common.Interfaces.DatastoreProxy;
 using Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities;
 using Lantedor.Synergis.Windows.Data.EntityRelations;
 using Xunit;
@@ -37,6 +40,8 @@ namespace Lantedor.Tests.PlatformWindowsData
 
             Assert.False(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
             Assert.False(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Guards)));
+            Assert.False(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera), null, out bool insufficientPrivilege));
+            Assert.True(insufficientPrivilege);
 
             directory.Directory.Find(TestDirectory.Partition).Members.Add(TestDirectory.Admin);
             Assert.True(relation.SupportsAdd(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
@@ -67,6 +72,22 @@ namespace Lantedor.Tests.PlatformWindowsData
 
             Assert.IsType<SystemConfigurationHierarchicalRelation>(relation);
             Assert.False(relation.AddChild(entities.GetEntity<IBOEntity>(TestDirectory.Lobby), entities.GetEntity<IBOEntity>(TestDirectory.Camera)));
+        }
+
+        [Fact]
+        public void RoleGroupHoldingItselfIsExpandedOnce()
+        {
+            var directory = new TestDirectory().LogOn();
+            Guid group = Guid.NewGuid(), archiver = Guid.NewGuid();
+            directory.Directory.Add(new DirectoryEntity(TestDirectory.Entity(EntityType.RoleGroup, group, "Roles", TestDirectory.Member(group), TestDirectory.Member(archiver))));
+            directory.Directory.Add(new DirectoryEntity(TestDirectory.Entity(EntityType.ArchiverRole, archiver, "Archiver")));
+
+            Assert.Equal(new[] { archiver }, new UnitProvider().Children(directory.Client.Proxy, new[] { group }));
+        }
+
+        class UnitProvider : CopyConfigUnitProvider
+        {
+            public IList<Guid> Children(IDatastoreProxy proxy, IList<Guid> entities) => GetChildren(proxy, entities);
         }
 
         [Fact]
