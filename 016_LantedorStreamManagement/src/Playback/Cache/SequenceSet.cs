@@ -56,8 +56,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
         }
 
         /// <summary>
-        /// Only compiled into DEBUG builds; it gathers messages about unset boundaries and a seek
-        /// time outside the range.
+        /// Only compiled into DEBUG builds; it asserts that there are no unset boundaries and no
+        /// seek time outside the range.
         /// </summary>
         [Conditional("DEBUG")]
         public void Validate(bool isForward, DateTime seekTime)
@@ -96,6 +96,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
                     builder.AppendFormat("Invalid sequence range {0}\r\n", sourceSequence);
                 }
             }
+
+            Debug.Assert(builder.Length == 0, builder.ToString());
         }
 
         /// <summary>
