@@ -143,6 +143,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
         {
             lock (m_bins)
             {
+                foreach (var bin in m_bins)
+                    bin.Dispose();
                 m_bins.Clear();
             }
 
