@@ -192,7 +192,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
 
             // Restricted (segmented) sequences must keep exact boundaries, so they never join
             // across a gap.
-            if (combinedRange == null && !IsRestricted && IsNear(combineWith.Range))
+            if (combinedRange == null && !IsRestricted && !combineWith.IsRestricted && IsNear(combineWith.Range))
             {
                 // The gap is absorbed into the result. For example, 10:00:00-10:00:10 and
                 // 10:00:13-10:00:20 become 10:00:00-10:00:20.
