@@ -91,7 +91,7 @@ namespace Lantedor.StreamManagement.Playback.Data
 
                 case "ArrayOfEvent":
                 case "ArrayOfEvent2":
-                    if (version < VersionEventSerializationChanged)
+                    if (version < VersionEventSerializationChanged && typeof(T) == typeof(Event))
                     {
                         storageType = typeof(List<Data.Compatibility_5_2_0_0.Event5_2>);
                         serializer = m_serializerEvent5_2;
