@@ -73,8 +73,7 @@ namespace Lantedor.StreamManagement.Playback.Data.Compatibility_5_2_0_0
 
         public override QueryCriteria Upgrade()
         {
-            // TypesArray must be non-null here. The List constructor throws on null, so criteria
-            // read without a Types element cannot be upgraded.
+            // Criteria read without a Types element are upgraded with an empty type list.
             return new EventSearchCriteria(Source)
                    {
                        DateTimeAscending = DateTimeAscending,
@@ -87,7 +86,7 @@ namespace Lantedor.StreamManagement.Playback.Data.Compatibility_5_2_0_0
                        StartTimeSearchComparison = StartTimeSearchComparison,
                        StartTimeUpperLimit = StartTimeUpperLimit,
                        StartTimeUpperLimitSearchComparison = StartTimeUpperLimitSearchComparison,
-                       Types = new List<ArchiverEventType>(TypesArray)
+                       Types = new List<ArchiverEventType>(TypesArray ?? new ArchiverEventType[0])
                    };
         }
 
