@@ -97,7 +97,20 @@ namespace Lantedor.StreamManagement.Playback.Data
             if (obj == null)
                 return 1;
 
-            return GetHashCode() - obj.GetHashCode();
+            var other = obj as Event;
+            if (other == null)
+                return GetHashCode().CompareTo(obj.GetHashCode());
+
+            int result = Timestamp.CompareTo(other.Timestamp);
+            if (result == 0)
+                result = ((int)Type).CompareTo((int)other.Type);
+            if (result == 0)
+                result = Value.CompareTo(other.Value);
+            if (result == 0)
+                result = string.CompareOrdinal(Note, other.Note);
+            if (result == 0)
+                result = string.CompareOrdinal(XmlData, other.XmlData);
+            return result;
         }
 
         public override bool Equals(object obj)
