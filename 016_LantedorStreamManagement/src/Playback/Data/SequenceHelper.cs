@@ -85,16 +85,16 @@ namespace Lantedor.StreamManagement.Playback.Data
             {
                 if (currentSequence == null)
                 {
-                    currentSequence = s;
+                    currentSequence = new Sequence(s);
                     continue;
                 }
 
                 if (predicate(currentSequence, s))
-                    currentSequence.EndTime = s.EndTime;
+                    currentSequence.EndTime = Max(currentSequence.EndTime, s.EndTime);
                 else
                 {
                     result.Add(currentSequence);
-                    currentSequence = s;
+                    currentSequence = new Sequence(s);
                 }
             }
             if (currentSequence != null)
@@ -221,7 +221,10 @@ namespace Lantedor.StreamManagement.Playback.Data
                             EndTime = end,
                             SourceGuid = foundSequence.SourceGuid,
                             StartTime = start,
-                            SequenceSourceType = foundSequence.SequenceSourceType
+                            SequenceSourceType = foundSequence.SequenceSourceType,
+                            Encrypted = foundSequence.Encrypted,
+                            UniqueSource = foundSequence.UniqueSource,
+                            ArchiverGuid = foundSequence.ArchiverGuid
                         };
                     }
                 }
