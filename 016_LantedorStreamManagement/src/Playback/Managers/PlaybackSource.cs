@@ -21,7 +21,7 @@ namespace Lantedor.StreamManagement.Playback.Managers
         public PlaybackSource(PlaybackSource<T> copy)
         {
             Location = copy.Location;
-            SourceVersion = new Version(copy.SourceVersion.ToString());
+            SourceVersion = copy.SourceVersion == null ? null : new Version(copy.SourceVersion.ToString());
         }
 
         public PlaybackSource(T location)
