@@ -116,8 +116,8 @@ namespace Lantedor.StreamManagement.Playback.Managers
             {
                 var check = (PlaybackSourceSwitch<TLocation>)obj;
                 if (AnchorTime == check.AnchorTime
-                    && ReferenceEquals(PlaybackSourceAfterTime, check.PlaybackSourceAfterTime)
-                    && ReferenceEquals(PlaybackSourceBeforeTime, check.PlaybackSourceBeforeTime)
+                    && object.Equals(PlaybackSourceAfterTime, check.PlaybackSourceAfterTime)
+                    && object.Equals(PlaybackSourceBeforeTime, check.PlaybackSourceBeforeTime)
                     && NextSequenceTime == check.NextSequenceTime
                     && PreviousSequenceTime == check.PreviousSequenceTime)
                 {
