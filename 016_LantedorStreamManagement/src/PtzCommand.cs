@@ -3,6 +3,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace Lantedor.StreamManagement
@@ -100,6 +101,8 @@ namespace Lantedor.StreamManagement
 		{
 			bool success = false;
 			ptzCommand = null;
+			try
+			{
 			var xElement = XDocument.Parse(xmlPtzCommand).Element(CommandElement);
 			if (xElement != null)
 			{
@@ -140,6 +143,10 @@ namespace Lantedor.StreamManagement
 					}
 				}
 			}
+			}
+			catch (XmlException) { ptzCommand = null; }
+			catch (FormatException) { ptzCommand = null; }
+			catch (OverflowException) { ptzCommand = null; }
 			return success;
 		}
 
@@ -169,7 +176,8 @@ namespace Lantedor.StreamManagement
 
 		public bool Equals(PtzCommand other)
 		{
-			return CommandType == other.CommandType &&
+			return other != null &&
+					CommandType == other.CommandType &&
 					Argument1 == other.Argument1 &&
 					Argument2 == other.Argument2 &&
 					Argument3 == other.Argument3 &&
