@@ -77,8 +77,14 @@ namespace Lantedor.StreamManagement
 		public NumberOfPerformanceCounter GlobalRefusedRequestCount
 		{ get; set; }
 
+		private readonly object m_lock = new object();
+		private int m_generation;
+
 		public void Close()
 		{
+			lock (m_lock)
+			{
+			m_generation++;
 			try
 			{
 				DescribeRequestCount?.Dispose(); DescribeRequestCount = null;
@@ -105,24 +111,38 @@ namespace Lantedor.StreamManagement
 			catch (Exception)
 			{
 			}
+			}
 		}
 
 		public void Open(Type type)
 		{
 			try
 			{
+				int generation;
+				lock (m_lock)
+				{
+					generation = ++m_generation;
+				}
 				TaskEx.FireAndForget(Task.Run(() =>
 				{
 					switch (type)
 					{
 						case Type.MediaRouter:
 							CreatePerformanceCountersForMediaRouter();
-							OpenMediaRouterCounters();
+							lock (m_lock)
+							{
+								if (generation == m_generation)
+									OpenMediaRouterCounters();
+							}
 							break;
 
 						case Type.Redirector:
 							CreatePerformanceCountersForRedirectors();
-							OpenRedirectorCounters();
+							lock (m_lock)
+							{
+								if (generation == m_generation)
+									OpenRedirectorCounters();
+							}
 							break;
 					}
 				}));
