@@ -122,6 +122,8 @@ namespace Lantedor.StreamManagement.Security
                 var headers = new List<RtspHeaderField>();
                 headers.Add(new RtspHeaderSecurityToken(newToken));
 
+                try
+                {
                 var responseTask = Task<RtspRequestStatus>.Factory.FromAsync(
                     m_rtspClient.BeginGetParam(RtspUrl.Parse(m_streamUrl), string.Empty, "text/plain", "SecurityToken", headers, null, null), m_rtspClient.EndGetParam);
 
@@ -146,7 +148,11 @@ namespace Lantedor.StreamManagement.Security
                     m_token = new SecurityTokenResult(newStringToken, validUntil);
                 }
 
-                m_rtspClient.Disconnect();
+                }
+                finally
+                {
+                    m_rtspClient.Disconnect();
+                }
             }
             // Return current token if already set.
             return m_token;
