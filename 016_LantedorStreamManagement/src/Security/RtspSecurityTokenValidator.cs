@@ -462,6 +462,9 @@ namespace Lantedor.StreamManagement.Security
                 case StreamingMode.Ptz:
                     requiredTokens.Add(MediaAccessTokenDescriptor.Ptz);
                     break;
+                case StreamingMode.Export:
+                    requiredTokens.Add(MediaAccessTokenDescriptor.Export);
+                    break;
             }
 
             // Audio and overlay are mutually exclusive here. Audio is tested first, so a media id
