@@ -229,12 +229,13 @@ namespace Lantedor.StreamManagement.Security
     {
       if (m_renewalStrategy == null)
         return null;
+      List<ITokenRenewalStrategy> additionalStrategies = m_additionalStrategies.ToList();
       SecurityTokenResult response = await m_renewalStrategy.AcquireTokenAsync();
-      if (response != null && m_additionalStrategies.Count > 0)
+      if (response != null && additionalStrategies.Count > 0)
       {
         try
         {
-          foreach (ITokenRenewalStrategy tokenRenewalStrategy in m_additionalStrategies.ToList())
+          foreach (ITokenRenewalStrategy tokenRenewalStrategy in additionalStrategies)
           {
             response = await tokenRenewalStrategy.AcquireTokenAsync(response.TokenString);
             if (response == null)
@@ -307,7 +308,7 @@ namespace Lantedor.StreamManagement.Security
       foreach (ITokenRenewalStrategy additionalStrategy in m_additionalStrategies)
         additionalStrategy.Dispose();
       m_additionalStrategies.Clear();
-      if (!resetOriginalStrategy)
+      if (!resetOriginalStrategy || m_renewalStrategy == null)
         return;
       await m_renewalStrategy.ResetAsync();
     }
