@@ -152,7 +152,12 @@ namespace Lantedor.StreamManagement
         /// <param name="key">The client id to remove</param>
         public void Remove(object key)
         {
-            m_redirectorStatistics.TryRemove(key, out RedirectorStatistics removed);
+            if (m_redirectorStatistics.TryRemove(key, out RedirectorStatistics removed))
+            {
+                SetReceptionBitRate(m_redirectorStatistics.GetReceptionBitRateSum());
+                SetPacketLost(m_redirectorStatistics.GetPacketLostSum());
+                SetPacketReceived(m_redirectorStatistics.GetPacketReceivedSum());
+            }
         }
 
         /// <summary>
