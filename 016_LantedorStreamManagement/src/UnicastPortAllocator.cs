@@ -55,7 +55,16 @@ namespace Lantedor.StreamManagement
 
                     if (Socket.OSSupportsIPv6)
                     {
-                        m_lockedIPv6Socket = CreateSocket(new IPEndPoint(IPAddress.IPv6Any, port));
+                        try
+                        {
+                            m_lockedIPv6Socket = CreateSocket(new IPEndPoint(IPAddress.IPv6Any, port));
+                        }
+                        catch
+                        {
+                            DisposeSocket(m_lockedIPv4Socket);
+                            m_lockedIPv4Socket = null;
+                            throw;
+                        }
                     }
 
                     Logger.Debug?.Trace($"Sucessfully created a socket bound to port {port}");
@@ -69,8 +78,16 @@ namespace Lantedor.StreamManagement
             private static Socket CreateSocket(IPEndPoint endpoint)
             {
                 Socket udpSocket = new Socket(endpoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
-                udpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
-                udpSocket.Bind(endpoint);
+                try
+                {
+                    udpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
+                    udpSocket.Bind(endpoint);
+                }
+                catch
+                {
+                    udpSocket.Close();
+                    throw;
+                }
                 return udpSocket;
             }
 
