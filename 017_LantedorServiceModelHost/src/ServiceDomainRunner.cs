@@ -79,6 +79,8 @@ namespace Lantedor.ServiceModel.Host
                 {
                     throw;
                 }
+
+                return -1;
             }
 
             return 0;

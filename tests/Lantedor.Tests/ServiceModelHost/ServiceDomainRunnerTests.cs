@@ -49,7 +49,7 @@ namespace Lantedor.Tests.ServiceModelHost
                 using (Process orphan = startHost(parent.Id))
                 {
                     Assert.True(orphan.WaitForExit(20000));
-                    Assert.Equal(0, orphan.ExitCode);
+                    Assert.Equal(255, orphan.ExitCode);
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace Lantedor.Tests.ServiceModelHost
             Environment.SetEnvironmentVariable(EntryPoint32.WritePipeHandleEnvironmentKey, handle);
             try
             {
-                Assert.Equal(0, ServiceDomainRunner.Run(new[] { "domain-1", Process.GetCurrentProcess().Id.ToString() }));
+                Assert.Equal(-1, ServiceDomainRunner.Run(new[] { "domain-1", Process.GetCurrentProcess().Id.ToString() }));
             }
             finally
             {
