@@ -33,6 +33,12 @@ namespace OPC_SecurityCenter
             this.m_NumCurrentTagUsed = NumCurrentTagUsed;
 
             setCompanyImage(this.main.XMLInterface.objSettings.strPathImageLogo);
+
+            this.Disposed += (s, e) =>
+            {
+                if (pictureBox_COMPANY_IMAGE.Image != null)
+                    pictureBox_COMPANY_IMAGE.Image.Dispose();
+            };
         }
 
         public void setCompanyImage(string _path)
@@ -52,8 +58,11 @@ namespace OPC_SecurityCenter
                     try
                     {
                         // Any exception while loading the file is caught, leaving pathOkay false.
-                        System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(path);
-                        pictureBox_COMPANY_IMAGE.Image = bmp;
+                        using (System.Drawing.Bitmap fileBmp = new System.Drawing.Bitmap(path))
+                        {
+                            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(fileBmp);
+                            pictureBox_COMPANY_IMAGE.Image = bmp;
+                        }
                         pathOkay = true;
                     }
                     catch
