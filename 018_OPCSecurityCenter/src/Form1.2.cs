@@ -316,6 +316,8 @@ namespace OPC_SecurityCenter
                     // The first subsystem's alarmed-monitor timers are stopped before the
                     // comparison; if the in-memory list is empty, this index throws and the outer
                     // catch reports the update as failed.
+                    var runningCycleTimers = OPCInterface.listSUBSYSTEM[0].mapOPC_MonitorAlarmedCamera
+                        .Where(m => m.Value.timerCycleTile.Enabled).Select(m => m.Value.timerCycleTile).ToList();
                     foreach (var MAP in OPCInterface.listSUBSYSTEM[0].mapOPC_MonitorAlarmedCamera)
                     {
                         MAP.Value.timerCycleTile.Stop();
@@ -338,6 +340,8 @@ namespace OPC_SecurityCenter
                             {
                                 // Returns before anything is copied into OPCInterface, so memory
                                 // and tags keep the old configuration.
+                                foreach (var cycleTimer in runningCycleTimers) cycleTimer.Start();
+                                OPC_RestartTimersAfterCancel();
                                 return true;
                             }
                             is_NeedReCreateTag = true;
@@ -367,6 +371,8 @@ namespace OPC_SecurityCenter
                         " If you load the new configuration, the system will stop the server and recreate the tags, then re-enable the functionality. Are you sure you want to change the configuration?",
                             "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
                                     {
+                                        foreach (var cycleTimer in runningCycleTimers) cycleTimer.Start();
+                                        OPC_RestartTimersAfterCancel();
                                         return true;
                                     }
                                     is_NeedReCreateTag = true;
@@ -788,6 +794,21 @@ namespace OPC_SecurityCenter
             GUI_ObjectListView.Enabled = true;
             OPC_LOG(enumImageLOG.Info, "OPC Server", string.Format("DOWNLOAD Completed!"));
             return resultUpdate;
+        }
+
+        private void OPC_RestartTimersAfterCancel()
+        {
+            GUI_Timer_Connection.Start();
+            if (OPCInterface.objSettings.intStatusUpdate_ms != -1)
+            {
+                GUI_Timer_Status.Start();
+            }
+            GUI_Timer_Command.Start();
+            if (OPCInterface.objSettings.delayMonitorAlarmedCheck > 0)
+            {
+                GUI_TimerMonitorAlarmedCheck.Start();
+            }
+            GUI_ObjectListView.Enabled = true;
         }
 
         /// <summary>
