@@ -434,6 +434,12 @@ namespace OPC_SecurityCenter
                 OPC_LOG(enumImageLOG.Info, "SecurityCenter", String.Format("LoggedOn: SUBSYSTEM({0} {1}). Read all entity configuren in the system. Completed!", indexSubSystem + 1, OPCInterface.listSUBSYSTEM[indexSubSystem].strDescription));
 
             }
+            else
+            {
+                OPC_LOG(enumImageLOG.Error, "SecurityCenter", String.Format("LoggedOn: SUBSYSTEM({0} {1}). Entity configuration query failed.", indexSubSystem + 1, OPCInterface.listSUBSYSTEM[indexSubSystem].strDescription));
+                _sdk.LogOff();
+                return;
+            }
             #endregion
 
             #region SecurityCenter_ConnectionState  |  CHANGE STATE
