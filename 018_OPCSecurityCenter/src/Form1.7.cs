@@ -273,7 +273,7 @@ namespace OPC_SecurityCenter
                             // Reads the head without removing it, so the entry stays in the queue
                             // while it executes.
                             OPC_Command opccommand = queue_OPC_Command[0];
-                            OPC_LOG(enumImageLOG.Command, "OPC Server", String.Format("Command queue [count:{0}]. Command Item:[{1}] Value:[{2}]. In elaboration ...", count, opccommand.hItem.ToString(), opccommand.Value.ToString()));
+                            OPC_LOG(enumImageLOG.Command, "OPC Server", String.Format("Command queue [count:{0}]. Command Item:[{1}] Value:[{2}]. In elaboration ...", count, opccommand.hItem.ToString(), opccommand.Value));
 
                             // Removal comes after the run. RunSecurityCenterCommand catches its
                             // own per-tag exceptions, so even a failed command is removed here.
@@ -283,7 +283,7 @@ namespace OPC_SecurityCenter
                             // length; for example, 3 before the run gives 2 here.
                             count = queue_OPC_Command.Count;
 
-                            OPC_LOG(enumImageLOG.Command, "OPC Server", String.Format("Command queue [count:{0}]. Command Item:[{1}] Value:[{2}]. Completed!", count, opccommand.hItem.ToString(), opccommand.Value.ToString()));
+                            OPC_LOG(enumImageLOG.Command, "OPC Server", String.Format("Command queue [count:{0}]. Command Item:[{1}] Value:[{2}]. Completed!", count, opccommand.hItem.ToString(), opccommand.Value));
                         }
                     }
                 }
