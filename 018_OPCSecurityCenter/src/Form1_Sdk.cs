@@ -48,7 +48,7 @@ public partial class Form1 : Form
     private void _sdk_UnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
         OPC_LOG(enumImageLOG.Event, "SecurityCenter",
-                String.Format("ERROR"));
+                String.Format("ERROR: {0}", e.ExceptionObject));
     }
 
     
