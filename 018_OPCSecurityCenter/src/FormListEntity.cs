@@ -295,8 +295,8 @@ namespace OPC_SecurityCenter
         public void export_ListEntity_CSV()
         {
 
-            // Any exception, from the dialog, the file writer or a row, is caught below and only
-            // printed to the console; the user sees no message and any rows already written stay
+            // Any exception, from the dialog, the file writer or a row, is caught below, printed
+            // to the console and shown to the user in a message box; any rows already written stay
             // in the file.
             try
             {
@@ -365,6 +365,7 @@ namespace OPC_SecurityCenter
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                MessageBox.Show(this, e.Message, "Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
