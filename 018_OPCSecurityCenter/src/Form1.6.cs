@@ -477,6 +477,7 @@ namespace OPC_SecurityCenter
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                MessageBox.Show(this, ex.Message, "Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
