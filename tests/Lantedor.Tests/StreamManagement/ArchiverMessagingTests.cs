@@ -50,6 +50,8 @@ namespace Lantedor.Tests.StreamManagement
             Assert.Equal(new List<ArchiverEventType> { ArchiverEventType.MotionDetected }, read.Types);
             Assert.Equal(s_start, read.EndTime);
             Assert.Equal(s_camera, read.SourceCollection);
+            var allTypes = Assert.IsType<EventSearchCriteria>(QueryCriteria.Deserialize(QueryCriteria.Serialize(new EventSearchCriteria(s_camera), s_beforeNStream), null));
+            Assert.Empty(allTypes.Types);
         }
 
         [Fact]

@@ -36,6 +36,19 @@ namespace Lantedor.Tests.StreamManagement
             IList<Sequence> filled = new List<Sequence> { Sequence(0, 5), Sequence(10, 15) }.Fill(new List<Sequence> { Sequence(0, 20) });
 
             Assert.Equal(new[] { (At(0), At(5)), (At(5), At(10)), (At(10), At(15)), (At(15), At(20)) }, Ranges(filled));
+            IList<Sequence> encrypted = new List<Sequence> { Sequence(0, 5) }.Fill(new List<Sequence> { Sequence(0, 20, encrypted: true) });
+            Assert.Equal(new[] { false, true }, encrypted.Select(s => s.Encrypted));
+        }
+
+        [Fact]
+        public void Accumulate_KeepsTheEndOfASequenceThatHoldsTheNextOne_AndLeavesTheInputAlone()
+        {
+            Sequence outer = Sequence(0, 20);
+
+            List<Sequence> result = new[] { outer, Sequence(5, 10) }.Accumulate((x, y) => y.StartTime <= x.EndTime).ToList();
+
+            Assert.Equal(new[] { (At(0), At(20)) }, Ranges(result));
+            Assert.Equal(At(20), outer.EndTime);
         }
 
         [Fact]

@@ -103,6 +103,7 @@ namespace Lantedor.Tests.StreamManagement
             Assert.Equal(new DateTimeRange(At(0), At(2)), combined.Range);
             Assert.False(first.TryCombine(Sources.Sequence(a, At(1).AddSeconds(6), At(2)), out _));
             Assert.False(first.TryCombine(Sources.Sequence(Sources.Archiver(2), At(1), At(2)), out _));
+            Assert.False(first.TryCombine(new SourceSequence(a, Sources.Video, new DateTimeRange(At(1).AddSeconds(4), At(2)), isRestricted: true), out _));
         }
 
         [Fact]

@@ -103,9 +103,13 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
-        public async Task Source_WithoutStrategy_Throws()
+        public async Task Source_WithoutStrategy_RefusesATokenRequest_ButTakesANewCertificate()
         {
-            await Assert.ThrowsAsync<InvalidOperationException>(() => new SecurityInformationSource().AcquireTokenResponseAsync());
+            var source = new SecurityInformationSource();
+            await Assert.ThrowsAsync<InvalidOperationException>(() => source.AcquireTokenResponseAsync());
+
+            await source.UpdateInformationsAsync(MediaRouterCertificate);
+            Assert.Equal(MediaRouterCertificate, source.MediaRouterCertificateBase64);
         }
 
         [Fact]
@@ -198,6 +202,7 @@ namespace Lantedor.Tests.StreamManagement
             Assert.True(validator.ValidateSecurityToken(live).Success);
             Assert.Equal(token.TokenString, live.SecurityInformation.SecurityToken);
             Assert.StartsWith("Error validating security token: Missing Privilege", validator.ValidateSecurityToken(playback).Error);
+            Assert.StartsWith("Error validating security token: Missing Privilege", validator.ValidateSecurityToken(Request(s_camera, "Export", token.TokenString)).Error);
             Assert.Equal("Invalid collection claim", validator.ValidateSecurityToken(otherCamera).Error);
             Assert.Equal("Security token header not found", validator.ValidateSecurityToken(Request(s_camera, "Live", null)).Error);
         }

@@ -62,6 +62,9 @@ namespace Lantedor.Tests.StreamManagement
             Assert.True(PtzCommand.TryParse(command.ToString(), out PtzCommand read));
             Assert.Equal(command, read);
             Assert.False(PtzCommand.TryParse("<PtzCommand Type='Fly' />", out _));
+            Assert.False(PtzCommand.TryParse("<PtzCommand Type='Zoom' Arg1='fast' />", out _));
+            Assert.False(PtzCommand.TryParse("<PtzCommand Type='Zoom'", out _));
+            Assert.False(command.Equals((PtzCommand)null));
             Assert.Throws<InvalidOperationException>(() => new PtzCommand().ToString());
         }
 
