@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Lantedor.Platform.Windows.Controls;
 using Xunit;
 
-namespace Lantedor.Tests.PlatformWindowsControls.Root2
+namespace Lantedor.Tests.PlatformWindowsControls.Root
 {
     public class DesktopHelperTests
     {

@@ -5,7 +5,7 @@ using System.Threading;
 using Lantedor.Platform.Windows.Controls;
 using Xunit;
 
-namespace Lantedor.Tests.PlatformWindowsControls.Root2
+namespace Lantedor.Tests.PlatformWindowsControls.Root
 {
     public class WebLauncherTests
     {
