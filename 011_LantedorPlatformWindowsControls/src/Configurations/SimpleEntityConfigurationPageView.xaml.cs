@@ -575,7 +575,7 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
                     bool couldBePlugin = (m_entity != null && m_entity.Type == EntityType.Custom && !pages.Any());
 
-                    // Ticket #193358 : Check privileges for super admins
+                    // Check privileges for super admins
                     if (m_configPages.Count == 0 && Entity != Guid.Empty && !couldBePlugin)
                         HasSufficientPrivileges = false;
                 }

@@ -22,7 +22,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
 
             foreach (Enum value in enumType.GetEnumValues())
             {
-                //Special case for UnitType, both because of legacy (so that we don't break the type of values saved) and Sentinel-13225.
+                //Special case for UnitType, both because of legacy (so that we don't break the type of values saved) and feature availability.
                 if (enumType == typeof(UnitType) && !FeatureAvailabilityManager.Instance.IsAvailable((UnitType)(object)value))
                 {
                     continue;

@@ -77,7 +77,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
             List<string> lines = new List<string>();
             int identicalStringsSummary = 1;
 
-            //Issue: 89387... Insure that the summary is not too large.
+            //Insure that the summary is not too large.
             foreach (T phoneEvent in Value)
             {
                 if (!uniqueCollection.Contains(phoneEvent))

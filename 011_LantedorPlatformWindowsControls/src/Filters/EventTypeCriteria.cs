@@ -83,7 +83,7 @@ namespace Lantedor.Platform.Windows.Controls.Filters
         {
             if (Values != null)
             {
-                //Issue: 89387... Insure that the summary is not too large.
+                //Insure that the summary is not too large.
                 List<string> lines = new List<string>();
                 var summary = new StringBuilder();
                 IList<EventTypeData> identicalStringsSummary = new List<EventTypeData>();

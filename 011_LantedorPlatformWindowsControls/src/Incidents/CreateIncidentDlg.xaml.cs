@@ -153,7 +153,7 @@ namespace Lantedor.Platform.Windows.Controls.Incidents {
 			m_lvReferences.ItemsSource = m_references;
 			m_createButtonContextMenu.DataContext = this;
 
-			// Fix copy/paste bug: 44995, 45866
+			// Fix copy/paste bug
 			m_tbDescription.CommandBindings.Add(new CommandBinding(ApplicationCommands.Paste, OnPaste, OnCanExecutePaste));
 
 			m_tbTitle.Focus();

@@ -693,7 +693,7 @@ namespace Lantedor.Platform.Windows.Controls.Model
                 boEntity.Name = GetTrimmedValue(Name);
                 boEntity.Description = GetTrimmedValue(Description);
 
-                // Partition might have been removed => CS 22322
+                // Partition might have been removed
                 foreach (Guid partitionGuid in boEntity.Partitions.Except(Partitions))
                 {
                     Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOPartition partition =

@@ -322,7 +322,7 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
             }
             catch (Exception ex)
             {
-                // WI-45281 - Layout: Defer Partition crash from SimpleOverlayAdornerDecorator::ArrangeOverride()
+                // Layout: Defer Partition crash from SimpleOverlayAdornerDecorator::ArrangeOverride()
                 ApplicationDiagnostic.Trace($"Crash occured in {nameof(SimpleOverlayAdornerDecorator)}::ArrangeOverride()", ex);
             }
             return size;

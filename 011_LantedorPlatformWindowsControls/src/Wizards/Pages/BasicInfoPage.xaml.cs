@@ -39,7 +39,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
 			DependencyProperty.Register("ShowOwnerPartition", typeof(bool), typeof(BasicInfoPage), new UIPropertyMetadata(false));
 
 		private static readonly DependencyPropertyKey EnableIMEPropertyKey =
-			DependencyProperty.RegisterReadOnly("EnableIME", typeof(bool), typeof(BasicInfoPage), new UIPropertyMetadata(true)); // OTG #154537
+			DependencyProperty.RegisterReadOnly("EnableIME", typeof(bool), typeof(BasicInfoPage), new UIPropertyMetadata(true));
 
 		#endregion
 
@@ -468,7 +468,7 @@ namespace Lantedor.Platform.Windows.Controls.Wizards.Pages
 			m_cbArea.Initialize(Workspace);
 			m_cbArea.ViewType = typeof(EntityBrowserLogicalView);
 
-			// OTG #151600: Exlude ISM partitions, which are halfway implemented by design
+			// Exlude ISM partitions, which are halfway implemented by design
 			m_cbArea.SelectableEntityTypes.Clear();
 			m_cbArea.SelectableEntityTypes.Add(EntityType.AreaConfig);
 			m_cbArea.SelectableEntityTypes.Add(EntityType.Area);
