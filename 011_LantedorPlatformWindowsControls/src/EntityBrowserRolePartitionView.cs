@@ -151,40 +151,40 @@ namespace Lantedor.Platform.Windows.Controls
 			}
 			if (type == EntityType.Device)
 			{
-				IBODevice iBODevice = entity as IBODevice;
-				if (iBODevice != null && iBODevice.InterfaceModule != Guid.Empty)
+				IBODevice device = entity as IBODevice;
+				if (device != null && device.InterfaceModule != Guid.Empty)
 				{
 					return new List<Guid>
 					{
-						iBODevice.InterfaceModule
+						device.InterfaceModule
 					};
 				}
 			}
-			List<Guid> list = new List<Guid>
+			List<Guid> parents = new List<Guid>
 			{
 				entity.NetworkParent
 			};
-			List<Guid> list2 = new List<Guid>(entity.Partitions);
-			foreach (Guid entityGuid in list)
+			List<Guid> partitions = new List<Guid>(entity.Partitions);
+			foreach (Guid parentGuid in parents)
 			{
-				IBOEntity entity2 = Proxy.EntityManager.GetEntity<IBOEntity>(entityGuid, EntityType.Source, ValidFlags.Configuration);
-				if (entity2 != null)
+				IBOEntity parent = Proxy.EntityManager.GetEntity<IBOEntity>(parentGuid, EntityType.Source, ValidFlags.Configuration);
+				if (parent != null)
 				{
-					using (IEnumerator<Guid> enumerator2 = entity2.Partitions.GetEnumerator())
+					using (IEnumerator<Guid> enumerator = parent.Partitions.GetEnumerator())
 					{
-						while (enumerator2.MoveNext())
+						while (enumerator.MoveNext())
 						{
-							Guid item = enumerator2.Current;
-							if (list2.Contains(item))
+							Guid partition = enumerator.Current;
+							if (partitions.Contains(partition))
 							{
-								list2.Remove(item);
+								partitions.Remove(partition);
 							}
 						}
 					}
 				}
 			}
-			list.AddRange(list2);
-			return list;
+			parents.AddRange(partitions);
+			return parents;
 		}
 
 		protected override void PopulatePrefetchQuery(List<IBOEntity> entities, EntityGuidQuery query)
@@ -223,23 +223,23 @@ namespace Lantedor.Platform.Windows.Controls
 			{
 				while (enumerator.MoveNext())
 				{
-                    IBOEntity current2 = enumerator.Current;
-                    if (current2 is IBOCamera camera)
+                    IBOEntity current = enumerator.Current;
+                    if (current is IBOCamera camera)
                     {
-						IBODevice entity = Proxy.EntityManager.GetEntity<IBODevice>(camera.VideoEncoderDevice);
-						if (entity != null)
+						IBODevice device = Proxy.EntityManager.GetEntity<IBODevice>(camera.VideoEncoderDevice);
+						if (device != null)
 						{
-							entityGuidQuery.AddQuery(entity.EntityGuid, EntityType.Device, ValidFlags.Name);
+							entityGuidQuery.AddQuery(device.EntityGuid, EntityType.Device, ValidFlags.Name);
 						}
 					}
-					else if (current2 is IBOVideoUnit iBOVideoUnit)
+					else if (current is IBOVideoUnit videoUnit)
 					{
-						using (List<Guid>.Enumerator enumerator2 = iBOVideoUnit.Devices.GetEnumerator())
+						using (List<Guid>.Enumerator enumerator2 = videoUnit.Devices.GetEnumerator())
 						{
                             while (enumerator2.MoveNext())
                             {
-                                Guid entityGuid = enumerator2.Current;
-                                entityGuidQuery.AddQuery(entityGuid, EntityType.Device, ValidFlags.Name);
+                                Guid deviceGuid = enumerator2.Current;
+                                entityGuidQuery.AddQuery(deviceGuid, EntityType.Device, ValidFlags.Name);
                             }
 						}
 					}
@@ -268,8 +268,8 @@ namespace Lantedor.Platform.Windows.Controls
 						{
 						    while (enumerator2.MoveNext())
 						    {
-						        Guid entityGuid2 = enumerator2.Current;
-						        entityGuidQuery.AddQuery(entityGuid2, EntityType.Source, ValidFlags.Base);
+						        Guid childGuid = enumerator2.Current;
+						        entityGuidQuery.AddQuery(childGuid, EntityType.Source, ValidFlags.Base);
 						    }
 						}
 					}
@@ -287,13 +287,13 @@ namespace Lantedor.Platform.Windows.Controls
 
 		protected override bool UpdateItem(IBOEntity entity, EntityBrowserProvider.EntityUpdateInfo update)
 		{
-			bool flag = base.UpdateItem(entity, update);
+			bool updated = base.UpdateItem(entity, update);
 			if (entity != null && entity.Type == EntityType.Role && update.ValidFlags.HasFlag(ValidFlags.Members))
 			{
 				IList<BrowserItem> list;
 				if (!TryGetValue(entity.EntityGuid, out list))
 				{
-					return flag;
+					return updated;
 				}
 				list = new List<BrowserItem>(list);
 				using (IEnumerator<BrowserItem> enumerator = list.GetEnumerator())
@@ -313,10 +313,10 @@ namespace Lantedor.Platform.Windows.Controls
 							browserItem.Parent?.Update();
 						}
 					}
-					return flag;
+					return updated;
 				}
 			}
-			return flag;
+			return updated;
 		}
 	}
 }

@@ -340,17 +340,17 @@ internal class UnitTypeCanUpgradeConverter : OneWayMultiValueConverter
 			{
 				return false;
 			}
-			string text = ((List<IBOAccessControlUnit>)values[0])[0].Manufacturer;
-			string text2 = (string)values[1];
+			string manufacturer = ((List<IBOAccessControlUnit>)values[0])[0].Manufacturer;
+			string filePath = (string)values[1];
 			bool flag = (bool)values[2];
 			bool flag2 = (bool)values[3];
-			if (text == "HID")
+			if (manufacturer == "HID")
 			{
-				return !string.IsNullOrEmpty(text2);
+				return !string.IsNullOrEmpty(filePath);
 			}
 			if (flag)
 			{
-				return !string.IsNullOrEmpty(text2);
+				return !string.IsNullOrEmpty(filePath);
 			}
 			return flag2;
 		}
