@@ -40,15 +40,15 @@ public partial class ActionSelectionCtl : UserControl, IDisposable
 
 	private ActionTypeItem m_setThreatLevelItem;
 
-	public static readonly DependencyProperty ActionTypeProperty = DependencyProperty.Register("ActionType", typeof(ActionType), typeof(ActionSelectionCtl), new PropertyMetadata((object)ActionType.Unknown));
+	public static readonly DependencyProperty ActionTypeProperty = DependencyProperty.Register("ActionType", typeof(ActionType), typeof(ActionSelectionCtl), new PropertyMetadata(ActionType.Unknown));
 
-	public static readonly DependencyProperty DisplayEmailNotConfiguredMessageProperty = DependencyProperty.Register("DisplayEmailNotConfiguredMessage", typeof(bool), typeof(ActionSelectionCtl), new PropertyMetadata((object)false));
+	public static readonly DependencyProperty DisplayEmailNotConfiguredMessageProperty = DependencyProperty.Register("DisplayEmailNotConfiguredMessage", typeof(bool), typeof(ActionSelectionCtl), new PropertyMetadata(false));
 
-	public static readonly DependencyProperty IsCompactProperty = DependencyProperty.Register("IsCompact", typeof(bool), typeof(ActionSelectionCtl), new PropertyMetadata((object)false, OnPropertyIsCompactChanged));
+	public static readonly DependencyProperty IsCompactProperty = DependencyProperty.Register("IsCompact", typeof(bool), typeof(ActionSelectionCtl), new PropertyMetadata(false, OnPropertyIsCompactChanged));
 
-	public static readonly DependencyProperty SelectedActionTypeItemProperty = DependencyProperty.Register("SelectedActionTypeItem", typeof(ActionTypeItem), typeof(ActionSelectionCtl), new PropertyMetadata((object)null, OnPropertySelectedActionTypeItemChanged));
+	public static readonly DependencyProperty SelectedActionTypeItemProperty = DependencyProperty.Register("SelectedActionTypeItem", typeof(ActionTypeItem), typeof(ActionSelectionCtl), new PropertyMetadata(null, OnPropertySelectedActionTypeItemChanged));
 
-	private static readonly DependencyProperty MissingPrivilegesErrorProperty = DependencyProperty.Register("MissingPrivilegesError", typeof(string), typeof(ActionSelectionCtl), new PropertyMetadata((object)string.Empty));
+	private static readonly DependencyProperty MissingPrivilegesErrorProperty = DependencyProperty.Register("MissingPrivilegesError", typeof(string), typeof(ActionSelectionCtl), new PropertyMetadata(string.Empty));
 
 	public RoutableAction Action { get; private set; }
 

@@ -110,8 +110,7 @@ namespace Lantedor.Platform.Windows.Controls
 		public override IAsyncResult Refresh(EntityBrowserFilter filter, AsyncCallback callback, object state)
 		{
 			Filter = filter;
-			IAsyncResult result = base.Refresh(filter, callback, state);
-			return result;
+			return base.Refresh(filter, callback, state);
 		}
 
 		protected override List<BrowserItem> CreateRootItems()

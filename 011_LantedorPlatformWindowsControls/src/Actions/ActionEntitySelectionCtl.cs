@@ -48,7 +48,7 @@ namespace Lantedor.Platform.Windows.Controls.Actions
             }
             private set
             {
-                this.SetValue(SelectedEntityProperty, (object)value);
+                this.SetValue(SelectedEntityProperty, value);
             }
         }
 

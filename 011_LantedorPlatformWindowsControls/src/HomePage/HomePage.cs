@@ -21,8 +21,8 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 {
   public partial class HomePage : UserControl, IDisposable
   {
-    public static readonly DependencyProperty CurrentSectionProperty = DependencyProperty.Register(nameof (CurrentSection), typeof (HomePageSection), typeof (HomePage), (PropertyMetadata) new UIPropertyMetadata((object) HomePageSection.Tasks, new PropertyChangedCallback(HomePage.OnPropertyCurrentSectionChanged)));
-    public static readonly DependencyProperty DockPositionProperty = DependencyProperty.Register(nameof (DockPosition), typeof (Dock), typeof (HomePage), (PropertyMetadata) new UIPropertyMetadata((object) Dock.Left, new PropertyChangedCallback(HomePage.OnPropertyDockPositionChanged)));
+    public static readonly DependencyProperty CurrentSectionProperty = DependencyProperty.Register(nameof (CurrentSection), typeof (HomePageSection), typeof (HomePage), new UIPropertyMetadata(HomePageSection.Tasks, new PropertyChangedCallback(HomePage.OnPropertyCurrentSectionChanged)));
+    public static readonly DependencyProperty DockPositionProperty = DependencyProperty.Register(nameof (DockPosition), typeof (Dock), typeof (HomePage), new UIPropertyMetadata(Dock.Left, new PropertyChangedCallback(HomePage.OnPropertyDockPositionChanged)));
     public static readonly DependencyProperty FavoritesItemsProperty = DependencyProperty.Register("FavoritesItems", typeof (ObservableCollection<IHomeItem>), typeof (HomePage));
     public static readonly DependencyProperty RecentlyUsedItemsProperty = DependencyProperty.Register("RecentlyUsedItems", typeof (ReadOnlyObservableCollection<IHomeItem>), typeof (HomePage));
     public static readonly DependencyProperty HasLicenseProperty = DependencyProperty.Register("HasLicense", typeof (bool), typeof (HomePage), (PropertyMetadata) new UIPropertyMetadata((object) true));
@@ -30,25 +30,25 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
     public HomePageSection CurrentSection
     {
       get => (HomePageSection) this.GetValue(HomePage.CurrentSectionProperty);
-      set => this.SetValue(HomePage.CurrentSectionProperty, (object) value);
+      set => this.SetValue(HomePage.CurrentSectionProperty, value);
     }
 
     public Dock DockPosition
     {
       get => (Dock) this.GetValue(HomePage.DockPositionProperty);
-      set => this.SetValue(HomePage.DockPositionProperty, (object) value);
+      set => this.SetValue(HomePage.DockPositionProperty, value);
     }
 
     public ObservableCollection<IHomeItem> FavoritesItems
     {
       get => (ObservableCollection<IHomeItem>) this.GetValue(HomePage.FavoritesItemsProperty);
-      set => this.SetValue(HomePage.FavoritesItemsProperty, (object) value);
+      set => this.SetValue(HomePage.FavoritesItemsProperty, value);
     }
 
     public ReadOnlyObservableCollection<IHomeItem> RecentlyUsedItems
     {
       get => (ReadOnlyObservableCollection<IHomeItem>) this.GetValue(HomePage.RecentlyUsedItemsProperty);
-      set => this.SetValue(HomePage.RecentlyUsedItemsProperty, (object) value);
+      set => this.SetValue(HomePage.RecentlyUsedItemsProperty, value);
     }
 
     public IWorkspace Workspace { get; private set; }
@@ -148,18 +148,18 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
     {
       Dock dock = this.DockPosition == Dock.Bottom ? Dock.Top : Dock.Bottom;
       Dock position = this.DockPosition == Dock.Bottom ? Dock.Bottom : Dock.Top;
-      DockPanel.SetDock((UIElement) this.m_quickSearch, dock);
-      DockPanel.SetDock((UIElement) this.m_tasksButton, dock);
-      DockPanel.SetDock((UIElement) this.m_privateTasksButton, dock);
-      DockPanel.SetDock((UIElement) this.m_publicTasksButton, dock);
-      DockPanel.SetDock((UIElement) this.m_toolsButton, dock);
-      DockPanel.SetDock((UIElement) this.m_toolsSeparator, dock);
-      DockPanel.SetDock((UIElement) this.m_tasksSeparator, dock);
-      DockPanel.SetDock((UIElement) this.m_aboutButton, dock);
-      DockPanel.SetDock((UIElement) this.m_optionsButton, dock);
-      DockPanel.SetDock((UIElement) this.m_connectSeparator, dock);
-      DockPanel.SetDock((UIElement) this.m_connectButton, dock);
-      DockPanel.SetDock((UIElement) this.m_safeMode, position);
+      DockPanel.SetDock(this.m_quickSearch, dock);
+      DockPanel.SetDock(this.m_tasksButton, dock);
+      DockPanel.SetDock(this.m_privateTasksButton, dock);
+      DockPanel.SetDock(this.m_publicTasksButton, dock);
+      DockPanel.SetDock(this.m_toolsButton, dock);
+      DockPanel.SetDock(this.m_toolsSeparator, dock);
+      DockPanel.SetDock(this.m_tasksSeparator, dock);
+      DockPanel.SetDock(this.m_aboutButton, dock);
+      DockPanel.SetDock(this.m_optionsButton, dock);
+      DockPanel.SetDock(this.m_connectSeparator, dock);
+      DockPanel.SetDock(this.m_connectButton, dock);
+      DockPanel.SetDock(this.m_safeMode, position);
     }
 
     private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
