@@ -540,18 +540,18 @@ namespace Lantedor.Platform.Windows.Controls
 				{
 					return null;
 				}
-				string text;
-				string arg = Convert.ToBase64String(this.m_entityIdentifier.ToByteArray());
-				string arg2 = Lantedor.Utils.Utilities.RemoveDiacritics(Name);
+				string identifier;
+				string encodedIdentifier = Convert.ToBase64String(this.m_entityIdentifier.ToByteArray());
+				string plainName = Lantedor.Utils.Utilities.RemoveDiacritics(Name);
 				if (Presenter.Sorting == EntityBrowserSorting.Type)
 				{
-					text = $"{(int)this.Type:00}{arg2} {arg}\\";
+					identifier = $"{(int)this.Type:00}{plainName} {encodedIdentifier}\\";
 				}
 				else
 				{
-					text = $"{arg2} {arg}\\";
+					identifier = $"{plainName} {encodedIdentifier}\\";
 				}
-				return text;
+				return identifier;
 			}
 		}
 

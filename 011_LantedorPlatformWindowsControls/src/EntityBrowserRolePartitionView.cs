@@ -115,21 +115,21 @@ namespace Lantedor.Platform.Windows.Controls
 
 		protected override List<BrowserItem> CreateRootItems()
 		{
-			List<BrowserItem> list = new List<BrowserItem>();
+			List<BrowserItem> rootItems = new List<BrowserItem>();
 			IBOSystemConfiguration systemConfiguration = Proxy.EntityManager.SystemConfiguration;
 			if (systemConfiguration != null)
 			{
-				list.Add(new RoleViewSystemConfigPartitionBrowserItem(Workspace, Presenter, systemConfiguration));
+				rootItems.Add(new RoleViewSystemConfigPartitionBrowserItem(Workspace, Presenter, systemConfiguration));
 			}
 			if (ShowSystemPartition)
 			{
-				IBOPartition entity = Proxy.EntityManager.GetEntity<IBOPartition>(Guids.SystemPartition);
-				if (entity != null)
+				IBOPartition systemPartition = Proxy.EntityManager.GetEntity<IBOPartition>(Guids.SystemPartition);
+				if (systemPartition != null)
 				{
-					list.Add(new RoleViewPartitionBrowserItem(Workspace, Presenter, entity));
+					rootItems.Add(new RoleViewPartitionBrowserItem(Workspace, Presenter, systemPartition));
 				}
 			}
-			return list;
+			return rootItems;
 		}
 
 		protected override List<System.Guid> GetChildren(IBOEntity entity)

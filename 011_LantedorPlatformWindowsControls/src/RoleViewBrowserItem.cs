@@ -35,8 +35,8 @@ namespace Lantedor.Platform.Windows.Controls
 
 		private bool CanHaveChildren()
 		{
-			IBORole iBORole = m_boEntity as IBORole;
-			if (iBORole != null && ((iBORole.Owners.HasOwnerOfType(ExternalSystemType.Synergis) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateCapture) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.InoperativeRelay) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LPR) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.OperationalView) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.Intellicene) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateRecognition) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.LPRDevice)) || iBORole.Owners.HasOwnerOfType(ExternalSystemType.Analytics)))
+			IBORole role = m_boEntity as IBORole;
+			if (role != null && ((role.Owners.HasOwnerOfType(ExternalSystemType.Synergis) || role.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateCapture) || role.Owners.HasOwnerOfType(ExternalSystemType.InoperativeRelay) || role.Owners.HasOwnerOfType(ExternalSystemType.LPR) || role.Owners.HasOwnerOfType(ExternalSystemType.OperationalView) || role.Owners.HasOwnerOfType(ExternalSystemType.Intellicene) || role.Owners.HasOwnerOfType(ExternalSystemType.LicensePlateRecognition) || role.Owners.HasOwnerOfType(ExternalSystemType.LPRDevice)) || role.Owners.HasOwnerOfType(ExternalSystemType.Analytics)))
 			{
 				return true;
 			}

@@ -16,10 +16,10 @@ namespace Lantedor.Platform.Windows.Controls
 			get
 			{
 				List<Guid> result = new List<Guid>();
-				IBOPartition iBOPartition = m_boEntity as IBOPartition;
-				if (iBOPartition != null)
+				IBOPartition partition = m_boEntity as IBOPartition;
+				if (partition != null)
 				{
-					result = iBOPartition.ChildPartitions;
+					result = partition.ChildPartitions;
 				}
 				return result;
 			}
@@ -66,8 +66,8 @@ namespace Lantedor.Platform.Windows.Controls
 			{
 				while (enumerator.MoveNext())
 				{
-					EntityType item = enumerator.Current;
-					query.EntityTypes.Remove(item);
+					EntityType excludedType = enumerator.Current;
+					query.EntityTypes.Remove(excludedType);
 				}
 			}
 			query.ValidFlag = ValidFlags.Base;

@@ -29,10 +29,10 @@ namespace Lantedor.Platform.Windows.Controls
 			get
 			{
 				List<Guid> result = new List<Guid>();
-				IBOSystemConfiguration iBOSystemConfiguration = m_boEntity as IBOSystemConfiguration;
-				if (iBOSystemConfiguration != null)
+				IBOSystemConfiguration systemConfiguration = m_boEntity as IBOSystemConfiguration;
+				if (systemConfiguration != null)
 				{
-					result = iBOSystemConfiguration.RootPartitions;
+					result = systemConfiguration.RootPartitions;
 				}
 				return result;
 			}
