@@ -1077,16 +1077,16 @@ namespace Lantedor.Platform.Windows.Controls
 			}
 			if (e.OldItems != null)
 			{
-				foreach (BrowserItem entityBrowserItem2 in e.OldItems)
+				foreach (BrowserItem removedItem in e.OldItems)
 				{
-					if (entityBrowserItem2 != null)
+					if (removedItem != null)
 					{
-						m_setChildren.Remove(entityBrowserItem2.Guid);
+						m_setChildren.Remove(removedItem.Guid);
 						if (presenter != null)
 						{
-							presenter.RemoveMember(entityBrowserItem2, false);
+							presenter.RemoveMember(removedItem, false);
 						}
-						entityBrowserItem2.Parent = null;
+						removedItem.Parent = null;
 					}
 				}
 			}

@@ -8,22 +8,22 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
     {
         public static string GetPath(string path)
         {
-            string path2 = null;
+            string folderPath = null;
             if (!string.IsNullOrEmpty(path))
             {
-                path2 = (path[path.Length - 1] != Path.DirectorySeparatorChar) ? (path + Path.DirectorySeparatorChar) : path;
+                folderPath = (path[path.Length - 1] != Path.DirectorySeparatorChar) ? (path + Path.DirectorySeparatorChar) : path;
             }
-            return path2;
+            return folderPath;
         }
 
         public static string GetDriveName(string path)
         {
-            string str = null;
+            string driveName = null;
             if (!string.IsNullOrEmpty(path))
             {
-                str = path.Replace(Path.DirectorySeparatorChar.ToString(), string.Empty);
+                driveName = path.Replace(Path.DirectorySeparatorChar.ToString(), string.Empty);
             }
-            return str;
+            return driveName;
         }
 
         public static List<string> GetPathAsList(string path)
@@ -39,12 +39,12 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 
         public static string GetRelativePath(string path, string relativeTo)
         {
-            string str = null;
+            string relativePath = null;
             if (!string.IsNullOrEmpty(path))
             {
-                str = path.Replace(relativeTo, string.Empty);
+                relativePath = path.Replace(relativeTo, string.Empty);
             }
-            return str;
+            return relativePath;
         }
     }
 }

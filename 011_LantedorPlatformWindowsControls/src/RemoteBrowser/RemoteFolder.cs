@@ -141,18 +141,18 @@ namespace Lantedor.Platform.Windows.Controls.RemoteBrowser
 			// One count is for the file listing and one for the directory listing; SetSubFiles and
 			// SetSubdirectories, or the catch blocks on failure, each take one off.
 			LoadingCountdown = 2;
-			string path2 = PathHelper.GetPath(FullName);
+			string folderPath = PathHelper.GetPath(FullName);
 			var getFileCb = new AsyncContinuation();
 			var getDirCb = new AsyncContinuation();
 			// Both requests go out before either is awaited, so they run concurrently; no async
 			// state is passed with them.
 			try
 			{
-				Server.BeginGetFiles(path2,
+				Server.BeginGetFiles(folderPath,
 					getFileCb.Callback,
 					null);
 
-				Server.BeginGetDirectories(path2,
+				Server.BeginGetDirectories(folderPath,
 					getDirCb.Callback,
 					null);
 			}
