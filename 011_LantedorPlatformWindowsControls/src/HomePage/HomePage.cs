@@ -200,15 +200,15 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
             List<QuickSearchTextBox.ResultItem> toItems = new List<QuickSearchTextBox.ResultItem>();
             foreach (IHomeGroup filteredItem in service.FilteredItems)
             {
-              foreach (IHomeItem iHomeItem in filteredItem.View)
+              foreach (IHomeItem homeItem in filteredItem.View)
               {
                 QuickSearchTextBox.ResultItem resultItem = new QuickSearchTextBox.ResultItem();
-                resultItem.Category = iHomeItem.HomeGroup;
-                resultItem.Priority = iHomeItem.SearchRelevance;
-                resultItem.Name = iHomeItem.Fields[0];
-                resultItem.Icon = iHomeItem.HomeIcon;
-                resultItem.Id = iHomeItem.HomeId;
-                resultItem.Execute = new Func<bool>(iHomeItem.Execute);
+                resultItem.Category = homeItem.HomeGroup;
+                resultItem.Priority = homeItem.SearchRelevance;
+                resultItem.Name = homeItem.Fields[0];
+                resultItem.Icon = homeItem.HomeIcon;
+                resultItem.Id = homeItem.HomeId;
+                resultItem.Execute = new Func<bool>(homeItem.Execute);
                 toItems.Add(resultItem);
               }
             }

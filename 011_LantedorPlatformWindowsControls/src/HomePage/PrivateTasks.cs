@@ -295,12 +295,12 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                         {
                             var taskTypeSubtype = task.TaskSubType != Guid.Empty ? task.TaskSubType : task.TaskType;
                             var taskDescriptor = Synergis.Windows.Data.Tasks.TaskProvider.GetTaskDescriptor(taskTypeSubtype);
-                            var task2 = privateTasks.Find(x => x.Item1.Guid == task.Guid);
+                            var privateTask = privateTasks.Find(x => x.Item1.Guid == task.Guid);
 
                             if (taskDescriptor != null)
                             {
                                 var item = new UserTaskItem(Workspace, pageService, task, taskDescriptor.Thumbnail);
-                                if (task2 != null)
+                                if (privateTask != null)
                                 {
                                     Tasks.Add(item);
                                 }
@@ -343,11 +343,11 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
             if (ar is AsyncResult<List<Tuple<object, Guid>>> result)
             {
-                foreach (var item2 in result.Result)
+                foreach (var item in result.Result)
                 {
-                    if (item2.Item1 is Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask asUserTask)
+                    if (item.Item1 is Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask asUserTask)
                     {
-                        privateTasks.Add(new Tuple<Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask, Guid>(asUserTask, item2.Item2));
+                        privateTasks.Add(new Tuple<Synergis.Common.Interfaces.DatastoreProxy.Entities.IUserTask, Guid>(asUserTask, item.Item2));
                     }
                 }
             }
