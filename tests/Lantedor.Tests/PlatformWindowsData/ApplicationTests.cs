@@ -22,7 +22,7 @@ namespace Lantedor.Tests.PlatformWindowsData
         {
             // A second start hands its command line to the running instance, which splits it.
             string[] secondStart = { "/directory", "main server", "/username", "admin", "/fullscreen", "/opentasks:a,b", "/appmode", "normal" };
-            string pipe = "h17b-" + Guid.NewGuid().ToString("N");
+            string pipe = "single-instance-" + Guid.NewGuid().ToString("N");
             var received = new BlockingCollection<string>();
             SingleInstancePipe.Listen(pipe, received.Add);
             SingleInstancePipe.Send(pipe, secondStart, 5000);
@@ -74,7 +74,7 @@ namespace Lantedor.Tests.PlatformWindowsData
             Assert.Equal("Lobby Recorder", item.IssuedBy);
             Assert.Equal(Certificate, item.CertificateString);
 
-            string path = Path.Combine(Path.GetTempPath(), "h12-" + Guid.NewGuid().ToString("N") + ".cer");
+            string path = Path.Combine(Path.GetTempPath(), "certificate-" + Guid.NewGuid().ToString("N") + ".cer");
             File.WriteAllBytes(path, Convert.FromBase64String(Certificate));
             try
             {
@@ -89,7 +89,7 @@ namespace Lantedor.Tests.PlatformWindowsData
         [Fact]
         public void ToolsMenuKeepsOnlyTheProgramsThatExist()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "h12-tools-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "tools-" + Guid.NewGuid().ToString("N"));
             System.IO.Directory.CreateDirectory(folder);
             try
             {

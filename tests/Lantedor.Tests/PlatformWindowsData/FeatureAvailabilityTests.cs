@@ -13,7 +13,7 @@ namespace Lantedor.Tests.PlatformWindowsData
     {
         const string Maps = "39889e92-6622-44e2-b08d-3d7c3fc50d03";
         const string Reports = "64436af5-fefd-42f4-a618-9d6c8c564d99";
-        readonly string m_folder = Path.Combine(Path.GetTempPath(), "h12-features-" + Guid.NewGuid().ToString("N"));
+        readonly string m_folder = Path.Combine(Path.GetTempPath(), "features-" + Guid.NewGuid().ToString("N"));
         readonly string m_oldAppData = Environment.GetEnvironmentVariable("LANTEDOR_APPDATA");
 
         public FeatureAvailabilityTests()

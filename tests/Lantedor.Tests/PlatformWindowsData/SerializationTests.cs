@@ -47,7 +47,7 @@ namespace Lantedor.Tests.PlatformWindowsData
         [Fact]
         public void UnsignedBrandingFileIsNotLoaded()
         {
-            string path = Path.Combine(Path.GetTempPath(), "h12-branding-" + Guid.NewGuid().ToString("N") + ".xml");
+            string path = Path.Combine(Path.GetTempPath(), "branding-" + Guid.NewGuid().ToString("N") + ".xml");
             try
             {
                 Branding.Save(path, new Branding { Edition = "Forged" });

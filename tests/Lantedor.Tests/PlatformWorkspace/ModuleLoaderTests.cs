@@ -27,8 +27,8 @@ namespace Lantedor.Tests.PlatformWorkspace
     [Collection("FeatureAvailabilityManager")]
     public sealed class ModuleLoaderTests : IDisposable
     {
-        readonly string m_manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "h13-modules-" + Guid.NewGuid().ToString("N") + ".xml");
-        readonly string m_appData = Path.Combine(Path.GetTempPath(), "h13-modules-" + Guid.NewGuid().ToString("N"));
+        readonly string m_manifest = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "modules-" + Guid.NewGuid().ToString("N") + ".xml");
+        readonly string m_appData = Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N"));
         readonly string m_oldAppData = Environment.GetEnvironmentVariable("LANTEDOR_APPDATA");
 
         public ModuleLoaderTests()

@@ -12,7 +12,7 @@ namespace Lantedor.Tests.PlatformWorkspace
     {
         static readonly Type[] LocalAndUser = { typeof(LocalPersistenceAttribute), typeof(UserPersistenceAttribute) };
 
-        readonly string m_folder = Path.Combine(Path.GetTempPath(), "h13-options-" + Guid.NewGuid().ToString("N"));
+        readonly string m_folder = Path.Combine(Path.GetTempPath(), "options-" + Guid.NewGuid().ToString("N"));
         readonly string m_oldAppData = Environment.GetEnvironmentVariable("LANTEDOR_APPDATA");
         readonly OptionsCollection m_options = new OptionsCollection();
 

@@ -83,7 +83,7 @@ namespace Lantedor.Tests.PlatformWorkspace
         {
             var action = Guid.NewGuid();
             var task = Guid.NewGuid();
-            string file = Path.Combine(Path.GetTempPath(), "h13-" + Guid.NewGuid().ToString("N") + ".privileges.xml");
+            string file = Path.Combine(Path.GetTempPath(), "plugin-" + Guid.NewGuid().ToString("N") + ".privileges.xml");
             new XDocument(new XElement("Privileges",
                 new XElement("Privilege", new XAttribute("Id", action), new XAttribute("Name", "Open gate"), new XAttribute("Type", "Action")),
                 new XElement("Privilege", new XAttribute("Id", task), new XAttribute("Name", "Gate task"), new XAttribute("Type", "Task")))).Save(file);

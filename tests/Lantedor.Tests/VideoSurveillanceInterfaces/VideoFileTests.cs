@@ -9,7 +9,7 @@ namespace Lantedor.Tests.VideoSurveillanceInterfaces
 {
     public sealed class VideoFileTests : IDisposable
     {
-        readonly string m_folder = Path.Combine(Path.GetTempPath(), "h12-videofile-" + Guid.NewGuid().ToString("N"));
+        readonly string m_folder = Path.Combine(Path.GetTempPath(), "videofile-" + Guid.NewGuid().ToString("N"));
         static readonly DateTime Start = new DateTime(2024, 3, 1, 10, 0, 0, DateTimeKind.Utc);
         static readonly DateTime End = new DateTime(2024, 3, 1, 10, 5, 0, DateTimeKind.Utc);
 
