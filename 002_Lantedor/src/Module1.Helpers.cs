@@ -1,6 +1,6 @@
 /*
- * The helpers of Module1 that the built files call, as Module1.5.cs (left out of the build with the rest of the C++
- * and Media SDK glue) holds them.
+ * The helpers of Module1 that the built files call, as Module1.ThreadingAndModuleLoad.cs (left out of the build with
+ * the rest of the C++ and Media SDK glue) holds them.
  */
 using System;
 using System.Runtime.InteropServices;
