@@ -50,7 +50,7 @@ namespace msclr
 			{
 				if (handle != null)
 				{
-					((IDisposable)handle).Dispose();
+					handle.Dispose();
 				}
 				m_handle = _new_ptr;
 			}
@@ -72,7 +72,7 @@ namespace msclr
 			ILogger handle = m_handle;
 			if (handle != null)
 			{
-				((IDisposable)handle).Dispose();
+				handle.Dispose();
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace msclr
 			{
 				if (handle != null)
 				{
-					((IDisposable)handle).Dispose();
+					handle.Dispose();
 				}
 				m_handle = _new_ptr;
 			}
@@ -131,7 +131,7 @@ namespace msclr
 			BlockingCollection<int> handle = m_handle;
 			if (handle != null)
 			{
-				((IDisposable)handle).Dispose();
+				handle.Dispose();
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace msclr
 			{
 				if (handle != null)
 				{
-					((IDisposable)handle).Dispose();
+					handle.Dispose();
 				}
 				m_handle = _new_ptr;
 			}
@@ -186,7 +186,7 @@ namespace msclr
 			MemoryPressure handle = m_handle;
 			if (handle != null)
 			{
-				((IDisposable)handle).Dispose();
+				handle.Dispose();
 			}
 		}
 

@@ -110,7 +110,7 @@ namespace msclr
             ILogger handle = m_handle;
             if (handle != null)
             {
-                ((IDisposable)handle).Dispose();
+                handle.Dispose();
             }
         }
 
@@ -169,7 +169,7 @@ namespace msclr
             {
                 if (current != null)
                 {
-                    ((IDisposable)current).Dispose();
+                    current.Dispose();
                 }
                 m_handle = _new_ptr;
             }
@@ -198,7 +198,7 @@ namespace msclr
             CuvidParser handle = m_handle;
             if (handle != null)
             {
-                ((IDisposable)handle).Dispose();
+                handle.Dispose();
             }
         }
 
@@ -247,7 +247,7 @@ namespace msclr
             {
                 if (current != null)
                 {
-                    ((IDisposable)current).Dispose();
+                    current.Dispose();
                 }
                 m_handle = _new_ptr;
             }
@@ -274,7 +274,7 @@ namespace msclr
             VideoDecoder handle = m_handle;
             if (handle != null)
             {
-                ((IDisposable)handle).Dispose();
+                handle.Dispose();
             }
         }
 
@@ -326,7 +326,7 @@ namespace msclr
             {
                 if (current != null)
                 {
-                    ((IDisposable)current).Dispose();
+                    current.Dispose();
                 }
                 m_handle = _new_ptr;
             }
@@ -448,11 +448,11 @@ namespace Lantedor.Nvidia
                 {
                     try
                     {
-                        ((IDisposable)m_logger).Dispose();
+                        m_logger.Dispose();
                     }
                     finally
                     {
-                        ((IDisposable)m_self).Dispose();
+                        m_self.Dispose();
                     }
                 }
             }
@@ -691,17 +691,17 @@ namespace Lantedor.Nvidia
                 {
                     try
                     {
-                        ((IDisposable)m_logger).Dispose();
+                        m_logger.Dispose();
                     }
                     finally
                     {
                         try
                         {
-                            ((IDisposable)m_videoDecoder).Dispose();
+                            m_videoDecoder.Dispose();
                         }
                         finally
                         {
-                            ((IDisposable)m_cuvidParser).Dispose();
+                            m_cuvidParser.Dispose();
                         }
                     }
                 }
@@ -804,11 +804,11 @@ namespace Lantedor.Nvidia
             {
                 if (m_videoParser != null)
                 {
-                    ((IDisposable)m_videoParser).Dispose();
+                    m_videoParser.Dispose();
                 }
                 if (m_logger != null)
                 {
-                    ((IDisposable)m_logger).Dispose();
+                    m_logger.Dispose();
                 }
             }
         }

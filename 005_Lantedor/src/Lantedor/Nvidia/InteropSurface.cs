@@ -89,7 +89,7 @@ namespace Lantedor.Nvidia
                         }
                         catch (Exception ex)
                         {
-                            Assert(Environment.HasShutdownStarted, (string)("Could not free the linear memory, CUDA error message is " + ex.Message));
+                            Assert(Environment.HasShutdownStarted, "Could not free the linear memory, CUDA error message is " + ex.Message);
                         }
                     }
                     // The CUDA registration is undone before the D3D surface it refers to is
@@ -102,7 +102,7 @@ namespace Lantedor.Nvidia
                         }
                         catch (Exception ex)
                         {
-                            Assert(Environment.HasShutdownStarted, (string)("Could not unregister D3D9 surface, CUDA error message is " + ex.Message));
+                            Assert(Environment.HasShutdownStarted, "Could not unregister D3D9 surface, CUDA error message is " + ex.Message);
                         }
                     }
 
