@@ -167,8 +167,7 @@ namespace msclr.interop
         /// </summary>
         public unsafe string ConvertToString(sbyte** _from)
         {
-            string result = Module1.CToDotNetString(*_from);
-            return result;
+            return Module1.CToDotNetString(*_from);
         }
 
         public class ContextTag
@@ -179,8 +178,7 @@ namespace msclr.interop
         {
             public static unsafe string marshal_as(sbyte** _from, LinkedList<object> _clean_up_list)
             {
-                string result = Module1.CToDotNetString(*_from);
-                return result;
+                return Module1.CToDotNetString(*_from);
             }
         }
     }
@@ -844,8 +842,7 @@ namespace Lantedor.Nvidia
                     default:
                         if (error != 0)
                         {
-                            int num = (int)error;
-                            throw new InvalidOperationException("An unknown error occurred while trying to initialize CUDA (error code is " + num + " " + Module1.GetCudaErrorString(error) + ")");
+                            throw new InvalidOperationException("An unknown error occurred while trying to initialize CUDA (error code is " + (int)error + " " + Module1.GetCudaErrorString(error) + ")");
                         }
                         break;
                 }
