@@ -57,7 +57,7 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowOnCudaError(cudaError_enum error)
     {
-        if (error != 0)
+        if (error != cudaError_enum.CUDA_SUCCESS)
         {
             if (error == cudaError_enum.CUDA_ERROR_OUT_OF_MEMORY)
             {
@@ -73,7 +73,7 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowOnCudaError(cudaError error)
     {
-        if (error != 0)
+        if (error != cudaError.cudaSuccess)
         {
             if (error == cudaError.cudaErrorMemoryAllocation)
             {
@@ -89,7 +89,7 @@ internal partial class Module1
     /// </summary>
     internal static void ThrowOnFailure(cudaError_enum errorId, string errorMessage)
     {
-        if (errorId != 0)
+        if (errorId != cudaError_enum.CUDA_SUCCESS)
         {
             if (errorId == cudaError_enum.CUDA_ERROR_OUT_OF_MEMORY)
             {
@@ -101,7 +101,7 @@ internal partial class Module1
 
     internal static void ThrowOnFailure(cudaError error, string errorMessage)
     {
-        if (error != 0)
+        if (error != cudaError.cudaSuccess)
         {
             if (error == cudaError.cudaErrorMemoryAllocation)
             {

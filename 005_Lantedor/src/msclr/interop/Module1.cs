@@ -840,7 +840,7 @@ namespace Lantedor.Nvidia
                     case cudaError_enum.CUDA_ERROR_INVALID_VALUE:
                         throw new InvalidOperationException("cuInit() returned CUDA_ERROR_INVALID_VALUE");
                     default:
-                        if (error != 0)
+                        if (error != cudaError_enum.CUDA_SUCCESS)
                         {
                             throw new InvalidOperationException("An unknown error occurred while trying to initialize CUDA (error code is " + (int)error + " " + Module1.GetCudaErrorString(error) + ")");
                         }
