@@ -41,8 +41,8 @@ internal partial class Module1
     internal unsafe static void FreeParserHandle(ParserHandle* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)value;
+        handle.Free();
         *(long*)self = 0L;
     }
 
@@ -151,8 +151,8 @@ internal partial class Module1
     internal unsafe static Lantedor.Nvidia.CuvidParser GetParser(ParserHandle* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        return (Lantedor.Nvidia.CuvidParser)gCHandle.Target;
+        GCHandle handle = (GCHandle)value;
+        return (Lantedor.Nvidia.CuvidParser)handle.Target;
     }
 
     /// <summary>

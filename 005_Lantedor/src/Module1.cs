@@ -1184,8 +1184,8 @@ internal partial class Module1
     internal unsafe static void FreeParserHandle(ParserHandle* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)value;
+        handle.Free();
         *(long*)self = 0L;
     }
 
@@ -1449,8 +1449,8 @@ internal partial class Module1
     internal unsafe static Lantedor.Nvidia.CuvidParser GetParser(ParserHandle* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        return (Lantedor.Nvidia.CuvidParser)gCHandle.Target;
+        GCHandle handle = (GCHandle)value;
+        return (Lantedor.Nvidia.CuvidParser)handle.Target;
     }
 
     /// <summary>
@@ -1740,8 +1740,8 @@ internal partial class Module1
     internal unsafe static string GetHandleString(ManagedHandleBlock* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        return (string)gCHandle.Target;
+        GCHandle handle = (GCHandle)value;
+        return (string)handle.Target;
     }
 
     [DebuggerStepThrough]
@@ -1749,8 +1749,8 @@ internal partial class Module1
     internal unsafe static ManagedHandleBlock* SetHandleString(ManagedHandleBlock* self, string text)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        gCHandle.Target = text;
+        GCHandle handle = (GCHandle)value;
+        handle.Target = text;
         return self;
     }
 
@@ -1762,8 +1762,8 @@ internal partial class Module1
     internal unsafe static void FreeHandle(ManagedHandleBlock* self)
     {
         IntPtr value = new IntPtr(*(long*)self);
-        GCHandle gCHandle = (GCHandle)value;
-        gCHandle.Free();
+        GCHandle handle = (GCHandle)value;
+        handle.Free();
         *(long*)self = 0L;
     }
 
