@@ -11,7 +11,7 @@
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
 using Lantedor.Sdk.Queries;
-using Object_ListView;
+using BrightIdeasSoftware;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-using Object_ListView;
+using BrightIdeasSoftware;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -18,7 +18,7 @@ using System.Runtime.InteropServices;
 
 //User libraries
 using WtOPCsvr_Library;
-using Object_ListView;
+using BrightIdeasSoftware;
 using Lantedor.Sdk;
 using Lantedor.Sdk.Entities;
 

@@ -28,7 +28,7 @@ using Lantedor.Sdk.Queries;
 
 using WtOPCsvr_Library;
 
-using Object_ListView;
+using BrightIdeasSoftware;
 
 namespace OPC_SecurityCenter
 {

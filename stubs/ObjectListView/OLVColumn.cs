@@ -3,7 +3,7 @@ using System;
 using System.Reflection;
 using System.Windows.Forms;
 
-namespace Object_ListView
+namespace BrightIdeasSoftware
 {
     public class OLVColumn : ColumnHeader
     {

@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
-namespace Object_ListView
+namespace BrightIdeasSoftware
 {
     public class TreeListView : ListView
     {

@@ -1,7 +1,7 @@
 // Stand-in for the ObjectListView library (not available here): the list item that shows one row object.
 using System.Windows.Forms;
 
-namespace Object_ListView
+namespace BrightIdeasSoftware
 {
     public class OLVListItem : ListViewItem
     {
