@@ -407,10 +407,10 @@ namespace OPC_SecurityCenter
                                     int cameraCounter = 0;
 
 
-                                    // A ConfiguredFromXML that converts to 0 maps to Configured,
-                                    // and any other value maps to NoConfigured. The result applies
+                                    // A Configured ConfiguredFromXML maps to Configured, and any
+                                    // other value maps to NoConfigured. The result applies
                                     // to every tag of this subsystem.
-                                    if (Convert.ToInt32(OPCInterface.listSUBSYSTEM[subsystemCounter].ConfiguredFromXML) == 0)
+                                    if (OPCInterface.listSUBSYSTEM[subsystemCounter].ConfiguredFromXML == SUBSYSTEMConfigured.Configured)
                                     {
                                         typeTAGstate_Configured = enumTypeTAGstate_Configured.Configured;
                                     }

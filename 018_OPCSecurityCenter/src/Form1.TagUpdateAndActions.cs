@@ -379,7 +379,7 @@ namespace OPC_SecurityCenter
         }
 
         /// <summary>
-        /// Marks subsystem root indexSubsystem + 1 with icon 4 by queuing a tree-only TAG_UPDATE,
+        /// Marks subsystem root indexSubsystem + 1 with the Source_Disconnected icon by queuing a tree-only TAG_UPDATE,
         /// then hands over to SecurityCenter_Disconnected. Example: indexSubsystem 0 queues a
         /// change for list_TreeData[1], so root 0 is never the target.
         /// </summary>
@@ -396,7 +396,7 @@ namespace OPC_SecurityCenter
                 // row itself.
                 string value = "";
                 string description = "";
-                Int16 iconName = 4;
+                Int16 iconName = (Int16)enumImageTree.Source_Disconnected;
                 // The TAG_UPDATE goes straight into list_TAG_Update_Tree and bypasses
                 // OPC_TAG_Update, so no OPC tag is written and neither the lock_TAG_MakerUpdate
                 // check nor the window check applies.
@@ -418,8 +418,8 @@ namespace OPC_SecurityCenter
         }
 
         /// <summary>
-        /// Queues icon 5 for root indexSubsystem + 1, the same way the disconnected handler queues
-        /// icon 4, but with no try block, so an exception reaches the caller.
+        /// Queues the Source_Connected icon for root indexSubsystem + 1, the same way the disconnected handler queues
+        /// its icon, but with no try block, so an exception reaches the caller.
         /// </summary>
         private void SecurityCenter_ConnectionStateConnected(int indexSubsystem)
         {
@@ -430,7 +430,7 @@ namespace OPC_SecurityCenter
             int indexChildren4 = -1;
             string value = "";
             string description = "";
-            Int16 iconName = 5;
+            Int16 iconName = (Int16)enumImageTree.Source_Connected;
             TAG_UPDATE _tag = new TAG_UPDATE(new PropertyTAG(-1, IDRoot, indexChildren1, indexChildren2, indexChildren3, indexChildren4, description, iconName), value);
             lock (list_TAG_Update_Tree)
             {

@@ -191,12 +191,12 @@ namespace OPC_SecurityCenter
                             state_License = enumTypeTAGstate_License.Licensed;
                             state_Configured = enumTypeTAGstate_Configured.Configured;
                             isTAG = enumTypeTAGstate_Type.Logical;
-                            // A connection state that converts to 0 gets the connected icon. Every
-                            // other value, positive or negative, gets the disconnected icon.
+                            // Only a Connected state gets the connected icon. Every other value,
+                            // Unknown or Disconnected, gets the disconnected icon.
                             int source_iconName = (int)enumImageTree.Source_Disconnected;
 
                             //Verificare se esiste l'Oggetto Security Center IP
-                            if (Convert.ToInt32(OPCInterface.listSUBSYSTEM[i].ConnectionState) == 0)
+                            if (OPCInterface.listSUBSYSTEM[i].ConnectionState == SUBSYSTEMConnectionState.Connected)
                             {
                                 source_iconName = (int)enumImageTree.Source_Connected;
                             }
