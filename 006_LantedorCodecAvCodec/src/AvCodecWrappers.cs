@@ -30,8 +30,7 @@ namespace Lantedor.Codec.AvCodec
 		public unsafe AvFrame()
 		{
 			AVFrame* avframe = Lantedor_Codec_AvCodec_ffmpeg_module.av_frame_alloc();
-			bool flag = avframe == null;
-			if (flag)
+			if (avframe == null)
 			{
 				throw new InvalidOperationException("Could not allocate a frame");
 			}
@@ -283,37 +282,32 @@ namespace Lantedor.Codec.AvCodec
 		/// </summary>
 		internal static VideoFrameFormat ToVideoFrameFormat(AVPixelFormat format)
 		{
-			bool flag = format == AVPixelFormat.AV_PIX_FMT_YUV420P || format == AVPixelFormat.AV_PIX_FMT_YUVJ420P;
 			VideoFrameFormat result;
-			if (flag)
+			if (format == AVPixelFormat.AV_PIX_FMT_YUV420P || format == AVPixelFormat.AV_PIX_FMT_YUVJ420P)
 			{
 				result = VideoFrameFormat.I420;
 			}
 			else
 			{
-				bool flag2 = format == AVPixelFormat.AV_PIX_FMT_BGRA;
-				if (flag2)
+				if (format == AVPixelFormat.AV_PIX_FMT_BGRA)
 				{
 					result = VideoFrameFormat.BGRA;
 				}
 				else
 				{
-					bool flag3 = format == AVPixelFormat.AV_PIX_FMT_NV12;
-					if (flag3)
+					if (format == AVPixelFormat.AV_PIX_FMT_NV12)
 					{
 						result = VideoFrameFormat.NV12;
 					}
 					else
 					{
-						bool flag4 = format == AVPixelFormat.AV_PIX_FMT_YUV422P || format == AVPixelFormat.AV_PIX_FMT_YUVJ422P;
-						if (flag4)
+						if (format == AVPixelFormat.AV_PIX_FMT_YUV422P || format == AVPixelFormat.AV_PIX_FMT_YUVJ422P)
 						{
 							result = VideoFrameFormat.YUV422;
 						}
 						else
 						{
-							bool flag5 = format == AVPixelFormat.AV_PIX_FMT_BGR24;
-							if (!flag5)
+							if (format != AVPixelFormat.AV_PIX_FMT_BGR24)
 							{
 								throw new InvalidOperationException("Unknown frame format: " + ((int)format).ToString());
 							}
@@ -331,16 +325,14 @@ namespace Lantedor.Codec.AvCodec
 		/// </summary>
 		internal static YuvColorSpace ToColorSpace(AVColorSpace colorspace)
 		{
-			bool flag = colorspace == AVColorSpace.AVCOL_SPC_BT709;
 			YuvColorSpace result;
-			if (flag)
+			if (colorspace == AVColorSpace.AVCOL_SPC_BT709)
 			{
 				result = YuvColorSpace.BT_709;
 			}
 			else
 			{
-				bool flag2 = colorspace == AVColorSpace.AVCOL_SPC_SMPTE170M;
-				if (flag2)
+				if (colorspace == AVColorSpace.AVCOL_SPC_SMPTE170M)
 				{
 					result = YuvColorSpace.BT_601;
 				}
