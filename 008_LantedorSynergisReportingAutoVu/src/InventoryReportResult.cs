@@ -492,8 +492,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu
             {
                 case "LotGuid":
                     {
-                        var zoneName = InsertColumn(dataTable, nameof(IColumnIdentifiers.MlpiRowName), typeof(string));
-                        var rowName = InsertColumn(dataTable, nameof(IColumnIdentifiers.MlpiZoneName), typeof(string));
+                        var rowName = InsertColumn(dataTable, nameof(IColumnIdentifiers.MlpiRowName), typeof(string));
+                        var zoneName = InsertColumn(dataTable, nameof(IColumnIdentifiers.MlpiZoneName), typeof(string));
                         
 
                         foreach (DataRow r in dataTable.Rows)
@@ -513,8 +513,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                                         if (mlpiRule.Locations.TryGetLocation(guidValue, out var location) && location.Tokens.Count > 1)
                                         {
                                             // The FixedLPR will always have 2 tokens
-                                            r[rowName] = location.Tokens[0];
-                                            r[zoneName] = location.Tokens[1];
+                                            r[zoneName] = location.Tokens[0];
+                                            r[rowName] = location.Tokens[1];
                                         }
                                     }
                                 }
