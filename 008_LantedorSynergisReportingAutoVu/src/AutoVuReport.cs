@@ -259,7 +259,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 				// These fields are customized to support the exports and printing.
 				case LotName: field = new Field(LotName, typeof(string), true, 4675); break;
 				case PermitCategoryId: field = new Field(PermitCategoryId, typeof(Guid), false) { Security = FieldSecurity.ReportManagementSecurity }; break;
-				case PermitCategoryName: var template2 = ReportHelper.BuildEntityDataTemplate(workspace, PermitCategoryId); field = new Field(PermitCategoryName, typeof(string), true, 9914, template2); var converterName = new EntityGuidToNameConverter(PermitCategoryId); converterName.Initialize(workspace); field.PrintValueConverter = converterName; break;
+				case PermitCategoryName: var permitCategoryTemplate = ReportHelper.BuildEntityDataTemplate(workspace, PermitCategoryId); field = new Field(PermitCategoryName, typeof(string), true, 9914, permitCategoryTemplate); var converterName = new EntityGuidToNameConverter(PermitCategoryId); converterName.Initialize(workspace); field.PrintValueConverter = converterName; break;
 				case ReadCount: field = new Field(ReadCount, typeof(double), true, 4666); break;
 				case HitCount: field = new Field(HitCount, typeof(double), true, 4668); break;
 				case EnforcedHitsCount: field = new Field(EnforcedHitsCount, typeof(double), true, 4605); break;
