@@ -302,8 +302,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                     double colWidth;
                     m_renderingOptions.ColumnWidths.TryGetValue(fieldToRev, out colWidth);
                     colWidth = ClampExtension.Clamp(colWidth,
-                        s_minTextColumnWidth / (double)100,
-                        s_maxTextColumnWidth / (double)100);
+                        s_minTextColumnWidth / 100,
+                        s_maxTextColumnWidth / 100);
                     WriteTableTextBox(fieldToRev.Title,
                         true,
                         tableName,
@@ -322,7 +322,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                 //Gee the width if possible,
                 double colWidth;
                 m_renderingOptions.ColumnWidths.TryGetValue(field, out colWidth);
-                colWidth = ClampExtension.Clamp(colWidth, s_minTextColumnWidth / (double)100, s_maxTextColumnWidth / (double)100);
+                colWidth = ClampExtension.Clamp(colWidth, s_minTextColumnWidth / 100, s_maxTextColumnWidth / 100);
                 string fieldName = field.Name;
                 //If we are in a list, we do not reference the main source but the source of the item that we are loooking at
                 if (itemCounter > 0)
@@ -695,8 +695,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
                 var lenghtOfText = EnhancedImageRdlGenerator.MeasureStringSize($"{header.Key}: {header.Value}",
                     EnhancedImageRdlGenerator.HeaderFont);
                 var tupleRepresentation =
-                    new Tuple<double, double>((double)(lenghtOfText.Width / m_renderingOptions.PixelPerInch),
-                        (double)(lenghtOfText.Height / m_renderingOptions.PixelPerInch));
+                    new Tuple<double, double>(lenghtOfText.Width / m_renderingOptions.PixelPerInch,
+                        lenghtOfText.Height / m_renderingOptions.PixelPerInch);
                 stringLenght.Add(tupleRepresentation);
             }
 
@@ -1160,7 +1160,7 @@ namespace Lantedor.Synergis.Reporting.AutoVu.Helpers
 
             var heigthInPx = m_renderingOptions.RowHeights
                 .DefaultIfEmpty(new KeyValuePair<int, double>(0, 150))
-                .Max(x => x.Value) / (double)100;
+                .Max(x => x.Value) / 100;
 
             m_xmlWriter.WriteStartElement("Details");
             m_xmlWriter.WriteStartElement("TableRows");
