@@ -3,7 +3,7 @@
  * content, and gathers the ids caught by a lasso.
  * Add appends to the shared m_staticMapObjects list and passes only the objects
  * returned by GetMapObjectsInView to m_mapItemsDisplayOptimizer. It then either refreshes alarm
- * notifications or queues deselection of non-alarm views. ZoomOnView itself is in MapHost.3.cs.
+ * notifications or queues deselection of non-alarm views. ZoomOnView itself is in MapHost.ZoomAndKeyboard.cs.
  * LassoHitTestCollector is a
  * hit-test callback whose lists fill with entity and layout ids.
  */
