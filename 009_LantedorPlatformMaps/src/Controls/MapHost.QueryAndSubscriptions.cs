@@ -201,7 +201,7 @@ namespace Lantedor.Platform.Maps.Controls
                                     // A returned view whose Id is already registered is not added
                                     // again, so the first view registered for an Id is kept. Its
                                     // cluster layers are still marked by the block below.
-                                    if( !m_views.ContainsKey( id ) ) // Don't update the views that already exist. // #293055 - Synthesis BUG: Only maintain a cache which contains a map of IMapObjectView to IMapObject objects, so that we don't have to GetModel (which creates a new instance) so often.
+                                    if( !m_views.ContainsKey( id ) ) // Don't update the views that already exist. // Only maintain a cache which contains a map of IMapObjectView to IMapObject objects, so that we don't have to GetModel (which creates a new instance) so often.
                                     {
                                         tileAdded.Add( view );
                                         m_views.Add( id, view );

@@ -825,7 +825,7 @@ namespace Lantedor.Platform.Maps.Controls
                     else if (m_lastUpdates.All(u => u.EntityType != EntityType.Unknown))
                     {
                         //
-                        // Case 102578: Duplicate Event 84 after resetting Zone Count Monitoring
+                        // Duplicate Event 84 after resetting Zone Count Monitoring
                         //
                         // There is a bug on the server that dupplicates the first event event index.
                         if (e.Updates.Any(u => u.EntityType == EntityType.Event && u.IsFlagSet(ValidFlags.Insert) && !u.IsFlagSet(ValidFlags.Stateful)))
