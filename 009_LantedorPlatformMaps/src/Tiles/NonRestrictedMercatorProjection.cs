@@ -29,17 +29,17 @@ namespace Lantedor.Platform.Maps.Tiles
 
 			// At latitude 0 and longitude 0 both fractions are 0.5, which gives the centre pixel
 			// of the matrix.
-			double num1 = (lng + 180.0) / 360.0;
-			double num2 = System.Math.Sin((lat * System.Math.PI) / 180.0);
+			double xFraction = (lng + 180.0) / 360.0;
+			double sinLatitude = System.Math.Sin((lat * System.Math.PI) / 180.0);
 			// At latitude ±90 the sine is ±1 and the logarithm becomes infinite.
-			double num3 = 0.5 - (System.Math.Log((1.0 + num2) / (1.0 - num2)) / (4.0 * System.Math.PI));
+			double yFraction = 0.5 - (System.Math.Log((1.0 + sinLatitude) / (1.0 - sinLatitude)) / (4.0 * System.Math.PI));
 			GSize tileMatrixSizePixel = GetTileMatrixSizePixel(zoom);
-			long num4 = tileMatrixSizePixel.Width;
-			long num5 = tileMatrixSizePixel.Height;
+			long mapSizeX = tileMatrixSizePixel.Width;
+			long mapSizeY = tileMatrixSizePixel.Height;
 
 			// Adding 0.5 before the cast rounds non-negative values to the nearest pixel.
-			ret.X = (long)((num1 * num4) + 0.5);
-			ret.Y = (long)((num3 * num5) + 0.5);
+			ret.X = (long)((xFraction * mapSizeX) + 0.5);
+			ret.Y = (long)((yFraction * mapSizeY) + 0.5);
 
 			return ret;
 		}
@@ -49,15 +49,15 @@ namespace Lantedor.Platform.Maps.Tiles
 			PointLatLng ret = PointLatLng.Empty;
 
 			GSize tileMatrixSizePixel = GetTileMatrixSizePixel(zoom);
-			double num1 = tileMatrixSizePixel.Width;
-			double num2 = tileMatrixSizePixel.Height;
-			double num3 = (x / num1) - 0.5;
-			double num4 = 0.5 - (y / num2);
+			double mapSizeX = tileMatrixSizePixel.Width;
+			double mapSizeY = tileMatrixSizePixel.Height;
+			double xFraction = (x / mapSizeX) - 0.5;
+			double yFraction = 0.5 - (y / mapSizeY);
 
 			// Inverse of the conversion above. The centre pixel maps back to latitude 0 and
 			// longitude 0.
-			ret.Lat = 90.0 - ((360.0 * System.Math.Atan(System.Math.Exp((-num4 * 2) * System.Math.PI))) / System.Math.PI);
-			ret.Lng = 360.0 * num3;
+			ret.Lat = 90.0 - ((360.0 * System.Math.Atan(System.Math.Exp((-yFraction * 2) * System.Math.PI))) / System.Math.PI);
+			ret.Lng = 360.0 * xFraction;
 
 			return ret;
 		}
