@@ -669,7 +669,7 @@ namespace Lantedor.Platform.Maps.Tiles
 			// "13".
 			for (int i = level; i > 0; i--)
 			{
-				char digit = (char)((int)'0');
+				char digit = '0';
 				int mask = 1 << (i - 1);
 				if ((tileX & mask) != 0)
 				{
