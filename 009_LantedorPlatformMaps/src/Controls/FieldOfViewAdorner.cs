@@ -2020,10 +2020,10 @@ namespace Lantedor.Platform.Maps.Controls
                 // BlindSpot). The converter is set with Hidden as its TargetVisibility.
                 var visibility = m_fieldOfViewMapItem.IsInDesignerMode && IsSelected;
                 visibility &= !m_fieldOfViewMapItem.ComputeFieldOfView || (m_fieldOfViewMapItem.ComputeFieldOfView && this.BlindSpotDetectionEnabled);
-                Visibility visibility1 = (Visibility)converter.Convert(visibility && Visibility == Visibility.Visible, typeof(bool), null, null);
+                Visibility thumbsVisibility = (Visibility)converter.Convert(visibility && Visibility == Visibility.Visible, typeof(bool), null, null);
                 foreach (var arcPointThumb in m_fieldOfViewArcThumbs)
                 {
-                    arcPointThumb.Visibility = visibility1;
+                    arcPointThumb.Visibility = thumbsVisibility;
                 }
             }
         }
