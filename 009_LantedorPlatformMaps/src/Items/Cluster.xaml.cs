@@ -238,8 +238,8 @@ namespace Lantedor.Platform.Maps.Items
 
             if (MapInstance != null)
             {
-                double diffLongitude = (ItemsBounding.BottomRight.Longitude - ItemsBounding.TopLeft.Longitude) * 0.2f;
-                double diffLatitude = (ItemsBounding.BottomRight.Latitude - ItemsBounding.TopLeft.Latitude) * 0.2f;
+                double diffLongitude = (ItemsBounding.BottomRight.Longitude - ItemsBounding.TopLeft.Longitude) * ZoomMargin;
+                double diffLatitude = (ItemsBounding.BottomRight.Latitude - ItemsBounding.TopLeft.Latitude) * ZoomMargin;
                 
                 double diffLatTop = ItemsBounding.TopLeft.Latitude - diffLatitude;
                 double diffLatBottom = ItemsBounding.BottomRight.Latitude + diffLatitude;
