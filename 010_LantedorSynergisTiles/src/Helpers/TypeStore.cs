@@ -183,7 +183,7 @@ namespace Lantedor.Synergis.Tiles.Helpers
             m_dicTypes.Add("Link Source Descriptor", null);
             m_dicTypes.Add("ObjectLink", null);
             m_dicTypes.Add("HyperlinkWordBkmk", null);
-            m_dicTypes.Add("DragSource", null);
+            m_dicTypes.Add(DragDropHelper.DragSourceFormat, null);
         }
 
         private void InternalInitialize(Lantedor.Workspace.IWorkspace workspace)
