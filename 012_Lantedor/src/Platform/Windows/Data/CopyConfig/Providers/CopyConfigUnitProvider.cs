@@ -98,7 +98,7 @@ namespace Lantedor.Platform.Windows.Data.CopyConfig.Providers
 								}
 							}
 
-						//TFS #166486: The children of some entity types, such as units, includes themselves and some cycling issue is created when
+						//The children of some entity types, such as units, includes themselves and some cycling issue is created when
 						//executing this part of the source code.Groups already being expanded are skipped to support this case. This case should be fixed if we support move and hook up
 						//mode of bulk copy configuration.
 						IList<Guid> children = null;
