@@ -83,9 +83,9 @@ namespace Lantedor.Platform.Workspace.Options
             {
                 // Except relies on the extensions' equality; with default reference equality this
                 // is the set of instances added since initialization.
-                System.Collections.Generic.List<Lantedor.Workspace.Options.IOptionsExtension> enumerable = new System.Collections.Generic.List<Lantedor.Workspace.Options.IOptionsExtension>(System.Linq.Enumerable.Except<Lantedor.Workspace.Options.IOptionsExtension>(this, m_importedOptions));
-                ImportIfRequired(m_importationFile, m_attributesToImport, enumerable);
-                m_importedOptions.AddRange(enumerable);
+                System.Collections.Generic.List<Lantedor.Workspace.Options.IOptionsExtension> newExtensions = new System.Collections.Generic.List<Lantedor.Workspace.Options.IOptionsExtension>(System.Linq.Enumerable.Except<Lantedor.Workspace.Options.IOptionsExtension>(this, m_importedOptions));
+                ImportIfRequired(m_importationFile, m_attributesToImport, newExtensions);
+                m_importedOptions.AddRange(newExtensions);
                 // User options are imported once per user, tracked by a flag on the user entity,
                 // unless the command line forces it.
                 Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOUser entity = Proxy.EntityManager.GetEntity<Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOUser>(Proxy.CurrentUserGuid, Lantedor.Synergis.Common.Enumerations.EntityType.BOUser, Lantedor.Synergis.Common.Enumerations.ValidFlags.Valid);
@@ -158,11 +158,11 @@ namespace Lantedor.Platform.Workspace.Options
                         // without one are left out of the export.
                         if (!(type.GetConstructor(System.Type.EmptyTypes) == null))
                         {
-                            bool flag;
-                            System.Xml.Serialization.XmlAttributeOverrides overrides = Lantedor.Workspace.Options.PersistenceHelper.CreateOverridesAttribute(type, new System.Collections.Generic.List<System.Type>(persistenceAttributes), out flag);
+                            bool isEmpty;
+                            System.Xml.Serialization.XmlAttributeOverrides overrides = Lantedor.Workspace.Options.PersistenceHelper.CreateOverridesAttribute(type, new System.Collections.Generic.List<System.Type>(persistenceAttributes), out isEmpty);
                             // Unlike Import, an extension whose override construction sets the
                             // flag is skipped here rather than serialized with default settings.
-                            if (!flag)
+                            if (!isEmpty)
                             {
                                 System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(type, overrides);
                                 System.Reflection.AssemblyName name = type.Assembly.GetName();
@@ -212,29 +212,29 @@ namespace Lantedor.Platform.Workspace.Options
                 {
                     using (System.Xml.XmlReader reader = System.Xml.XmlReader.Create(input, settings))
                     {
-                        // Moves onto the root element. A missing IsEnabled attribute keeps flag
+                        // Moves onto the root element. A missing IsEnabled attribute keeps isEnabled
                         // true; an unparseable value makes TryParse set it to false, disabling the
                         // import.
                         reader.MoveToContent();
-                        bool flag = true;
+                        bool isEnabled = true;
                         if (reader.HasAttributes)
                         {
                             if (reader.MoveToAttribute(IsEnabledTag))
                             {
                                 reader.ReadAttributeValue();
-                                bool.TryParse(reader.Value, out flag);
+                                bool.TryParse(reader.Value, out isEnabled);
                             }
-                            stringBuilder.AppendLine("IsEnabled: " + flag);
+                            stringBuilder.AppendLine("IsEnabled: " + isEnabled);
                             reader.MoveToAttribute(VersionTag);
                             reader.ReadAttributeValue();
-                            string value = reader.Value;
-                            stringBuilder.AppendLine("Version: " + value);
+                            string version = reader.Value;
+                            stringBuilder.AppendLine("Version: " + version);
                             reader.MoveToAttribute(StreamingTag);
                             reader.ReadAttributeValue();
-                            string value2 = reader.Value;
-                            stringBuilder.AppendLine("Streaming: " + value2);
+                            string streaming = reader.Value;
+                            stringBuilder.AppendLine("Streaming: " + streaming);
                         }
-                        if (flag)
+                        if (isEnabled)
                         {
                             // Each Read moves to the next extension element; the content of a
                             // handled element is consumed by ReadOuterXml below, so nested
@@ -246,17 +246,17 @@ namespace Lantedor.Platform.Workspace.Options
                                     string name = reader.Name;
                                     // Placeholder shown in the log when the extension element
                                     // carries no Version attribute.
-                                    string text = "???";
+                                    string extensionVersion = "???";
                                     if (reader.HasAttributes)
                                     {
                                         reader.MoveToAttribute(VersionTag);
                                         reader.ReadAttributeValue();
-                                        text = reader.Value;
+                                        extensionVersion = reader.Value;
                                     }
                                     StringBuilderExtensions.AppendLine(stringBuilder, "Reading extension {0} ({1})", new object[]
                                     {
                                         name,
-                                        text
+                                        extensionVersion
                                     });
                                     // Matching is by InternalName only; if several extensions
                                     // share a name, the first one wins.
@@ -268,9 +268,9 @@ namespace Lantedor.Platform.Workspace.Options
                                         System.Xml.Serialization.XmlSerializer xmlSerializer = null;
                                         try
                                         {
-                                            bool flag2;
-                                            System.Xml.Serialization.XmlAttributeOverrides overrides = Lantedor.Workspace.Options.PersistenceHelper.CreateOverridesAttribute(type, new System.Collections.Generic.List<System.Type>(persistenceAttributes), out flag2);
-                                            if (!flag2)
+                                            bool isEmpty;
+                                            System.Xml.Serialization.XmlAttributeOverrides overrides = Lantedor.Workspace.Options.PersistenceHelper.CreateOverridesAttribute(type, new System.Collections.Generic.List<System.Type>(persistenceAttributes), out isEmpty);
+                                            if (!isEmpty)
                                             {
                                                 xmlSerializer = new System.Xml.Serialization.XmlSerializer(type, overrides);
                                             }
@@ -295,32 +295,32 @@ namespace Lantedor.Platform.Workspace.Options
                                         // captures whole.
                                         reader.MoveToElement();
                                         reader.Read();
-                                        string text2 = reader.ReadOuterXml();
-                                        if (xmlSerializer != null && !string.IsNullOrEmpty(text2))
+                                        string extensionXml = reader.ReadOuterXml();
+                                        if (xmlSerializer != null && !string.IsNullOrEmpty(extensionXml))
                                         {
-                                            using (System.IO.StringReader stringReader = new System.IO.StringReader(text2))
+                                            using (System.IO.StringReader stringReader = new System.IO.StringReader(extensionXml))
                                             {
-                                                object obj = null;
+                                                object imported = null;
                                                 try
                                                 {
-                                                    obj = xmlSerializer.Deserialize(stringReader);
+                                                    imported = xmlSerializer.Deserialize(stringReader);
                                                 }
-                                                catch (System.Exception ex2)
+                                                catch (System.Exception ex)
                                                 {
                                                     StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: Exception occured while deserializing type {0}", new object[]
                                                     {
                                                         type.FullName
                                                     });
-                                                    stringBuilder.AppendLine(ex2.ToString());
+                                                    stringBuilder.AppendLine(ex.ToString());
                                                 }
-                                                if (obj != null)
+                                                if (imported != null)
                                                 {
                                                     try
                                                     {
                                                         // Begin/EndImport bracket the property writes, and
                                                         // EndImport runs even if a setter throws.
                                                         optionsExtension.BeginImport();
-                                                        System.Reflection.PropertyInfo[] properties = obj.GetType().GetProperties();
+                                                        System.Reflection.PropertyInfo[] properties = imported.GetType().GetProperties();
                                                         for (int i = 0; i < properties.Length; i++)
                                                         {
                                                             System.Reflection.PropertyInfo propertyInfo = properties[i];
@@ -331,27 +331,27 @@ namespace Lantedor.Platform.Workspace.Options
                                                             // not match.
                                                             if (customAttributes.Length != 0)
                                                             {
-                                                                bool flag3 = false;
+                                                                bool isRequested = false;
                                                                 object[] array = customAttributes;
                                                                 for (int j = 0; j < array.Length; j++)
                                                                 {
-                                                                    object value3 = array[j];
-                                                                    foreach (System.Type type2 in persistenceAttributes)
+                                                                    object attribute = array[j];
+                                                                    foreach (System.Type persistenceAttribute in persistenceAttributes)
                                                                     {
-                                                                        if (value3.GetType() == type2)
+                                                                        if (attribute.GetType() == persistenceAttribute)
                                                                         {
-                                                                            flag3 = true;
+                                                                            isRequested = true;
                                                                             break;
                                                                         }
                                                                     }
                                                                 }
-                                                                if (flag3)
+                                                                if (isRequested)
                                                                 {
-                                                                    object value4 = propertyInfo.GetValue(obj, null);
+                                                                    object propertyValue = propertyInfo.GetValue(imported, null);
                                                                     // The value is copied onto the live extension
                                                                     // instead of replacing it, so references held
                                                                     // elsewhere stay valid.
-                                                                    propertyInfo.SetValue(optionsExtension, value4, null);
+                                                                    propertyInfo.SetValue(optionsExtension, propertyValue, null);
                                                                 }
                                                             }
                                                         }
@@ -370,13 +370,13 @@ namespace Lantedor.Platform.Workspace.Options
                                                 name
                                             });
                                         }
-                                        Lantedor.Workspace.Options.OptionsExtension optionsExtension2 = optionsExtension as Lantedor.Workspace.Options.OptionsExtension;
-                                        if (optionsExtension2 != null)
+                                        Lantedor.Workspace.Options.OptionsExtension savableExtension = optionsExtension as Lantedor.Workspace.Options.OptionsExtension;
+                                        if (savableExtension != null)
                                         {
                                             // Persists each imported extension immediately, even
                                             // when its section was empty or could not be
                                             // deserialized.
-                                            optionsExtension2.ForceSaveOptions();
+                                            savableExtension.ForceSaveOptions();
                                         }
                                     }
                                     else
@@ -408,11 +408,11 @@ namespace Lantedor.Platform.Workspace.Options
                     }
                 }
             }
-            catch (System.Exception ex3)
+            catch (System.Exception ex)
             {
                 result = false;
                 stringBuilder.AppendLine("ERROR: An unknown exception occured");
-                stringBuilder.AppendLine(ex3.ToString());
+                stringBuilder.AppendLine(ex.ToString());
             }
             stopwatch.Stop();
             stringBuilder.AppendFormat("The import process took {0} ms", stopwatch.ElapsedMilliseconds);
@@ -481,7 +481,7 @@ namespace Lantedor.Platform.Workspace.Options
         /// </summary>
         private void DetermineImportationSettings()
         {
-            System.Collections.Generic.List<System.Type> list = new System.Collections.Generic.List<System.Type>
+            System.Collections.Generic.List<System.Type> persistenceAttributes = new System.Collections.Generic.List<System.Type>
             {
                 typeof(Lantedor.Windows.Data.Options.LocalPersistenceAttribute),
                 typeof(Lantedor.Windows.Data.Options.MachinePersistenceAttribute)
@@ -505,7 +505,7 @@ namespace Lantedor.Platform.Workspace.Options
                     });
                 }
             }
-            foreach (System.Type current in list)
+            foreach (System.Type current in persistenceAttributes)
             {
                 if (m_forceImport || OptionsCollection.RequiresImport(current))
                 {
@@ -532,12 +532,12 @@ namespace Lantedor.Platform.Workspace.Options
                     {
                         using (System.IO.StreamReader streamReader = new System.IO.StreamReader(filename))
                         {
-                            string value = streamReader.ReadToEnd();
-                            if (!string.IsNullOrEmpty(value))
+                            string xml = streamReader.ReadToEnd();
+                            if (!string.IsNullOrEmpty(xml))
                             {
                                 foreach (System.Type current in persistenceAttributes)
                                 {
-                                    System.Collections.Generic.List<System.Type> persistenceAttributes2 = new System.Collections.Generic.List<System.Type>
+                                    System.Collections.Generic.List<System.Type> currentAttribute = new System.Collections.Generic.List<System.Type>
                                     {
                                         current
                                     };
@@ -550,14 +550,14 @@ namespace Lantedor.Platform.Workspace.Options
                                         this.m_ignoreWarningsDuringImportation = true;
                                         // A false result leaves no marker for the type, so
                                         // RequiresImport will try again on the next start.
-                                        if (this.Import(value, persistenceAttributes2, extensions, out string text))
+                                        if (this.Import(xml, currentAttribute, extensions, out string log))
                                         {
                                             result = true;
                                             OptionsCollection.SaveLastImportTime(current);
-                                            text = string.Format("Importing file {0}{1}", filename, System.Environment.NewLine) + text;
+                                            log = string.Format("Importing file {0}{1}", filename, System.Environment.NewLine) + log;
                                             Lantedor.Windows.Data.Diagnostics.ApplicationDiagnostic.TraceFormat("Importation log: {0}", new object[]
                                             {
-                                                text
+                                                log
                                             });
                                         }
                                     }
