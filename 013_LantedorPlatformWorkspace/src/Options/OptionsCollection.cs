@@ -332,10 +332,9 @@ namespace Lantedor.Platform.Workspace.Options
                                                             if (customAttributes.Length != 0)
                                                             {
                                                                 bool isRequested = false;
-                                                                object[] array = customAttributes;
-                                                                for (int j = 0; j < array.Length; j++)
+                                                                for (int j = 0; j < customAttributes.Length; j++)
                                                                 {
-                                                                    object attribute = array[j];
+                                                                    object attribute = customAttributes[j];
                                                                     foreach (System.Type persistenceAttribute in persistenceAttributes)
                                                                     {
                                                                         if (attribute.GetType() == persistenceAttribute)
