@@ -35,10 +35,10 @@ namespace Lantedor.VideoSurveillance.Interfaces.Ptz
       /// </summary>
       public int CompareTo(object obj)
       {
-         SupportedProtocol obj2 = obj as SupportedProtocol;
-         if (obj2 != null)
+         SupportedProtocol other = obj as SupportedProtocol;
+         if (other != null)
          {
-            return ProtocolName.CompareTo(obj2.ProtocolName);
+            return ProtocolName.CompareTo(other.ProtocolName);
          }
          return 0;
       }
