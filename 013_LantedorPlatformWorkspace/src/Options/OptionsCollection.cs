@@ -253,7 +253,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         reader.ReadAttributeValue();
                                         extensionVersion = reader.Value;
                                     }
-                                    StringBuilderExtensions.AppendLine(stringBuilder, "Reading extension {0} ({1})", new object[]
+                                    stringBuilder.AppendLine("Reading extension {0} ({1})", new object[]
                                     {
                                         name,
                                         extensionVersion
@@ -284,7 +284,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         }
                                         catch (System.Exception ex)
                                         {
-                                            StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: Unable to generate XmlSerializer for type {0}", new object[]
+                                            stringBuilder.AppendLine("ERROR: Unable to generate XmlSerializer for type {0}", new object[]
                                             {
                                                 type.FullName
                                             });
@@ -307,7 +307,7 @@ namespace Lantedor.Platform.Workspace.Options
                                                 }
                                                 catch (System.Exception ex)
                                                 {
-                                                    StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: Exception occured while deserializing type {0}", new object[]
+                                                    stringBuilder.AppendLine("ERROR: Exception occured while deserializing type {0}", new object[]
                                                     {
                                                         type.FullName
                                                     });
@@ -364,7 +364,7 @@ namespace Lantedor.Platform.Workspace.Options
                                         }
                                         else
                                         {
-                                            StringBuilderExtensions.AppendLine(stringBuilder, "ERROR: The xml is empty for extension named {0}.", new object[]
+                                            stringBuilder.AppendLine("ERROR: The xml is empty for extension named {0}.", new object[]
                                             {
                                                 name
                                             });
@@ -382,7 +382,7 @@ namespace Lantedor.Platform.Workspace.Options
                                     {
                                         if (!m_ignoreWarningsDuringImportation)
                                         {
-                                            StringBuilderExtensions.AppendLine(stringBuilder, "WARNING: The extension named {0} cannot be found in the workspace.", new object[]
+                                            stringBuilder.AppendLine("WARNING: The extension named {0} cannot be found in the workspace.", new object[]
                                             {
                                                 name
                                             });
