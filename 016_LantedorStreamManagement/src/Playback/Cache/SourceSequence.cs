@@ -101,16 +101,16 @@ namespace Lantedor.StreamManagement.Playback.Cache
 
         #region Merging of multiple union of sequences
 
-        public static List<SourceSequence> Flatten(IList<SourceSequence> list1)
+        public static List<SourceSequence> Flatten(IList<SourceSequence> sequences)
         {
-            if (list1.Count == 0)
+            if (sequences.Count == 0)
             {
                 return new List<SourceSequence>();
             }
 
             // Sorting by start time lets each sequence be checked against the current run alone.
             // Sequences that start at the same time keep their input order.
-            var sortedSequences = list1.OrderBy(x => x.Range.StartTime);
+            var sortedSequences = sequences.OrderBy(x => x.Range.StartTime);
 
             var sequenceList = new List<SourceSequence>();
             // Each run starts as a copy, so extending EndTime below never changes the caller's
