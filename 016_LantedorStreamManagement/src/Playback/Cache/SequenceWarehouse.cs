@@ -478,11 +478,11 @@ namespace Lantedor.StreamManagement.Playback.Cache
                 // edge is not treated as covered for good and is asked for again on the next
                 // refresh; every other bin uses its plain covered range.
                 Func<SequenceBin, DateTimeRange> getRangeFunc = sbin => new DateTimeRange(sbin == m_bins.Max || m_bins.Count == 0 ? sbin.NearLiveAwareCoveredRange : sbin.CoveredRange);
-                var query1 = m_bins.Select(getRangeFunc);
+                var coveredRanges = m_bins.Select(getRangeFunc);
                 // Bins with a zero-length coverage are dropped so they do not split the complement
                 // into needless pieces.
-                var query2 = query1.Where(coverage => coverage.SpanBetweenBoundaries != TimeSpan.Zero);
-                var currentCovered = query2.ToList();
+                var nonEmptyCoveredRanges = coveredRanges.Where(coverage => coverage.SpanBetweenBoundaries != TimeSpan.Zero);
+                var currentCovered = nonEmptyCoveredRanges.ToList();
 
                 // The complement of the covered spans within the range of interest gives only the
                 // gaps still to query. For example, with bins at 10:00-10:20 and 10:40-11:00 and a

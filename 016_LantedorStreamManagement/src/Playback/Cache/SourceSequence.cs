@@ -217,8 +217,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
         {
             // This range is widened by 5 seconds on each side. The other range counts as near if
             // it intersects the widened one, which allows a gap of up to 5 seconds.
-            var test2 = new DateTimeRange(Range.StartTime.AddSeconds(-5),  Range.EndTime.AddSeconds(5));
-            return DateTimeRangeHelper.Intersect(test2, range) != null;
+            var widenedRange = new DateTimeRange(Range.StartTime.AddSeconds(-5),  Range.EndTime.AddSeconds(5));
+            return DateTimeRangeHelper.Intersect(widenedRange, range) != null;
         }
 
         internal bool IsCompatible(SourceSequence combineWith)
