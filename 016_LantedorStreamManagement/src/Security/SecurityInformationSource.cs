@@ -19,7 +19,7 @@ namespace Lantedor.StreamManagement.Security
   public class SecurityInformationSource : Disposable, IAsyncRequestCallback<ISecurityUpdateRequest>
   {
     private readonly AsyncLock m_lock = new AsyncLock();
-    private readonly Lazy<ILogger> m_solazyLogger;
+    private readonly Lazy<ILogger> m_lazyLogger;
     private readonly List<ITokenRenewalStrategy> m_additionalStrategies = new List<ITokenRenewalStrategy>();
     private ITokenRenewalStrategy m_renewalStrategy;
     private ITokenRenewalStrategyFactory m_renewalStrategyFactory;
@@ -70,7 +70,7 @@ namespace Lantedor.StreamManagement.Security
       }
     }
 
-    private ILogger Logger => m_solazyLogger.Value;
+    private ILogger Logger => m_lazyLogger.Value;
 
     public SecurityInformationSource()
         : this(true)
@@ -106,11 +106,11 @@ namespace Lantedor.StreamManagement.Security
     private SecurityInformationSource(bool isDeserialized)
     {
       AddDisposableMember(m_lock);
-      m_solazyLogger = new Lazy<ILogger>(delegate
+      m_lazyLogger = new Lazy<ILogger>(delegate
       {
-        ILogger iLogger = GlobalLogManager.CreateInstanceLogger(this, isDeserialized ? m_friendlyName + "_MC" : m_friendlyName);
-        AddDisposableMember(iLogger);
-        return iLogger;
+        ILogger logger = GlobalLogManager.CreateInstanceLogger(this, isDeserialized ? m_friendlyName + "_MC" : m_friendlyName);
+        AddDisposableMember(logger);
+        return logger;
       });
     }
 
@@ -121,8 +121,8 @@ namespace Lantedor.StreamManagement.Security
       m_renewalStrategy?.Dispose();
       foreach (ITokenRenewalStrategy additionalStrategy in m_additionalStrategies)
         additionalStrategy.Dispose();
-      if (m_solazyLogger.IsValueCreated)
-        m_solazyLogger.Value.Dispose();
+      if (m_lazyLogger.IsValueCreated)
+        m_lazyLogger.Value.Dispose();
     }
 
     public async Task<SecurityTokenResult> AcquireTokenResponseAsync()
