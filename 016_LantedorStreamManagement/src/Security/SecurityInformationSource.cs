@@ -127,8 +127,7 @@ namespace Lantedor.StreamManagement.Security
 
     public async Task<SecurityTokenResult> AcquireTokenResponseAsync()
     {
-      IDisposable disposable1 = await m_lock.LockAsync();
-      using (disposable1)
+      using (await m_lock.LockAsync())
       {
         if (IsDisposed)
           throw new ObjectDisposedException("SecurityTokenSubscription");
@@ -156,8 +155,7 @@ namespace Lantedor.StreamManagement.Security
         }
         else if (m_token != null)
           Logger.Performance?.Trace("AcquireTokenResponseAsync -> Old token valid until {0}", Utilities.ToLogTime(m_token.ValidUntil));
-        SecurityTokenResult securityTokenResult1 = m_token;
-        return securityTokenResult1;
+        return m_token;
       }
     }
 
@@ -220,8 +218,7 @@ namespace Lantedor.StreamManagement.Security
 
     public async Task Reset(bool resetOriginalStrategy = false)
     {
-      IDisposable disposable = await m_lock.LockAsync();
-      using (disposable)
+      using (await m_lock.LockAsync())
         await InternalReset(resetOriginalStrategy);
     }
 
@@ -341,8 +338,7 @@ namespace Lantedor.StreamManagement.Security
 
     private async Task UpdateInformationsInternalAsync(string mediaRouterCertificate, string clientCertificate)
     {
-      IDisposable disposable = await m_lock.LockAsync();
-      using (disposable)
+      using (await m_lock.LockAsync())
       {
         if (string.Equals(MediaRouterCertificateBase64, mediaRouterCertificate) && string.Equals(ClientCertificateBase64, clientCertificate))
           return;

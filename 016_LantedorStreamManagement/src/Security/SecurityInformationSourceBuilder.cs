@@ -49,8 +49,7 @@ namespace Lantedor.StreamManagement.Security
         strategyFactory = new DirectoryMediaAccessTokenRenewalStrategy(m_proxy, cameraGuid);
       }
       var source = new SecurityInformationSource(friendlyName, strategyFactory, m_proxy.NetworkManager.SupportsRtsps ? Convert.ToBase64String(m_proxy.NetworkManager.MediaRouterServerCertificate.RawData) : string.Empty);
-      IServiceDomain serviceDomain = m_currentServiceDomain;
-      if ((serviceDomain != null ? serviceDomain.ServerCertificate : null) != null)
+      if (m_currentServiceDomain?.ServerCertificate != null)
         source.ClientCertificateBase64 = Convert.ToBase64String(m_currentServiceDomain?.ServerCertificate.RawData);
       return source;
     }
