@@ -468,9 +468,9 @@ namespace OPC_SecurityCenter
                     OPC_LOG(enumImageLOG.Info, "SecurityCenter", String.Format("Default Camera Alarmed: empty, logical id [0]"));
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                OPC_LOG(enumImageLOG.Error, "SecurityCenter", String.Format("Get guid default camera alamered {0}", e1.Message));
+                OPC_LOG(enumImageLOG.Error, "SecurityCenter", String.Format("Get guid default camera alamered {0}", ex.Message));
             }
             #endregion
 
