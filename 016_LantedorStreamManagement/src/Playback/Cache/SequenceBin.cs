@@ -686,10 +686,10 @@ namespace Lantedor.StreamManagement.Playback.Cache
                 // Definitely wouldn't expect empty periods
                 m_logger.Assert(newSequence.Range.SpanBetweenBoundaries != TimeSpan.Zero, "Empty sequence range is not handled");
 
-                LinkedList<SourceSequence> list;
+                LinkedList<SourceSequence> sourceSequences;
                 // A source that was not in the dictionary before starts a new list with this
                 // sequence as its only element.
-                if (!m_sequences.TryGetValue(newSequence.PlaybackSource, out list))
+                if (!m_sequences.TryGetValue(newSequence.PlaybackSource, out sourceSequences))
                 {
                     // Need to rebuild the roadmap since this source was not in the "current" bin
                     if (!m_roadmap.IsCompletelyDirty)
@@ -700,9 +700,9 @@ namespace Lantedor.StreamManagement.Playback.Cache
                     
                     m_logger.Debug?.Trace($"\tNew source discovered [{newSequence.PlaybackSource}]");
 
-                    list = new LinkedList<SourceSequence>();
-                    list.AddFirst(newSequence);
-                    m_sequences.Add(newSequence.PlaybackSource, list);
+                    sourceSequences = new LinkedList<SourceSequence>();
+                    sourceSequences.AddFirst(newSequence);
+                    m_sequences.Add(newSequence.PlaybackSource, sourceSequences);
 
                     if (newlyCreatedGroups == null)
                         newlyCreatedGroups = new List<IPlaybackSource>();
@@ -712,8 +712,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
                 {
                     // Finds the last existing sequence starting at or before the new one. When
                     // there is none, the first sequence becomes the next candidate.
-                    var prevSeqNode = list.Nodes().LastOrDefault(node => node.Value.Range.StartTime <= newSequence.Range.StartTime);
-                    var nextSeqNode = (prevSeqNode != null ? prevSeqNode.Next : list.First);
+                    var prevSeqNode = sourceSequences.Nodes().LastOrDefault(node => node.Value.Range.StartTime <= newSequence.Range.StartTime);
+                    var nextSeqNode = (prevSeqNode != null ? prevSeqNode.Next : sourceSequences.First);
 
                     var combinedWithAfter = false;
                     // A union is only attempted with the next sequence when it overlaps or touches
@@ -728,8 +728,8 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         if (newSequence.TryCombine(nextSeqNode.Value, out seqComb))
                         {
                             combinedWithAfter = true;
-                            list.AddBefore(nextSeqNode, seqComb);
-                            list.Remove(nextSeqNode);
+                            sourceSequences.AddBefore(nextSeqNode, seqComb);
+                            sourceSequences.Remove(nextSeqNode);
 
                             m_logger.Debug?.Trace($"\tCombined sequence source [{newSequence.Range}] with following [{nextSeqNode.Value.Range}]. New sequence is [{seqComb.Range}]");
                             newSequence = seqComb;
@@ -744,14 +744,14 @@ namespace Lantedor.StreamManagement.Playback.Cache
                             {
                                 SourceSequence truncatedSeq = newSequence;
                                 newSequence = new SourceSequence(truncatedSeq, remaining[0]);
-                                list.AddBefore(nextSeqNode, newSequence);
+                                sourceSequences.AddBefore(nextSeqNode, newSequence);
 
                                 m_logger.Debug?.Trace($"\tTruncated new sequence {truncatedSeq}. New added sequence is [{newSequence}]");
                             }
                             else
                             {
                                 m_logger.Warning?.Trace(new TraceEntry("Not adding a sequence since its end time overlap with its following sequence...")
-                                    .SetDetailedMessage($"Did not add {newSequence}\r\n{list.StringJoin("\r\n")}"));
+                                    .SetDetailedMessage($"Did not add {newSequence}\r\n{sourceSequences.StringJoin("\r\n")}"));
                             }
                             // This path never checks the previous sequence, so a truncated
                             // sequence may still overlap it.
@@ -768,9 +768,9 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         if ( prevSeqNode.Value.TryCombine( newSequence, out seqComb))
                         {
                             if (combinedWithAfter)
-                                list.Remove(prevSeqNode.Next);
-                            list.AddAfter( prevSeqNode, seqComb);
-                            list.Remove( prevSeqNode);
+                                sourceSequences.Remove(prevSeqNode.Next);
+                            sourceSequences.AddAfter( prevSeqNode, seqComb);
+                            sourceSequences.Remove( prevSeqNode);
 
                             m_logger.Debug?.Trace($"\tCombined sequence source [{newSequence.Range}] with previous [{prevSeqNode.Value.Range}]. New sequence is [{seqComb.Range}]");
                             continue;
@@ -780,7 +780,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         {
                             if (!combinedWithAfter)
                             {
-                                list.AddAfter(prevSeqNode, newSequence);
+                                sourceSequences.AddAfter(prevSeqNode, newSequence);
                                 m_logger.Debug?.Trace($"\tInserted sequence source [{newSequence.Range}] after [{prevSeqNode.Value.Range}].");
                             }
                             continue;
@@ -794,7 +794,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         {
                             IDateTimeRange prevOriginalRange = prevSeqNode.Value.Range;
                             prevSeqNode.Value = new SourceSequence(prevSeqNode.Value, prevRemaining[0]);
-                            list.AddAfter(prevSeqNode, newSequence);
+                            sourceSequences.AddAfter(prevSeqNode, newSequence);
 
                             m_logger.Debug?.Trace($"\tTruncated previous sequence {prevOriginalRange} to {prevSeqNode.Value.Range}. New added sequence is [{newSequence}]");
                         }
@@ -802,14 +802,14 @@ namespace Lantedor.StreamManagement.Playback.Cache
                         {
                             // We should have called TryCombine in this case and it should have returned true.
                             // Instead, we don't know what to do... so we trace it
-                            var text = $"We received a new sequence range {newSequence.Range} with encryption={newSequence.IsEncrypted} but we previously had {prevSeqNode.Value.Range} with encryption={prevSeqNode.Value.IsEncrypted}";
-                            m_logger.Warning?.Trace(new TraceEntry(text) { DetailedMessage = $"New sequence: {newSequence}\r\nExisting sequences:\r\n\t{list.StringJoin("\r\n\t")}" });
+                            var message = $"We received a new sequence range {newSequence.Range} with encryption={newSequence.IsEncrypted} but we previously had {prevSeqNode.Value.Range} with encryption={prevSeqNode.Value.IsEncrypted}";
+                            m_logger.Warning?.Trace(new TraceEntry(message) { DetailedMessage = $"New sequence: {newSequence}\r\nExisting sequences:\r\n\t{sourceSequences.StringJoin("\r\n\t")}" });
                         }
                     }
                     else if (!combinedWithAfter)
                     {
                         m_logger.Debug?.Trace($"\tAdded as first sequence source [{newSequence.Range}]");
-                        list.AddFirst(newSequence);
+                        sourceSequences.AddFirst(newSequence);
                     }
                 }
             }
