@@ -333,7 +333,7 @@ namespace Lantedor.StreamManagement.WeightedGraph
         /// <param name="paths">Dictionary of path between src and dest.</param>
         protected IList<Node<T, U>> ExtractShortestPath(Node<T, U> rootNode, Node<T, U> targetNode, Dictionary<Node<T, U>, Node<T, U>> paths)
         {
-            var list = new List<Node<T, U>>();
+            var path = new List<Node<T, U>>();
 
             // Walks from the target back to the root through predecessors; the root has no
             // predecessor and ends the walk.
@@ -342,21 +342,21 @@ namespace Lantedor.StreamManagement.WeightedGraph
             // Work our way backwards from the targetNode to beginning. I.E. build encoder path
             while (paths[neighbor] != null)
             {
-                list.Insert(0, neighbor);
+                path.Insert(0, neighbor);
                 neighbor = paths[neighbor];
             }
 
             // An empty list means the target never got a predecessor, which covers both an
             // unreachable target and root equal to target.
-            if (list.Count == 0)
+            if (path.Count == 0)
             {
                 throw new UnreachableNodeException("Cannot reach target node in graph.");
             }
 
             // Add the beginning segment at the start of the list
-            list.Insert(0, neighbor);
+            path.Insert(0, neighbor);
 
-            return list;
+            return path;
         }
 
         /// <summary>
