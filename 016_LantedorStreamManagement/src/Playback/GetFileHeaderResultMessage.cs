@@ -39,7 +39,7 @@ namespace Lantedor.StreamManagement.Playback
         /// <returns></returns>
         public static GetFileHeaderResultMessage Deserialize(String message, Version version)
         {
-            IList<FileHeaderResult> list = new List<FileHeaderResult>();
+            IList<FileHeaderResult> results = new List<FileHeaderResult>();
             var reader = new StringReader(message);
             var stringBuilder = new StringBuilder();
             int numberOfLinesInKey;
@@ -67,10 +67,10 @@ namespace Lantedor.StreamManagement.Playback
                 }
 
                 var entry = FileHeaderResult.Deserialize(stringBuilder.ToString(), version);
-                list.Add(entry);
+                results.Add(entry);
                 stringBuilder.Clear();
             }
-            return new GetFileHeaderResultMessage(list);
+            return new GetFileHeaderResultMessage(results);
         }
 
         /// <summary>

@@ -326,13 +326,13 @@ namespace Lantedor.StreamManagement.Playback.Managers
             sb.AppendFormat("Playback sequence list retrieved for camera \"{0}\"\r\n", m_friendlyName);
             sb.AppendLine("--------------------------------------------------------");
 
-            KeyValuePair<Sequence, PlaybackSource<TLocation>>[] array;
+            KeyValuePair<Sequence, PlaybackSource<TLocation>>[] snapshot;
             lock (SequencesBySourceSyncLock)
             {
-                array = SequencesBySource.ToArray();
+                snapshot = SequencesBySource.ToArray();
             }
 
-            foreach (var kvp in array)
+            foreach (var kvp in snapshot)
             {
                 string locationString;
                 try
