@@ -87,7 +87,7 @@ namespace Lantedor.Platform.Workspace
             {
                 // A set, so a type listed twice, even under two assemblies, gets only one
                 // serializer.
-                var list = new HashSet<Type>();
+                var serializationTypes = new HashSet<Type>();
                 foreach (var assemblyItem in options.Assemblies)
                 {
                     // Names are resolved against the application base directory. Assemblies that
@@ -105,7 +105,7 @@ namespace Lantedor.Platform.Workspace
                                 var serializationType = type.GetType(assembly);
                                 if (serializationType != null)
                                 {
-                                    list.Add(serializationType);
+                                    serializationTypes.Add(serializationType);
                                 }
                             }
                         }
@@ -115,7 +115,7 @@ namespace Lantedor.Platform.Workspace
                     }
                 }
 
-                foreach (var type in list)
+                foreach (var type in serializationTypes)
                 {
                     // Building an XmlSerializer for a type generates its serialization code, and
                     // the framework caches it. A later `new XmlSerializer(type)` elsewhere in the
