@@ -22,17 +22,17 @@ namespace Lantedor.Archiver.Common
         /// </summary>
         public static List<Guid> GetAllPossibleCamGuids(Guid baseGuid)
         {
-            var list = new List<Guid>(4);
-            list.Add(ToVideoEncoderId(baseGuid));
-            list.Add(ToGhostCameraId(baseGuid));
-            list.Add(ToCameraId(baseGuid));
+            var possibleGuids = new List<Guid>(4);
+            possibleGuids.Add(ToVideoEncoderId(baseGuid));
+            possibleGuids.Add(ToGhostCameraId(baseGuid));
+            possibleGuids.Add(ToCameraId(baseGuid));
 
-            if (!list.Contains(baseGuid))
+            if (!possibleGuids.Contains(baseGuid))
             {
-                list.Add(baseGuid);
+                possibleGuids.Add(baseGuid);
             }
 
-            return list;
+            return possibleGuids;
         }
 
         public static bool IsCameraGuid(this Guid guid)
