@@ -163,19 +163,19 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
     /// <returns>List of entity GUIDs</returns>
     protected IList<Guid> ExtractParameterGuids(IDatastoreProxy proxy, object parameter)
     {
-        List<Guid> list = new List<Guid>();
+        List<Guid> guids = new List<Guid>();
 
         if (parameter is Guid)
         {
-            list.Add((Guid)parameter);
+            guids.Add((Guid)parameter);
         }
         else if (parameter is IList<Guid>)
         {
-            list.AddRange((IList<Guid>)parameter);
+            guids.AddRange((IList<Guid>)parameter);
         }
         else if (parameter is IBOEntity)
         {
-            list.Add((parameter as IBOEntity).EntityGuid);
+            guids.Add((parameter as IBOEntity).EntityGuid);
         }
         else if (parameter is ITileState)
         {
@@ -190,16 +190,16 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
 
                         if (apg != null)
                         {
-                            list.Add(apg.EntityGuid);
+                            guids.Add(apg.EntityGuid);
                         }
                     }
 
-                    if (list.Count == 0)
+                    if (guids.Count == 0)
                     {
                         var entityGuid = ContentHelper.FindAssociatedEntityGuid(content);
                         if (entityGuid != Guid.Empty)
                         {
-                            list.Add(entityGuid);
+                            guids.Add(entityGuid);
                         }
                     }
                 }
@@ -207,20 +207,20 @@ namespace Lantedor.Epsilon.Common.Interfaces.Commands
                 var tileContent = content.Current as IEntityContent;
                 if (tileContent != null && Scope != CommandScope.Element)
                 {
-                  list.Add(tileContent.EntityGuid);
+                  guids.Add(tileContent.EntityGuid);
                 }
             }
         }
 
         // Remove duplicates
-        list = list.Distinct().ToList();
+        guids = guids.Distinct().ToList();
 
-        if (list.Contains(Guid.Empty))
+        if (guids.Contains(Guid.Empty))
         {
-            list.Remove(Guid.Empty);
+            guids.Remove(Guid.Empty);
         }
 
-        return list;
+        return guids;
     }
     #endregion
 
