@@ -178,12 +178,12 @@ namespace Lantedor.Synergis.Windows.Data.Extensions
                 {
                     // The as-cast yields null if the root is of another type, and the null check
                     // below then skips the filtering.
-                    IList<ToolsMenuExtension> list = serializer.Deserialize(reader) as IList<ToolsMenuExtension>;
-                    if (list != null)
+                    IList<ToolsMenuExtension> extensions = serializer.Deserialize(reader) as IList<ToolsMenuExtension>;
+                    if (extensions != null)
                     {
-                        for (int n = 0; n < list.Count; n++)
+                        for (int n = 0; n < extensions.Count; n++)
                         {
-                            ToolsMenuExtension item = list[n];
+                            ToolsMenuExtension item = extensions[n];
                             // Every entry is initialized before its file check, so entries removed
                             // below have been initialized too. The cast is unchecked: a workspace
                             // not of that type throws, and the catch below turns that into a null
@@ -201,11 +201,11 @@ namespace Lantedor.Synergis.Windows.Data.Extensions
                                 // the loop's n++ the same index is examined again. Example: with
                                 // entries A, B, C and B invalid, B is removed at n = 1, n becomes
                                 // 0 and then 1, and C, now at index 1, is checked next.
-                                list.RemoveAt(n--);
+                                extensions.RemoveAt(n--);
                             }
                         }
                     }
-                    return list;
+                    return extensions;
                 }
             }
             catch
@@ -223,11 +223,11 @@ namespace Lantedor.Synergis.Windows.Data.Extensions
         //--------------------------------------------------------------------------------------------
         private void Save()
         {
-            List<ToolsMenuExtension> list = new List<ToolsMenuExtension>();
+            List<ToolsMenuExtension> extensions = new List<ToolsMenuExtension>();
             // One entry with empty values gives the file a complete example of the serialized
             // shape.
             ToolsMenuExtension extension = new ToolsMenuExtension(string.Empty, string.Empty, string.Empty);
-            list.Add(extension);
+            extensions.Add(extension);
 
             try
             {
@@ -236,7 +236,7 @@ namespace Lantedor.Synergis.Windows.Data.Extensions
                 // swallowed, and Load then fails when it opens the file.
                 using (StreamWriter writer = new StreamWriter(FilePath, false, Encoding.UTF8))
                 {
-                    serializer.Serialize(writer, list);
+                    serializer.Serialize(writer, extensions);
                 }
             }
             catch

@@ -105,7 +105,7 @@ namespace Lantedor.Synergis.Windows.Data.Fields
         /// <returns></returns>
         public static List<WorkspaceConverter> GetWorkspaceConverters()
         {
-            var list = new List<WorkspaceConverter>();
+            var converters = new List<WorkspaceConverter>();
 
             // Only the entries of each directly merged dictionary are scanned, in merge order, so
             // the list follows assembly load order.
@@ -114,11 +114,11 @@ namespace Lantedor.Synergis.Windows.Data.Fields
                  foreach(var value in resourceDictionary.Values)
                  {
                      if (value is WorkspaceConverter)
-                         list.Add(value as WorkspaceConverter);
+                         converters.Add(value as WorkspaceConverter);
                  }
             }
 
-            return list;
+            return converters;
         }
 
         #endregion
