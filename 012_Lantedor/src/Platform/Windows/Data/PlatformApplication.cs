@@ -1,14 +1,11 @@
 /*
- * Enum-to-image and firmware-status-to-text value converters, the shared WPF application base for
- * the desktop clients, its persisted mode record, helpers that open an entity in the configuration
- * tool, and a templates loader. PlatformApplication.Initialize runs a fixed chain: it reads the
- * saved mode, lets the base initialize, invokes every ModuleInitializer found in loaded platform
- * assemblies, then applies configuration, checks permissions and registers health monitoring. Once
- * the workspace reports it is initialized, Connect is queued on the dispatcher to show the log-on
- * dialog. The mode is stored as XML in the machine application-data folder through
- * SetApplicationMode and read back by RetrieveApplicationMode. ShellHelper first decides whether
- * an entity may be opened and then either shows it in place or starts the matching installed
- * configuration tool.
+ * The shared WPF application base for the desktop clients and its persisted mode record.
+ * PlatformApplication.Initialize runs a fixed chain: it reads the saved mode, lets the base
+ * initialize, invokes every ModuleInitializer found in loaded platform assemblies, then applies
+ * configuration, checks permissions and registers health monitoring. Once the workspace reports it
+ * is initialized, Connect is queued on the dispatcher to show the log-on dialog. The mode is stored
+ * as XML in the machine application-data folder through SetApplicationMode and read back by
+ * RetrieveApplicationMode.
  */
 namespace Lantedor.Platform.Windows.Data
 {
