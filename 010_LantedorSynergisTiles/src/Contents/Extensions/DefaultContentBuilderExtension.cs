@@ -48,7 +48,7 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
             // The out value stays null, and the list stays empty, when the source is Guid.Empty,
             // when the entity is not found, or when its type has no builder.
             current = null;
-            List<ITileContent> list = new List<ITileContent>();
+            List<ITileContent> subContents = new List<ITileContent>();
 
             if (source != Guid.Empty)
             {
@@ -72,14 +72,14 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
                     // Initialize has to run before Build because the builder reads its Workspace
                     // and Proxy; it throws ArgumentNullException if Workspace is null.
                     builder.Initialize(Workspace);
-                    builder.Build(sourceBO, fields, ref list);
+                    builder.Build(sourceBO, fields, ref subContents);
                     // MapSubContentsBuilder never assigns CurrentTileContent, so for the only
                     // builder chosen here current stays null.
                     current = builder.CurrentTileContent;
                 }
             }
 
-            return list;
+            return subContents;
         }
 
         /// <inheritdoc />
@@ -176,10 +176,10 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
                 {
                    // If ImpactedEntityId is missing the default Guid.Empty is passed to the
                    // service.
-                   Guid guid = activityTrailContent.GetValueOrDefault<Guid>("ImpactedEntityId");
+                   Guid impactedEntityId = activityTrailContent.GetValueOrDefault<Guid>("ImpactedEntityId");
                     if (tileContentBuilderService != null)
                     {
-                        var contentGroup = tileContentBuilderService.Build(guid, ContentTypes.Entities);
+                        var contentGroup = tileContentBuilderService.Build(impactedEntityId, ContentTypes.Entities);
                         if ((contentGroup != null) && (contentGroup.Contents != null))
                         {
                             activityTrailContent.Merge(contentGroup.Contents);
@@ -304,13 +304,13 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
             }
             else if (IsValidGuidField(data, "AuditSourceId"))
             {
-                Guid guid = data.GetValueOrDefault<Guid>("AuditSourceId");
-                var auditSource = Proxy.EntityManager.GetEntity<IBOEntity>(guid);
+                Guid auditSourceId = data.GetValueOrDefault<Guid>("AuditSourceId");
+                var auditSource = Proxy.EntityManager.GetEntity<IBOEntity>(auditSourceId);
                 if (auditSource != null)
                 {
                     // The audit source is built through the entity overload of Build, and only
                     // when its guid resolves to an entity.
-                    group = Build(guid);
+                    group = Build(auditSourceId);
                 }
             }
             else if (data.GetValueOrDefault<EventType>("EventType") == EventType.CustomEvent)
@@ -367,8 +367,8 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
             }
             else if (IsValidGuidField(data, "SourceEntityGuid"))
             {
-                Guid guid = data.GetValueOrDefault<Guid>("SourceEntityGuid");
-                var boEntity = Proxy.EntityManager.GetEntity<IBOEntity>(guid);
+                Guid sourceEntityId = data.GetValueOrDefault<Guid>("SourceEntityGuid");
+                var boEntity = Proxy.EntityManager.GetEntity<IBOEntity>(sourceEntityId);
                 if (boEntity != null)
                 {
                     // Generic events become an EventContent whenever their source entity resolves,
@@ -379,7 +379,7 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
                     ITileContentBuilderService tileContentBuilderService = Workspace.Services.Get<ITileContentBuilderService>();
                     if (tileContentBuilderService != null)
                     {
-                        var contents = tileContentBuilderService.BuildSubContents(guid, data);
+                        var contents = tileContentBuilderService.BuildSubContents(sourceEntityId, data);
                         if (contents != null)
                         {
                             group.Merge(contents);
