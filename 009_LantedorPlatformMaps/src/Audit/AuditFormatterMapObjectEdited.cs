@@ -136,13 +136,13 @@ namespace Lantedor.Platform.Maps.Audit
             EntityType idType = EntityType.Unknown;
             // Only polygons linked to an existing Area or Floor entity go on; an unlinked polygon
             // or unfound entity keeps Unknown and ends the sequence.
-            Guid guid = oldMo.Link ?? Guid.Empty;
-            if (guid != Guid.Empty)
+            Guid linkId = oldMo.Link ?? Guid.Empty;
+            if (linkId != Guid.Empty)
             {
-                IBOEntity iBOEntity = GetEntity(guid);
-                if (iBOEntity != null)
+                IBOEntity linkedEntity = GetEntity(linkId);
+                if (linkedEntity != null)
                 {
-                    idType = iBOEntity.Type;
+                    idType = linkedEntity.Type;
                 }
             }
             if (idType != EntityType.Area && idType != EntityType.Floor)

@@ -184,11 +184,11 @@ namespace Lantedor.Platform.Maps.Audit
             string mask = string.Empty;
             string layerName = string.Empty;
             string propertyName = string.Empty;
-            double value1 = -1;
-            double value2 = -1;
+            double oldOpacity = -1;
+            double newOpacity = -1;
 
             // Tracing "Roads,Opacity,0.5,1": "Roads" sets layerName and propertyName, "Opacity"
-            // sets propertyName, and the next two entries fill value1 = 0.5 and value2 = 1.
+            // sets propertyName, and the next two entries fill oldOpacity = 0.5 and newOpacity = 1.
             foreach (string name in names)
             {
                 if (layerName == string.Empty)
@@ -200,15 +200,15 @@ namespace Lantedor.Platform.Maps.Audit
                 {
                     // Throws FormatException if an entry after "Opacity" is not an
                     // invariant-culture number.
-                    double temp = double.Parse(name, CultureInfo.InvariantCulture);
+                    double opacity = double.Parse(name, CultureInfo.InvariantCulture);
 
-                    if (value1 == -1)
+                    if (oldOpacity == -1)
                     {
-                        value1 = temp;
+                        oldOpacity = opacity;
                     }
-                    else if (value2 == -1)
+                    else if (newOpacity == -1)
                     {
-                        value2 = temp;
+                        newOpacity = opacity;
                     }
                     else
                     {
@@ -225,7 +225,7 @@ namespace Lantedor.Platform.Maps.Audit
             {
                 // The two opacity values are substituted first. ChangeProperty is then prepended,
                 // and the whole text is formatted again with layerName below.
-                mask = string.Format(TLanguage.GetString(TID.ChangeToken), value1, value2);
+                mask = string.Format(TLanguage.GetString(TID.ChangeToken), oldOpacity, newOpacity);
                 mask = TLanguage.GetString(TID.ChangeProperty) + mask;
             }
             else
