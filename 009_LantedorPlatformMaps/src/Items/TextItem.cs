@@ -215,31 +215,31 @@ namespace Lantedor.Platform.Maps.Items
         /// <summary>
         /// Initializes a new instance of the <see cref="TextItem"/> class.
         /// </summary>
-        /// <param name="text">The MapObject.</param>
-        public TextItem(Platform.Maps.MapObjects.MOText text)
-            : base(text)
+        /// <param name="moText">The MapObject.</param>
+        public TextItem(Platform.Maps.MapObjects.MOText moText)
+            : base(moText)
         {
             // A null map object leaves every property at its default, including EntityId, so the
             // item starts unlinked.
-            if (text != null)
+            if (moText != null)
             {
-                Background = text.Background;
-                BorderBrush = text.BorderBrush;
-                BorderThickness = text.BorderThickness;
-                FontFamily = text.FontFamily;
-                FontSize = text.FontSize;
-                FontStyle = text.FontStyle;
-                FontWeight = text.FontWeight;
-                Foreground = text.Foreground;
-                IsShadowDisplayed = text.IsShadowDisplayed;
-                Opacity = text.Opacity;
-                Text = text.Text;
-                TextAlignment = text.TextAlignment;
-                TextDecorations = text.TextDecorations;
-                ItemStateColors = text.StateColors;
+                Background = moText.Background;
+                BorderBrush = moText.BorderBrush;
+                BorderThickness = moText.BorderThickness;
+                FontFamily = moText.FontFamily;
+                FontSize = moText.FontSize;
+                FontStyle = moText.FontStyle;
+                FontWeight = moText.FontWeight;
+                Foreground = moText.Foreground;
+                IsShadowDisplayed = moText.IsShadowDisplayed;
+                Opacity = moText.Opacity;
+                Text = moText.Text;
+                TextAlignment = moText.TextAlignment;
+                TextDecorations = moText.TextDecorations;
+                ItemStateColors = moText.StateColors;
                 // A null Link becomes Guid.Empty, which every handler below treats as having no
                 // linked entity.
-                EntityId = text.Link.GetValueOrDefault();
+                EntityId = moText.Link.GetValueOrDefault();
             }
         }
 
@@ -348,10 +348,10 @@ namespace Lantedor.Platform.Maps.Items
         /// </summary>
         private static void OnPropertyEntityIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TextItem text = d as TextItem;
-            if (text != null)
+            TextItem textItem = d as TextItem;
+            if (textItem != null)
             {
-                text.OnEntityIdChanged();
+                textItem.OnEntityIdChanged();
             }
         }
 
@@ -628,32 +628,32 @@ namespace Lantedor.Platform.Maps.Items
         {
             base.FillMapObject(obj);
 
-            MOText text = obj as MOText;
-            if (text != null)
+            MOText moText = obj as MOText;
+            if (moText != null)
             {
                 // Link is reset first, so an unlinked item stores null rather than an empty guid,
                 // and no earlier link survives the fill.
-                text.Link = null;
+                moText.Link = null;
                 if (EntityId != Guid.Empty)
                 {
-                    text.Link = EntityId;
+                    moText.Link = EntityId;
                 }
                 // Background is copied as it is currently shown. Outside designer mode,
                 // UpdateState may have set it from the entity state.
-                text.Background = Background;
-                text.BorderBrush = BorderBrush;
-                text.BorderThickness = BorderThickness;
-                text.FontFamily = FontFamily;
-                text.FontSize = FontSize;
-                text.FontStyle = FontStyle;
-                text.FontWeight = FontWeight;
-                text.Foreground = Foreground;
-                text.IsShadowDisplayed = IsShadowDisplayed;
-                text.Opacity = Opacity;
-                text.Text = Text;
-                text.TextAlignment = TextAlignment;
-                text.TextDecorations = TextDecorations;
-                text.StateColors = ItemStateColors;
+                moText.Background = Background;
+                moText.BorderBrush = BorderBrush;
+                moText.BorderThickness = BorderThickness;
+                moText.FontFamily = FontFamily;
+                moText.FontSize = FontSize;
+                moText.FontStyle = FontStyle;
+                moText.FontWeight = FontWeight;
+                moText.Foreground = Foreground;
+                moText.IsShadowDisplayed = IsShadowDisplayed;
+                moText.Opacity = Opacity;
+                moText.Text = Text;
+                moText.TextAlignment = TextAlignment;
+                moText.TextDecorations = TextDecorations;
+                moText.StateColors = ItemStateColors;
             }
         }
 
@@ -662,25 +662,25 @@ namespace Lantedor.Platform.Maps.Items
             base.OnInvalidated(flags, isLocalUpdate);
             // This reverses FillMapObject: every property, including the link, is reloaded from
             // the stored MOText, and then UpdateState recolors the item.
-            MOText text = MapObject as MOText;
-            if (text != null)
+            MOText moText = MapObject as MOText;
+            if (moText != null)
             {
-                FontFamily = text.FontFamily;
-                FontSize = text.FontSize;
-                FontStyle = text.FontStyle;
-                Background = text.Background;
-                BorderBrush = text.BorderBrush;
-                BorderThickness = text.BorderThickness;
-                FontWeight = text.FontWeight;
-                Foreground = text.Foreground;
-                IsShadowDisplayed = text.IsShadowDisplayed;
-                Text = text.Text;
-                TextAlignment = text.TextAlignment;
-                Opacity = text.Opacity;
-                TextDecorations = text.TextDecorations;
-                ItemStateColors = text.StateColors;
+                FontFamily = moText.FontFamily;
+                FontSize = moText.FontSize;
+                FontStyle = moText.FontStyle;
+                Background = moText.Background;
+                BorderBrush = moText.BorderBrush;
+                BorderThickness = moText.BorderThickness;
+                FontWeight = moText.FontWeight;
+                Foreground = moText.Foreground;
+                IsShadowDisplayed = moText.IsShadowDisplayed;
+                Text = moText.Text;
+                TextAlignment = moText.TextAlignment;
+                Opacity = moText.Opacity;
+                TextDecorations = moText.TextDecorations;
+                ItemStateColors = moText.StateColors;
                 // A null Link becomes Guid.Empty, which unlinks the item.
-                EntityId = text.Link.GetValueOrDefault();
+                EntityId = moText.Link.GetValueOrDefault();
                 UpdateState();
             }
         }
