@@ -400,11 +400,11 @@ namespace Lantedor.Platform.Maps.Controls
 				// Monitoring keys are view UniqueIds, not map object guids, so they are matched
 				// against the collected views. The ToList snapshot lets entries be removed while
 				// iterating.
-				List<Guid> list = (from v in detachTileFor
+				List<Guid> detachedViewIds = (from v in detachTileFor
 								   select v.UniqueId).ToList();
 				foreach (KeyValuePair<Guid, ITileState> item in monitored)
 				{
-					if (list.Contains(item.Key))
+					if (detachedViewIds.Contains(item.Key))
 					{
 						m_currentlyMonitoring.Remove(item.Key);
 					}

@@ -144,16 +144,16 @@ namespace Lantedor.Platform.Maps.Controls
                             {
                                 m_geographicMapCanvas.SelectedItems.Add(mobView);
 
-                                var iView = mobView as ITileMapObjectView;
-                                if (iView != null)
+                                var tileView = mobView as ITileMapObjectView;
+                                if (tileView != null)
                                 {
                                     // Tile views are marked as selected and get their tile built
                                     // from RetrieveContent; the false flag passed to DisplayTile
                                     // here differs from the true used by OnSelectedItemsChanged.
-                                    SelectItem(iView);
+                                    SelectItem(tileView);
 
-                                    var content = iView.RetrieveContent();
-                                    DisplayTile(iView, content, false);
+                                    var content = tileView.RetrieveContent();
+                                    DisplayTile(tileView, content, false);
                                 }
                             }
                         }
