@@ -68,13 +68,13 @@ namespace Lantedor.Platform.Maps.Logic.SmartClick
                 }
 
                 var isOnline = fovObj.IsOnline;
-                var iBoEntity = workspace?.Proxy?.EntityManager.GetEntity<IBOEntity>(fovObj.EntityId);
-                if (iBoEntity != null)
+                var fovEntity = workspace?.Proxy?.EntityManager.GetEntity<IBOEntity>(fovObj.EntityId);
+                if (fovEntity != null)
                 {
                     // The OR lets an offline item count as online when its entity's master role
                     // type is the external system type tested here. An online item is never turned
                     // offline by this step.
-                    isOnline |= iBoEntity.Owners.MasterRoleType == ExternalSystemType.LantedorAsset;
+                    isOnline |= fovEntity.Owners.MasterRoleType == ExternalSystemType.LantedorAsset;
                 }
 
                 if (!isOnline)
