@@ -28,13 +28,13 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
                 if (dataField is Guid)
                 {
-                    Guid guid = (Guid)dataField;
+                    Guid cameraId = (Guid)dataField;
 
-                    IBODevice be = proxy.EntityManager.GetEntity<IBODevice>(guid);
+                    IBODevice camera = proxy.EntityManager.GetEntity<IBODevice>(cameraId);
 
-                    if (be != null)
+                    if (camera != null)
                     {
-                        dr[newColumn.Ordinal] = be.Name;
+                        dr[newColumn.Ordinal] = camera.Name;
                     }
                 }
             }
@@ -51,9 +51,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
                 if (dataField is Guid)
                 {
-                    Guid guid = (Guid)dataField;
+                    Guid lprUnitId = (Guid)dataField;
 
-                    IBOLprUnit lprUnit = proxy.EntityManager.GetEntity<IBOLprUnit>(guid);
+                    IBOLprUnit lprUnit = proxy.EntityManager.GetEntity<IBOLprUnit>(lprUnitId);
 
                     if (lprUnit != null)
                     {
@@ -74,9 +74,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
                 if (dataField is Guid)
                 {
-                    Guid guid = (Guid)dataField;
+                    Guid patrollerId = (Guid)dataField;
 
-                    IBOPatroller patroller = proxy.EntityManager.GetEntity<IBOPatroller>(guid);
+                    IBOPatroller patroller = proxy.EntityManager.GetEntity<IBOPatroller>(patrollerId);
 
                     if (patroller != null)
                     {
@@ -115,9 +115,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 
                 if (dataField is Guid)
                 {
-                    Guid guid = (Guid)dataField;
+                    Guid unitId = (Guid)dataField;
 
-                    IBOLprUnit unit = proxy.EntityManager.GetEntity<IBOLprUnit>(guid);
+                    IBOLprUnit unit = proxy.EntityManager.GetEntity<IBOLprUnit>(unitId);
 
                     if (unit != null)
                     {
