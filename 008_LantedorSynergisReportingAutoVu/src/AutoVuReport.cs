@@ -603,9 +603,9 @@ namespace Lantedor.Synergis.Reporting.AutoVu
 		{
 			return rows.Any(row =>
 			{
-				var guid = (Guid)row[LprCameraDeviceId];
+				var cameraId = (Guid)row[LprCameraDeviceId];
 
-				var camera = Proxy.EntityManager.GetEntity<IBOEntity>(guid);
+				var camera = Proxy.EntityManager.GetEntity<IBOEntity>(cameraId);
 				if (camera == null)
 					return false;
 

@@ -550,11 +550,11 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                     object value = row["LprCameraDeviceId"];
                     if (value is Guid)
                     {
-                        Guid guid = (Guid)value;
-                        IBODevice device = proxy.EntityManager.GetEntity<IBODevice>(guid);
+                        Guid deviceId = (Guid)value;
+                        IBODevice device = proxy.EntityManager.GetEntity<IBODevice>(deviceId);
                         if (device != null)
                         {
-                            row[dcGuid.Ordinal] = guid;
+                            row[dcGuid.Ordinal] = deviceId;
                             row[dccName.Ordinal] = device.Name;
                         }
                     }
@@ -612,8 +612,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                     var value = row[dcColumn.Ordinal];
                     if (value is Guid)
                     {
-                        Guid guid = (Guid)value;
-                        IBOEntity entity = proxy.EntityManager.GetEntity<IBOEntity>(guid);
+                        Guid ruleId = (Guid)value;
+                        IBOEntity entity = proxy.EntityManager.GetEntity<IBOEntity>(ruleId);
                         if (entity != null)
                         {
                             row[dccEntityName.Ordinal] = entity.Name;
