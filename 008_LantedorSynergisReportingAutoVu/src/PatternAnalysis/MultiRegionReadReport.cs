@@ -378,10 +378,10 @@ namespace Lantedor.Synergis.Reporting.AutoVu.PatternAnalysis
                 {
                     foreach (var key in filter.Patrollers.IncludedEntities)
                     {
-                        var obj = Proxy.EntityManager.GetEntity<IBOEntity>(key);
-                        if (obj != null)
+                        var patroller = Proxy.EntityManager.GetEntity<IBOEntity>(key);
+                        if (patroller != null)
                         {
-                            query.AddEntityToQuery(key, obj.Type);
+                            query.AddEntityToQuery(key, patroller.Type);
                         }
                     }
                 }
