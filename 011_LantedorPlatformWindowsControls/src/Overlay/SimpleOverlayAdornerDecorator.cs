@@ -594,8 +594,8 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                     // take effect on the pending host move.
                     WINDOWPOS wp1 = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
                     // Only the low 16 bits are kept before the value is read as SetWindowPosFlags.
-                    uint flag = wp1.flags & 0xFFFFu;
-                    SetWindowPosFlags objWindowPosFlags = (SetWindowPosFlags)flag;
+                    uint changingFlags = wp1.flags & 0xFFFFu;
+                    SetWindowPosFlags objWindowPosFlags = (SetWindowPosFlags)changingFlags;
                     var isResized = WasResized(hwnd, wp1.cy, wp1.cx);
 
                     if (m_isInsideMovingSizingLoop & isResized)
@@ -637,8 +637,8 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                 // WM_WINDOWPOSCHANGED
                 case Msg.WM_WINDOWPOSCHANGED:
                     WINDOWPOS wp2 = (WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(WINDOWPOS));
-                    uint flag2 = wp2.flags & 0xFFFFu;
-                    SetWindowPosFlags windowPosFlags2 = (SetWindowPosFlags)flag2;
+                    uint changedFlags = wp2.flags & 0xFFFFu;
+                    SetWindowPosFlags windowPosFlags2 = (SetWindowPosFlags)changedFlags;
 
                     // The reposition runs unless the change both moved and resized the host, and
                     // it is the only host-message path that also replaces the z order.
