@@ -1599,11 +1599,11 @@ namespace Lantedor.Platform.Windows.Controls
                     }
 
                     // The browser already handle the double for these items, raise a global event if anyone wants to know
-                    ItemDoubleClickEventArgs e2 = new ItemDoubleClickEventArgs(item);
+                    ItemDoubleClickEventArgs doubleClickArgs = new ItemDoubleClickEventArgs(item);
                     // Subscribers get the first chance; only when none sets Handled does the
                     // browser try the tile and then the item.
-                    ItemDoubleClick?.Invoke(this, e2);
-                    var handled = e2.Handled;
+                    ItemDoubleClick?.Invoke(this, doubleClickArgs);
+                    var handled = doubleClickArgs.Handled;
                     if (!handled)
                     {
                         // The tile route builds content for the entity and executes DisplayContent
@@ -2397,14 +2397,14 @@ namespace Lantedor.Platform.Windows.Controls
                     if (m_presenter.IsInEditMode) { break; }
                     if (m_lvItems.SelectedItems.Count > 0)
                     {
-                        BrowserItem selectedItem2 = m_lvItems.SelectedItem as BrowserItem;
-                        if (selectedItem2 != null && selectedItem2.CanExpand)
+                        BrowserItem currentItem = m_lvItems.SelectedItem as BrowserItem;
+                        if (currentItem != null && currentItem.CanExpand)
                         {
-                            if (!selectedItem2.IsExpanded)
+                            if (!currentItem.IsExpanded)
                             {
                                 // Expand when the item is not expanded
                                 // The currently selected item does not change because they don't explicitly ask for it
-                                selectedItem2.BeginExpand();
+                                currentItem.BeginExpand();
                             }
                             else
                             {
