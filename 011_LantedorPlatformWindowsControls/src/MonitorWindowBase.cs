@@ -663,16 +663,16 @@ namespace Lantedor.Platform.Windows.Controls
         {
             if (Taskbar != null)
             {
-                var taskbar2 = Taskbar as Taskbar.Taskbar;
-                if (taskbar2 != null)
+                var taskbarControl = Taskbar as Taskbar.Taskbar;
+                if (taskbarControl != null)
                 {
-                    taskbar2.ShowActivePage();
+                    taskbarControl.ShowActivePage();
                 }
 
-                var taskbar1 = Taskbar as SimpleTaskbar;
-                if (taskbar1 != null)
+                var simpleTaskbar = Taskbar as SimpleTaskbar;
+                if (simpleTaskbar != null)
                 {
-                    taskbar1.ShowActivePage();
+                    simpleTaskbar.ShowActivePage();
                 }
             }
 
