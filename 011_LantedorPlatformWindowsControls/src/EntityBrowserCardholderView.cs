@@ -165,9 +165,9 @@ namespace Lantedor.Platform.Windows.Controls
                     if (partitionQuery.QueryData.Count <= 0)
                         break;
 
-                    WFEntityQueryResult results2 = Proxy.EntityManager.ExecuteEntityQuery(partitionQuery);
+                    WFEntityQueryResult partitionResults = Proxy.EntityManager.ExecuteEntityQuery(partitionQuery);
 
-                    entityList = results2.Results;
+                    entityList = partitionResults.Results;
                 }
             }
         }
