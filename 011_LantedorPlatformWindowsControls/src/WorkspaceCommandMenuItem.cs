@@ -710,21 +710,21 @@ namespace Lantedor.Platform.Windows.Controls
 
 			if (updated == false)
 			{
-				var expression2 = BindingOperations.GetMultiBindingExpression(this, VisibilityProperty);
-				if (expression2 != null)
+				var multiBindingExpression = BindingOperations.GetMultiBindingExpression(this, VisibilityProperty);
+				if (multiBindingExpression != null)
 				{
 					updated = true;
-					expression2.UpdateTarget();
+					multiBindingExpression.UpdateTarget();
 				}
 			}
 
 			if (updated == false)
 			{
-				var expression3 = BindingOperations.GetPriorityBindingExpression(this, VisibilityProperty);
-				if (expression3 != null)
+				var priorityBindingExpression = BindingOperations.GetPriorityBindingExpression(this, VisibilityProperty);
+				if (priorityBindingExpression != null)
 				{
 					updated = true;
-					expression3.UpdateTarget();
+					priorityBindingExpression.UpdateTarget();
 				}
 			}
 		}
