@@ -233,11 +233,11 @@ namespace Lantedor.Platform.Windows.Controls
 					}
 					else if (current is IBOVideoUnit videoUnit)
 					{
-						using (List<Guid>.Enumerator enumerator2 = videoUnit.Devices.GetEnumerator())
+						using (List<Guid>.Enumerator deviceEnumerator = videoUnit.Devices.GetEnumerator())
 						{
-                            while (enumerator2.MoveNext())
+                            while (deviceEnumerator.MoveNext())
                             {
-                                Guid deviceGuid = enumerator2.Current;
+                                Guid deviceGuid = deviceEnumerator.Current;
                                 entityGuidQuery.AddQuery(deviceGuid, EntityType.Device, ValidFlags.Name);
                             }
 						}
@@ -263,11 +263,11 @@ namespace Lantedor.Platform.Windows.Controls
 					}
 					if (current is IBOUnit)
 					{
-						using (List<Guid>.Enumerator enumerator2 = current.NetworkChildren.GetEnumerator())
+						using (List<Guid>.Enumerator childEnumerator = current.NetworkChildren.GetEnumerator())
 						{
-						    while (enumerator2.MoveNext())
+						    while (childEnumerator.MoveNext())
 						    {
-						        Guid childGuid = enumerator2.Current;
+						        Guid childGuid = childEnumerator.Current;
 						        entityGuidQuery.AddQuery(childGuid, EntityType.Source, ValidFlags.Base);
 						    }
 						}
