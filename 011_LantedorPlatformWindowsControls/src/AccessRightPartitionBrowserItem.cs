@@ -51,8 +51,8 @@ namespace Lantedor.Platform.Windows.Controls
             if (m_boEntity is IBOPartition partition)
             {
                 var guidQuery = new EntityGuidQuery();
-                System.Collections.Generic.List<System.Guid> list = partition.ChildPartitions;
-                foreach (System.Guid item in list)
+                System.Collections.Generic.List<System.Guid> childPartitionGuids = partition.ChildPartitions;
+                foreach (System.Guid item in childPartitionGuids)
                 {
                     // A null lookup means the user cannot reach that child, so it is neither
                     // returned nor queried.
@@ -66,7 +66,7 @@ namespace Lantedor.Platform.Windows.Controls
                 // the unfiltered list, and only if the provider is an
                 // EntityBrowserAccessRightsView.
                 Proxy.EntityManager.ExecuteEntityQuery(guidQuery);
-                (Presenter.Provider as EntityBrowserAccessRightsView)?.UpdatePartitionsDefinedByUnavailableAncestors(list);
+                (Presenter.Provider as EntityBrowserAccessRightsView)?.UpdatePartitionsDefinedByUnavailableAncestors(childPartitionGuids);
             }
             // For example, with children A, B and C where B fails to load, this returns {A, C},
             // queries A and C, and passes A, B and C to the view.

@@ -71,8 +71,8 @@ namespace Lantedor.Platform.Windows.Controls
             if (m_boEntity is IBOSystemConfiguration configuration)
             {
                 var guidQuery = new EntityGuidQuery();
-                System.Collections.Generic.List<System.Guid> list = configuration.RootPartitions;
-                foreach (System.Guid item in list)
+                System.Collections.Generic.List<System.Guid> rootPartitionGuids = configuration.RootPartitions;
+                foreach (System.Guid item in rootPartitionGuids)
                 {
                     // Root partitions the user cannot load are left out of both the result and the
                     // query.
@@ -86,7 +86,7 @@ namespace Lantedor.Platform.Windows.Controls
                 // Unreachable ids are not queried, but they still appear in the list sent to the
                 // view, so it can account for every root partition.
                 Proxy.EntityManager.ExecuteEntityQuery(guidQuery);
-                (Presenter.Provider as EntityBrowserAccessRightsView)?.UpdatePartitionsDefinedByUnavailableAncestors(list);
+                (Presenter.Provider as EntityBrowserAccessRightsView)?.UpdatePartitionsDefinedByUnavailableAncestors(rootPartitionGuids);
             }
             // The ids of the reachable root partitions become the expansion result.
             yield return new CallFlowReturn(result);
