@@ -392,18 +392,18 @@ public partial class ActionSelectionCtl : UserControl, IDisposable
 			m_warningMessages.Clear();
 			return;
 		}
-		IList<Guid> list = new List<Guid>();
+		IList<Guid> deniedRecipients = new List<Guid>();
 		foreach (Guid recipient in Action.AllRecipients)
 		{
 			if (!Workspace.Proxy.SecurityManager.AreAccessLevelsOnLoggedOnUserSufficient(recipient, Action.ActionType))
 			{
-				list.Add(recipient);
+				deniedRecipients.Add(recipient);
 			}
 		}
-		if (list.Count > 0)
+		if (deniedRecipients.Count > 0)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			foreach (Guid item in list)
+			foreach (Guid item in deniedRecipients)
 			{
 				IBOEntity entity = Workspace.Proxy.EntityManager.GetEntity<IBOEntity>(item);
 				if (entity != null)
