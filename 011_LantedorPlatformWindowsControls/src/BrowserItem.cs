@@ -1170,12 +1170,12 @@ namespace Lantedor.Platform.Windows.Controls
 		/// </summary>
 		public List<BrowserItem> GetParents()
 		{
-			List<BrowserItem> list = new List<BrowserItem>();
+			List<BrowserItem> parents = new List<BrowserItem>();
 			for (BrowserItem entityBrowserItem = Parent; entityBrowserItem != null; entityBrowserItem = entityBrowserItem.Parent)
 			{
-				list.Add(entityBrowserItem);
+				parents.Add(entityBrowserItem);
 			}
-			return list;
+			return parents;
 		}
 
 		/// <summary>
