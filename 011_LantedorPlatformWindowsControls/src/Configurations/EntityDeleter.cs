@@ -676,15 +676,15 @@ namespace Lantedor.Platform.Windows.Controls.Configurations
 
                 if (entity != null)
                 {
-                    IList<IBOEntity> list;
+                    IList<IBOEntity> entitiesOfType;
 
-                    if (!entityDictionary.TryGetValue(entity.Type, out list))
+                    if (!entityDictionary.TryGetValue(entity.Type, out entitiesOfType))
                     {
-                        list = new List<IBOEntity>();
-                        entityDictionary.Add(entity.Type, list);
+                        entitiesOfType = new List<IBOEntity>();
+                        entityDictionary.Add(entity.Type, entitiesOfType);
                     }
 
-                    list.Add(entity);
+                    entitiesOfType.Add(entity);
                 }
             }
 
