@@ -416,7 +416,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                         || (evt.ValidFlag.HasFlag(ValidFlags.AccessStatus) && evt.EntityType == EntityType.Cardholder)
                         || (evt.ValidFlag.HasFlag(ValidFlags.Running) && evt.EntityType.DoesSupportRunning())))
                 {
-                    List<EntityDrillDownTreeNode> list;
+                    List<EntityDrillDownTreeNode> entityNodes;
                     // The monitored list is fetched under the lock. A disposed instance abandons
                     // all remaining updates.
                     lock (m_oSyncLock)
@@ -425,7 +425,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                         {
                             return;
                         }
-                        list = m_htMonitoredEntities[evt.EntityGuid] as List<EntityDrillDownTreeNode>;
+                        entityNodes = m_htMonitoredEntities[evt.EntityGuid] as List<EntityDrillDownTreeNode>;
                     }
                     if (CurrentEntity != null)
                     {
@@ -454,7 +454,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                             }
                         }
                     }
-                    if (list != null)
+                    if (entityNodes != null)
                     {
                         // Nodes are refreshed from the entity manager's cached entity, which the
                         // first pass has just queried. If the entity is no longer cached, the
@@ -462,7 +462,7 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
                         IBOEntity entity = Proxy.EntityManager.GetEntity<IBOEntity>(evt.EntityGuid);
                         if (entity != null)
                         {
-                            foreach (EntityDrillDownTreeNode node in list)
+                            foreach (EntityDrillDownTreeNode node in entityNodes)
                             {
                                 // A name change rewrites both the text and the icon of each node
                                 // that shows the entity.
@@ -517,18 +517,18 @@ namespace Lantedor.Platform.Windows.Controls.DrillDown
             // is dropped from the monitored table.
             foreach (EventInsertData evt in e.Updates)
             {
-                List<EntityDrillDownTreeNode> list = null;
+                List<EntityDrillDownTreeNode> entityNodes = null;
                 lock (m_oSyncLock)
                 {
                     if (m_fDisposed)
                     {
                         return;
                     }
-                    list = m_htMonitoredEntities[evt.EntityGuid] as List<EntityDrillDownTreeNode>;
+                    entityNodes = m_htMonitoredEntities[evt.EntityGuid] as List<EntityDrillDownTreeNode>;
                 }
-                if (list != null)
+                if (entityNodes != null)
                 {
-                    foreach (EntityDrillDownTreeNode node in list)
+                    foreach (EntityDrillDownTreeNode node in entityNodes)
                     {
                         // A node whose parent is not a category node stays in place, but it is
                         // still forgotten once the entry is removed.
