@@ -240,13 +240,13 @@ namespace Lantedor.Platform.Windows.Controls
                 UpdateTreeWith(root, new HashSet<Guid>());
             }
 
-            var list = new List<BrowserItem>();
+            var rootItems = new List<BrowserItem>();
             BrowserItem rootItem = CreateBrowserItem(Proxy.EntityManager.SystemConfiguration);
             if (rootItem != null)
             {
-                list.Add(rootItem);
+                rootItems.Add(rootItem);
             }
-            return list;
+            return rootItems;
         }
 
         /// <summary>

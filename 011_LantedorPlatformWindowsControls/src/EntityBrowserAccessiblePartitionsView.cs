@@ -86,10 +86,10 @@ namespace Lantedor.Platform.Windows.Controls
         ///<inheritdoc/>
         protected override List<BrowserItem> CreateRootItems()
         {
-            var list = new List<BrowserItem>();
-            list.Add(CreateBrowserItem(Proxy.EntityManager.SystemConfiguration));
+            var rootItems = new List<BrowserItem>();
+            rootItems.Add(CreateBrowserItem(Proxy.EntityManager.SystemConfiguration));
 
-            return list;
+            return rootItems;
         }
 
         /// <summary>

@@ -53,11 +53,11 @@ namespace Lantedor.Platform.Windows.Controls
         /// <returns>The browser item for system configuration.</returns>
         protected override List<BrowserItem> CreateRootItems()
         {
-            List<BrowserItem> list = new List<BrowserItem>();
+            List<BrowserItem> rootItems = new List<BrowserItem>();
             IBOSystemConfiguration systemConfig = Proxy.EntityManager.SystemConfiguration;
             if (systemConfig != null)
-                list.Add(new CardholderViewSystemConfigBrowserItem(Workspace, Presenter, systemConfig));
-            return list;
+                rootItems.Add(new CardholderViewSystemConfigBrowserItem(Workspace, Presenter, systemConfig));
+            return rootItems;
         }
 
         /// <summary>

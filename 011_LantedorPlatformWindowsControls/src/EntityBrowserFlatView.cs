@@ -119,10 +119,10 @@ namespace Lantedor.Platform.Windows.Controls
             base.OnProxyEntityRemoved(e);
             foreach (EventInsertData update in e.Updates)
             {
-                IList<BrowserItem> list;
-                if (TryGetValue(update.EntityGuid, out list))
+                IList<BrowserItem> entityItems;
+                if (TryGetValue(update.EntityGuid, out entityItems))
                 {
-                    foreach (BrowserItem bi in list)
+                    foreach (BrowserItem bi in entityItems)
                     {
                         RemoveItem(bi);
                     }
