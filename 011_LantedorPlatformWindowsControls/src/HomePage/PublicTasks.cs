@@ -416,7 +416,7 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
 
         private List<Tuple<IFolderItem, Guid>> EndGetPublicTaskGroups(IAsyncResult ar)
         {
-            var list = new List<Tuple<IFolderItem, Guid>>();
+            var taskGroups = new List<Tuple<IFolderItem, Guid>>();
             var result = ar as AsyncResult<List<Tuple<object, Guid>>>;
             if (result != null)
             {
@@ -425,16 +425,16 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                     var tree = item.Item1 as IFolderItem;
                     if (tree != null)
                     {
-                        list.Add(new Tuple<IFolderItem, Guid>(tree, item.Item2));
+                        taskGroups.Add(new Tuple<IFolderItem, Guid>(tree, item.Item2));
                     }
                 }
             }
-            return list;
+            return taskGroups;
         }
 
         private List<Tuple<IBOUserTask, Guid>> EndGetPublicTasks(IAsyncResult ar)
         {
-            var list = new List<Tuple<IBOUserTask, Guid>>();
+            var tasks = new List<Tuple<IBOUserTask, Guid>>();
             var result = ar as AsyncResult<List<Tuple<object, Guid>>>;
             if (result != null)
             {
@@ -442,11 +442,11 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
                 {
                     if (item.Item1 is Lantedor.Synergis.Common.Interfaces.DatastoreProxy.Entities.IBOUserTask)
                     {
-                        list.Add(new Tuple<IBOUserTask, Guid>(item.Item1 as IBOUserTask, item.Item2));
+                        tasks.Add(new Tuple<IBOUserTask, Guid>(item.Item1 as IBOUserTask, item.Item2));
                     }
                 }
             }
-            return list;
+            return tasks;
         }
 
         private List<Guid> PrefetchUserTasks()
