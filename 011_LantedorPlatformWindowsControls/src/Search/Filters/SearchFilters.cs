@@ -50,7 +50,7 @@ namespace Lantedor.Platform.Windows.Controls.Search.Filters
 
         public static IList<CustomFieldFilter> GetCustomFieldFilters(EntityTypeDataFilterSet entityTypes, IWorkspace workspace)
         {
-            List<CustomFieldFilter> list = new List<CustomFieldFilter>();
+            List<CustomFieldFilter> customFieldFilters = new List<CustomFieldFilter>();
             var entityTypeDataList = entityTypes.EntityTypes.SelectMany(e =>
             {
                 if (e == EntityType.CredentialFormatModel &&
@@ -70,16 +70,16 @@ namespace Lantedor.Platform.Windows.Controls.Search.Filters
                 if (customFields.Count != 0)
                 {
                     CustomFieldFilter filter = GetCustomFieldFilter(entityType, workspace, "CustomFields", TLanguage.GetString(1823) + " (" + entityType.GetName(workspace.Proxy) + ")");
-                    list.Add(filter);
+                    customFieldFilters.Add(filter);
                 }
             }
 
-            if (list.Count == 1)
+            if (customFieldFilters.Count == 1)
             {
-                list[0].Title = TLanguage.GetString(1823);
+                customFieldFilters[0].Title = TLanguage.GetString(1823);
             }
 
-            return list;
+            return customFieldFilters;
         }
 
         public static CustomFieldFilter GetCustomFieldFilter(EntityTypeData entityType, IWorkspace workspace, string name, string title)
