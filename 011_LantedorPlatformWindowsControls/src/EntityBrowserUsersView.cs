@@ -73,10 +73,10 @@ namespace Lantedor.Platform.Windows.Controls
                     // Some objects may not have a parent assigned.
                     // Because the ConfigTool establish the hierarchy,
                     // we must ensure to associate them with a parent.
-                    var list = new List<Guid>(entity.Parents);
-                    if (list.Count == 0)
-                        list.Add(Guids.SystemConfiguration);
-                    return list;
+                    var parentGuids = new List<Guid>(entity.Parents);
+                    if (parentGuids.Count == 0)
+                        parentGuids.Add(Guids.SystemConfiguration);
+                    return parentGuids;
             }
             return base.GetParents(entity);
         }
