@@ -222,14 +222,14 @@ namespace Lantedor.Platform.Windows.Controls.HomePage
         {
             //Always put Name in the list, to avouid breaking other logic that rely on
             //Name in first item of list
-            var list = new List<string>();
-            list.Add(Name);
-            list.Add(TypeName);
+            var fields = new List<string>();
+            fields.Add(Name);
+            fields.Add(TypeName);
             //If we have a LogicalId, add it as well
             if (LogicalId != null)
-            list.Add(LogicalId);
+            fields.Add(LogicalId);
             
-            this.Fields = list;
+            this.Fields = fields;
         }
     }
 }
