@@ -431,7 +431,7 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                 Mode = BindingMode.TwoWay,
                 Path = new PropertyPath(ContentPresenter.ContentProperty),
             };
-            var bindingExpressionBase = SetBinding(ContentProperty, contentBinding);
+            SetBinding(ContentProperty, contentBinding);
 
             var isEnableBind = new Binding()
             {
@@ -439,7 +439,7 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
                 Mode = BindingMode.TwoWay,
                 Path = new PropertyPath(IsEnabledProperty),
             };
-            var bindingExpressionBase2 = SetBinding(IsEnabledProperty, isEnableBind);
+            SetBinding(IsEnabledProperty, isEnableBind);
         }
 
         /// <summary>

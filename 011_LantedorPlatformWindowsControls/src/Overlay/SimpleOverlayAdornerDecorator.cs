@@ -258,13 +258,13 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
             dataContext.Source = m_parentWindow;
             dataContext.Path = new PropertyPath(DataContextProperty);
             dataContext.Mode = BindingMode.OneWay;
-            var bindingExpressionBase = m_window.SetBinding(DataContextProperty, dataContext);
+            m_window.SetBinding(DataContextProperty, dataContext);
 
             var flowDirection = new Binding();
             flowDirection.Source = m_parentWindow;
             flowDirection.Path = new PropertyPath(FlowDirectionProperty);
             flowDirection.Mode = BindingMode.OneWay;
-            var bindingExpressionBase2 = m_window.SetBinding(FlowDirectionProperty, flowDirection);
+            m_window.SetBinding(FlowDirectionProperty, flowDirection);
         }
 
         private void AsynSetActiveWindow(IntPtr hwnd)
