@@ -52,7 +52,7 @@ namespace Lantedor.Synergis.Tiles.Contents.Extensions
 
             if (source != Guid.Empty)
             {
-                var builder = (SubContentsBuilderBase)null;
+                SubContentsBuilderBase builder = null;
                 var sourceBO = Proxy.EntityManager.GetEntity<IBOEntity>(source);
                 if (sourceBO != null)
                 {
