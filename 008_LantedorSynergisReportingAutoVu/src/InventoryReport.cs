@@ -485,7 +485,8 @@ namespace Lantedor.Synergis.Reporting.AutoVu
                // User selected remove from 'database'
                else if (result.Input == MessageBoxInput.Yes)
                {
-                  RemoveRead(e.SelectedRows[0]);
+                  foreach (var selectedRow in e.SelectedRows)
+                     RemoveRead(selectedRow);
                }
             }
             else if (hasPrivileges)
