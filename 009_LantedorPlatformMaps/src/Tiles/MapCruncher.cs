@@ -477,6 +477,7 @@ namespace Lantedor.Platform.Maps.Tiles
 					var encoder = new PngBitmapEncoder();
 					encoder.Frames.Add(BitmapFrame.Create(m_fullImage));
 					encoder.Save(stream);
+					stream.Position = 0;
 
 					var clone = new BitmapImage();
 					clone.BeginInit();
