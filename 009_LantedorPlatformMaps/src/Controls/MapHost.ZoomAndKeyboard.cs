@@ -140,12 +140,13 @@ namespace Lantedor.Platform.Maps.Controls
                             m_geographicMapCanvas.ViewArea = viewArea;
                         }
                     }
-                    else
+                    else if (view != null)
                     {
                         // Views that are not map items are zoomed by level and then centered on
                         // their location. One specific provider gets a fixed level. Any other
                         // non-empty provider gets MaxZoom minus 5 (MaxZoom 19 gives 14), and an
                         // empty provider gets MaxZoom itself.
+                        // A null view is neither zoomed nor centered.
                         if (map.ProviderId == new Guid("{aef66392-87a1-4f8b-a281-ab12691fb8ee}"))
                         {
                             m_geographicMapCanvas.ZoomLevel = 1.4280498027801514;
