@@ -50,10 +50,16 @@ namespace Lantedor.Platform.Maps.Tiles
         private PureProjection m_projection;
 
         /// <summary>
-        /// Serializes use of m_cachedBaseUri and of the process-wide ServicePointManager validation
-        /// callback that each request installs.
+        /// Serializes use of m_cachedBaseUri.
         /// </summary>
         private object m_tileServerfetchLock = new object();
+
+        /// <summary>
+        /// Static, so the tile requests in flight of all instances are counted: the process-wide
+        /// ServicePointManager validation callback stays installed until the last of them ends.
+        /// </summary>
+        private static int m_pinnedRequestCount;
+        private static readonly object m_pinnedRequestLock = new object();
 
         private IDatastoreProxy m_proxy;
         private Guid m_mapGuid;
@@ -257,10 +263,10 @@ namespace Lantedor.Platform.Maps.Tiles
                     {
                         try
                         {
+                            // The callback is process-wide, so it is installed for this request
+                            // and removed in the finally block once no other request needs it.
+                            PinServerCertificate(true);
                             string url = MakeTileImageUrl(m_cachedBaseUri, pos, zoom, true);
-                            // The callback is process-wide, so it is installed only for this
-                            // request and removed in the finally block.
-                            ServicePointManager.ServerCertificateValidationCallback = OnValidateRemoteCertificate;
                             image = GetTileImageUsingHttp(url);
                             return image;
                         }
@@ -297,7 +303,7 @@ namespace Lantedor.Platform.Maps.Tiles
                         }
                         finally
                         {
-                            System.Net.ServicePointManager.ServerCertificateValidationCallback = null;
+                            PinServerCertificate(false);
                         }
                     }
                 }
@@ -325,7 +331,6 @@ namespace Lantedor.Platform.Maps.Tiles
                 }
 
                 List<string> serverURIs = map.ServerUris;
-                ServicePointManager.ServerCertificateValidationCallback = OnValidateRemoteCertificate;
 
                 // One event per candidate server; the wait below returns when any of them is set.
                 ManualResetEvent[] resetEvents = new ManualResetEvent[serverURIs.Count];
@@ -335,9 +340,11 @@ namespace Lantedor.Platform.Maps.Tiles
                     // A probe signals on success after storing the tile and its server as the new
                     // cache. It also signals on an authentication failure, which ends the wait
                     // early. Any other failure leaves its event unset, so that server never ends
-                    // the wait.
+                    // the wait. Each probe keeps the callback installed until it ends, even after
+                    // the wait below has returned.
                     Action<string, ManualResetEvent> findIt = (server, resetEvent) =>
                     {
+                        PinServerCertificate(true);
                         try
                         {
                             string url = MakeTileImageUrl(server, pos, zoom, true);
@@ -357,6 +364,10 @@ namespace Lantedor.Platform.Maps.Tiles
                         {
                             e.ToString(); // avoid compiler warning: variable assigned but not used
                         }
+                        finally
+                        {
+                            PinServerCertificate(false);
+                        }
                     };
                     string mapUriPrexix = $"https://{serverUri}/{m_mapUriPrefix}";
                     resetEvents[i] = new ManualResetEvent(false);
@@ -372,7 +383,6 @@ namespace Lantedor.Platform.Maps.Tiles
                     // the wait timeout
                     image = null;
                 }
-                ServicePointManager.ServerCertificateValidationCallback = null;
                 return image;
             }
         }
@@ -411,6 +421,19 @@ namespace Lantedor.Platform.Maps.Tiles
                     m_cachedBaseUri = null;
                 }
             }            
+        }
+
+        /// <summary>
+        /// Installs the validation callback for one more request, or drops one request and removes
+        /// the callback when no request is left.
+        /// </summary>
+        private static void PinServerCertificate(bool pin)
+        {
+            lock (m_pinnedRequestLock)
+            {
+                m_pinnedRequestCount += pin ? 1 : -1;
+                ServicePointManager.ServerCertificateValidationCallback = m_pinnedRequestCount > 0 ? OnValidateRemoteCertificate : (RemoteCertificateValidationCallback)null;
+            }
         }
 
         /// <summary>

@@ -73,15 +73,24 @@ namespace Lantedor.Tests.PlatformMaps
 
         /// <summary>
         /// A local HTTPS tile server on a free port: each request gets the PNG bytes, until a connection fails.
+        /// With a gate, a first connection holds the server's one-place queue, so a client connects only once the gate is open.
         /// </summary>
-        static TcpListener Serve(X509Certificate2 certificate)
+        static TcpListener Serve(X509Certificate2 certificate, WaitHandle gate = null)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
+            listener.Start(gate == null ? (int)SocketOptionName.MaxConnections : 0);
+            TcpClient held = gate == null ? null : new TcpClient();
+            held?.Connect((IPEndPoint)listener.LocalEndpoint);
             new Thread(() =>
             {
                 try
                 {
+                    if (gate != null)
+                    {
+                        gate.WaitOne();
+                        listener.AcceptTcpClient().Close();
+                        held.Close();
+                    }
                     while (true)
                     {
                         using (TcpClient client = listener.AcceptTcpClient())
@@ -137,6 +146,34 @@ namespace Lantedor.Tests.PlatformMaps
                 Assert.Null(provider.CurrentBaseUri);
             }
             server.Stop();
+        }
+
+        [Fact]
+        public void GetTileImage_KeepsThePinnedCertificate_ForAProbeThatAnswersAfterTheSearchReturned()
+        {
+            var served = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PlatformMaps", "TileServer.pfx"), string.Empty);
+            var gate = new ManualResetEvent(false);
+            TcpListener fast = Serve(served), slow = Serve(served, gate);
+            string slowUri = $"127.0.0.1:{((IPEndPoint)slow.LocalEndpoint).Port}";
+            IBOMap map = Map(Guid.NewGuid(), $"127.0.0.1:{((IPEndPoint)fast.LocalEndpoint).Port}", slowUri);
+            using (var provider = new TilesMapProvider("tiles", Proxy(map, served), map, true, 1, 19))
+            {
+                string error = null;
+                provider.Error += (sender, message) => error = message;
+
+                Assert.Equal(Png, provider.GetTileImage(new GPoint(3, 5), 3).Data.ToArray());
+                // The slower server takes its probe's connection only after the search returned the faster one's tile.
+                gate.Set();
+                for (int i = 0; i < 100 && error == null && !provider.CurrentBaseUri.Contains(slowUri); i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                Assert.Null(error);
+                Assert.Equal($"https://{slowUri}/tiles/{m_map:N}", provider.CurrentBaseUri);
+            }
+            fast.Stop();
+            slow.Stop();
         }
 
         [Fact]
