@@ -146,6 +146,7 @@ namespace Lantedor.Platform.Windows.Controls
                 return item;
             });
 
+            var selectedType = SelectedType;
             var list = resourceItems.ToList();
             ItemsSource = list;
 
@@ -153,6 +154,8 @@ namespace Lantedor.Platform.Windows.Controls
             {
                 listCollectionView.CustomSort = s_defaultComparer;
             }
+
+            SelectedItem = list.FirstOrDefault(i => i.EntityType.Equals(selectedType));
         }
     }
 }
