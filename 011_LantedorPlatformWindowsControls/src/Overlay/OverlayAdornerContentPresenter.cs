@@ -128,7 +128,9 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
         #region Methods
         /// <summary>
         /// Each input override runs the base handler first and then forwards. If a class handler on
-        /// this adorner marks the event handled, the adorned element never sees it.
+        /// this adorner marks the event handled, the adorned element never sees it. The left and right
+        /// button events are not forwarded: the forwarded MouseDown and MouseUp already raise them on
+        /// the adorned element.
         /// </summary>
         protected override void OnDragEnter(DragEventArgs e)
         {
@@ -175,25 +177,21 @@ namespace Lantedor.Platform.Windows.Controls.Overlay
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonDown(e);
-            ForwardEvent(e);
         }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
-            ForwardEvent(e);
         }
 
         protected override void OnMouseRightButtonDown(MouseButtonEventArgs e)
         {
             base.OnMouseRightButtonDown(e);
-            ForwardEvent(e);
         }
 
         protected override void OnMouseRightButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseRightButtonUp(e);
-            ForwardEvent(e);
         }
 
         protected override void OnMouseUp(MouseButtonEventArgs e)
