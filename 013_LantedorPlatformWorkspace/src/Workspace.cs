@@ -678,7 +678,7 @@ namespace Lantedor.Platform.Workspace
 
         private void OnProxyFileCacheManagerTilePluginDownloadCallback(object sender, TilePluginDownloadEventArgs e)
         {
-            e.Cancel = false;
+            e.Cancel = s_tilePluginsSecurity == SecurityAction.Deny;
         }
 
         void OnRolesQueryCompleted(IAsyncResult ar)
