@@ -467,13 +467,13 @@ namespace OPC_SecurityCenter
 
         public bool removeCameraInMonitorAlarmed(Guid guidCamera)
         {
-            timerCycleTile.Stop();
             lock (listCamerasAlarmed)
             {
                 for (int i = 0; i < listCamerasAlarmed.Count; i++)
                 {
                     if (listCamerasAlarmed[i] == guidCamera)
                     {
+                        timerCycleTile.Stop();
                         main.OPC_LOG(enumImageLOG.Attention, "SecurityCenter",
                             string.Format("Remove Camera [{0}] from MONITOR[{1}] Cameras allarmed on this monitor:{2}. in progress...",
                             guidCamera, logicalIdMonitor, listCamerasAlarmed.Count));

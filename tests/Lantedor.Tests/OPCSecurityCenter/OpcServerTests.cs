@@ -151,6 +151,17 @@ namespace Lantedor.Tests.OPCSecurityCenter
         }
 
         [Fact]
+        public void AlarmOffForACameraNotOnTheMonitor_LeavesTheTileCyclingRunning()
+        {
+            var monitor = new OPC_MonitorAlarmedCamera(null, 10, 2, 1000, 0);
+            monitor.timerCycleTile.Start();
+
+            Assert.False(monitor.removeCameraInMonitorAlarmed(Guid.NewGuid()));
+            Assert.True(monitor.timerCycleTile.Enabled);
+            monitor.timerCycleTile.Stop();
+        }
+
+        [Fact]
         public void ReconnectionFrequencyWrite_SetsTheConnectionTimer_AndAValueOutOfRangeIsRefused()
         {
             using (var session = new OpcServerSession())
