@@ -80,6 +80,18 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
+        public void GetCache_NextRecordingNotListedByTheRefresh_CompletesWithNothing()
+        {
+            // The next recording starts ahead of the clock, so the refresh, capped at now, does not list it.
+            DateTime ahead = DateTime.UtcNow.AddHours(1);
+            var cache = new PlaybackCache("camera", new TestCacheContext(), m_cacheProvider, new TestSequenceProvider(Sources.Sequence(m_archiver, ahead, ahead.AddMinutes(10))));
+            CacheRequest request = Request(s_start.AddMinutes(1));
+
+            Assert.Empty(cache.EndGetCache(cache.BeginGetCache(request, null, null)));
+            Assert.Contains(" is Completed ***", request.RequestStatus.ToString());
+        }
+
+        [Fact]
         public void GetCache_CancelledRequest_ReturnsNothingAndDownloadsNothing()
         {
             var request = new CacheRequest(s_start.AddMinutes(1), new DateTimeRange(s_start.AddMinutes(-20), s_start.AddMinutes(40)), true, true, new CancellationToken(true));

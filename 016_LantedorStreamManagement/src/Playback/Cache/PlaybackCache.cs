@@ -1283,7 +1283,7 @@ namespace Lantedor.StreamManagement.Playback.Cache
                             {
                                 Logger.Info?.TraceContext(debugContext,
                                     new TraceEntry("\t Sequence set updated with next sequence...")
-                                        .SetDetailedMessage(sequenceSet.ToString()));
+                                        .SetDetailedMessage(sequenceSet?.ToString()));
                             }
                         }
                     }
