@@ -70,6 +70,7 @@ namespace Lantedor.StreamManagement
 
 			lock (m_lock)
 			{
+				int expectedResultsCount = m_connections.Count;
 
 				foreach (var transmissionInfo in m_connections.Values)
 				{
@@ -82,11 +83,6 @@ namespace Lantedor.StreamManagement
 						try
 						{
 							rtspCallback.EndSendData(ar);
-							int expectedResultsCount;
-							lock (m_lock)
-							{
-								expectedResultsCount = m_connections.Values.Count;
-							}
 
 							ctx.OnResultReceived();
 							ctx.Complete(expectedResultsCount);
@@ -184,6 +180,7 @@ namespace Lantedor.StreamManagement
 		{
 			private readonly AsyncResult m_asyncResult;
 			private int m_count = 0;
+			private int m_isCompleted = 0;
 
 			public SendDataAsyncContext(AsyncResult asyncResult)
 			{
@@ -197,13 +194,14 @@ namespace Lantedor.StreamManagement
 
 			public void Complete(int expectedResultCount)
 			{
-				if (m_count >= expectedResultCount)
+				if (m_count >= expectedResultCount && Interlocked.Exchange(ref m_isCompleted, 1) == 0)
 					m_asyncResult.Complete(null);
 			}
 
 			public void Complete(Exception ex)
 			{
-				m_asyncResult.Complete(ex);
+				if (Interlocked.Exchange(ref m_isCompleted, 1) == 0)
+					m_asyncResult.Complete(ex);
 			}
 		}
 
