@@ -18,10 +18,10 @@ namespace Lantedor.StreamManagement.Playback.Data
                 case SearchComparison.Equal:
                     return "=";
                 case SearchComparison.Greater:
-                    // Greater and Less are inclusive, so a bound equal to the value still matches.
-                    return ">=";
+                    // Greater and Less are strict, so a bound equal to the value does not match.
+                    return ">";
                 case SearchComparison.Less:
-                    return "<=";
+                    return "<";
                 default:
                     // Any value other than the three handled members throws.
                     throw new NotSupportedException("Invalid search comparison operator.");
