@@ -70,6 +70,7 @@ namespace Lantedor.StreamManagement
 
             reader.MoveToContent();
             reader.ReadStartElement();
+            reader.MoveToContent();
             if (!reader.IsEmptyElement)
             {
                 var timeStampString = reader.GetAttribute("FrameTimeStamp");
