@@ -71,11 +71,10 @@ namespace Lantedor.StreamManagement
             reader.MoveToContent();
             reader.ReadStartElement();
             reader.MoveToContent();
+            var timeStampString = reader.GetAttribute("FrameTimeStamp");
+            EncryptionKeyFrame.Timestamp = DateTime.Parse(timeStampString);
             if (!reader.IsEmptyElement)
             {
-                var timeStampString = reader.GetAttribute("FrameTimeStamp");
-                EncryptionKeyFrame.Timestamp = DateTime.Parse(timeStampString);
-
                 using (XmlReader frameReader = reader.ReadSubtree())
                 {
                     while (frameReader.ReadToFollowing("Base64StringKeyData"))

@@ -13,6 +13,14 @@ namespace Lantedor.Tests.StreamManagement
         private static readonly DateTime s_time = new DateTime(2024, 3, 1, 10, 0, 0);
 
         [Fact]
+        public void KeyFrame_WithoutKeys_KeepsItsTimestamp()
+        {
+            var frame = new SerializableEncryptionKeyFrame(new EncryptionKeyFrame { Timestamp = s_time });
+
+            Assert.Equal(s_time, RoundTrip(frame, false).EncryptionKeyFrame.Timestamp);
+        }
+
+        [Fact]
         public void KeyFrame_ReadsThroughAReaderThatKeepsWhitespace()
         {
             var frame = new EncryptionKeyFrame { Timestamp = s_time };
