@@ -73,6 +73,14 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
+        public void SearchComparison_GreaterAndLessAreStrict()
+        {
+            Assert.Equal("=", SearchComparison.Equal.ToOperatorString());
+            Assert.Equal(">", SearchComparison.Greater.ToOperatorString());
+            Assert.Equal("<", SearchComparison.Less.ToOperatorString());
+        }
+
+        [Fact]
         public void SearchResultMessage_RoundTrip_KeepsTheSequences()
         {
             var source = new Source { SourceGuid = s_camera, UsageGuid = Guid.NewGuid() };

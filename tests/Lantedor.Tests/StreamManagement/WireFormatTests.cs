@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Xml;
 using System.Xml.Serialization;
 using Lantedor.Net.Streaming.Rtcp;
 using Lantedor.StreamManagement;
@@ -102,6 +103,16 @@ namespace Lantedor.Tests.StreamManagement
         }
 
         [Fact]
+        public void EncryptionKeyFrame_XmlRoundTrip_KeepsTheTimestampOfAFrameWithoutKeys_AndSkipsWhitespace()
+        {
+            var empty = new SerializableEncryptionKeyFrame(new EncryptionKeyFrame { Timestamp = s_start });
+            Assert.Equal(s_start, RoundTrip(empty, XmlReader.Create).EncryptionKeyFrame.Timestamp);
+
+            SerializableEncryptionKeyFrame frame = Granting(1).EncryptionKeySequences[0].SerializableEncryptionKeyFrames[0];
+            Assert.Equal(frame, RoundTrip(frame, XmlReader.Create));
+        }
+
+        [Fact]
         public void MulticastAssignations_XmlRoundTrip()
         {
             var assignation = new MulticastAssignation(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), new IPEndPoint(IPAddress.Parse("239.1.2.3"), 47806));
@@ -133,6 +144,16 @@ namespace Lantedor.Tests.StreamManagement
             {
                 new XmlSerializer(typeof(EncryptedStreamGranting)).Serialize(writer, granting);
                 return writer.ToString();
+            }
+        }
+
+        private static SerializableEncryptionKeyFrame RoundTrip(SerializableEncryptionKeyFrame frame, Func<TextReader, XmlReader> createReader)
+        {
+            var serializer = new XmlSerializer(typeof(SerializableEncryptionKeyFrame));
+            using (var writer = new StringWriter())
+            {
+                serializer.Serialize(writer, frame);
+                return (SerializableEncryptionKeyFrame)serializer.Deserialize(createReader(new StringReader(writer.ToString())));
             }
         }
 
