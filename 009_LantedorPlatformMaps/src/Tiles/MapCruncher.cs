@@ -435,6 +435,16 @@ namespace Lantedor.Platform.Maps.Tiles
 			m_processedImagesCount = 0;
 			m_lastProgress = 0;
 
+			// Items that a stopped run left in the shared queue are dropped, so they neither run
+			// again beside this run's items nor come out ahead of the memory test's action.
+			lock (m_crunchQueue)
+			{
+				while (!m_crunchQueue.IsEmpty())
+				{
+					m_crunchQueue.Dequeue();
+				}
+			}
+
 			//Coordinate represent the upper left corner of the square section to be kept from the base image. 
 			Point resolutionBase = CalculateResolutionBaseCoordinates(m_fullImage.PixelWidth, m_fullImage.PixelHeight);
 
