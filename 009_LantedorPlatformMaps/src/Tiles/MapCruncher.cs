@@ -1,6 +1,6 @@
 /*
  * Cuts a source bitmap into 256-pixel PNG tiles for zoom levels 1 up to a maximum, and records in
- * a status file the last level whose work was queued to the end. One Initialize overload takes a
+ * a status file the last level up to which every tile was written. One Initialize overload takes a
  * ready bitmap and rotates and crops it at once. The other loads a file into a background
  * provider, and Start later asks that provider for the bitmap. Start skips the work when the
  * status already shows the maximum level, lowers the maximum until an estimated memory cost fits,
@@ -434,6 +434,7 @@ namespace Lantedor.Platform.Maps.Tiles
 			m_totalImageCount = GetImageCount(m_maxZoomLevel);
 			m_processedImagesCount = 0;
 			m_lastProgress = 0;
+			m_lastStatusAction = null;
 
 			// Items that a stopped run left in the shared queue are dropped, so they neither run
 			// again beside this run's items nor come out ahead of the memory test's action.
@@ -873,6 +874,7 @@ namespace Lantedor.Platform.Maps.Tiles
 			if (status == null || status.LevelCompleted < level)
 			{
 				var priority = level < 5 ? QueuePriorities.Standard : QueuePriorities.Low;
+				var statusAction = new UpdateStatusAction(m_mapId, m_version, level, m_storage, (int)(tiles * tiles), m_lastStatusAction);
 
 				for (int y = 0; y < tiles; y++)
 				{
@@ -884,16 +886,17 @@ namespace Lantedor.Platform.Maps.Tiles
 						string filePath = Path.Combine(mapDirectory, fileName);
 
 						m_logger.TracePerformance("  Generate action for '{0}' ", filePath);
-                        queue.Enqueue(priority, new GenerateTileAction(fullSnapshot, m_storage, filePath, level, x, y, resolution, squaringOffset));
+                        queue.Enqueue(priority, new GenerateTileAction(fullSnapshot, m_storage, filePath, level, x, y, resolution, squaringOffset, statusAction));
 					}
 				}
 
 				m_logger.TracePerformance("  Updating status for map {0} level {1}", m_mapId, level);
 				// The status action is queued after the level's tiles and with the same priority,
 				// and each priority is first in first out. It is therefore taken only after all of
-				// those tiles have been taken, though tiles still running on other workers may
-				// finish later.
-				queue.Enqueue(priority, new UpdateStatusAction(m_mapId, m_version, level, m_storage));
+				// those tiles have been taken, and it waits for those still running on other
+				// workers.
+				queue.Enqueue(priority, statusAction);
+				m_lastStatusAction = statusAction;
 			}
 			else
 			{
@@ -972,6 +975,10 @@ namespace Lantedor.Platform.Maps.Tiles
 		private bool m_saveThumbnail;
         private TaskScheduler m_taskScheduler;
         private CancellationTokenSource m_cancellationToken;
+        /// <summary>
+        /// The status action of the last level queued in this run; the next level's status action waits for it.
+        /// </summary>
+        private UpdateStatusAction m_lastStatusAction;
 		private TimeSpan m_remainingTime = TimeSpan.Zero;
 		private int m_totalImageCount;
 		private ITilesStorage m_storage;
@@ -1021,10 +1028,12 @@ namespace Lantedor.Platform.Maps.Tiles
 			private readonly Point m_squaringOffset;
 			private readonly int m_xTileIndex;
 			private readonly int m_yTileIndex;
+			private readonly UpdateStatusAction m_levelStatus;
 
-			public GenerateTileAction(BitmapSource source, ITilesStorage storage, string outputFilePath, int level, int xTileIndex, int yTileIndex, Point resolution, Point squaringOffset)
+			public GenerateTileAction(BitmapSource source, ITilesStorage storage, string outputFilePath, int level, int xTileIndex, int yTileIndex, Point resolution, Point squaringOffset, UpdateStatusAction levelStatus = null)
 				: base(storage)
 			{
+				m_levelStatus = levelStatus;
 				m_source = source;
 				m_outputFilePath = outputFilePath;
 				m_level = level;
@@ -1122,6 +1131,12 @@ namespace Lantedor.Platform.Maps.Tiles
 					retVal = false;
 					Console.WriteLine(e);
 				}
+				finally
+				{
+					// A tile skipped by cancellation is not written either, so it too keeps its
+					// level from being recorded.
+					m_levelStatus?.OnTileEnded(retVal && !token.IsCancellationRequested);
+				}
 				return retVal;
 			}
 
@@ -1171,32 +1186,76 @@ namespace Lantedor.Platform.Maps.Tiles
 			private readonly int m_level;
 			private readonly Guid m_mapId;
 			private readonly Guid m_version;
+			private readonly CountdownEvent m_pendingTiles;
+			private readonly UpdateStatusAction m_previousLevel;
+			private readonly ManualResetEventSlim m_ended = new ManualResetEventSlim();
+			private volatile bool m_allTilesWritten = true;
+			private bool m_recorded;
 
-			public UpdateStatusAction(Guid mapId, Guid version, int level, ITilesStorage storage)
+			public UpdateStatusAction(Guid mapId, Guid version, int level, ITilesStorage storage, int tileCount = 0, UpdateStatusAction previousLevel = null)
 				: base(storage)
 			{
 				m_mapId = mapId;
 				m_version = version;
 				m_level = level;
+				m_pendingTiles = new CountdownEvent(tileCount);
+				m_previousLevel = previousLevel;
+			}
+
+			/// <summary>
+			/// Called by each tile action of this level when it ends.
+			/// </summary>
+			public void OnTileEnded(bool written)
+			{
+				if (!written)
+				{
+					m_allTilesWritten = false;
+				}
+				m_pendingTiles.Signal();
 			}
 
 			public override bool Execute(CancellationToken token)
 			{
-				if (token.IsCancellationRequested)
+				try
 				{
-					return true;
+					// The level's tiles still running on other workers, and the level queued before
+					// it, are waited for, so a level is recorded only once every tile up to it was
+					// written. Cancelling ends the wait.
+					WaitHandle.WaitAny(new[] { m_pendingTiles.WaitHandle, token.WaitHandle });
+					if (m_previousLevel != null)
+					{
+						WaitHandle.WaitAny(new[] { m_previousLevel.m_ended.WaitHandle, token.WaitHandle });
+					}
+
+					if (token.IsCancellationRequested)
+					{
+						return true;
+					}
+
+					// A tile that was not written, or a level below that was not recorded, has already
+					// failed the run; the status is left as it is, so a later run renders the level
+					// again.
+					if (!m_allTilesWritten || (m_previousLevel != null && !m_previousLevel.m_recorded))
+					{
+						return true;
+					}
+
+					lock (s_lock)
+					{
+						// A fresh record carrying only this level and version replaces whatever was
+						// stored before.
+						MapStatusXml status = new MapStatusXml();
+						status.Version = m_version;
+						status.LevelCompleted = m_level;
+
+						// The save result becomes this action's success value.
+						m_recorded = MapsHelper.SaveMapStatus(m_storage, m_mapId, status);
+						return m_recorded;
+					}
 				}
-
-				lock (s_lock)
+				finally
 				{
-					// A fresh record carrying only this level and version replaces whatever was
-					// stored before.
-					MapStatusXml status = new MapStatusXml();
-					status.Version = m_version;
-					status.LevelCompleted = m_level;
-
-                    // The save result becomes this action's success value.
-                    return MapsHelper.SaveMapStatus(m_storage, m_mapId, status);
+					m_ended.Set();
 				}
 			}
 		}

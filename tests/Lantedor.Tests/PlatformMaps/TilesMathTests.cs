@@ -1,6 +1,11 @@
 using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using GMap.NET;
+using Lantedor.Platform.Maps.Helpers;
 using Lantedor.Platform.Maps.Tiles;
+using Lantedor.Platform.Maps.Tiles.Storage;
 using Xunit;
 
 namespace Lantedor.Tests.PlatformMaps
@@ -56,6 +61,45 @@ namespace Lantedor.Tests.PlatformMaps
 
             Assert.Throws<InvalidOperationException>(() => queue.Dequeue());
             Assert.Equal(0, queue.Count);
+        }
+
+        [Fact]
+        public void CruncherStatus_RecordsALevelOnlyOnceEveryTileUpToItWasWritten()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var storage = new FolderTilesStorage(folder);
+            try
+            {
+                // The status of level 2 is taken while the last tile of level 1 still runs on another worker.
+                Guid mapId = Guid.NewGuid();
+                var level1 = new MapCruncher.UpdateStatusAction(mapId, Guid.Empty, 1, storage, 2);
+                var level2 = new MapCruncher.UpdateStatusAction(mapId, Guid.Empty, 2, storage, 1, level1);
+                Task<bool> status2 = Task.Run(() => level2.Execute(CancellationToken.None));
+                level1.OnTileEnded(true);
+                level2.OnTileEnded(true);
+                Assert.False(status2.Wait(200));
+                Task<bool> status1 = Task.Run(() => level1.Execute(CancellationToken.None));
+                level1.OnTileEnded(true);
+                Assert.True(status1.Result && status2.Result);
+                Assert.Equal(2, MapsHelper.GetMapStatus(storage, mapId).LevelCompleted);
+
+                // A tile of level 1 that was not written keeps both levels from being recorded.
+                Guid otherMapId = Guid.NewGuid();
+                level1 = new MapCruncher.UpdateStatusAction(otherMapId, Guid.Empty, 1, storage, 1);
+                level2 = new MapCruncher.UpdateStatusAction(otherMapId, Guid.Empty, 2, storage, 1, level1);
+                level1.OnTileEnded(false);
+                level2.OnTileEnded(true);
+                level1.Execute(CancellationToken.None);
+                level2.Execute(CancellationToken.None);
+                Assert.Null(MapsHelper.GetMapStatus(storage, otherMapId));
+            }
+            finally
+            {
+                if (System.IO.Directory.Exists(folder))
+                {
+                    System.IO.Directory.Delete(folder, true);
+                }
+            }
         }
     }
 }
