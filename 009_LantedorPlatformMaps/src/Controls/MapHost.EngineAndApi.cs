@@ -829,7 +829,9 @@ namespace Lantedor.Platform.Maps.Controls
         /// </summary>
         public void DisplayTile(Lantedor.Mapping.Interface.IMapObjectView item)
         {
-            DisplayTile(item, null);
+            // The content is built from the item's entity, as a click on an identity item builds it;
+            // an item with no entity gets none, and the other overload then shows nothing.
+            DisplayTile(item, item is IIdentityItem identityItem ? m_workspace.Services.Get<ITileContentBuilderService>()?.Build(identityItem.EntityId) : null);
         }
 
         /// <summary>
